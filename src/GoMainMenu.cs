@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class GoMainMenu : MonoBehaviour {
+
+	/// <summary>
+	/// NGUI calls this when the widget is clicked.
+	/// </summary>
+	void OnClick () {
+		LevelEnemies.GetLevelEnemies().GoToMainMenu();
+	}
+}

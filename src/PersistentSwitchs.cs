@@ -1,0 +1,315 @@
+using System;
+using UnityEngine;
+using Steamworks;
+
+[Serializable]
+public class PersistentSwitchs
+{
+	/// <summary>
+	/// One slot per E_PSwitchs value, indexed by the enum cast to int.
+	/// </summary>
+	protected int[] Switches = new int[468];
+    protected int[] achievements = new int[26];
+    /// <summary>
+    /// Divisors for getPercentage, which walks only as many entries as this array holds.
+    /// </summary>
+    protected int[] achievementMaxValues = new int[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 128, 20, 1, 25, 1, 1, 8, 11, 1, 1, 1, 1, 1 };
+    
+    public PersistentSwitchs()
+	{
+        for (int i = 0; i < Switches.Length; i++)
+            Switches[i] = 0;
+    }
+
+	/// <summary>
+	/// Any operation not handled below yields true.
+	/// </summary>
+	public static bool MathOperation(float firstValue, SwitchValue operation, float secondValue)
+	{
+		switch(operation)
+		{
+			case SwitchValue.Equal:
+				return firstValue == secondValue;
+			case SwitchValue.GreaterOrEqual:
+				return firstValue >= secondValue;
+			case SwitchValue.LesserOrEqual:
+				return firstValue <= secondValue;
+			case SwitchValue.Different:
+				return firstValue != secondValue;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// Values are joined with no separator, e.g. 1, 0, 3 gives "103"; LoadData reads one character
+	/// per switch, so this round-trips only while every value is a single digit 0-9.
+	/// </summary>
+	public void StoreData(int numSlot)
+	{
+        string data = string.Empty;
+        for (int i = 0; i < Switches.Length; i++)
+            data += string.Empty + Switches[i];
+        // Key per slot, e.g. slot 2 is stored under "switchs2".
+        PlayerPrefs.SetString(string.Format("switchs{0}", numSlot), data);
+	}
+
+    /// <summary>
+    /// Same string as StoreData builds, without writing PlayerPrefs.
+    /// </summary>
+    public string GetSaveData()
+    {
+        string retVal = string.Empty;
+        for (int i = 0; i < Switches.Length; i++)
+            retVal += string.Empty + Switches[i];
+        return retVal;
+    }
+
+    /// <summary>
+    /// Switches past the end of the string load as 0, so a shorter save leaves newer switches off;
+    /// a non-digit character makes int.Parse throw.
+    /// </summary>
+    public void LoadData(string dataLoaded)
+	{
+        string data = dataLoaded;
+        for (int i = 0; i < Switches.Length; i++)
+        {
+            int value = 0;
+            if (i < data.Length)
+            {
+                string val = data.Substring(i, 1);
+                value = int.Parse(val);
+            }
+            Switches[i] = value;
+        }
+    }
+	
+	public void ResetAchievements()
+	{
+		for(int i = 0; i < achievements.Length; i++)
+		{
+			achievements[i] = 0;
+		}
+	}
+	
+	/// <summary>
+	/// On means a stored value of 1 or more.
+	/// </summary>
+	public bool IsActive(E_PSwitchs mySwitch)
+	{
+		return GreaterThan(mySwitch, 1);
+	}
+	
+	public int Count(E_PSwitchs[] mySwitchs)
+	{
+		int retVal = 0;
+		foreach(E_PSwitchs oneSwitch in mySwitchs) {
+			if(IsActive(oneSwitch)) retVal++;
+		}
+		return retVal;
+	}
+	
+	/// <summary>
+	/// Compares with &gt;=, so equality passes; PS_NULL is always false.
+	/// </summary>
+	public bool GreaterThan(E_PSwitchs mySwitch, int valueNeeded) 
+	{
+		return mySwitch == E_PSwitchs.PS_NULL ? false : Switches[(int)mySwitch] >= valueNeeded;
+	}
+	
+	public bool EqualValue(E_PSwitchs mySwitch, int valueNeeded)
+	{
+		return mySwitch == E_PSwitchs.PS_NULL ? false : Switches[(int)mySwitch] == valueNeeded;
+	}
+	
+	public bool LesserThan(E_PSwitchs mySwitch, int valueNeeded) 
+	{
+		// Compares with <=; PS_NULL is always false.
+		return mySwitch == E_PSwitchs.PS_NULL ? false : Switches[(int)mySwitch] <= valueNeeded;
+	}
+	
+	public void Active(E_PSwitchs mySwitch) 
+	{
+		Active(mySwitch, true);
+	}
+	
+	public void SetValue(E_PSwitchs mySwitch, int newValue) 
+	{
+		if(mySwitch != E_PSwitchs.PS_NULL)
+			Switches[(int)mySwitch] = newValue;
+	}
+	
+	public void IncreaseBy(E_PSwitchs mySwitch, int extraValue) 
+	{
+		Switches[(int)mySwitch] += extraValue;
+	}
+	
+	/// <summary>
+	/// Only ever raises the value, never lowers it.
+	/// </summary>
+	public void IncreaseUpTo(E_PSwitchs mySwitch, int newValue) 
+	{
+		if(mySwitch != E_PSwitchs.PS_NULL && newValue > Switches[(int)mySwitch])
+    		SetValue(mySwitch, newValue);
+	}
+	
+	public void DebugValue(E_PSwitchs mySwitch) 
+	{
+		Debug.Log(mySwitch + " = " + Switches[(int)mySwitch]);
+	}
+	
+	public int GetValue(E_PSwitchs mySwitch) 
+	{
+		return Switches[(int)mySwitch];
+	}
+	
+	public void DecreaseUpTo(E_PSwitchs mySwitch, int newValue) 
+	{
+		if(mySwitch != E_PSwitchs.PS_NULL && newValue < Switches[(int)mySwitch])
+    		SetValue(mySwitch, newValue);
+	}
+	
+	/// <summary>
+	/// True raises to at least 1 and false lowers to at most 0, so a value above 1 survives true
+	/// and a negative one survives false.
+	/// </summary>
+	public void Active(E_PSwitchs mySwitch,bool b) 
+	{
+		if(b)
+			IncreaseUpTo(mySwitch, 1);
+		else
+			DecreaseUpTo(mySwitch, 0);
+	}
+	
+	public void SetAchievement(Achievements logro, SwitchTriggerType triggerType, int newValue, int maxValue) 
+	{
+		//to avoid problems with code changes
+		if(!AchievementsHaveInt()) newValue = (newValue == maxValue) ? 1 : -1;
+		
+		TextManager.AchievementUnlockedDebug(logro, newValue, maxValue);
+		
+		if(logro != Achievements.NONE)
+		{
+			// ForceValue skips the earned check; other types do nothing once the achievement
+			// counts as earned.
+			if (triggerType == SwitchTriggerType.ForceValue || !AchievementEarned(logro, SwitchValue.GreaterOrEqual, newValue, maxValue))
+			{	
+				// -1 marks no change, so a real value of -1 is never stored; DecreaseUpTo writes
+				// only when the stored value is higher.
+				int newSafeValue = (int)(-1); //Invalide value
+				switch(triggerType)
+				{
+				    case SwitchTriggerType.IncreaseUpTo: newSafeValue = newValue; break;
+				    case SwitchTriggerType.ForceValue: newSafeValue = newValue; break;
+				    case SwitchTriggerType.DecreaseUpTo: if(achievements[(int)logro] > newValue) newSafeValue = newValue; break;
+				}
+				
+				if(newSafeValue != (int)(-1)){
+				    achievements[(int)logro] = newSafeValue;
+				    SetSteamAchievement(logro, triggerType, newValue, maxValue);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Achievements with maxValue above 1 also push a stat named after the enum plus "STAT"; the
+	/// unlock fires only when newValue equals maxValue exactly.
+	/// </summary>
+	private void SetSteamAchievement(Achievements logro, SwitchTriggerType triggerType, int newValue, int maxValue)
+	{
+		PersistentData pData = PersistentData.FindPersistenData();
+        if (pData.SteamInitialized())
+        {
+            if(maxValue>1)
+            {
+                SteamUserStats.SetStat(logro.ToString() + "STAT", newValue);
+            }
+            
+            if (newValue == maxValue)
+                SteamUserStats.SetAchievement(logro.ToString());
+            
+            // When the immediate store fails, PersistentData.StoreSteamStats is called instead.
+            if (!SteamUserStats.StoreStats()) pData.StoreSteamStats();
+        }
+	}
+	
+	private bool AchievementsHaveInt()
+	{
+		return true;
+	}
+		
+	/// <summary>
+	/// With Steam initialized, state and valueNeeded are ignored and only the unlock flag is
+	/// returned; otherwise local progress is compared.
+	/// </summary>
+	public bool AchievementEarned(Achievements logro, SwitchValue state, int valueNeeded, int maxValue)
+    {
+        if(PersistentData.FindPersistenData().SteamInitialized())
+        {
+			bool achEarned = false;
+			SteamUserStats.GetAchievement(logro.ToString(),out achEarned);
+			return achEarned;
+		}
+		
+		//to avoid problems with code changes
+		if(!AchievementsHaveInt()) valueNeeded = (valueNeeded == maxValue) ? 1 : 0;
+		
+		switch(state)
+		{
+			case SwitchValue.GreaterOrEqual:
+				return achievements[(int)logro] >= valueNeeded;
+			case SwitchValue.LesserOrEqual:
+				return achievements[(int)logro] <= valueNeeded;
+			case SwitchValue.Equal:
+				return achievements[(int)logro] == valueNeeded;
+			case SwitchValue.Different:
+				return achievements[(int)logro] != valueNeeded;
+		}
+		return false;
+	}
+	
+	/// <summary>
+	/// Values are joined with 'x', e.g. "1x0x20"; this is the format SetAchievements splits.
+	/// </summary>
+	public string AchievementsForSave()
+	{
+        string retVal = string.Empty;
+        
+		for(int i = 0; i < achievements.Length; i++)
+		{
+            retVal = (i > 0 ? retVal + "x" : string.Empty) + achievements[i];
+        }
+        
+        return retVal;
+    }
+    
+	/// <summary>
+	/// Null or empty keeps current progress; extra fields are ignored, missing ones keep their
+	/// values, and a non-integer field throws.
+	/// </summary>
+	public void SetAchievements(string achievementsSaved)
+	{
+		if(!string.IsNullOrEmpty(achievementsSaved))
+		{
+			String[] saved = achievementsSaved.Split('x');
+			for(int i = 0; i < saved.Length; i++)
+			{
+				if(achievements.Length > i) achievements[i] = int.Parse(saved[i]);
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Each entry adds up to 100 / 25 = 4 points, e.g. 64 of 128 adds 2; totals of 1 or less report
+	/// 0, others are rounded to one decimal.
+	/// </summary>
+	public float getPercentage()
+	{
+		float retVal = 0;
+		for(int i = 0; i < achievementMaxValues.Length; i++)
+		{
+			retVal += ((float)achievements[i]/(float)achievementMaxValues[i]) * (100f/achievementMaxValues.Length);
+		}
+        return (retVal <= 1) ? 0 : (float)Math.Round(retVal,1);
+    }
+}

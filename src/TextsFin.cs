@@ -1,0 +1,9 @@
+public class TextsFin : UnityEngine.MonoBehaviour
+{
+	/// <summary>
+	/// Unity builds components itself; keep engine API calls out of constructors.
+	/// </summary>
+	public TextsFin()
+	{
+	}
+}
