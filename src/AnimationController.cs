@@ -183,7 +183,7 @@ public abstract class AnimationController : MonoBehaviour {
 	}
 
 	protected float GetAnimSpeed(AnimInfo currAnimInfo) {
-		if(currAnimInfo.skillSpeed != SkillThing.Invalid) {
+		if(currAnimInfo.skillSpeed != ImproveSkill.None) {
 			LvlImprove sphere = pData.FindSphere(currAnimInfo.skillSpeed);
 			if(sphere.nivel > 0) {
 				return currAnimInfo.skillSpeeds[sphere.nivel - 1];
@@ -255,7 +255,7 @@ public abstract class AnimationController : MonoBehaviour {
 				foreach (HitWindow hWnd in currAnimInfo.arrHitWnds) {
                     // A hit window needs the sphere level to equal skillLvlReq exactly, whereas
                     // combo windows accept any level above 0.
-                    if(hWnd.skillReq == SkillThing.Invalid || pData.FindSphere(hWnd.skillReq).nivel == hWnd.skillLvlReq) {
+                    if(hWnd.skillReq == ImproveSkill.None || pData.FindSphere(hWnd.skillReq).nivel == hWnd.skillLvlReq) {
                         bool activeState = false;
 
                         foreach(FrameRange fRange in hWnd.frameRange) {
@@ -337,7 +337,7 @@ public abstract class AnimationController : MonoBehaviour {
 					// is held, the same condition is appended again each frame, so lastCondition
 					// can hold duplicates.
 					if(clipTime >= cWnd.iOnFrame && clipTime <= cWnd.iOffFrame && commandController.IsCommand(cWnd.command)) {
-						if(cWnd.skillReq == SkillThing.Invalid || pData.FindSphere(cWnd.skillReq).nivel > 0) {
+						if(cWnd.skillReq == ImproveSkill.None || pData.FindSphere(cWnd.skillReq).nivel > 0) {
 							if(string.IsNullOrEmpty(cWnd.nextAnim) || meetsRequeriments(cWnd.nextAnim, 0f, 0f)) {
 								animator.SetBool (cWnd.sCancelCondition, true);
 								SetLastCondition (cWnd.sCancelCondition);
@@ -351,7 +351,7 @@ public abstract class AnimationController : MonoBehaviour {
 				if(TransformationAllowed() && commandController.IsCommand("transformation") && 
 					clipTime >= currAnimInfo.transformWindow.frameRange.onFrame && clipTime <= currAnimInfo.transformWindow.frameRange.offFrame) {
 					// Demo mode passes the sphere requirement.
-					bool sphereMeets = currAnimInfo.transformWindow.sphereReq == SkillThing.Invalid || pData.FindSphere(currAnimInfo.transformWindow.sphereReq).IsActive() || pData.isDemo;
+					bool sphereMeets = currAnimInfo.transformWindow.sphereReq == ImproveSkill.None || pData.FindSphere(currAnimInfo.transformWindow.sphereReq).IsActive() || pData.isDemo;
 					// If the sphere is not met, the forced anim falls back to the last air or
 					// ground combo, chosen by the sphere's isAir. meetsMult is then 0, so both
 					// costs are 0.
@@ -443,7 +443,7 @@ public abstract class AnimationController : MonoBehaviour {
 	/// 30, level 2, reducedCosts {25,20} gives 20. ZeonCost reads the same array.
 	/// </summary>
 	protected int KiCost(AnimInfo refAnim) {
-		if(refAnim.ki > 0 && refAnim.costReducedBy != SkillThing.Invalid) {
+		if(refAnim.ki > 0 && refAnim.costReducedBy != ImproveSkill.None) {
 			int sphereLevel = pData.FindSphere(refAnim.costReducedBy).nivel;
 			
 			return (sphereLevel == 0)? refAnim.ki : refAnim.reducedCosts[sphereLevel-1];
@@ -452,7 +452,7 @@ public abstract class AnimationController : MonoBehaviour {
 	}
 
 	protected int ZeonCost(AnimInfo refAnim) {
-		if(refAnim.zeon > 0 && refAnim.costReducedBy != SkillThing.Invalid) {
+		if(refAnim.zeon > 0 && refAnim.costReducedBy != ImproveSkill.None) {
 			int sphereLevel = pData.FindSphere(refAnim.costReducedBy).nivel;
 
 			return (sphereLevel == 0)? refAnim.zeon : refAnim.reducedCosts[sphereLevel-1];

@@ -8,6 +8,16 @@ public partial class AutoKeyedCollection<TKey, TItem> : KeyedCollection<TKey, TI
     private readonly ReadOnlyCollection<TItem> _readOnlyWrapper;
     private readonly Func<TItem, TKey> _keyExtractor;
 
+    public AutoKeyedCollection(Func<TItem, TKey> keyExtractor, int dictionaryCreationThreshold) :
+        base(null, dictionaryCreationThreshold)
+    {
+        if (keyExtractor == null)
+            throw new ArgumentNullException("keyExtractor");
+
+        _keyExtractor = keyExtractor;
+        _readOnlyWrapper = new ReadOnlyCollection<TItem>(this);
+    }
+
     /// <summary>
     /// Threshold 0 builds the lookup dictionary on the first add.
     /// </summary>

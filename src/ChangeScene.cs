@@ -189,7 +189,7 @@ public class ChangeScene : MonoBehaviour
 		if (loadingSwitchs.Length <= index || loadingSwitchs[index] == E_PSwitchs.PS_NULL) {
 			return true;
 		}
-		if (loadingSwitchValueOperations[index] == SwitchValue.Greater) {
+		if (loadingSwitchValueOperations[index] == SwitchValue.GreaterOrEqual) {
 			return pData.Switchs.GreaterThan(loadingSwitchs[index], loadingSwitchValues[index]);
 		} else if (loadingSwitchValueOperations[index] == SwitchValue.LesserOrEqual) {
 			return pData.Switchs.LesserThan(loadingSwitchs[index], loadingSwitchValues[index]);

@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// Each child is a barrier. Closing turns the light on and shows the barriers; opening turns the
-/// light off, plays the end animation, then hides them.
+/// light off, plays the end animation if playOnEnd, then hides them.
 /// </summary>
 public class ClosedZone : MonoBehaviour 
 {
@@ -59,7 +59,7 @@ public class ClosedZone : MonoBehaviour
 		// A fixed 0.73 s passes between the light going off and the barrier animation.
 		yield return new WaitForSeconds(0.73f);
 		
-		if (this.anim != null) {
+		if (this.playOnEnd && this.anim != null) {
 			// See if it's on the first or last frame, and start it accordingly.
 			this.anim[this.anim.clip.name].speed = ((invertEnd ? this.animSpeed * -1 : this.animSpeed));
 			if (invertEnd ? this.animSpeed > 0 : this.animSpeed < 0) {
@@ -67,9 +67,9 @@ public class ClosedZone : MonoBehaviour
 			}
 			this.anim.Play();
 			
-			// Barriers are hidden only after this wait; for example a 2 s clip at speed 1 waits 2
+			// Barriers are hidden only after this wait; for example a 2 s clip at speed 2 waits 1
 			// s.
-			yield return new WaitForSeconds(Mathf.Abs(this.anim.clip.length * this.animSpeed));
+			yield return new WaitForSeconds(Mathf.Abs(this.anim.clip.length / this.animSpeed));
 		}
 		
 		SetBarriersActive(false);	

@@ -107,7 +107,7 @@ public abstract class CommandController : MonoBehaviour
 		return GetKey( keyName, PressStyle.ANY);
 	}
 
-	public bool GetKey( string keyName, PressStyle pressStyle)
+	public bool GetKey( string keyName, PressStyle pressStyle = PressStyle.ANY)
 	{
 		return GetKey( keyName, pressStyle, false );
 	}
@@ -615,9 +615,9 @@ public abstract class CommandController : MonoBehaviour
 	
 	protected virtual bool IsAffectedByDamageType( DamageInfo dmInfo )
 	{
-		return ( (dmInfo.damageType == DamageType.PHISICAL && vulnerableToPhysical)
+		return ( (dmInfo.damageType == DamageType.PHYSICAL && vulnerableToPhysical)
 				|| (dmInfo.damageType == DamageType.MAGICAL && vulnerableToMagic)
-				|| (dmInfo.damageType != DamageType.PHISICAL && dmInfo.damageType !=  DamageType.MAGICAL) //usado para bullets aliados y enemigos para que solo dañen a quien les disparan
+				|| (dmInfo.damageType != DamageType.PHYSICAL && dmInfo.damageType !=  DamageType.MAGICAL) //usado para bullets aliados y enemigos para que solo dañen a quien les disparan
 				);
 	}
 	

@@ -225,8 +225,6 @@ public class DarkSoulIA : IA
 		
 		UseDeathEffect();
 		DestroyLight();
-		// This starts another OnDeath from inside OnDeath, each one after its own deathEffectWait.
-		StartCoroutine(OnDeath());
 		
 		CollideWithEnemies = false;	
 		tag = "Untagged";

@@ -26,12 +26,12 @@ public class EndingTexts : MonoBehaviour
 		// achievement.
 		if (this.pData.Switchs.IsActive(E_PSwitchs.ENDING_BAD))
 		{
-			this.pData.Switchs.SetAchievement(Achievements.ENDING_GOOD, SwitchTriggerType.IncreaseUpTo, 1, 1);
+			this.pData.Switchs.SetAchievement(Achievements.ENDING_BAD, SwitchTriggerType.IncreaseUpTo, 1, 1);
 			return "BadEnding";
 		}
 		if (this.pData.Switchs.IsActive(E_PSwitchs.ENDING_GOOD))
 		{
-			this.pData.Switchs.SetAchievement(Achievements.ENDING_BAD, SwitchTriggerType.IncreaseUpTo, 1, 1);
+			this.pData.Switchs.SetAchievement(Achievements.ENDING_GOOD, SwitchTriggerType.IncreaseUpTo, 1, 1);
 			return "GoodEnding";
 		}
 		if (this.pData.Switchs.IsActive(E_PSwitchs.ENDING_TRUE))

@@ -224,7 +224,7 @@ public class EnemyAnimationController : AnimationController {
 
 			verticalSpeed -= gravity * deltaTime;
 			float newVertSpeed = Mathf.Max(-maxFallSpeed, verticalSpeed);
-			if (jumpState == JumpState.Going) {
+			if (jumpState == JumpState.GoingUp) {
 				newVertSpeed = jumpSpeed;
 			}
 			verticalSpeed = newVertSpeed;
@@ -257,11 +257,11 @@ public class EnemyAnimationController : AnimationController {
 			pushMov = Vector3.zero;
 			collisionFlags = charController.Move(newMovement);
 			if (isGrounded || prevGrounded) {//Si toca el suelo deja la gravedad en 0
-				if (jumpState != JumpState.Going) {
+				if (jumpState != JumpState.GoingUp) {
 					SetGrounded();
 				}
 			}
-			if (isGrounded && jumpState != JumpState.Going) {
+			if (isGrounded && jumpState != JumpState.GoingUp) {
 				startJumpHeight = transform.position.y;
 			}
 			const float maxDist2Fall = 2f;

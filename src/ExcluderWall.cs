@@ -13,7 +13,7 @@ public class ExcluderWall : MonoBehaviour {
 	
 	/// <summary>
 	/// When true the allowed list also contains the hardhurt state and the enemies wall goes on the
-	/// TangibleEnemiesWall layer instead of TangibleWall.
+	/// TangibleEnemiesWall layer instead of AllEnemiesWall.
 	/// </summary>
 	public		bool		hardHurtCanPass = false;
 	public		bool		activateOnlyGrounded = false;
@@ -43,7 +43,7 @@ public class ExcluderWall : MonoBehaviour {
 		else
 		{
 			if(enemiesWall != null)
-				enemiesWall.layer = (int)CollisionLayers.TangibleWall;
+				enemiesWall.layer = (int)CollisionLayers.AllEnemiesWall;
 			
 			allowedStates	= new string[]{"Base Layer.IdleRun","Base Layer.fly","Base Layer.Subida","Base Layer.Caida","Base Layer.Bajada","Base Layer.Bajada2","Base Layer.Caida2","Base Layer.doublejump","Base Layer.subida","Base Layer.bajada","Base Layer.diveattackbegin","Base Layer.diveattackloop","Base Layer.diveattackend","Base Layer.diveattackland","Base Layer.healbegin","Base Layer.healloop","Base Layer.healloop 0","Base Layer.healend","Base Layer.beam3","Base Layer.beam3end","Base Layer.buffspellbegin","Base Layer.buffspellloop","Base Layer.buffspellloop 0","Base Layer.buffspellend","Base Layer.powerup","Base Layer.beam2","Base Layer.beam2loop","Base Layer.beam2end","Base Layer.groundattack","Base Layer.strongattack","Base Layer.beam","Base Layer.beamend","Base Layer.powerup2begin","Base Layer.powerup2loop","Base Layer.powerup2end","Base Layer.chargeup","Base Layer.void","Base Layer.ultimate","Base Layer.ultimateloop","Base Layer.ultimateend","Base Layer.ultimateendmirror","Base Layer.beamattack2"};
 		}

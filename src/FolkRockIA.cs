@@ -52,7 +52,7 @@ public class FolkRockIA : IA
         fSleepTime = 0.0f;
         if (!animController.isInState("Base Layer.idle") || bInAction)
             return false;
-		animController.SetMovementDirection(IA.Movement.Towards);
+		animController.SetMovementDirection(Movement.Towards);
         switch ((ActionTypes)iAction)
         { 
             case ActionTypes.Idle:

@@ -95,6 +95,9 @@ public enum ImproveSkill
 	NSuperBeam, 
 	NRisePower, 
 	NNewAir,
+	//damage-to-ki spheres (bearer, ergo)
+	ZEON2,
+	SUMMON,
 	
 	/// <summary>
 	/// Keep TOTAL last; inserting a skill anywhere above it shifts the values of every later skill.

@@ -317,7 +317,7 @@ public class KappelIA : IA
     {
       // offset and delay are indexed with the same n, so they must be at least as long as rayos.
       int n = UnityEngine.Random.Range(0, rayos.Length);
-      animController.SpawnEffect(rayos[n], transform.position + offset[n], transform.rotation * rayos[n].transform.rotation);
+      animController.SpawnEffect(rayos[n], transform.position + offset[n], transform.rotation * rayos[n].transform.rotation, null, false);
       nextRayAt = Time.time + delay[n];
     }
   }
@@ -520,7 +520,7 @@ public class KappelIA : IA
 
   void VoiceColor()
   {
-    animController.PlaySound(isWhite ? lightAudio : darkAudio, GameConfig.Instance.VoiceVolume);
+    animController.PlaySound(isWhite ? lightAudio : darkAudio, GameConfig.Instance.VoiceVolume, 1f);
   }
 
   void SetColor(bool newIsWhite)
@@ -528,9 +528,9 @@ public class KappelIA : IA
     if (newIsWhite != isWhite)
     {
       isWhite = newIsWhite;
-      // White can be hurt only by Lightbearer and black only by Bearer; Start sets Bearer while
+      // White can be hurt only by Ergo and black only by Bearer; Start sets Bearer while
       // isWhite is still true.
-      vulnerableToChar = (isWhite ? PlayableCharacters.Lightbearer : PlayableCharacters.Bearer);
+      vulnerableToChar = (isWhite ? PlayableCharacters.Ergo : PlayableCharacters.Bearer);
       foreach (GameObject wObj in white)
       {
         wObj.SetActive(isWhite);
@@ -691,7 +691,7 @@ public class KappelIA : IA
   IEnumerator FadeCoro()
   {
     preWhiteFade.ActivateCutscene();
-    yield return StartCoroutine(lvlEnemies.ArtisticFade(0.5f, 0f));
+    yield return StartCoroutine(lvlEnemies.ArtisticFade(0.5f, 0f, false));
     TeleportTo(lastPhaseBossPoint.position + new Vector3(0, 1.5f, 0));
     transform.rotation = lastPhaseBossPoint.rotation;
     lvlEnemies.PlayerGObj.transform.position = lastPhasePlayerPoint.position;
@@ -700,7 +700,7 @@ public class KappelIA : IA
     // Each fade flips the colour, so the character able to hurt the boss changes after every
     // accepted last-phase hit.
     ChangeColor();
-    yield return StartCoroutine(lvlEnemies.ArtisticFade(-0.5f, 0f));
+    yield return StartCoroutine(lvlEnemies.ArtisticFade(-0.5f, 0f, false));
     Vulnerable();
   }
 

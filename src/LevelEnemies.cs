@@ -302,7 +302,7 @@ public class LevelEnemies : MonoBehaviour {
         showingTitle = false;
     }
 
-    public void AddEnemy(GameObject newEnemy, SpawnPointSubWave subwave) {
+    public void AddEnemy(GameObject newEnemy, SpawnPointSubWave subwave = null) {
         EnemyAttributes newEA = (EnemyAttributes)newEnemy.GetComponent(typeof(EnemyAttributes));
         if (subwave != null) {
             newEA.SubWave = subwave;
@@ -409,9 +409,8 @@ public class LevelEnemies : MonoBehaviour {
             foreach (TeleportPoint tpPointTmp in tpPoints) {
                 if (requiredValue == -1 || tpPointTmp.specialValue == requiredValue) {
                     float tpPointDistance = Vector3.Distance(fromHere.position, tpPointTmp.transform.position);
-                    // The first matching point is always accepted, even when it is within minDist.
-                    // Later points replace it only if they are nearer and beyond minDist.
-                    if (tpPoint == null || tpPointDistance < distance && tpPointDistance > minDist) {
+                    // Only points beyond minDist count; the nearest of them is kept.
+                    if ((tpPoint == null || tpPointDistance < distance) && tpPointDistance > minDist) {
                         tpPoint = tpPointTmp;
                         distance = tpPointDistance;
                     }
@@ -889,9 +888,7 @@ public class LevelEnemies : MonoBehaviour {
     }
 
     public Transform GetClosestVulnerableEnemy(Transform fromHere) {
-        // This calls the same overload with alsoInvulnerable true, so invulnerable enemies are not
-        // excluded.
-        return GetClosestEnemy(fromHere, true);
+        return GetClosestEnemy(fromHere, false);
     }
 
     public Transform GetClosestEnemy(Transform fromHere, bool alsoInvulnerable) {
@@ -1737,11 +1734,9 @@ public class LevelEnemies : MonoBehaviour {
             }
         }
         else {
-            // Instant turn-on sets the lights to 1 while currIntensity is at the maximum. Update
-            // does not step them to the maximum until the intensity changes again.
             currIntensity = desiredIntensity;
             foreach (Light dLight in playerLights) {
-                dLight.intensity = 1;
+                dLight.intensity = currIntensity;
                 if (!dLight.gameObject.activeSelf) { 
                     dLight.gameObject.SetActive(true);
                 }
@@ -1849,7 +1844,7 @@ public class LevelEnemies : MonoBehaviour {
         return PlayerGObj.GetComponent<CommandController>().IsKey(keyName);
     }
 
-    public bool GetKey(string keyName, PressStyle pressType) {
+    public bool GetKey(string keyName, PressStyle pressType = PressStyle.ANY) {
         return GetKey(keyName, pressType, false);
     }
 
@@ -2037,8 +2032,8 @@ public class LevelEnemies : MonoBehaviour {
     float kiPoison = 0f;
     float zeonPoison = 0f;
     public void HpPoison(bool state) {
-        barMgr.SetIconTimer(BarManager.IconTypes.PoisonKi, Mathf.Infinity);
-        barMgr.ShowIcon(BarManager.IconTypes.PoisonKi, false, state);
+        barMgr.SetIconTimer(BarManager.IconTypes.Poison, Mathf.Infinity);
+        barMgr.ShowIcon(BarManager.IconTypes.Poison, false, state);
         if (state) {
             StartCoroutine("PoisonCoro");
         }

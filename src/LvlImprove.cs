@@ -34,8 +34,8 @@ public class LvlImprove {
 	}
 
 	public void Reset() {
-		// The NONE skill counts as already at level 1; every other skill starts at level 0.
-		nivel = skill == ImproveSkill.NONE ? 1 : 0;
+		// The None skill counts as already at level 1; every other skill starts at level 0.
+		nivel = skill == ImproveSkill.None ? 1 : 0;
 		if (dependeDe == null) {
 			dependeDe = new ImproveSkill[]{};
 		}

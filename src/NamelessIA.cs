@@ -676,7 +676,7 @@ public class NamelessIA : IA {
 			if(upBeamObj != null) {
 				animController.SpawnEffect(	upBeamObj, 
 											transform.position + transform.TransformDirection(upBeamOffset),
-											transform.rotation*upBeamObj.transform.rotation);
+											transform.rotation*upBeamObj.transform.rotation, null, true);
 			}
 		}while(upperTeleport && initTime+beamPhaseDuration > Time.time);
 		animController.SetConditionState("upperTeleport", false);

@@ -191,9 +191,9 @@ public class PersistentData : MonoBehaviour
 	{
 		get
 		{
-			// Adds 0.2 to both damage buffs while health is at or below 20% and the Bloodletting
+			// Adds 0.2 to both damage buffs while health is at or below 20% and the AlLimite
 			// sphere of the active character is taken.
-			return (!(GetPlayerAttr.Clamped01Health <= 0.2f) || pData.FindSphere((!usingBearer) ? ImproveSkill.EBloodletting : ImproveSkill.BBloodletting).nivel <= 0) ? 0f : 0.2f;
+			return (!(GetPlayerAttr.Clamped01Health <= 0.2f) || pData.FindSphere((!usingBearer) ? ImproveSkill.EAlLimite : ImproveSkill.BAlLimite).nivel <= 0) ? 0f : 0.2f;
 		}
 	}
 
@@ -249,8 +249,8 @@ public class PersistentData : MonoBehaviour
 	{
 		get
 		{
-			// Each Source sphere level adds 0.2 to the regeneration buff.
-			return kiRegenBuff + (float)pData.FindSphere((!usingBearer) ? ImproveSkill.ErgoSource : ImproveSkill.BearerSource).nivel * 0.2f;
+			// Each KiRegen sphere level adds 0.2 to the regeneration buff.
+			return kiRegenBuff + (float)pData.FindSphere((!usingBearer) ? ImproveSkill.EKiRegen : ImproveSkill.BKiRegen).nivel * 0.2f;
 		}
 		set
 		{
@@ -260,14 +260,14 @@ public class PersistentData : MonoBehaviour
 
 	public float GetKiRegenBuffFrom(bool checkingBearer)
 	{
-		return kiRegenBuff + (float)pData.FindSphere((!checkingBearer) ? ImproveSkill.ErgoSource : ImproveSkill.BearerSource).nivel * 0.2f;
+		return kiRegenBuff + (float)pData.FindSphere((!checkingBearer) ? ImproveSkill.EKiRegen : ImproveSkill.BKiRegen).nivel * 0.2f;
 	}
 
 	public float GetZeonRegenBuff
 	{
 		get
 		{
-			return zeonRegenBuff + (float)pData.FindSphere((!usingBearer) ? ImproveSkill.ZeonSource : ImproveSkill.BZeonSource).nivel * 0.2f;
+			return zeonRegenBuff + (float)pData.FindSphere((!usingBearer) ? ImproveSkill.EZeonRegen : ImproveSkill.BZeonRegen).nivel * 0.2f;
 		}
 		set
 		{
@@ -277,7 +277,7 @@ public class PersistentData : MonoBehaviour
 
 	public float GetZeonRegenBuffFrom(bool checkingBearer)
 	{
-		return zeonRegenBuff + (float)pData.FindSphere((!checkingBearer) ? ImproveSkill.ZeonSource : ImproveSkill.BZeonSource).nivel * 0.2f;
+		return zeonRegenBuff + (float)pData.FindSphere((!checkingBearer) ? ImproveSkill.EZeonRegen : ImproveSkill.BZeonRegen).nivel * 0.2f;
 	}
 
 	public float GetLifeStealBuff
@@ -1085,7 +1085,7 @@ public class PersistentData : MonoBehaviour
 		{
 			// Each sphere level adds 50% to potion amounts, potion duration and buff durations; at
 			// level 2 the multiplier is 2.
-			return 1f + (float)FindSphere((!usingBearer) ? ImproveSkill.EErgoFlask : ImproveSkill.BAlchemist).nivel * 0.5f;
+			return 1f + (float)FindSphere(ImproveSkill.BAlchemist).nivel * 0.5f;
 		}
 	}
 
@@ -1130,7 +1130,7 @@ public class PersistentData : MonoBehaviour
 				{
 					levelEnemies.LevelUp();
 				}
-				levelEnemies.ShowExp(totalExp);
+				levelEnemies.ShowExp(consumable.onConsumeExp);
 			}
 			if (consumable.onConsumeSouls > 0)
 			{
@@ -2675,7 +2675,7 @@ public class PersistentData : MonoBehaviour
 				lvlImprove.ActivateLink(li.skill);
 				switch (li.linkDependencia[k])
 				{
-				case ImproveLink.HP:
+				case ImproveLink.VIDA:
 					if (li.player == PlayerNames.Bearer)
 					{
 						bearerExtraHealth++;

@@ -239,12 +239,12 @@ public class PersistentSwitchs
 	}
 		
 	/// <summary>
-	/// With Steam initialized, state and valueNeeded are ignored and only the unlock flag is
-	/// returned; otherwise local progress is compared.
+	/// With Steam initialized, the GreaterOrEqual ("earned?") query returns only the unlock flag;
+	/// every other query compares local progress.
 	/// </summary>
 	public bool AchievementEarned(Achievements logro, SwitchValue state, int valueNeeded, int maxValue)
     {
-        if(PersistentData.FindPersistenData().SteamInitialized())
+        if(PersistentData.FindPersistenData().SteamInitialized() && state == SwitchValue.GreaterOrEqual)
         {
 			bool achEarned = false;
 			SteamUserStats.GetAchievement(logro.ToString(),out achEarned);

@@ -179,9 +179,8 @@ public class PlaySound : MonoBehaviour {
 			float timeUpper = volumeAtTime[0].x;
 			float volLower = 1.0f;
 			float volUpper = volumeAtTime[0].y;
-			// Searches from the end for the last key before playingTime; index 0 is never a lower
-			// key, so between the first and second key the first segment is used.
-			for (int i=volumeAtTime.Length-1;i>0;i--){
+			// Searches from the end for the last key before playingTime.
+			for (int i=volumeAtTime.Length-1;i>=0;i--){
 				if (volumeAtTime[i].x<playingTime){
 					// ok, we have the two things we want to lerp
 					timeLower = volumeAtTime[i].x;

@@ -499,7 +499,7 @@ public class PlayerAnimationController : AnimationController
             }
             if (lvlEnemies.usingItem > 0 && !usingItemThisFrame)
             {
-                lvlEnemies.UseConsumable(false, -1, true);
+                lvlEnemies.UseConsumable(false, -1, true, false);
             }
         }
     }
@@ -1100,7 +1100,7 @@ public class PlayerAnimationController : AnimationController
         // level above 0. Without one named they are always free.
         if (animInfo.ignoreCosts)
         {
-            if (animInfo.costReducedBy != ImproveSkill.NONE)
+            if (animInfo.costReducedBy != ImproveSkill.None)
             {
                 return pData.FindSphere(animInfo.costReducedBy).nivel > 0 || player.CheckEnoughKi(KiCost(animInfo) + (int)extraKi);
             }
@@ -1113,7 +1113,7 @@ public class PlayerAnimationController : AnimationController
     {
         if (animInfo.ignoreCosts)
         {
-            if (animInfo.costReducedBy != ImproveSkill.NONE)
+            if (animInfo.costReducedBy != ImproveSkill.None)
             {
                 return pData.FindSphere(animInfo.costReducedBy).nivel > 0 || player.CheckEnoughZeon(ZeonCost(animInfo) + (int)extraZeon);
             }
@@ -1137,8 +1137,8 @@ public class PlayerAnimationController : AnimationController
 
     protected override float getComboMult()
     {
-        // An owned completion sphere halves the combo multiplier.
-        return pData.FindSphere(playerAttr.isTheBearer ? ImproveSkill.FIGHT_CUMPLIMENT : ImproveSkill.ATHLETIC_CUMPLIMENT).nivel > 0 ? 0.5f : 1f;
+        // An owned Combo sphere halves the combo multiplier.
+        return pData.FindSphere(playerAttr.isTheBearer ? ImproveSkill.BCombo : ImproveSkill.ECombo).nivel > 0 ? 0.5f : 1f;
     }
 
     protected override bool otherRequeriments(string animRef, float extraKi, float extraZeon)
@@ -1604,9 +1604,9 @@ public class PlayerAnimationController : AnimationController
 	
 	private void ConsumeKiFly()
 	{
-		// Flying costs 750 ki with the speed sphere, 1000 without. When ki runs out, flying is
+		// Flying costs 750 ki with the Run sphere, 1000 without. When ki runs out, flying is
 		// blocked for 3 s.
-		if(!playerAttr.TryConsumeKi(pData.FindSphere(playerAttr.isTheBearer ? ImproveSkill.ATHLETIC_MAGMULS_SPEED : ImproveSkill.FIGHT_MAGMULS_SPEED).nivel > 0? 750f : 1000f)) { speedingAt = Time.time + 3f; }
+		if(!playerAttr.TryConsumeKi(pData.FindSphere(playerAttr.isTheBearer ? ImproveSkill.BRun : ImproveSkill.ERun).nivel > 0? 750f : 1000f)) { speedingAt = Time.time + 3f; }
 	}
 
     private Vector3 TransformToSelfY(Vector3 refPos)

@@ -14,9 +14,7 @@ public class PlayerAttributes : CharacterAttributes
     public int Score
     {
         get { return iScore; }
-        // The setter adds to the stored score instead of replacing it, so "Score = 10" raises the
-        // score by 10 and "Score = 0" leaves it as it is.
-        set { iScore += value; }
+        set { iScore = value; }
     }
 
 	public bool bIsInClosedArea;
@@ -528,7 +526,7 @@ public class PlayerAttributes : CharacterAttributes
     {
         // Each skill sphere turns 80% of the damage received into the other pool. For example, 50
         // damage gives 40 Zeon. Which sphere is checked depends on whether this is the bearer.
-        if (pData.FindSphere(isTheBearer ? ImproveSkill.KI2 : ImproveSkill.SUMMON2).nivel > 0) { AddZeon((float)dmgReceived * 0.8f); }
+        if (pData.FindSphere(isTheBearer ? ImproveSkill.BMagBlood : ImproveSkill.EMagBlood).nivel > 0) { AddZeon((float)dmgReceived * 0.8f); }
         if (pData.FindSphere(isTheBearer ? ImproveSkill.ZEON2 : ImproveSkill.SUMMON).nivel > 0) { AddKi((float)dmgReceived * 0.8f); }
         if (pBehaviour.OnHitAllowed(dmInfo, pBehaviour.WeakSpotHit(dmInfo)))
         {

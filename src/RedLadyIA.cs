@@ -324,7 +324,7 @@ public class RedLadyIA : IA
 	protected override void ApplyDamage2(DamageInfo stDamageInfo)
 	{
 		base.ApplyDamage2 (stDamageInfo);
-		if (stDamageInfo.attackType == AttackType.NORMAL || stDamageInfo.attackType == AttackType.LAUNCHER || IsMissile(stDamageInfo)) {
+		if (stDamageInfo.attackType == AttackType.SOFT || stDamageInfo.attackType == AttackType.LAUNCHER || IsMissile(stDamageInfo)) {
 			// A temporary object facing the player gives the effect offset and rotation relative
 			// to the player's direction. It is destroyed in the same call.
 			GameObject lookAtPlayer = new GameObject("LookPlayerRef");

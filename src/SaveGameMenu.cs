@@ -79,13 +79,12 @@ public class SaveGameMenu : MonoBehaviour {
           g.amount = 0;
       }
       // Reset the switchs
-      for (int i=0; i < (int)E_PSwitchs.abadonedPowerPlant; i++) {   // Reset the story switchs
-        if (i != (int)E_PSwitchs.enterMotherRiverSewer && i != (int)E_PSwitchs.mechaMotherRiver && i != (int)E_PSwitchs.applesEaten)
+      for (int i=0; i < (int)E_PSwitchs.PS_TOTAL; i++) {   // Reset the story switchs (bosses' *_DEFEATED too)
         pData.Switchs.SetValue((E_PSwitchs)i,0);
       }
-      // Inclusive range from drainBoss_1 to townWallBoss_1, so every boss in between goes through
-      // Active again.
-      for (int i= (int)E_PSwitchs.drainBoss_1; i <= (int)E_PSwitchs.townWallBoss_1; i++) { // Reset the bosses
+      // Inclusive range from GAIA_ENTRY01 to GAIA_ENTRY04, the switches a new game starts with
+      // active (as PersistentData.ResetSwitchs does).
+      for (int i= (int)E_PSwitchs.GAIA_ENTRY01; i <= (int)E_PSwitchs.GAIA_ENTRY04; i++) {
         pData.Switchs.Active((E_PSwitchs)i);
       }
       pData.setDificultyLevel(E_DLevel.NEWGAMEPLUS);

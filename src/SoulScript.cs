@@ -65,7 +65,8 @@ public class SoulScript : MonoBehaviour
 
     public void SoulReached()
     {
-        // Set first so Update does not reach the orb a second time.
+        // An orb pays once, whichever of the trigger and Update reaches it first.
+        if (reached) return;
         reached = true;
         playerStatus = lvlEnemies.PlayerGObj.GetComponent<PlayerAttributes>();
         // A dead player gets no rewards, but the effect and turn-off still run.
@@ -79,31 +80,31 @@ public class SoulScript : MonoBehaviour
             PersistentData pDatos = PersistentData.FindPersistenData();
             if (healthRecover > 0f)
             {
-                // The modifier table is indexed from difficulty level 1; the scaled value is
-                // stored back into the field.
-                healthRecover = healthRecover * DifficultyIndexes.SoulRecoveryModifier[(int)PersistentData.dificultyLevel - 1];
-                playerStatus.AddHealth(healthRecover);
+                // The modifier table is indexed from difficulty level 1; the field keeps its
+                // unscaled value.
+                float health = healthRecover * DifficultyIndexes.SoulRecoveryModifier[(int)PersistentData.dificultyLevel - 1];
+                playerStatus.AddHealth(health);
             }
             if (doubleHealthRecover > 0f)
             {
-                doubleHealthRecover = doubleHealthRecover * DifficultyIndexes.SoulRecoveryModifier[(int)PersistentData.dificultyLevel - 1];
+                float doubleHealth = doubleHealthRecover * DifficultyIndexes.SoulRecoveryModifier[(int)PersistentData.dificultyLevel - 1];
                 // Heals both the bearer and the ergo, not only the current player.
-                lvlEnemies.GetBearer().GetComponent<PlayerAttributes>().AddHealth(doubleHealthRecover, playerStatus.isTheBearer);
-                lvlEnemies.GetErgo().GetComponent<PlayerAttributes>().AddHealth(doubleHealthRecover, !playerStatus.isTheBearer);
+                lvlEnemies.GetBearer().GetComponent<PlayerAttributes>().AddHealth(doubleHealth, playerStatus.isTheBearer);
+                lvlEnemies.GetErgo().GetComponent<PlayerAttributes>().AddHealth(doubleHealth, !playerStatus.isTheBearer);
             }
 
             // Comprueba si hay Ki que recuperar
             if (kiRecover > 0f)
             {
-                kiRecover = kiRecover * DifficultyIndexes.SoulRecoveryModifier[(int)PersistentData.dificultyLevel - 1];
-                playerStatus.AddKi(kiRecover);
+                float ki = kiRecover * DifficultyIndexes.SoulRecoveryModifier[(int)PersistentData.dificultyLevel - 1];
+                playerStatus.AddKi(ki);
             }
 
             // Comprueba si hay Zeon que recuperar
             if (zeonRecover > 0f)
             {
-                zeonRecover = zeonRecover * DifficultyIndexes.SoulRecoveryModifier[(int)PersistentData.dificultyLevel - 1];
-                playerStatus.AddZeon(zeonRecover);
+                float zeon = zeonRecover * DifficultyIndexes.SoulRecoveryModifier[(int)PersistentData.dificultyLevel - 1];
+                playerStatus.AddZeon(zeon);
             }
 
             // Comprueba si hay experiencia que ganar

@@ -72,8 +72,6 @@ public class StartGame : MonoBehaviour {
         else if (isTutorial)
         {
             LoadTutorial();
-            AudioListener.volume = 0.0f;
-            Application.LoadLevel(pData.currLevel);
         }
         else
         {

@@ -13,10 +13,10 @@ public class SwitchTrigger : MonoBehaviour {
         Switchs = pData.Switchs;
     }
     /// <summary>
-    /// Returns the switch's resulting on state; Maintain flips the current state on each call.
+    /// Returns the switch's resulting on state; Inverse flips the current state on each call.
     /// </summary>
     protected bool OnTriggerSwitch(Switch affectedSwitch) {
-        if (affectedSwitch.triggerStyle == SwitchTriggerStyle.Maintain) {
+        if (affectedSwitch.triggerStyle == SwitchTriggerStyle.Inverse) {
             bool newState = !Switchs.IsActive(affectedSwitch.switchCode);
             Switchs.Active(affectedSwitch.switchCode, newState);
             return newState;

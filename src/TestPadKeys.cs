@@ -80,7 +80,7 @@ public class TestPadKeys : MonoBehaviour {
 						float theAxis=Input.GetAxisRaw(("Axis" + a));
 					   
 						// A partial deflection marks the direction; the axis is assigned only once
-						// it passes -0.8.
+						// it passes -0.8 or 0.8.
 						if( (theAxis >= -0.8f) && (theAxis <= -0.2f))
 						{
 							hasNegativeAxis=true;
@@ -100,6 +100,11 @@ public class TestPadKeys : MonoBehaviour {
 							if(theAxis < -0.8f)
 							{
 								hasNegativeAxis=true;
+								AssignAxis( "Axis" + a , hasNegativeAxis , hasPositiveAxis);
+							}
+							if(theAxis > 0.8f)
+							{
+								hasPositiveAxis=true;
 								AssignAxis( "Axis" + a , hasNegativeAxis , hasPositiveAxis);
 							}
 						}

@@ -1,4 +1,4 @@
-public class TextsEng : UnityEngine.MonoBehaviour
+public partial class TextsEng : UnityEngine.MonoBehaviour
 {
     /// <summary>
     /// Unity builds components itself; keep engine API calls out of constructors.

@@ -1,4 +1,6 @@
 using UnityEngine;
 
 public partial class TextsEng : MonoBehaviour {
+	// The English words are not in the project, so each entry is its key.
+	public static string[] eng = (string[])AllTexts.stringCode.Clone();
 }

@@ -233,14 +233,14 @@ public class UIIntergate : MonoBehaviour {
 		dificulty.enabled = normalDificulty;
 		vSync.value = vSync.items [pData.GetVSync ()];
 		framerate.value = pData.GetFrameRate()<0?framerate.items[0]:framerate.items[1];
-		// Entries are appended to the existing list rather than to a fresh one.
+		resList.items = new List<string>();
 		foreach (Resolution r in Screen.resolutions) {
 			string data = r.width + "x" + r.height;
 			resList.items.Add (data);
 			if(r.width == Screen.width && r.height == Screen.height) resList.value = data;
 		}
 		qualityList.items = new List<string>(QualitySettings.names);
-		qualityList.value = QualitySettings.currentLevel.ToString();
+		qualityList.value = QualitySettings.names [QualitySettings.GetQualityLevel ()];
 		invertY.value = pData.InvertY == -1;
 		
 		if(showEnemyDmg != null) showEnemyDmg.value = GameConfig.Instance.showEnemyDamages;

@@ -189,7 +189,7 @@ public class UISetKey : MonoBehaviour {
 					}
 				}
 				// Axes 3 to 8 only. After one leaves the 0.2 dead zone, only that axis is read; it
-				// is assigned once it passes -0.8. Example: Axis5 at 0.5, then -0.9, gives
+				// is assigned once it passes -0.8 or 0.8. Example: Axis5 at 0.5, then -0.9, gives
 				// "=Axis5".
 				for (int j = 3; j <= totalAxis; j++) {
 					// If we're not checking an axis yet, look for movement
@@ -213,6 +213,11 @@ public class UISetKey : MonoBehaviour {
 							
 							if(currentAxisPosition < -0.8f) {
 								hasNegativeAxis = true;
+								
+								AssignAxis("Axis" + j, hasNegativeAxis, hasPositiveAxis);
+							}
+							if(currentAxisPosition > 0.8f) {
+								hasPositiveAxis = true;
 								
 								AssignAxis("Axis" + j, hasNegativeAxis, hasPositiveAxis);
 							}

@@ -1,0 +1,55 @@
+// Each test starts a fresh world: a new PlayerPrefs file and cloud folder, the engine stand-in
+// reset (as a new process), and the game's statics back at their first values.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	static Dictionary<FieldInfo, object> statics;
+	protected readonly string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+	protected GameTest()
+	{
+		Directory.CreateDirectory(dir);
+		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", dir);
+		Environment.SetEnvironmentVariable("STEAM_CLOUD_DIR", Path.Combine(dir, "cloud"));
+		NewProcess();
+	}
+
+	/// <summary>A new start of the program: the engine and the game's statics are reset, and
+	/// what was saved (PlayerPrefs, the cloud folder) stays.</summary>
+	protected static void NewProcess(string level = "Test")
+	{
+		Engine.Reset(level);
+		Steamworks.SteamAPI.Reset();
+		UICamera.ResetState();
+		if (statics == null)
+			statics = typeof(PersistentData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+		foreach (KeyValuePair<FieldInfo, object> kv in statics) kv.Key.SetValue(null, kv.Value);
+	}
+
+	/// <summary>The first scene as the start builds it, with frames run until it is awake.</summary>
+	protected static PersistentData StartGame(string menuScene = "Main Menu")
+	{
+		Scene.BuildFirst(menuScene);
+		Engine.Step();
+		return PersistentData.pData;
+	}
+
+	protected static void Press(KeyCode key) { Input.Tap(key); }
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		try { Directory.Delete(dir, true); } catch (IOException) { }
+	}
+}
