@@ -56,9 +56,18 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type) { return Engine.FindObjects(type, false).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjects(type, false).ToArray(); }
+		// The array is made of the asked type, as the engine's is, so that it casts to that type's array.
+		public static Object[] FindObjectsOfType(Type type) { return Typed(type, Engine.FindObjects(type, false)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjects(typeof(T), false).Cast<T>().ToArray(); }
-		public static Object[] FindSceneObjectsOfType(Type type) { return Engine.FindObjects(type, false).ToArray(); }
+		public static Object[] FindSceneObjectsOfType(Type type) { return Typed(type, Engine.FindObjects(type, false)); }
+
+		static Object[] Typed(Type type, IEnumerable<Object> found)
+		{
+			Object[] all = found.ToArray();
+			Object[] typed = (Object[])Array.CreateInstance(type, all.Length);
+			Array.Copy(all, typed, all.Length);
+			return typed;
+		}
 
 		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, position, rotation); }
