@@ -5,63 +5,21 @@ using Xunit;
 
 public class TextTests : GameTest
 {
-	/// <summary>The text GUI a level holds: TextManager with its widgets (each under a group object
-	/// two levels up, as its code expects), the HUD and the portrait pools, on the LevelEnemies
-	/// object, in menu mode.</summary>
-	internal static TextManager TalkScene(GameObject leftModel = null)
+	/// <summary>Scene.BuildLevel's level with the text GUI parts it leaves out (cutscene bars,
+	/// skip, options and decisions, the narration reader, each widget two levels under its group as
+	/// TextManager expects), the talk panel hidden, and a left portrait pool holding leftModel.</summary>
+	internal static TextManager TalkLevel(GameObject leftModel = null)
 	{
-		Scene.Add<PersistentData>(Scene.Object("PersistentData"), GameData.Fill);
-		GameObject main = Scene.Object("Main Camera");
-		main.tag = "MainCamera";
-		main.AddComponent<Camera>();
-		Transform gui = Scene.GuiCamera();
-		HudScene(gui);
-		GameObject le = Scene.Object("LevelEnemies");
-		Scene.Add<LevelEnemies>(le, l =>
-		{
-			l.isMenu = true;
-			l.pauseMenu = Scene.Prefab("pauseMenu");
-			l.inventory = Scene.Prefab("inventory");
-			l.baseCamera = gui;
-		});
-		return Scene.Add<TextManager>(le, t => FillTextGui(t, gui, leftModel));
-	}
-
-	internal static BarManager HudScene(Transform gui)
-	{
-		return Scene.Add<BarManager>(Scene.Object("HUD", gui).gameObject, b =>
-		{
-			b.hpBar = W<UISprite>(gui, "Bars", "hp");
-			b.kiBar = W<UISprite>(gui, "Bars", "ki");
-			b.zeonBar = W<UISprite>(gui, "Bars", "zeon");
-			b.bossBar = Group(gui, "Boss", false);
-			b.bossNameLabel = W<UILabel>(gui, "Boss", "bossName");
-			b.bossHPBar = W<UISprite>(gui, "Boss", "bossHP");
-			b.comboBar = Group(gui, "Combo", false);
-		});
-	}
-
-	internal static void FillTextGui(TextManager t, Transform gui, GameObject leftModel)
-	{
-		t.title = W<UILabel>(gui, "Talk", "title");
-		t.titleRight = W<UILabel>(gui, "Talk", "titleRight");
-		t.text = W<UILabel>(gui, "Talk", "text");
-		t.biggerText = W<UILabel>(gui, "Talk", "biggerText");
-		t.talkBackground = W<UISprite>(gui, "TalkBackground", "talkBackground");
+		LevelEnemies lvl = Scene.BuildLevel();
+		TextManager t = lvl.GetComponent<TextManager>();
+		Transform gui = lvl.baseCamera;
+		t.title.transform.parent.parent.gameObject.SetActive(false);
 		t.backgroundTexture = Scene.Object("backgroundTexture", gui).AddComponent<UITexture>();
+		t.interactText = W<UILabel>(gui, "Interact", "interact");
 		t.cutsceneFade = W<UITexture>(gui, "Fade", "cutsceneFade");
 		t.inferiorCutsceneBar = Bar(gui, "inferior");
 		t.superiorCutsceneBar = Bar(gui, "superior");
-		t.tutorialText = W<UILabel>(gui, "Tutorial", "tutorial");
-		t.interactText = W<UILabel>(gui, "Interact", "interact");
-		t.nextText = W<UISprite>(gui, "Talk", "next");
 		t.skip = Group(gui, "Skip", false);
-		t.souls = W<UILabel>(gui, "Souls", "souls");
-		t.exp = W<UILabel>(gui, "Exp", "exp");
-		t.dmgNum = W<UILabel>(gui, "Damage", "dmgNum");
-		t.unasignedPoints = Group(gui, "UnasignedPoints", false);
-		t.levelUp = Group(gui, "LevelUp", false);
-		t.guiCam = gui.GetComponent<Camera>();
 		GameObject narration = Group(gui, "Narration", false);
 		t.memoryReader = Scene.Add<MemoryReader>(Scene.Object("MemoryReader", narration.transform), m =>
 		{
@@ -75,16 +33,13 @@ public class TextTests : GameTest
 		t.decisionParent = Group(gui, "Decisions", false);
 		t.decisionBack = t.decisionParent.AddComponent<MenuBack>();
 		t.decisionLabels = Enumerable.Range(0, 2).Select(i => W<UILabel>(gui, "Decisions", "d" + i)).ToArray();
-		Transform cam = Scene.Object("Models", Scene.Object("ModelsCamera", gui).transform).transform;
-		cam.parent.gameObject.AddComponent<AntialiasingAsPostEffect>();
-		t.leftModels = Pool(cam, "Left", leftModel);
-		t.rightModels = Pool(cam, "Right", null);
-	}
-
-	static ConversationModelsPool Pool(Transform cam, string name, GameObject model)
-	{
-		return Scene.Add<ConversationModelsPool>(Scene.Object(name, cam), p => p.allModels = model == null ? new ConversationModel[0]
-			: new[] { new ConversationModel { model = model, localScale = Vector3.one } });
+		GameObject left = Scene.Object("Left");
+		left.transform.parent = t.leftModels.transform.parent;
+		t.leftModels = Scene.Add<ConversationModelsPool>(left, p => p.allModels = leftModel == null ? new ConversationModel[0]
+			: new[] { new ConversationModel { model = leftModel, localScale = Vector3.one } });
+		lvl.conversationModels = new[] { t.leftModels, t.rightModels };
+		Scene.Activate();
+		return t;
 	}
 
 	/// <summary>An object under the GUI, made once by name (inactive when asked).</summary>
@@ -127,8 +82,7 @@ public class TextTests : GameTest
 	public void TranslateReadsTheCurrentLanguageAndDetranslateGoesBack()
 	{
 		TextsEsp.esp = Table("es:");
-		TextManager txt = TalkScene();
-		Scene.Activate();
+		TextManager txt = TalkLevel();
 		PersistentData.language = "ESP";
 
 		Assert.Equal("es:Red Lady", TextManager.Translate("Red Lady"));
@@ -157,8 +111,7 @@ public class TextTests : GameTest
 		int i = System.Array.IndexOf(AllTexts.stringCode, "Bearer");
 		TextsEng.eng = Table("");
 		TextsEng.eng[i] = "[MemoriesLeft:25] of [ItemNum:3], [ItemNum:4] and [MemoriesLeft:10]";
-		TalkScene();
-		Scene.Activate();
+		TalkLevel();
 		PersistentData pData = PersistentData.pData;
 		pData.allGear[3].amount = 2;
 		pData.allGear[4].amount = 7;
@@ -171,8 +124,7 @@ public class TextTests : GameTest
 	[Fact]
 	public void UnknownKeysAndTextsAreAnsweredAsNotFound()
 	{
-		TextManager txt = TalkScene();
-		Scene.Activate();
+		TextManager txt = TalkLevel();
 
 		Assert.Equal("Text with code nokey not found!", TextManager.Translate("nokey"));
 		Assert.Equal("", TextManager.Translate(null));
@@ -185,8 +137,7 @@ public class TextTests : GameTest
 	public void LabelsShowTheLanguageWhenEnabled()
 	{
 		TextsEng.eng = Table("en:");
-		TalkScene();
-		Scene.Activate();
+		TalkLevel();
 		PersistentData.language = "KOR";
 		GameObject panel = Scene.Object("Panel");
 		UIFont def = new GameObject("def").AddComponent<UIFont>(), kor = new GameObject("kor").AddComponent<UIFont>();
@@ -210,7 +161,7 @@ public class TextTests : GameTest
 	public void ChangingLanguageRenamesTheEnemyBarsAndTheBoss()
 	{
 		TextsEsp.esp = Table("es:");
-		TextManager txt = TalkScene();
+		TextManager txt = TalkLevel();
 		LevelEnemies lvl = txt.GetComponent<LevelEnemies>();
 		lvl.minibarPrefab = Scene.Prefab("minibar");
 		Scene.Add<BarInfo>(lvl.minibarPrefab, b =>
@@ -218,12 +169,15 @@ public class TextTests : GameTest
 			b.hpBar = Scene.Object("hp", b.transform).AddComponent<UISprite>();
 			b.nameLabel = Scene.Object("name", b.transform).AddComponent<UILabel>();
 		});
+		GameObject go = Scene.Object("enemy");
+		go.transform.position = new Vector3(0f, 0f, 30f);
+		go.AddComponent<CharacterController>();
+		EnemyAttributes enemy = Scene.Add<EnemyAttributes>(go, e => e.name = "Red Lady");
+		Scene.Add<GenericIA>(go, ia => ia.addToEnemiesOnStart = true);
 		Scene.Activate();
 		PersistentData.language = "ENG";
-		EnemyAttributes enemy = Scene.Add<EnemyAttributes>(new GameObject("enemy"), e => e.name = "Red Lady");
-		lvl.AddEnemy(enemy.gameObject);
 		BarManager.Instance.setBossHP(1f, "Nameless");
-		Engine.Step();
+		Engine.Run(0.5f);
 		Assert.Equal("Red Lady", enemy.minibarRef.nameLabel.text);
 
 		PersistentData.language = "ESP";
@@ -277,8 +231,7 @@ public class TextTests : GameTest
 	[Fact]
 	public void PortraitsAreMadeThenHiddenAndShown()
 	{
-		TextManager txt = TalkScene(Portrait());
-		Scene.Activate();
+		TextManager txt = TalkLevel(Portrait());
 		GameObject model = txt.leftModels.GetInstancedModels().Single();
 		Assert.Equal(("Portrait", txt.leftModels.transform), (model.name, model.transform.parent));
 
@@ -299,8 +252,7 @@ public class TextTests : GameTest
 	[InlineData("Low", true, AAMode.FXAA2)]
 	public void PortraitsFollowTheSettingsAndMatchByPartOfTheName(string aa, bool aaOn, AAMode mode)
 	{
-		TextManager txt = TalkScene(Portrait(false));
-		Scene.Activate();
+		TextManager txt = TalkLevel(Portrait(false));
 		PersistentData.pData.SetAntialiasing(aa);
 		GameObject model = txt.leftModels.GetInstancedModels().Single();
 		txt.DisableModel("Port", true);
@@ -317,5 +269,93 @@ public class TextTests : GameTest
 		LevelEnemies.Instance.DeleteTalkModels(true, new string[0]);
 		Assert.Null(txt.leftModels.allModels[0].model);
 		Assert.Empty(Engine.Errors);
+	}
+
+	// ------------------------------------------------------------------ 90
+
+	[Fact]
+	public void TheLevelTitleShowsWhileItsAnimationPlays()
+	{
+		NewProcess("Hall Arcane");
+		TextsEng.eng = Table("en:");
+		LevelEnemies lvl = TalkLevel().GetComponent<LevelEnemies>();
+		lvl.levelName = "hall arcane";
+
+		Assert.True(Engine.RunUntil(() => lvl.levelTitle.gameObject.activeSelf, 1f));
+		lvl.levelTitle.Enter("Level Name Animation", 3f);
+		Engine.Run(1f);
+		Assert.Equal(("en:hall arcane", "en:titlehall arcane", true), (lvl.titleLabel.text, lvl.subtitleLabel.text, lvl.levelTitle.gameObject.activeSelf));
+		lvl.levelTitle.Enter("Done", 1f);
+		Engine.Run(0.1f);
+		Assert.False(lvl.levelTitle.gameObject.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(2, false, true)]
+	[InlineData(1, false, false)]
+	[InlineData(3, true, false)]
+	public void TheTitleWaitsForItsSwitchAndForControl(int value, bool noControl, bool shown)
+	{
+		LevelEnemies lvl = TalkLevel().GetComponent<LevelEnemies>();
+		lvl.showTitleSwitch = E_PSwitchs.MESSENGER_NASCAL1;
+		lvl.switchStateNeeded = 2;
+		PersistentData.pData.Switchs.SetValue(E_PSwitchs.MESSENGER_NASCAL1, value);
+		if (noControl) lvl.StopControl();
+
+		Assert.Equal(shown, Engine.RunUntil(() => lvl.levelTitle.gameObject.activeSelf, 1f));
+	}
+
+	// ------------------------------------------------------------------ 91
+
+	static StartFadeCamera StartFade(GameObject receiver, E_PSwitchs fadeIfActive = E_PSwitchs.PS_NULL)
+	{
+		GUI.color = Color.white;
+		Scene.Add<TurnOffReceiver>(receiver);
+		GameObject look = Scene.Object("CamLook");
+		look.transform.position = new Vector3(5f, 5f, 5f);
+		return Scene.Add<StartFadeCamera>(Scene.Object("StartFade"), f =>
+		{
+			f.refCamLook = look;
+			f.msgOnFinish = new[] { "TurnOff" };
+			f.targetMsg = new[] { receiver };
+			f.fadeIfActive = fadeIfActive;
+		});
+	}
+
+	[Fact]
+	public void TheLevelStartsMutedHeldAndBlackThenFadesIn()
+	{
+		GameObject door = Scene.Object("door");
+		StartFadeCamera fade = StartFade(door);
+		LevelEnemies lvl = TalkLevel().GetComponent<LevelEnemies>();
+		Assert.Equal(0f, AudioListener.volume);
+
+		Engine.Run(0.5f);
+		Assert.Equal(new Vector3(5f, 5f, 5f), Camera.main.transform.position);
+		Assert.Equal((1f, false, true), (GUI.color.a, lvl.PauseAvailable, door.activeSelf));
+		Engine.Run(1f);
+		Assert.InRange(AudioListener.volume, 0.45f, 0.55f);
+		Assert.InRange(GUI.color.a, 0.45f, 0.55f);
+		Engine.Run(0.6f);
+		Assert.Equal((1f, true, false, false), (AudioListener.volume, lvl.PauseAvailable, door.activeSelf, (bool)fade));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(false, false)]
+	[InlineData(true, true)]
+	public void TheOverlayNeedsItsSwitchAndPauseWaitsForACutscene(bool switchOn, bool inCutscene)
+	{
+		GameObject door = Scene.Object("door");
+		StartFade(door, E_PSwitchs.MESSENGER_NASCAL1);
+		TextManager txt = TalkLevel();
+		PersistentData.pData.Switchs.Active(E_PSwitchs.MESSENGER_NASCAL1, switchOn);
+		txt.isInCutscene = inCutscene;
+		GUI.color = new Color(0f, 0f, 0f, 0f);
+
+		Engine.Run(0.5f);
+		Assert.Equal(switchOn ? 1f : 0f, GUI.color.a);
+		Engine.Run(1.6f);
+		Assert.Equal((!inCutscene, false), (txt.GetComponent<LevelEnemies>().PauseAvailable, door.activeSelf));
 	}
 }
