@@ -17,6 +17,8 @@ public class TextTests : GameTest
 		t.backgroundTexture = Scene.Object("backgroundTexture", gui).AddComponent<UITexture>();
 		t.interactText = W<UILabel>(gui, "Interact", "interact");
 		t.cutsceneFade = W<UITexture>(gui, "Fade", "cutsceneFade");
+		Group(gui, "Interact").SetActive(false);
+		Group(gui, "Fade").SetActive(false);
 		t.inferiorCutsceneBar = Bar(gui, "inferior");
 		t.superiorCutsceneBar = Bar(gui, "superior");
 		t.skip = Group(gui, "Skip", false);
@@ -217,7 +219,7 @@ public class TextTests : GameTest
 	// ------------------------------------------------------------------ 88
 
 	/// <summary>A portrait prefab: an animated root with a fading mesh under it.</summary>
-	static GameObject Portrait(bool fades = true)
+	internal static GameObject Portrait(bool fades = true)
 	{
 		GameObject p = Scene.Prefab("Portrait");
 		p.AddComponent<Animator>();

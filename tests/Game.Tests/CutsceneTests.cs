@@ -1,0 +1,225 @@
+// Jobs 86, 87, 89: the cutscene player (InteractArea), the question menu, the narration reader.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CutsceneTests : GameTest
+{
+	const E_PSwitchs Done = E_PSwitchs.MESSENGER_ERIOL1;
+
+	/// <summary>An interact area over the player's spawn, with an audio source and a cutscene child
+	/// playing the actions; its switch is Done.</summary>
+	static InteractArea Area(TriggerMode mode, params CutsceneAction[] actions)
+	{
+		GameObject go = Scene.Object("Area");
+		go.AddComponent<AudioSource>();
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(4f, 4f, 4f);
+		CutscenePlayer cut = Cut("Cutscene", go.transform, actions);
+		return Scene.Add<InteractArea>(go, a =>
+		{
+			a.triggerMode = mode;
+			a.cutscene = cut;
+			a.triggerSwitch = Done;
+		});
+	}
+
+	static CutscenePlayer Cut(string name, Transform parent, params CutsceneAction[] actions)
+	{
+		return Scene.Add<CutscenePlayer>(Scene.Object(name, parent), c =>
+		{
+			c.actions = actions;
+			c.blockPlayerControl = c.showInferiorBar = c.showSuperiorBar = true;
+		});
+	}
+
+	static CutsceneAction Act(ActionType type, string name = "", GameObject target = null, float duration = 0f)
+	{
+		return new CutsceneAction(name, type) { target = target, minDuration = duration };
+	}
+
+	static CutsceneAction Say(string key, string title = "Ergo")
+	{
+		return new CutsceneAction(key, ActionType.SetText) { info = title, needsInputToContinue = true };
+	}
+
+	static GameObject Receiver()
+	{
+		GameObject r = Scene.Object("Receiver");
+		Scene.Add<TurnOffReceiver>(r);
+		return r;
+	}
+
+	// ------------------------------------------------------------------ 86
+
+	[Fact]
+	public void TheUseKeyPlaysTheAreaCutsceneAndItsSwitchEndsIt()
+	{
+		TextManager txt = TextTests.TalkLevel();
+		GameObject receiver = Receiver();
+		InteractArea area = Area(TriggerMode.Use, Say("Nameless", "Bearer"), Act(ActionType.SendMessage, "TurnOff", receiver));
+		Scene.Activate();
+		Engine.Run(0.5f);
+		Assert.Equal(("InteractExamine", true), (txt.interactText.text, txt.interactText.transform.parent.parent.gameObject.activeSelf));
+
+		Press(KeyCode.E);
+		Engine.Run(1f);
+		Assert.Equal(("Nameless", "Bearer", true, true), (txt.text.text, txt.title.text, txt.ShowingGui, receiver.activeSelf));
+		Assert.False(LevelEnemies.Instance.playerHasControl);
+		Press(KeyCode.Mouse0);
+		Engine.Run(1f);
+		Assert.Equal((false, false, 1, false), (txt.ShowingGui, receiver.activeSelf, PersistentData.pData.Switchs.GetValue(Done), (bool)area));
+		Assert.True(LevelEnemies.Instance.playerHasControl);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(TriggerMode.Start, true)]
+	[InlineData(TriggerMode.Enable, true)]
+	[InlineData(TriggerMode.TriggerEnter, true)]
+	[InlineData(TriggerMode.Hit, false)]
+	[InlineData(TriggerMode.Message, false)]
+	public void EachTriggerModeStartsTheCutscene(TriggerMode mode, bool byItself)
+	{
+		TextTests.TalkLevel();
+		GameObject receiver = Receiver();
+		InteractArea area = Area(mode, Act(ActionType.SendMessage, "TurnOff", receiver));
+		area.destroyOnSwitch = false;
+		Scene.Activate();
+		Engine.Run(1f);
+		Assert.Equal(byItself, !receiver.activeSelf);
+
+		area.SendMessage("ApplyDamage", new DamageInfo());
+		area.SendMessage("ActivateCutscene");
+		Engine.Run(1f);
+		Assert.False(receiver.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	static TalkCondition[] If(ConditionType type, SwitchValue op, int value)
+	{
+		return new[] { new TalkCondition { conditionType = new[] { type }, switchCondition = new[] { Done }, itemId = new[] { 3 }, conditionValue = new[] { op }, value = new[] { value } } };
+	}
+
+	[Theory]
+	[InlineData(0, 0, "Ergo")]
+	[InlineData(1, 0, "Bearer")]
+	[InlineData(1, 3, "Nameless")]
+	[InlineData(2, 5, "Nameless")]
+	public void TheAreaPlaysTheFirstInPriorityOfTheCutscenesWhoseConditionsHold(int switchValue, int items, string played)
+	{
+		TextManager txt = TextTests.TalkLevel();
+		InteractArea area = Area(TriggerMode.Message);
+		area.triggerSwitch = E_PSwitchs.PS_NULL;
+		area.cutscene = null;
+		area.posibleCutscenes = new[] { Cut("low", area.transform, Say("Ergo")), Cut("switch", area.transform, Say("Bearer")), Cut("item", area.transform, Say("Nameless")) };
+		area.posibleCutscenes[1].priority = 5;
+		area.posibleCutscenes[1].optionCondition = If(ConditionType.Switch, SwitchValue.Equal, 1);
+		area.posibleCutscenes[2].priority = 9;
+		area.posibleCutscenes[2].optionCondition = If(ConditionType.Item, SwitchValue.GreaterOrEqual, 3);
+		Scene.Activate();
+		PersistentData.pData.Switchs.SetValue(Done, switchValue);
+		PersistentData.pData.allGear[3].amount = items;
+
+		area.ActivateCutscene();
+		Engine.Run(1f);
+		Assert.Equal(played, txt.text.text);
+	}
+
+	[Fact]
+	public void TheActionsRunInOrder()
+	{
+		TextManager txt = TextTests.TalkLevel(TextTests.Portrait(false));
+		GameObject receiver = Receiver(), spot = Scene.Object("Spot"), lookAt = Scene.Object("LookAt");
+		spot.transform.position = new Vector3(10f, 0f, 10f);
+		lookAt.transform.position = new Vector3(10f, 3f, 20f);
+		InteractArea area = Area(TriggerMode.Message,
+			Act(ActionType.SetMusic, "theme"), Act(ActionType.LeftModelAnim, "Portrait"), Act(ActionType.FadeOut, duration: 0.2f), new CutsceneAction("", ActionType.ActivateGameObject) { info = "Door" },
+			Act(ActionType.TeleportPlayerHere, target: spot), Say("Nameless"),
+			new CutsceneAction("", ActionType.DeactivateGameObject) { info = "Door" }, Act(ActionType.LeftModelOff, "Portrait"), Act(ActionType.FadeIn),
+			Act(ActionType.LookHere, target: lookAt), Act(ActionType.SendMessage, "TurnOff", receiver));
+		GameObject door = Scene.Object("Door", area.cutscene.transform);
+		door.SetActive(false);
+		Scene.Activate();
+		GameObject model = txt.leftModels.GetInstancedModels()[0];
+		Transform player = LevelEnemies.Instance.PlayerGObj.transform;
+
+		area.ActivateCutscene();
+		Engine.Run(1.5f);
+		Assert.Equal((true, 1f, true, spot.transform.position), (model.activeSelf, txt.cutsceneFade.alpha, door.activeSelf, player.position));
+		Assert.Equal(("theme", "Nameless", true), (MusicHandler.GetMusicHandler().GetComponent<AudioSource>().clip.name, txt.text.text, txt.inferiorCutsceneBar.gameObject.activeInHierarchy));
+		Press(KeyCode.Space);
+		Engine.Run(2f);
+		Assert.Equal((false, false, false, false), (model.activeSelf, txt.cutsceneFade.gameObject.activeSelf, door.activeSelf, receiver.activeSelf));
+		Assert.True(Vector3.Distance(player.forward, Vector3.forward) < 0.01f);
+		Assert.Equal(("barras cutscene inferior reverse", false), (txt.inferiorCutsceneBar.clip.name, txt.superiorCutsceneBar.gameObject.activeInHierarchy));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(KeyCode.Mouse0)]
+	[InlineData(KeyCode.Space)]
+	public void AttackOrJumpContinuesTheText(KeyCode key)
+	{
+		TextManager txt = TextTests.TalkLevel();
+		GameObject receiver = Receiver();
+		InteractArea area = Area(TriggerMode.Message, Say("Nameless"), Act(ActionType.SendMessage, "TurnOff", receiver));
+		Scene.Activate();
+		area.ActivateCutscene();
+		Engine.Run(1f);
+		Press(KeyCode.E);
+		Engine.Run(0.5f);
+		Assert.Equal((true, true), (txt.nextText.gameObject.activeSelf, receiver.activeSelf));
+
+		Press(key);
+		Engine.Run(0.5f);
+		Assert.Equal((false, false), (txt.nextText.gameObject.activeSelf, receiver.activeSelf));
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void EscSkipsToTheEndRunningOnlyWhatIgnoresSkip(bool canSkip)
+	{
+		TextManager txt = TextTests.TalkLevel();
+		GameObject receiver = Receiver();
+		CutsceneAction turnOff = Act(ActionType.SendMessage, "TurnOff", receiver), open = Act(ActionType.ActivateGameObject);
+		turnOff.ignoreSkip = true;
+		InteractArea area = Area(TriggerMode.Message, Say("Ergo"), open, turnOff);
+		GameObject door = open.target = Scene.Object("Door", area.transform);
+		door.SetActive(false);
+		area.cutscene.canSkipSequence = canSkip;
+		Scene.Activate();
+		area.ActivateCutscene();
+		Engine.Run(1f);
+		Assert.Equal(canSkip, txt.skip.activeSelf);
+
+		Press(KeyCode.Escape);
+		Engine.Run(1f);
+		Assert.Equal((canSkip, canSkip ? 1 : 0, !canSkip, false), (!receiver.activeSelf, PersistentData.pData.Switchs.GetValue(Done), txt.ShowingGui, door.activeSelf));
+		Assert.False(LevelEnemies.Instance.IsPaused);
+	}
+
+	[Fact]
+	public void ALaterLoadRemovesAPlayedArea()
+	{
+		TextTests.TalkLevel();
+		InteractArea area = Area(TriggerMode.Start);
+		Scene.Activate();
+		Engine.Run(1f);
+		Assert.False(area);
+		GameObject receiver = null;
+		Engine.Scenes["Test"] = () =>
+		{
+			receiver = Receiver();
+			area = Area(TriggerMode.Start, Act(ActionType.SendMessage, "TurnOff", receiver));
+			TextTests.TalkLevel();
+		};
+
+		Application.LoadLevel("Test");
+		Engine.Run(1f);
+		Assert.Equal((false, true), ((bool)area, receiver.activeSelf));
+		Assert.Empty(Engine.Errors);
+	}
+}
