@@ -222,4 +222,108 @@ public class CutsceneTests : GameTest
 		Assert.Equal((false, true), ((bool)area, receiver.activeSelf));
 		Assert.Empty(Engine.Errors);
 	}
+
+	// ------------------------------------------------------------------ 87
+
+	[Fact]
+	public void AQuestionPlaysTheAnswerAvailableInItsPlace()
+	{
+		TextManager txt = TextTests.TalkLevel();
+		InteractArea launcher = Area(TriggerMode.Message);
+		launcher.triggerSwitch = E_PSwitchs.PS_NULL;
+		GameObject menu = Scene.Object("TalkMenu");
+		UILabel[] labels = Enumerable.Range(0, 3).Select(i => Scene.Object("Button" + i, menu.transform)).Select(b =>
+		{
+			b.AddComponent<UIButtonKeys>();
+			return Scene.Object("Label", b.transform).AddComponent<UILabel>();
+		}).ToArray();
+		TalkManager talk = Scene.Add<TalkManager>(menu, m =>
+		{
+			m.textLauncher = launcher;
+			m.questionLabels = labels;
+			m.questionKeys = labels.Select(l => l.transform.parent.GetComponent<UIButtonKeys>()).ToArray();
+			m.questionTextIds = new[] { "Ergo", "Bearer", "Nameless" };
+			m.cutsceneAnswers = new[] { Cut("a0", launcher.transform, Say("Ergo")), Cut("a1", launcher.transform, Say("Bearer")), Cut("a2", launcher.transform, Say("Nameless")) };
+			m.cutsceneAnswers[0].optionCondition = If(ConditionType.Switch, SwitchValue.Equal, 1);
+			m.apagarDuranteTexto = new[] { labels[0].transform.parent.gameObject };
+		});
+		Scene.Activate();
+		Assert.Equal(("Bearer", "Nameless", false), (labels[0].text, labels[1].text, labels[2].transform.parent.gameObject.activeSelf));
+		Assert.Same(labels[0].transform.parent.gameObject, UICamera.hoveredObject);
+
+		talk.SendMessage("SelectQuestion1");
+		Engine.Run(1f);
+		Assert.Equal(("Nameless", false), (txt.text.text, labels[0].transform.parent.gameObject.activeSelf));
+		Press(KeyCode.Mouse0);
+		Engine.Run(1f);
+		Assert.Equal((false, true), (txt.ShowingGui, labels[0].transform.parent.gameObject.activeSelf));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ChoicesInACutscenePlayTheChosenOptionUntilTheExit(bool decision)
+	{
+		TextManager txt = TextTests.TalkLevel();
+		GameObject receiver = Receiver();
+		CutsceneAction choose = new CutsceneAction("", ActionType.SetOptionText) { info = "Nameless", infoAlignRight = decision };
+		InteractArea area = Area(TriggerMode.Message, choose);
+		choose.options = new TalkOption
+		{
+			optionText = new[] { "Ergo", "Bearer" },
+			options = new[] { Cut("o0", area.transform, Act(ActionType.SendMessage, "TurnOff", receiver)), Cut("o1", area.transform) }
+		};
+		Scene.Activate();
+		area.ActivateCutscene();
+		Engine.Run(1f);
+		UILabel[] shown = decision ? txt.decisionLabels : txt.questionLabels;
+		Assert.Equal(("[-]Ergo", "[-]Nameless"), (shown[0].text, txt.questionLabels[decision ? 1 : 2].text));
+		Assert.Equal((decision, !decision, true), (txt.decisionParent.activeSelf, txt.optionParent.activeSelf, shown[1].transform.parent.gameObject.activeSelf));
+
+		Choose(txt, shown, 0);
+		Assert.Equal((false, true, 0), (receiver.activeSelf, txt.ShowingOptions, PersistentData.pData.Switchs.GetValue(Done)));
+		Choose(txt, shown, decision ? 1 : 2);
+		Assert.Equal((false, 1), (txt.ShowingOptions, PersistentData.pData.Switchs.GetValue(Done)));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ------------------------------------------------------------------ 89
+
+	[Fact]
+	public void ANarrationPausesTheGameReadsItsTextAndClosesOnEsc()
+	{
+		TextManager txt = TextTests.TalkLevel();
+		MemoryReader reader = txt.memoryReader;
+		LevelEnemies lvl = LevelEnemies.Instance;
+		AudioSource voice = Camera.main.transform.Find("Narration Source").GetComponent<AudioSource>();
+		Resources.Put("Sounds/MessengerTales/tale", new AudioClip("tale", 30f));
+		Engine.Run(0.5f);
+
+		txt.ShowNarration("Ergo", "Nameless", "tale");
+		Engine.Run(0.3f);
+		Assert.Equal((false, false), (reader.gameObject.activeInHierarchy, lvl.playerHasControl));
+		Engine.Run(0.5f);
+		Assert.Equal((true, 0f, "Ergo", "Nameless"), (reader.gameObject.activeInHierarchy, Time.timeScale, reader.titleMemory.text, reader.contentMemory.text));
+		Assert.Equal(("tale", true), (voice.clip.name, voice.isPlaying));
+
+		reader.scroll.barSize = 0.5f;
+		Input.SetKey(KeyCode.S, true);
+		Engine.Run(0.5f);
+		Input.SetKey(KeyCode.S, false);
+		Assert.True(reader.scroll.value > 0f);
+		Press(KeyCode.Escape);
+		Engine.Run(1f);
+		Assert.Equal((false, 1f, true, false), (reader.gameObject.activeSelf, Time.timeScale, lvl.playerHasControl, voice.isPlaying));
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>A click on an option button: NGUI sends its OnClick and the button's message to
+	/// the TextManager.</summary>
+	static void Choose(TextManager txt, UILabel[] labels, int i)
+	{
+		UICamera.Notify(labels[i].transform.parent.gameObject, "OnClick", null);
+		txt.SendMessage("SelectQuestion" + i);
+		Engine.Run(0.5f);
+	}
 }

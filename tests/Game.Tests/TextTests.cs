@@ -35,6 +35,8 @@ public class TextTests : GameTest
 		t.decisionParent = Group(gui, "Decisions", false);
 		t.decisionBack = t.decisionParent.AddComponent<MenuBack>();
 		t.decisionLabels = Enumerable.Range(0, 2).Select(i => W<UILabel>(gui, "Decisions", "d" + i)).ToArray();
+		foreach (UILabel d in t.decisionLabels)
+			Scene.Add<UIButtonActivate>(d.transform.parent.gameObject, b => { b.target = t.decisionParent; b.state = false; });
 		GameObject left = Scene.Object("Left");
 		left.transform.parent = t.leftModels.transform.parent;
 		t.leftModels = Scene.Add<ConversationModelsPool>(left, p => p.allModels = leftModel == null ? new ConversationModel[0]
