@@ -226,6 +226,7 @@ public class InteractArea : MonoBehaviour
 					// FindCutscene excludes it next time if another is eligible.
 					if(!playAllPosibleCutscenes){
 						lastCuts.Clear();
+						lastCuts.Add(cutscene);
 						// Clearing the field makes the next trigger pick again from
 						// posibleCutscenes; with an empty list the fixed cutscene is kept and
 						// replayed.
@@ -236,7 +237,7 @@ public class InteractArea : MonoBehaviour
 
 					// With playAllPosibleCutscenes each played cutscene is added here, so
 					// FindCutscene skips it and the loop ends once none are left.
-					lastCuts.Add(cutscene);
+					else lastCuts.Add(cutscene);
 				}
 			}
 		}while( cutscene != null && playAllPosibleCutscenes);

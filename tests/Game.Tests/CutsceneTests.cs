@@ -75,6 +75,24 @@ public class CutsceneTests : GameTest
 	}
 
 	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TheUseKeyWorksOnlyStandingInTheArea(bool inside)
+	{
+		TextManager txt = TextTests.TalkLevel();
+		GameObject receiver = Receiver();
+		InteractArea area = Area(TriggerMode.Use, Act(ActionType.SendMessage, "TurnOff", receiver));
+		if (!inside) area.transform.position = new Vector3(20f, 0f, 20f);
+		Scene.Activate();
+		Engine.Run(0.5f);
+		Assert.Equal(inside, txt.InteractTextActive());
+
+		Press(KeyCode.E);
+		Engine.Run(0.5f);
+		Assert.Equal(inside, !receiver.activeSelf);
+	}
+
+	[Theory]
 	[InlineData(TriggerMode.Start, true)]
 	[InlineData(TriggerMode.Enable, true)]
 	[InlineData(TriggerMode.TriggerEnter, true)]
@@ -127,6 +145,45 @@ public class CutsceneTests : GameTest
 		Assert.Equal(played, txt.text.text);
 	}
 
+	/// <summary>The texts shown while an area, triggered times times, plays its lines to the end.</summary>
+	static string Lines(bool playAll, int times, int highPriority)
+	{
+		TextManager txt = TextTests.TalkLevel();
+		InteractArea area = Area(TriggerMode.Message);
+		area.triggerSwitch = E_PSwitchs.PS_NULL;
+		area.cutscene = null;
+		area.playAllPosibleCutscenes = playAll;
+		area.posibleCutscenes = new[] { Cut("a", area.transform, Say("Ergo")), Cut("b", area.transform, Say("Bearer")) };
+		area.posibleCutscenes[1].priority = highPriority;
+		Scene.Activate();
+		string shown = "";
+		for (int i = 0; i < times; i++)
+		{
+			area.ActivateCutscene();
+			for (Engine.Run(1f); txt.ShowingGui; Engine.Run(1f))
+			{
+				shown += txt.text.text + " ";
+				Press(KeyCode.Mouse0);
+			}
+			Engine.Run(3f);
+		}
+		return shown.Trim();
+	}
+
+	[Fact]
+	public void PlayAllPlaysEachLineOnceByPriority()
+	{
+		Assert.Equal("Bearer Ergo", Lines(true, 1, 5));
+	}
+
+	[Fact]
+	public void ATalkDoesNotRepeatItsLastLineWhenAnotherIsAvailable()
+	{
+		string[] lines = Lines(false, 3, 0).Split(' ');
+		Assert.Equal(3, lines.Length);
+		Assert.True(lines[0] != lines[1] && lines[1] != lines[2]);
+	}
+
 	[Fact]
 	public void TheActionsRunInOrder()
 	{
@@ -134,25 +191,30 @@ public class CutsceneTests : GameTest
 		GameObject receiver = Receiver(), spot = Scene.Object("Spot"), lookAt = Scene.Object("LookAt");
 		spot.transform.position = new Vector3(10f, 0f, 10f);
 		lookAt.transform.position = new Vector3(10f, 3f, 20f);
-		InteractArea area = Area(TriggerMode.Message,
+		InteractArea area = Area(TriggerMode.Message, Act(ActionType.PlayCameraOnce, "pan"),
 			Act(ActionType.SetMusic, "theme"), Act(ActionType.LeftModelAnim, "Portrait"), Act(ActionType.FadeOut, duration: 0.2f), new CutsceneAction("", ActionType.ActivateGameObject) { info = "Door" },
 			Act(ActionType.TeleportPlayerHere, target: spot), Say("Nameless"),
 			new CutsceneAction("", ActionType.DeactivateGameObject) { info = "Door" }, Act(ActionType.LeftModelOff, "Portrait"), Act(ActionType.FadeIn),
 			Act(ActionType.LookHere, target: lookAt), Act(ActionType.SendMessage, "TurnOff", receiver));
+		area.cutscene.fadeOut = area.cutscene.fadeIn = true;
 		GameObject door = Scene.Object("Door", area.cutscene.transform);
 		door.SetActive(false);
 		Scene.Activate();
+		Camera.main.gameObject.AddComponent<Animation>().AddClip(new AnimationClip("pan", 0.3f), "pan");
 		GameObject model = txt.leftModels.GetInstancedModels()[0];
 		Transform player = LevelEnemies.Instance.PlayerGObj.transform;
 
 		area.ActivateCutscene();
-		Engine.Run(1.5f);
+		Engine.Run(2.5f);
+		FadeManager screen = Object.FindObjectOfType<FadeManager>();
+		Assert.Equal((1f, true), (screen.black.color.a, txt.ControllingCam));
 		Assert.Equal((true, 1f, true, spot.transform.position), (model.activeSelf, txt.cutsceneFade.alpha, door.activeSelf, player.position));
 		Assert.Equal(("theme", "Nameless", true), (MusicHandler.GetMusicHandler().GetComponent<AudioSource>().clip.name, txt.text.text, txt.inferiorCutsceneBar.gameObject.activeInHierarchy));
 		Press(KeyCode.Space);
 		Engine.Run(2f);
 		Assert.Equal((false, false, false, false), (model.activeSelf, txt.cutsceneFade.gameObject.activeSelf, door.activeSelf, receiver.activeSelf));
 		Assert.True(Vector3.Distance(player.forward, Vector3.forward) < 0.01f);
+		Assert.Equal((false, false), (screen.transform.parent.gameObject.activeSelf, txt.ControllingCam));
 		Assert.Equal(("barras cutscene inferior reverse", false), (txt.inferiorCutsceneBar.clip.name, txt.superiorCutsceneBar.gameObject.activeInHierarchy));
 		Assert.Empty(Engine.Errors);
 	}
