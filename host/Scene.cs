@@ -66,12 +66,11 @@ public static class Scene
 		foreach (GameObject go in all) go.SetActive(true);
 	}
 
-	/// <summary>The start of the game: PersistentData, a LevelEnemies in menu mode, and the logos
-	/// with their ChangeScene pointing at the menu scene (jobs.md §0.1).</summary>
-	public static void BuildFirst(string menuScene)
+	/// <summary>A LevelEnemies in menu mode, as every scene with a ChangeScene holds: the prefabs it
+	/// instantiates and the interface camera that carries the loading screens.</summary>
+	public static LevelEnemies MenuLevel()
 	{
-		Add<PersistentData>(Object("PersistentData"), GameData.Fill);
-		Add<LevelEnemies>(Object("LevelEnemies"), l =>
+		return Add<LevelEnemies>(Object("LevelEnemies"), l =>
 		{
 			l.isMenu = true;
 			l.pauseMenu = Prefab("pauseMenu");
@@ -79,6 +78,136 @@ public static class Scene
 			l.screenFader = Fader();
 			l.baseCamera = GuiCamera();
 		});
+	}
+
+	/// <summary>A script on a new child object of parent.</summary>
+	public static T Child<T>(string name, Transform parent) where T : Component
+	{
+		return Object(name, parent).AddComponent<T>();
+	}
+
+	static UIPopupList Popup(string name, Transform parent, params string[] items)
+	{
+		UIPopupList p = Child<UIPopupList>(name, parent);
+		p.items.AddRange(items);
+		return p;
+	}
+
+	/// <summary>A menu button: label, colours, key navigation and the collider NGUI clicks on.</summary>
+	public static UIButtonKeys Button(string name, Transform parent)
+	{
+		GameObject go = Object(name, parent);
+		go.AddComponent<UILabel>();
+		go.AddComponent<UIButtonColor>();
+		go.AddComponent<BoxCollider>();
+		return go.AddComponent<UIButtonKeys>();
+	}
+
+	/// <summary>A UIIntergate with the option widgets its Awake reads (popup items stand for their
+	/// values) and the difficulty popup and its confirmation wired as in the scenes. With mainMenu it
+	/// also holds the main menu panels: login, slot list (selectMenu, five slot labels) and the skin
+	/// choice, one skin per requirement kind (free, completed game, pack).</summary>
+	public static UIIntergate Intergate(bool mainMenu)
+	{
+		GameObject go = Object(mainMenu ? "Main Menu" : "Options");
+		Transform t = go.transform;
+		return Add<UIIntergate>(go, ui =>
+		{
+			ui.musicScroll = Child<UIScrollBar>("Music", t);
+			ui.sfxScroll = Child<UIScrollBar>("Sfx", t);
+			ui.voicesScroll = Child<UIScrollBar>("Voices", t);
+			ui.mouseScroll = Child<UIScrollBar>("Mouse", t);
+			ui.musicPercent = ui.musicScroll.gameObject.AddComponent<UILabel>();
+			ui.sfxPercent = ui.sfxScroll.gameObject.AddComponent<UILabel>();
+			ui.voicesPercent = ui.voicesScroll.gameObject.AddComponent<UILabel>();
+			ui.mousePercent = ui.mouseScroll.gameObject.AddComponent<UILabel>();
+			ui.resList = Popup("Resolution", t);
+			ui.qualityList = Popup("Quality", t);
+			ui.framerate = Popup("Framerate", t, "-1", "60", "30");
+			ui.vSync = Popup("VSync", t, "0", "1", "2");
+			ui.blur = Popup("Blur", t, "0", "1", "2");
+			ui.antialiasing = Popup("Antialiasing", t, "None", "Low", "High");
+			ui.language = Popup("Language", t, "ENG", "ESP", "FRE", "KOR");
+			ui.dificulty = Popup("Difficulty", t, "EASY", "MEDIUM");
+			ui.dificulty.gameObject.AddComponent<BoxCollider>();
+			ui.dificulty.gameObject.AddComponent<UILabel>();
+			ui.dificultColor = ui.dificulty.gameObject.AddComponent<UIButtonColor>();
+			EventDelegate.Add(ui.dificulty.onChange, ui.SelectDificult);
+			ui.confirmationDificulty = Object("Confirm", t);
+			ui.confirmationDificulty.SetActive(false);
+			ui.dificultyConfirmButtons = new[] { Child<UISprite>("Yes", ui.confirmationDificulty.transform), Child<UISprite>("No", ui.confirmationDificulty.transform) };
+			ui.dificultyConfirmLabels = new[] { Child<UILabel>("Yes", ui.confirmationDificulty.transform), Child<UILabel>("No", ui.confirmationDificulty.transform) };
+			ui.invertY = Child<UIToggle>("InvertY", t);
+			ui.blackBarText = Child<UILabel>("BlackBar", t);
+			if (!mainMenu) return;
+			ui.mainMenu = Object("Buttons", t);
+			ui.login = Object("Login", t);
+			ui.login.SetActive(false);
+			ui.username = ui.login.AddComponent<UIInput>();
+			ui.selectMenu = Object("Slots", t);
+			ui.selectMenu.SetActive(false);
+			ui.slotText = Enumerable.Range(1, 5).Select(i => Child<UILabel>("Slot" + i, ui.selectMenu.transform)).ToArray();
+			ui.continueText = Child<UILabel>("ContinueText", t);
+			ui.bearerSkinName = Child<UILabel>("BearerSkin", t);
+			ui.ergoSkinName = Child<UILabel>("ErgoSkin", t);
+			ui.bearerSkins = new[] { "bearer prefab", "bearer skinned", "bearer inquisitor" };
+			ui.ergoSkins = new[] { "ergo prefab", "ergo trueform", "ergo brucelee" };
+			ui.bearerReq = ui.ergoReq = new[] { 0, 1, 2 };
+			ui.bearerPrefabs = ui.bearerSkins.Select(n => Prefab(n).transform).ToArray();
+			ui.ergoPrefabs = ui.ergoSkins.Select(n => Prefab(n).transform).ToArray();
+			ui.bearerImgs = ui.bearerSkins.Select(n => Child<UITexture>(n, t).gameObject).ToArray();
+			ui.ergoImgs = ui.ergoSkins.Select(n => Child<UITexture>(n, t).gameObject).ToArray();
+		});
+	}
+
+	/// <summary>The main menu scene (jobs.md §0.2): a LevelEnemies in menu mode, a TextManager, the
+	/// UIIntergate with its panels, and the menu buttons Continue, New Game, Load Game and Tutorial
+	/// (menuBts in that order). StartGame sits on Continue, New Game and Tutorial, all entering the
+	/// newGameScene ChangeScene (to firstLevel at entry); the new-game and continue fades end on the
+	/// New Game and Continue buttons. Continue is grey until a save exists (then New Game's colours).</summary>
+	public static UIIntergate BuildMenu(string firstLevel, string entry)
+	{
+		MenuLevel();
+		GameObject texts = Object("TextManager");
+		Add<TextManager>(texts, m =>
+		{
+			Transform talk = Object("Panel", Object("Talk", texts.transform).transform).transform;
+			m.title = Child<UILabel>("Title", talk);
+			m.talkBackground = Child<UISprite>("Background", talk);
+			m.souls = Child<UILabel>("Souls", texts.transform);
+		});
+		UIIntergate ui = Intergate(true);
+		ChangeScene first = Add<ChangeScene>(Object("New Game Scene"), c =>
+		{
+			c.nextLevel = firstLevel;
+			c.checkPoint = entry;
+		});
+		Transform buttons = ui.mainMenu.transform;
+		ui.menuBts = new[] { "Continue", "New Game", "Load Game", "Tutorial" }.Select(n => Button(n, buttons)).ToArray();
+		ui.menuBts[0].GetComponent<UILabel>().color = Color.grey;
+		foreach (int i in new[] { 0, 1, 3 })
+			Add<StartGame>(ui.menuBts[i].gameObject, s =>
+			{
+				s.newGameScene = first;
+				s.isContinue = i == 0;
+				s.isTutorial = i == 3;
+				s.selfColors = s.GetComponent<UIButtonColor>();
+				s.sonColor = s.GetComponent<UILabel>();
+				if (i == 0) s.refColors = ui.menuBts[1].GetComponent<UIButtonColor>();
+			});
+		UITexture black = Child<UITexture>("Fade", ui.transform);
+		ui.newFade = Add<UIFade>(black.gameObject, f => { f.fadeWidget = black; f.target = ui.menuBts[1].gameObject; });
+		ui.continueFade = Add<UIFade>(Object("ContinueFade", ui.transform), f => { f.fadeWidget = black; f.target = ui.menuBts[0].gameObject; });
+		Activate();
+		return ui;
+	}
+
+	/// <summary>The start of the game: PersistentData, a LevelEnemies in menu mode, and the logos
+	/// with their ChangeScene pointing at the menu scene (jobs.md §0.1).</summary>
+	public static void BuildFirst(string menuScene)
+	{
+		Add<PersistentData>(Object("PersistentData"), GameData.Fill);
+		MenuLevel();
 		GameObject logos = Object("Logos");
 		ChangeScene next = Add<ChangeScene>(logos, c =>
 		{

@@ -1,0 +1,259 @@
+// Jobs 7-16: the main menu (UIIntergate, StartGame, UIFade, the newGameScene ChangeScene), driven by
+// the messages NGUI would send, from the menu scene as the logos load it.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests : GameTest
+{
+	const string First = "First Level";
+
+	static UIIntergate Menu()
+	{
+		Engine.Scenes["Main Menu"] = () => Scene.BuildMenu(First, "Start");
+		StartGame();
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 20f));
+		Engine.Step();
+		return UIIntergate.GetIntergate();
+	}
+
+	/// <summary>A save made by the game itself: a checkpoint reached in slot at level/entry.</summary>
+	static void Saved(int slot, string level, string entry, E_DLevel dificulty = E_DLevel.MEDIUM)
+	{
+		PersistentData pData = StartGame();
+		pData.ResetAllData();
+		pData.setDificultyLevel(dificulty);
+		pData.Slot = slot;
+		pData.SetCheckPoint(level, entry, true, false, true);
+		NewProcess();
+	}
+
+	// Past the tester gate: what its success shows (LoginSuccesful), never a login.
+	static UIIntergate BehindGate()
+	{
+		UIIntergate ui = Menu();
+		ui.selectMenu.SetActive(true);
+		return ui;
+	}
+
+	[Fact]
+	public void NewGameInASlotSavesItAndLoadsTheFirstLevel()
+	{
+		UIIntergate ui = BehindGate();
+		PersistentData pData = PersistentData.pData;
+		pData.coins = 50;
+		pData.FindSphere(ImproveSkill.BAirBeam).unlockedSkill = "airbeam";
+
+		ui.SendMessage("NewGame");
+		ui.SendMessage("SetSlot2");
+
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == First, 3f));
+		Assert.Equal(2, pData.Slot);
+		Assert.Equal(2, PlayerPrefs.GetInt("lastSlot"));
+		Assert.StartsWith(First + ";Start;", PlayerPrefs.GetString("currentPlace2"));
+		Assert.Equal(0, PlayerPrefs.GetInt("coins2"));
+		Assert.True(pData.Switchs.IsActive((E_PSwitchs)400));
+		Assert.Equal(new[] { "airbeam" }, pData.GetUnlockedSkills(true));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ContinueLoadsTheLastSlotAtItsSavedPlace()
+	{
+		Saved(1, "Level A", "Door1");
+		Saved(3, "Level B", "Door2");
+		UIIntergate ui = BehindGate();
+
+		ui.SendMessage("ContinueGame");
+
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Level B", 3f));
+		Assert.Equal(3, PersistentData.pData.Slot);
+		Assert.Equal("Door2", PersistentData.pData.entryPoint);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(E_DLevel.MEDIUM, "")]
+	[InlineData(E_DLevel.NEWGAMEPLUS, "+")]
+	public void LoadListsTheSavedSlotsAndAnEmptyOneStartsANewGame(E_DLevel dificulty, string plus)
+	{
+		Saved(3, "ciudad inicial prueba", "INICIO", dificulty);
+		UIIntergate ui = BehindGate();
+
+		ui.SendMessage("LoadGame");
+
+		string date = PlayerPrefs.GetString("dateString3");
+		Assert.Equal(plus + "Slot3 - Lv 1  saveciudad inicial prueba  " + date, ui.slotText[2].text);
+		Assert.Equal("- Empty -", ui.slotText[3].text);
+		Assert.Equal("Continue" + plus, ui.continueText.text);
+		ui.SendMessage("SetSlot4");
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == First, 3f));
+		Assert.Equal(4, PlayerPrefs.GetInt("lastSlot"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ChoosingASavedSlotInLoadModeLoadsIt()
+	{
+		Saved(2, "Level B", "Door2");
+		Saved(1, "Level A", "Door1");
+		UIIntergate ui = BehindGate();
+
+		ui.SendMessage("LoadGame");
+		ui.SendMessage("SetSlot2");
+
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Level B", 3f));
+		Assert.Equal(2, PersistentData.pData.Slot);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ContinueAndLoadAreGreyAndOffWithoutASave(bool saved)
+	{
+		if (saved) Saved(5, "Level A", "Door1");
+		UIIntergate ui = Menu();
+
+		Assert.Equal(new[] { saved, true, saved, true }, ui.menuBts.Select(b => b.GetComponent<Collider>().enabled));
+		Assert.Equal(saved ? Color.white : Color.grey, ui.menuBts[0].GetComponent<UILabel>().color);
+		ui.SendMessage("SelectFirstMenuButton");
+		Assert.Same(ui.menuBts[saved ? 0 : 1].gameObject, UICamera.hoveredObject);
+	}
+
+	[Fact]
+	public void ContinueWithoutASaveListsTheSlotsForANewGame()
+	{
+		UIIntergate ui = BehindGate();
+		ui.SendMessage("ContinueGame");
+		Engine.Run(1f);
+		Assert.Equal("Main Menu", Application.loadedLevelName);
+		Assert.All(ui.slotText, l => Assert.Equal("- Empty -", l.text));
+	}
+
+	[Fact]
+	public void TheTutorialButtonLoadsTheTutorial()
+	{
+		UIIntergate ui = Menu();
+		PersistentData.pData.currLevel = "Level A";
+
+		UICamera.selectedObject = ui.menuBts[3].gameObject;
+		Engine.Run(0.5f);
+
+		Assert.Equal("TUTORIAL EN ELLO", Application.loadedLevelName);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheTesterGateRefusesUnknownNamesAndQuitsAfterTen()
+	{
+		UIIntergate ui = Menu();
+		ui.failLogin = new AudioClip("fail", 1f);
+		ui.SendMessage("NewGameLogin");
+
+		for (int i = 1; i <= 10; i++)
+		{
+			Assert.False(Application.s_QuitRequested);
+			ui.username.value = i == 1 ? "" : "Tester" + (150 + i);
+			ui.SendMessage("TryLogin");
+			Assert.True(ui.login.activeSelf);
+			Assert.False(ui.selectMenu.activeSelf);
+		}
+		Assert.True(Application.s_QuitRequested);
+		Assert.Equal(10, Object.FindObjectsOfType<AudioSource>().Sum(a => a.m_Played.Count(c => c == ui.failLogin)));
+	}
+
+	static UIIntergate Options(PersistentData pData)
+	{
+		UIIntergate ui = Scene.Intergate(false);
+		Scene.Activate();
+		return ui;
+	}
+
+	[Fact]
+	public void ChoosingEasyAsksThenLocksItAndTheSlotSavesIt()
+	{
+		PersistentData pData = StartGame();
+		UIIntergate ui = Options(pData);
+
+		ui.dificulty.value = "EASY";
+		Assert.True(ui.confirmationDificulty.activeSelf);
+		Assert.Equal(E_DLevel.MEDIUM, pData.getDificultyLevel());
+		ui.SendMessage("DifConfirm");
+
+		Assert.Equal(E_DLevel.EASY, pData.getDificultyLevel());
+		Assert.False(ui.confirmationDificulty.activeSelf);
+		Assert.False(ui.dificulty.enabled);
+		Assert.False(ui.dificulty.GetComponent<Collider>().enabled);
+		pData.Slot = 4;
+		pData.SetCheckPoint(First, "Start", true, false, true);
+		Assert.Equal(1, PlayerPrefs.GetInt("dificultyLevel4"));
+	}
+
+	[Fact]
+	public void CancellingEasyKeepsMediumAndTheMainMenuPopupIsLocked()
+	{
+		PersistentData pData = StartGame();
+		UIIntergate ui = Options(pData);
+		ui.dificulty.value = "EASY";
+		ui.SendMessage("DifCancel");
+		Assert.Equal("MEDIUM", ui.dificulty.value);
+		Assert.False(ui.confirmationDificulty.activeSelf);
+		Assert.Equal(E_DLevel.MEDIUM, pData.getDificultyLevel());
+		Assert.True(ui.dificulty.enabled);
+
+		Assert.False(Menu().dificulty.GetComponent<Collider>().enabled);
+	}
+
+	[Theory]
+	[InlineData("Bearer", 12)]
+	[InlineData("Ergo", 13)]
+	public void SkinsAreChosenByTheirRequirementAndSavedInTheConfig(string who, int field)
+	{
+		UIIntergate ui = Menu();
+		Transform[] prefabs = who == "Bearer" ? ui.bearerPrefabs : ui.ergoPrefabs;
+		System.Func<Transform> worn = () => who == "Bearer" ? LevelEnemies.bearerPrefab : LevelEnemies.ergoPrefab;
+		System.Action<string> send = m => ui.SendMessage(m.Replace("*", who));
+
+		send("Next*Skin");
+		send("Select*Skin");
+		Assert.Same(prefabs[0], worn());
+		PersistentData.pData.GameFinished();
+		send("Select*Skin");
+		Assert.Same(prefabs[1], worn());
+		Assert.Equal("1", PlayerPrefs.GetString("config").Split(';')[field]);
+		send("Next*Skin");
+		send("Select*Skin");
+		Assert.Same(prefabs[1], worn());
+		send("Previous*Skin");
+		send("Previous*Skin");
+		send("Select*Skin");
+		Assert.Same(prefabs[0], worn());
+		Assert.Equal("0", PlayerPrefs.GetString("config").Split(';')[field]);
+	}
+
+	[Fact]
+	public void QuitReachesApplicationQuitAndSteamShutdown()
+	{
+		UIIntergate ui = Menu();
+		Assert.True(Steamworks.SteamAPI.Initialized);
+		ui.SendMessage("QuitGame");
+		Assert.True(Application.s_QuitRequested);
+		Assert.False(Steamworks.SteamAPI.Initialized);
+	}
+
+	[Fact]
+	public void UserReaderHidesBothPanelsAtStart()
+	{
+		Menu();
+		GameObject no = Scene.Object("NoUser"), si = Scene.Object("SiUser");
+		Scene.Add<UserReader>(Scene.Object("User"), u =>
+		{
+			u.noUser = no;
+			u.siUser = si;
+		});
+		Scene.Activate();
+		Assert.True(no.activeSelf && si.activeSelf);
+		Engine.Step();
+		Assert.False(no.activeSelf || si.activeSelf);
+	}
+}

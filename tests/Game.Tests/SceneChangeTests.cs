@@ -1,0 +1,112 @@
+// Jobs 3-6: the intro, the pool pre-warm "Loading" scene, the timed scene change and ChangeScene,
+// each in the scene the logos load, with the LevelEnemies (menu mode) that ChangeScene needs.
+using System;
+using PathologicalGames;
+using UnityEngine;
+using Xunit;
+
+public class SceneChangeTests : GameTest
+{
+	/// <summary>Starts the game and runs until the logos have loaded scene, built by build.</summary>
+	static PersistentData Into(string scene, Action build)
+	{
+		Engine.Scenes[scene] = () =>
+		{
+			Scene.MenuLevel();
+			build();
+			Scene.Activate();
+		};
+		PersistentData pData = StartGame(scene);
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == scene, 20f));
+		return pData;
+	}
+
+	static ChangeScene Door(string next, GameObject go = null)
+	{
+		return Scene.Add<ChangeScene>(go ?? Scene.Object("Door"), c =>
+		{
+			c.nextLevel = next;
+			c.save = false;
+		});
+	}
+
+	static IntroManager Intro()
+	{
+		return Scene.Add<IntroManager>(Scene.Object("Intro"), i =>
+		{
+			i.nextLevel = Door("Main Menu");
+			i.logoStateNeeded = 1;
+		});
+	}
+
+	[Theory]
+	[InlineData("Escape")]
+	[InlineData("1")]
+	[InlineData("7")]
+	public void SkippingTheIntroSetsTheLogoStateAndLoadsTheNextScene(string press)
+	{
+		PersistentData pData = Into("Intro", () => Intro());
+		Engine.Run(1f);
+		Assert.Equal(0, pData.LogoState);
+
+		if (press == "Escape") Input.Tap(KeyCode.Escape);
+		else Input.SetButton(press, true);
+		Engine.Step();
+
+		Assert.Equal(1, pData.LogoState);
+		Assert.Equal(0f, AudioListener.volume);
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 2f));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void UnskippedTheIntroFadesItsSoundAndEndsAtItsLength()
+	{
+		PersistentData pData = Into("Intro", () => Intro());
+		Engine.Run(83.25f);
+		Assert.Equal(0.5f, AudioListener.volume, 1);
+		Assert.Equal(0, pData.LogoState);
+		Assert.True(Engine.RunUntil(() => pData.LogoState == 1, 1f));
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 1f));
+	}
+
+	[Fact]
+	public void TheLoadingSceneSpawnsEachPooledPrefabOnceThenLoadsItsLevel()
+	{
+		Transform[] prefabs = { Scene.Prefab("a").transform, Scene.Prefab("b").transform, Scene.Prefab("c").transform };
+		SpawnPool enemy = null, effect = null;
+		Into("Loading", () =>
+		{
+			enemy = Scene.Add<SpawnPool>(Scene.Object("Enemy"), p => p._perPrefabPoolOptions.AddRange(new[] { new PrefabPool { prefab = prefabs[0] }, new PrefabPool { prefab = prefabs[1] } }));
+			effect = Scene.Add<SpawnPool>(Scene.Object("Effect"), p => p._perPrefabPoolOptions.Add(new PrefabPool { prefab = prefabs[2] }));
+			Scene.Add<LoadingBlack>(Scene.Object("Black"), l =>
+			{
+				l.allPools = new[] { enemy, effect };
+				l.nextLevel = "Main Menu";
+			});
+		});
+		Engine.Step();
+
+		Assert.Equal(new[] { 1, 1, 1 }, new[] { enemy.CountOf(prefabs[0]), enemy.CountOf(prefabs[1]), effect.CountOf(prefabs[2]) });
+		Assert.Equal(0f, AudioListener.volume);
+		Engine.Run(0.9f);
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 0.2f));
+		Assert.Equal(1f, AudioListener.volume);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheTimedChangeEntersItsSceneChangeAfterItsWait()
+	{
+		Into("Credits", () =>
+		{
+			GameObject go = Scene.Object("Timer");
+			Scene.Add<ChangeSceneTimed>(go, t => t.nextLevel = Door("Next", go));
+		});
+		Engine.Run(9.9f);
+		Assert.False(Application.isLoadingLevel);
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Next", 1f));
+		Assert.Empty(Engine.Errors);
+	}
+}
