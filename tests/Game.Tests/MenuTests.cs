@@ -162,7 +162,8 @@ public class MenuTests : GameTest
 		Assert.Equal(10, Object.FindObjectsOfType<AudioSource>().Sum(a => a.m_Played.Count(c => c == ui.failLogin)));
 	}
 
-	static UIIntergate Options(PersistentData pData)
+	/// <summary>The options of a pause menu: a UIIntergate without the main menu's panels.</summary>
+	static UIIntergate Options()
 	{
 		UIIntergate ui = Scene.Intergate(false);
 		Scene.Activate();
@@ -173,7 +174,7 @@ public class MenuTests : GameTest
 	public void ChoosingEasyAsksThenLocksItAndTheSlotSavesIt()
 	{
 		PersistentData pData = StartGame();
-		UIIntergate ui = Options(pData);
+		UIIntergate ui = Options();
 
 		ui.dificulty.value = "EASY";
 		Assert.True(ui.confirmationDificulty.activeSelf);
@@ -193,7 +194,7 @@ public class MenuTests : GameTest
 	public void CancellingEasyKeepsMediumAndTheMainMenuPopupIsLocked()
 	{
 		PersistentData pData = StartGame();
-		UIIntergate ui = Options(pData);
+		UIIntergate ui = Options();
 		ui.dificulty.value = "EASY";
 		ui.SendMessage("DifCancel");
 		Assert.Equal("MEDIUM", ui.dificulty.value);

@@ -1,6 +1,7 @@
 // Jobs 3-6: the intro, the pool pre-warm "Loading" scene, the timed scene change and ChangeScene,
 // each in the scene the logos load, with the LevelEnemies (menu mode) that ChangeScene needs.
 using System;
+using System.Linq;
 using PathologicalGames;
 using UnityEngine;
 using Xunit;
@@ -108,5 +109,92 @@ public class SceneChangeTests : GameTest
 		Assert.False(Application.isLoadingLevel);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Next", 1f));
 		Assert.Empty(Engine.Errors);
+	}
+
+	const E_PSwitchs Fight = E_PSwitchs.NAMELESS_FINALFIGHT;
+
+	/// <summary>A level with a door (ChangeScene trigger to "Level B" at "Gate", saving) whose
+	/// loading screens are "night" while Fight is at least 2 and "day" while it is 1, and a player
+	/// object standing away from it. The player is the object ChangeScene reads: tagged, with
+	/// PlayerAttributes (held disabled, as no level LevelEnemies registers it as its player here) and
+	/// the HUD that its health bar needs.</summary>
+	static PlayerAttributes DoorAndPlayer(int fight, string tag = "Player")
+	{
+		PlayerAttributes player = null;
+		PersistentData pData = Into("Level A", () =>
+		{
+			GameObject door = Scene.Object("Door");
+			door.AddComponent<BoxCollider>().isTrigger = true;
+			Scene.Add<ChangeScene>(door, c =>
+			{
+				c.nextLevel = "Level B";
+				c.checkPoint = "Gate";
+				c.loadingScreens = new[] { "night", "day" };
+				c.loadingSwitchs = new[] { Fight, Fight };
+				c.loadingSwitchValues = new[] { 2, 1 };
+				c.loadingSwitchValueOperations = new[] { SwitchValue.GreaterOrEqual, SwitchValue.Equal };
+			});
+			Transform hud = Scene.Object("HUD").transform;
+			Scene.Add<BarManager>(hud.gameObject, b =>
+			{
+				b.hpBar = Scene.Child<UISprite>("HP", hud);
+				b.kiBar = Scene.Child<UISprite>("Ki", hud);
+				b.zeonBar = Scene.Child<UISprite>("Zeon", hud);
+			});
+			GameObject p = Scene.Object("Bearer");
+			p.tag = tag;
+			p.transform.position = new Vector3(5f, 0f, 0f);
+			p.AddComponent<BoxCollider>();
+			player = Scene.Add<PlayerAttributes>(p, a => a.enabled = false);
+		});
+		pData.Slot = 2;
+		pData.Switchs.SetValue(Fight, fight);
+		return player;
+	}
+
+	static int Count(string name)
+	{
+		return Engine.LiveObjects().Count(g => g.name == name);
+	}
+
+	[Fact]
+	public void ALivingPlayerAtTheDoorSavesTheCheckpointAndLoadsTheNextLevelOnce()
+	{
+		Transform player = DoorAndPlayer(2).transform;
+		foreach (float x in new[] { 0f, 5f, 0f })
+		{
+			player.position = new Vector3(x, 0f, 0f);
+			Engine.Step();
+		}
+
+		Assert.StartsWith("Level B;Gate;", PlayerPrefs.GetString("currentPlace2"));
+		int screens = 0;
+		Assert.True(Engine.RunUntil(() => (screens = Math.Max(screens, Count("night(Clone)"))) > 0 && Application.loadedLevelName == "Level B", 2f));
+		Assert.Equal(1, screens);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(1, "day(Clone)")]
+	[InlineData(3, "night(Clone)")]
+	[InlineData(0, "black(Clone)")]
+	public void TheLoadingScreenFollowsTheSwitches(int fight, string screen)
+	{
+		DoorAndPlayer(fight).transform.position = Vector3.zero;
+		Assert.True(Engine.RunUntil(() => LevelEnemies.Instance.loadedScreen, 1f));
+		Assert.Equal(1, Count(screen));
+	}
+
+	[Theory]
+	[InlineData("Player", true)]
+	[InlineData("Untagged", false)]
+	public void OnlyALivingPlayerOpensTheDoor(string tag, bool dead)
+	{
+		PlayerAttributes player = DoorAndPlayer(2, tag);
+		if (dead) player.Health = 0f;
+		player.transform.position = Vector3.zero;
+		Engine.Run(2f);
+		Assert.Equal("Level A", Application.loadedLevelName);
+		Assert.Equal("", PlayerPrefs.GetString("currentPlace2"));
 	}
 }
