@@ -88,4 +88,122 @@ public static class Scene
 		Add<FirstTimeLogos>(logos, f => f.nextLevel = next);
 		Activate();
 	}
+
+	static UILabel Label(string name, Transform parent)
+	{
+		return Object(name, parent).AddComponent<UILabel>();
+	}
+
+	static T Widget<T>(string name, Transform parent, params string[] items) where T : Component
+	{
+		T w = Object(name, parent).AddComponent<T>();
+		UIPopupList popup = w as UIPopupList;
+		if (popup != null) popup.items = items.ToList();
+		return w;
+	}
+
+	/// <summary>A key button of the options: UISetKey with its "KeyName" and "KeyCode" labels.</summary>
+	static GameObject KeyButton(string keyName, bool isPad, Transform panel)
+	{
+		GameObject button = Object(keyName, panel);
+		button.AddComponent<BoxCollider>();
+		Add<UISetKey>(button, k =>
+		{
+			k.keyName = keyName;
+			k.isPad = isPad;
+		});
+		Label("KeyName", button.transform).text = keyName;
+		Label("KeyCode", button.transform);
+		return button;
+	}
+
+	/// <summary>The options' host (UIIntergate, in the main menu and the pause menu) with the
+	/// widgets it reads, a keyboard and a pad button per key binding (panels "Keys" and "PadKeys",
+	/// each with MenuBack and SetKeysWithPData) and the key defaults of GameData. Built after
+	/// PersistentData, then woken; the widgets' onChange is wired as the inspector wires it, once
+	/// awake, as NGUI raises no change while the options panel is still hidden.</summary>
+	public static UIIntergate Options()
+	{
+		Transform root = Object("Options").transform;
+		KeyCommand[] defaults = GameData.Keys();
+		GameObject keys = Object("Keys", root), pads = Object("PadKeys", root);
+		UIIntergate ui = Add<UIIntergate>(root.gameObject, u =>
+		{
+			u.musicScroll = Widget<UIScrollBar>("Music", root); u.musicPercent = Label("MusicPercent", root);
+			u.sfxScroll = Widget<UIScrollBar>("Sfx", root); u.sfxPercent = Label("SfxPercent", root);
+			u.voicesScroll = Widget<UIScrollBar>("Voices", root); u.voicesPercent = Label("VoicesPercent", root);
+			u.mouseScroll = Widget<UIScrollBar>("Mouse", root); u.mousePercent = Label("MousePercent", root);
+			u.resList = Widget<UIPopupList>("Resolution", root);
+			u.qualityList = Widget<UIPopupList>("Quality", root);
+			u.framerate = Widget<UIPopupList>("FrameRate", root, "-1", "60", "30");
+			u.vSync = Widget<UIPopupList>("VSync", root, "0", "1", "2");
+			u.blur = Widget<UIPopupList>("Blur", root, "0", "1", "2");
+			u.antialiasing = Widget<UIPopupList>("Antialiasing", root, "None", "Low", "High");
+			u.language = Widget<UIPopupList>("Language", root, "ENG", "ESP", "FRE", "KOR");
+			u.dificulty = Widget<UIPopupList>("Dificulty", root, "EASY", "MEDIUM");
+			u.dificulty.gameObject.AddComponent<BoxCollider>();
+			u.dificultColor = u.dificulty.gameObject.AddComponent<UIButtonColor>();
+			u.invertY = Widget<UIToggle>("InvertY", root);
+			u.showEnemyDmg = Widget<UIToggle>("EnemyDamage", root);
+			u.showPlayerDmg = Widget<UIToggle>("PlayerDamage", root);
+			u.showEnemyLifebars = Widget<UIToggle>("EnemyLifebars", root);
+			u.autoRotateCam = Widget<UIToggle>("AutoRotate", root);
+			u.smoothCamera = Widget<UIToggle>("SmoothCamera", root);
+			u.showMinimap = Widget<UIToggle>("Minimap", root);
+			u.blackBarText = Label("BlackBar", root);
+			u.keyNames = defaults.Select(k => k.name).ToArray();
+			u.origKeys = defaults.Select(k => k.primaryKey).ToArray();
+			u.padWin = defaults.Select(k => k.padKey).ToArray();
+			u.keys = defaults.Select(k => KeyButton(k.name, false, keys.transform)).ToArray();
+			u.padKeys = defaults.Select(k => KeyButton(k.name, true, pads.transform)).ToArray();
+		});
+		foreach (GameObject panel in new[] { keys, pads })
+		{
+			panel.AddComponent<MenuBack>();
+			panel.AddComponent<SetKeysWithPData>();
+		}
+		Activate();
+		EventDelegate.Add(ui.musicScroll.onChange, ui.StoreMusic);
+		EventDelegate.Add(ui.sfxScroll.onChange, ui.StoreSfx);
+		EventDelegate.Add(ui.voicesScroll.onChange, ui.StoreVoices);
+		EventDelegate.Add(ui.mouseScroll.onChange, ui.SetSensibility);
+		EventDelegate.Add(ui.resList.onChange, ui.SetResolution);
+		EventDelegate.Add(ui.qualityList.onChange, ui.SetQuality);
+		EventDelegate.Add(ui.framerate.onChange, ui.SetFramerate);
+		EventDelegate.Add(ui.vSync.onChange, ui.SetVSync);
+		EventDelegate.Add(ui.blur.onChange, ui.SetBlur);
+		EventDelegate.Add(ui.antialiasing.onChange, ui.SetAntialiasing);
+		EventDelegate.Add(ui.language.onChange, ui.SetLanguage);
+		EventDelegate.Add(ui.dificulty.onChange, ui.SelectDificult);
+		EventDelegate.Add(ui.invertY.onChange, ui.StorePadUse);
+		EventDelegate.Add(ui.showEnemyDmg.onChange, ui.ShowEnemyDamage);
+		EventDelegate.Add(ui.showPlayerDmg.onChange, ui.ShowPlayerDamage);
+		EventDelegate.Add(ui.showEnemyLifebars.onChange, ui.ShowEnemyLifebars);
+		EventDelegate.Add(ui.autoRotateCam.onChange, ui.AutoRotateCamera);
+		EventDelegate.Add(ui.smoothCamera.onChange, ui.SmoothCamera);
+		EventDelegate.Add(ui.showMinimap.onChange, ui.ShowMinimap);
+		return ui;
+	}
+
+	/// <summary>The scene's MusicHandler, with the audio source it plays the theme on.</summary>
+	public static MusicHandler Music()
+	{
+		GameObject go = Object("MusicHandler");
+		go.AddComponent<AudioSource>();
+		return Add<MusicHandler>(go);
+	}
+
+	/// <summary>The scene's TextManager, with the labels its Awake reads (title and talk background
+	/// two levels under their panels, the souls counter).</summary>
+	public static TextManager Texts()
+	{
+		Transform root = Object("TextManager").transform;
+		Transform panel = Object("Panel", Object("Talk", root).transform).transform;
+		return Add<TextManager>(root.gameObject, t =>
+		{
+			t.title = Label("Title", panel);
+			t.talkBackground = Object("Background", panel).AddComponent<UISprite>();
+			t.souls = Label("Souls", root);
+		});
+	}
 }

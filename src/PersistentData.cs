@@ -593,6 +593,8 @@ public class PersistentData : MonoBehaviour
 		// Semicolon-separated, with a fixed field order that LoadGameConfig and LoadGame read by
 		// index. New fields must be appended at the end, and no value may contain ";".
 		PlayerPrefs.SetString("config", antialiasingValue + ";" + vSyncValue + ";" + frameRateValue + ";" + ((!GameConfig.Instance.showEnemyDamages) ? "0" : "1") + ";" + ((!GameConfig.Instance.showPlayerDamages) ? "0" : "1") + ";" + ((!GameConfig.Instance.autoRotateCam) ? "0" : "1") + ";" + ((!GameConfig.Instance.showMinimap) ? "0" : "1") + ";" + ((!(InvertY == -1f)) ? "0" : "1") + ";" + ((!GameConfig.Instance.showEnemyLifebars) ? "0" : "1") + ";" + ((!GameConfig.Instance.smoothCamMov) ? "0" : "1") + ";" + language + ";" + ((!GameCompleted) ? "0" : "1") + ";" + GetBearerIndexSkin + ";" + GetErgoIndexSkin + ";" + logoState + ";" + Switchs.AchievementsForSave() + ";" + blurValue);
+		// The cloud copy holds the config too and overwrites the local one at the next start.
+		SteamSave();
 	}
 
 	private void LoadGameConfig()
