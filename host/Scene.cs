@@ -120,8 +120,8 @@ public static class Scene
 	/// <summary>The options' host (UIIntergate, in the main menu and the pause menu) with the
 	/// widgets it reads, a keyboard and a pad button per key binding (panels "Keys" and "PadKeys",
 	/// each with MenuBack and SetKeysWithPData) and the key defaults of GameData. Built after
-	/// PersistentData, then woken; the widgets' onChange is wired as the inspector wires it, once
-	/// awake, as NGUI raises no change while the options panel is still hidden.</summary>
+	/// PersistentData; Activate wakes it (with anything else pending), then the widgets' onChange
+	/// is wired to the handlers as the inspector wires it, after Awake has filled the widgets.</summary>
 	public static UIIntergate Options()
 	{
 		Transform root = Object("Options").transform;
