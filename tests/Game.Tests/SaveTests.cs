@@ -220,17 +220,29 @@ public class SaveTests : GameTest
 	}
 
 	[Fact]
-	public void WithSteamTheLevelAndItemAchievementsProgress()
+	public void WithSteamTheLevelMemoryAndItemAchievementsProgress()
 	{
-		PersistentData pData = StartGame();
+		Scene.BuildLevel();
+		PersistentData pData = PersistentData.pData;
 		Assert.True(pData.SteamInitialized());
-		pData.Exp(1000f);
-		DropPickup pickup = Scene.Add<DropPickup>(Scene.Object("Chest"), d => d.itemSwitch = E_PSwitchs.ITEM000);
+		GameObject reader = new GameObject("Reader");
+		reader.transform.parent = new GameObject("Narration").transform;
+		TextManager.FindTextManager().memoryReader = reader.AddComponent<MemoryReader>();
+		DropPickup pickup = Scene.Add<DropPickup>(Scene.Object("Memory"), d =>
+		{
+			d.itemSwitch = E_PSwitchs.ITEM000;
+			d.inOrderObjects = d.inOrderMemories = new[] { E_PSwitchs.MESSENGER_MALEKITH1 };
+			d.narrationTitles = d.narrationTexts = d.narrationAudios = new[] { "memory" };
+		});
 		Scene.Activate();
+
+		pData.Exp(1000f);
 		pickup.ForceEnter();
 
 		Assert.Equal(2, SteamUserStats.StatsSnapshot(true)["MAX_LEVELSTAT"]);
+		Assert.Equal(1, SteamUserStats.StatsSnapshot(true)["ALL_MEMORIESSTAT"]);
 		Assert.Equal(1, SteamUserStats.StatsSnapshot(true)["ALL_ITEMS_FOUNDSTAT"]);
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
