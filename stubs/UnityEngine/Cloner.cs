@@ -21,8 +21,9 @@ namespace UnityEngine
 			GameObject source = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
 			if (source == null)
 			{
-				Object copy = (Object)System.Activator.CreateInstance(original.GetType(), true);
-				CopyFields(original, copy, new Dictionary<Object, Object>(), original.GetType(), typeof(Object));
+				// A material's copy holds its own properties, so changing it leaves the original alone.
+				Object copy = original is Material ? ((Material)original).Copy() : (Object)System.Activator.CreateInstance(original.GetType(), true);
+				if (!(original is Material)) CopyFields(original, copy, new Dictionary<Object, Object>(), original.GetType(), typeof(Object));
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}

@@ -48,6 +48,8 @@ namespace UnityEngine
 		[NonSerialized] bool m_Instanced;
 		// As in the engine, a renderer's materials are copied for it on first use, so that
 		// changing them changes this renderer alone.
+		/// <summary>Set once StaticBatchingUtility.Combine has taken this renderer.</summary>
+		internal bool isPartOfStaticBatch;
 		public Material[] materials
 		{
 			get
@@ -133,7 +135,13 @@ namespace UnityEngine
 		internal bool isPlaying { get { return m_Playing; } }
 		public void Play() { m_Playing = true; }
 		public void Stop() { m_Playing = false; }
-		public void Simulate(float t, bool withChildren, bool restart) { m_Playing = true; }
+		/// <summary>The playback position in seconds, advanced by Simulate.</summary>
+		internal float time;
+		public void Simulate(float t, bool withChildren, bool restart)
+		{
+			time = restart ? t : time + t;
+			m_Playing = true;
+		}
 	}
 
 	public class ParticleEmitter : Component
@@ -239,8 +247,16 @@ namespace UnityEngine
 
 	public class StaticBatchingUtility
 	{
-		public static void Combine(GameObject staticBatchRoot) { }
-		public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
+		// Nothing is drawn, so combining only marks the renderers taken: the root's children, or
+		// the objects given.
+		public static void Combine(GameObject staticBatchRoot)
+		{
+			foreach (Renderer r in staticBatchRoot.GetComponentsInChildren<Renderer>()) r.isPartOfStaticBatch = true;
+		}
+		public static void Combine(GameObject[] gos, GameObject staticBatchRoot)
+		{
+			foreach (GameObject go in gos) foreach (Renderer r in go.GetComponents<Renderer>()) r.isPartOfStaticBatch = true;
+		}
 	}
 
 	public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
