@@ -1,5 +1,6 @@
 // Jobs 99-102: the ending screen, the credits, New Game+ and the cheats.
 using System;
+using System.Linq;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -185,5 +186,110 @@ public class EndingTests : GameTest
 		Assert.StartsWith((newGamePlus ? "+" : "") + "Slot1 - Lv 1", menu.slotText[0].text);
 		Assert.Equal("- Empty -", menu.slotText[1].text);
 		Assert.True(menu.btColliders[1].enabled);
+	}
+
+	/// <summary>A level whose PersistentData has the inspector's cheats flag as given; without it,
+	/// a slot is in play (slot -1 also counts as cheats).</summary>
+	static LevelEnemies Level(bool cheats)
+	{
+		Scene.Add<PersistentData>(Scene.Object("PersistentData"), p =>
+		{
+			GameData.Fill(p);
+			p.cheatsActive = cheats;
+			if (!cheats) p.currentSlot = 1;
+		});
+		Scene.Activate();
+		LevelEnemies lvl = Scene.BuildLevel();
+		GameObject shrine = Scene.Object("Shrine");
+		shrine.transform.position = new Vector3(10f, 0f, 0f);
+		shrine.AddComponent<BoxCollider>().isTrigger = true;
+		Scene.Add<CheckPoint>(shrine, c => c.spawnPoint = shrine);
+		Scene.Activate();
+		Engine.Step();
+		return lvl;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void CheatsGiveAHundredfoldHealthThatACheckpointRefills(bool cheats)
+	{
+		LevelEnemies lvl = Level(cheats);
+		Assert.Equal(cheats, PersistentData.pData.Cheats);
+		PlayerAttributes player = lvl.PlayerGObj.GetComponent<PlayerAttributes>();
+		player.Health = 5000f;
+
+		lvl.PlayerGObj.transform.position = new Vector3(10f, 0f, 0f);
+		Engine.Step();
+
+		Assert.Equal(PersistentData.pData.GetHealth(true) * (cheats ? 100f : 1f), player.FullHealth);
+		Assert.Equal(cheats ? player.FullHealth : 5000f, player.Health);
+		Assert.Equal("Shrine", PersistentData.pData.entryPoint);
+
+		player.Health = 5000f;
+		ChangeScene door = Exit(Scene.Object("Door"), "Next");
+		Scene.Activate();
+		Engine.Step();
+		door.ForceEnter();
+		Assert.Equal(cheats ? player.FullHealth : 5000f, player.Health);
+		Assert.Empty(Engine.Errors);
+	}
+
+	static UILabel Label(string name, Transform parent) { return Scene.Object(name, parent).AddComponent<UILabel>(); }
+
+	/// <summary>The shop window: its faces, wanderer and talk, the title, the scrolled list with its
+	/// template row (Name, Cost, Buy, Sprite) and the info tables.</summary>
+	static ShopManager Shop()
+	{
+		InteractArea talk = Scene.Object("ShopTalk").AddComponent<InteractArea>();
+		GameObject go = Scene.Object("Shop", Scene.Object("Window").transform);
+		go.SetActive(false);
+		Transform t = go.transform;
+		GameObject list = Scene.Object("List", t);
+		list.AddComponent<UIGrid>();
+		GameObject row = Scene.Object("Row", list.transform);
+		foreach (string n in new[] { "Name", "Cost", "Buy" }) Label(n, row.transform);
+		Scene.Object("Sprite", row.transform).AddComponent<UISprite>();
+		row.AddComponent<BoxCollider>();
+		GameObject title = Scene.Object("TitleButton", t);
+		Label("Title", title.transform);
+		ShopManager shop = Scene.Add<ShopManager>(go, m =>
+		{
+			m.bearerSprite = Scene.Object("Bearer", t).AddComponent<UISprite>();
+			m.ergoSprite = Scene.Object("Ergo", t).AddComponent<UISprite>();
+			m.wanderer = Scene.Object("Wanderer", t).AddComponent<Animator>();
+			m.shopTalk = talk;
+			m.currentSouls = Label("Souls", t);
+			m.titleButton = title.AddComponent<UIButtonKeys>();
+			m.buySellLabel = Label("BuySell", t);
+			m.itemBuySellLabel = Label("ItemBuySell", t);
+			m.itemsDragPanel = list.AddComponent<UIDraggablePanel>();
+			m.baseItem = row.AddComponent<UIButtonKeys>();
+			Transform info = Scene.Object("Info", t).transform;
+			m.shopGear = Enumerable.Range(0, 12).Select(i => Label("Info" + i, info)).ToArray();
+			m.equipedGear1 = new[] { Label("Equiped1", Scene.Object("Table1", t).transform) };
+			m.equipedGear2 = new[] { Label("Equiped2", Scene.Object("Table2", t).transform) };
+		});
+		Scene.Activate();
+		return shop;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void CheatsOpenTheShopAtTierFour(bool cheats)
+	{
+		Level(cheats);
+		foreach (Gear g in PersistentData.pData.allGear) g.tier = 5;
+		PersistentData.pData.allGear[7].tier = 4;
+		ShopManager shop = Shop();
+		Engine.Step();
+
+		shop.gameObject.SetActive(true);
+		shop.BuySpecial();
+
+		UIButtonKeys row = shop.GetComponentsInChildren<UIButtonKeys>().Single(b => b.name == "Row(Clone)");
+		Assert.Equal(cheats ? TextManager.Translate("gear7") : "None", row.transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Empty(Engine.Errors);
 	}
 }

@@ -45,6 +45,52 @@ public class ToolTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
+	static LevelEnemies Level()
+	{
+		LevelEnemies lvl = Scene.BuildLevel();
+		Engine.Step();
+		return lvl;
+	}
+
+	static GameObject[] Named(string name) { return UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name).ToArray(); }
+
+	[Fact]
+	public void DamageCreatorSpawnsItsCubeAtThePlayerOnItsKey()
+	{
+		LevelEnemies lvl = Level();
+		Make<DamageCreator>(d => { d.cubePrefab = Scene.Prefab("Cube"); d.onPressKey = KeyCode.K; });
+		Engine.Run(0.5f);
+		Assert.Empty(Named("Cube(Clone)"));
+
+		Press(KeyCode.K);
+		Engine.Step();
+
+		GameObject cube = Named("Cube(Clone)").Single();
+		Assert.Equal(lvl.PlayerGObj.transform.position, cube.transform.position);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void WiggleGrowsNearASpotAndFadesOutOnRequest()
+	{
+		LevelEnemies lvl = Level();
+		PP_Wiggle wiggle = Camera.main.gameObject.AddComponent<PP_Wiggle>();
+		GameObject spot = new GameObject("Spot");
+		spot.transform.position = lvl.PlayerGObj.transform.position + new Vector3(5f, 0f, 0f);
+		WiggleManager w = Make<WiggleManager>(m => m.allWiggleMods = new[] { spot });
+		Engine.Step();
+		Assert.True(wiggle.enabled);
+		Assert.Equal(0.008f, wiggle.amplitude, 4);
+
+		w.FadeOut(1f);
+		Engine.Run(0.5f);
+		Assert.Equal(0.004f, wiggle.amplitude, 3);
+		spot.SetActive(false);
+		Engine.Run(0.6f);
+		Assert.False(wiggle.enabled);
+		Assert.Equal(0f, wiggle.amplitude);
+	}
+
 	[Fact]
 	public void SwitchTesterWritesItsSwitchOnceAndTestingTriggerReadsItAtStart()
 	{
@@ -466,6 +512,44 @@ public class ToolTests : GameTest
 		Assert.Equal(x, rm.transform.position.x, 3);
 		Engine.Run(1f);
 		Assert.False(rm.IsEnabled);
+	}
+
+	[Fact]
+	public void LevelHelpersLightBothCharactersNameTheConsumablesAndTurnEnemiesToAPoint()
+	{
+		LevelEnemies lvl = Level();
+		GameObject template = new GameObject("Light");
+		template.AddComponent<Light>();
+		template.SetActive(false);
+		Make<LightBringer>(l => { l.attachedLight = template.GetComponent<Light>(); l.offsetAltura = new Vector3(0f, 2f, 0f); });
+		PersistentData.pData.assignedConsumable[0] = 5;
+		Make<OnEnableGetConsumable>();
+		EnemyAnimationController enemy = Make<EnemyAnimationController>(null, typeof(Animator));
+		Transform point = new GameObject("Point").transform;
+		ForceLookRotation zone = Make<ForceLookRotation>(f =>
+		{
+			f.enemies = new[] { enemy };
+			f.lookTarget = point;
+			f.restoreLookOnExit = true;
+			f.GetComponent<BoxCollider>().isTrigger = true;
+		}, typeof(BoxCollider));
+		zone.transform.position = new Vector3(20f, 0f, 0f);
+		Engine.Step();
+
+		foreach (GameObject p in new[] { lvl.GetBearer(), lvl.GetErgo() })
+		{
+			Transform light = p.transform.Find("LightBringed");
+			Assert.True(light.gameObject.activeSelf);
+			Assert.Equal(new Vector3(0f, 2f, 0f), light.localPosition);
+		}
+		Assert.Equal(TextManager.Translate("gear5"), BarManager.Instance.consumableName[0].text);
+		lvl.PlayerGObj.transform.position = zone.transform.position;
+		Engine.Step();
+		Assert.Equal(point, enemy.currentTarget);
+		lvl.PlayerGObj.transform.position = Vector3.zero;
+		Engine.Step();
+		Assert.NotEqual(point, enemy.currentTarget);
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
