@@ -330,7 +330,8 @@ public static class Scene
 			t.biggerText = Widget<UILabel>("BiggerText", talk);
 			t.talkBackground = Widget<UISprite>("Background", talk);
 			t.nextText = Widget<UISprite>("Next", talk);
-			t.interactText = Widget<UILabel>("Interact", gui);
+			t.interactText = Widget<UILabel>("Interact", Object("Interact", Object("InteractPanel", gui).transform).transform);
+			t.interactText.transform.parent.parent.gameObject.SetActive(false);
 			t.tutorialText = Widget<UILabel>("Text", Object("Tutorial", Object("TutorialPanel", gui).transform).transform);
 			t.tutorialText.transform.parent.parent.gameObject.SetActive(false);
 			t.souls = Widget<UILabel>("Souls", Object("Souls", Object("SoulsPanel", gui).transform).transform);
@@ -344,7 +345,8 @@ public static class Scene
 			t.levelUp = Object("LevelUp", gui);
 			t.unasignedPoints.SetActive(false);
 			t.levelUp.SetActive(false);
-			t.cutsceneFade = Widget<UITexture>("CutsceneFade", gui);
+			t.cutsceneFade = Widget<UITexture>("CutsceneFade", Object("Fade", Object("FadePanel", gui).transform).transform);
+			t.cutsceneFade.transform.parent.parent.gameObject.SetActive(false);
 			Transform models = Object("Models", Object("ModelsCamera", gui).transform).transform;
 			models.parent.gameObject.AddComponent<AntialiasingAsPostEffect>();
 			t.leftModels = Widget<ConversationModelsPool>("Left", models);

@@ -1,4 +1,4 @@
-// Jobs 84, 85, 88, 91: translation, localised labels, talk portraits, the start-of-level fade.
+// Jobs 84, 85, 88, 90, 91: translation, localised labels, talk portraits, the level title, the start-of-level fade.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,10 +15,6 @@ public class TextTests : GameTest
 		Transform gui = lvl.baseCamera;
 		t.title.transform.parent.parent.gameObject.SetActive(false);
 		t.backgroundTexture = Scene.Object("backgroundTexture", gui).AddComponent<UITexture>();
-		t.interactText = W<UILabel>(gui, "Interact", "interact");
-		t.cutsceneFade = W<UITexture>(gui, "Fade", "cutsceneFade");
-		Group(gui, "Interact").SetActive(false);
-		Group(gui, "Fade").SetActive(false);
 		t.inferiorCutsceneBar = Bar(gui, "inferior");
 		t.superiorCutsceneBar = Bar(gui, "superior");
 		t.skip = Group(gui, "Skip", false);
