@@ -168,6 +168,7 @@ public class DropPickup : MonoBehaviour
             {
                 lvlEnemies.tutorial = consumableTutorial ? 2 : 1;
                 Instantiate(tutorial);
+                CompleteTutorial();
             }
 
             // Msg
