@@ -201,7 +201,8 @@ public static class Scene
 			t.biggerText = Widget<UILabel>("BiggerText", talk);
 			t.talkBackground = Widget<UISprite>("Background", talk);
 			t.nextText = Widget<UISprite>("Next", talk);
-			t.interactText = Widget<UILabel>("Interact", gui);
+			t.interactText = Widget<UILabel>("Text", Object("Interact", Object("InteractPanel", gui).transform).transform);
+			t.interactText.transform.parent.parent.gameObject.SetActive(false);
 			t.tutorialText = Widget<UILabel>("Text", Object("Tutorial", Object("TutorialPanel", gui).transform).transform);
 			t.tutorialText.transform.parent.parent.gameObject.SetActive(false);
 			t.souls = Widget<UILabel>("Souls", Object("Souls", Object("SoulsPanel", gui).transform).transform);
@@ -215,7 +216,7 @@ public static class Scene
 			t.levelUp = Object("LevelUp", gui);
 			t.unasignedPoints.SetActive(false);
 			t.levelUp.SetActive(false);
-			t.cutsceneFade = Widget<UITexture>("CutsceneFade", gui);
+			t.cutsceneFade = Widget<UITexture>("Fade", Object("CutsceneFade", Object("FadePanel", gui).transform).transform);
 			Transform models = Object("Models", Object("ModelsCamera", gui).transform).transform;
 			models.parent.gameObject.AddComponent<AntialiasingAsPostEffect>();
 			t.leftModels = Widget<ConversationModelsPool>("Left", models);

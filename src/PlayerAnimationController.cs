@@ -440,11 +440,12 @@ public class PlayerAnimationController : AnimationController
             if (!pData.IsDlc)
             {
                 // Outside the DLC, holding dodge while moving at steady or rising speed turns on
-                // "fly". When fly ends it cannot restart for 1.5 s, and dodging clears that wait.
+                // "fly". When fly ends it cannot restart for 1.5 s, or for the longer wait
+                // ConsumeKiFly set, and dodging clears that wait.
                 bool isSpeedingUp = Time.time > speedingAt && v0 > 0f && v0 >= lastSpeed && commandController.GetKey("dodge");
                 if(!isSpeedingUp && animator.GetBool("fly"))
                 {
-                    speedingAt = Time.time + 1.5f;
+                    speedingAt = Mathf.Max(speedingAt, Time.time + 1.5f);
                 }
                 animator.SetBool("fly", isSpeedingUp);
             }

@@ -180,6 +180,15 @@ public class PlayerBehaviour : CommandController
 	#endregion
 
 	#region Dodge and hurt recovery
+	/// <summary>
+	/// Sent by the dodge animation, which also reaches PlayerAnimationController.StartDodge; the
+	/// player counts as dodging until FinishDodge.
+	/// </summary>
+	public void StartDodge()
+	{
+		playerAttr.IsDodging = true;
+	}
+
 	public void FinishDodge()
 	{
 		playerAttr.IsDodging = false;

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's animation and audio. Nothing is posed or heard: a legacy
 // Animation plays its clips by the (scaled) clock and reports isPlaying until a clip's length
 // has run; an Animator holds its parameters and its current state (a test enters a state as the
-// engine would when a transition fires); an AudioSource plays by the real-time clock.
+// engine would when a transition fires, with the root motion its clip would give); an AudioSource
+// plays by the real-time clock.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -158,6 +159,10 @@ namespace UnityEngine
 		[NonSerialized] Dictionary<string, object> m_Params = new Dictionary<string, object>();
 		[NonSerialized] string m_State = "Base Layer.idle";
 		[NonSerialized] float m_StateStart, m_StateLength = 1f;
+		// The root motion of the current state's clip, per second in the object's space, weighted by
+		// a float parameter as a blend tree from a still clip to that one would.
+		[NonSerialized] Vector3 m_RootMotion;
+		[NonSerialized] string m_RootBlend;
 
 		public bool applyRootMotion { get; set; }
 		public float speed { get; set; } = 1f;
@@ -184,9 +189,29 @@ namespace UnityEngine
 		/// <summary>Enters a state whose clip lasts length seconds, as a transition would.</summary>
 		internal void Enter(string stateName, float length)
 		{
+			Enter(stateName, length, Vector3.zero, null);
+		}
+
+		/// <summary>Enters a state whose clip moves the root by rootMotion per second, times the
+		/// float parameter blend when one is named.</summary>
+		internal void Enter(string stateName, float length, Vector3 rootMotion, string blend)
+		{
 			m_State = stateName.Contains(".") ? stateName : "Base Layer." + stateName;
 			m_StateStart = Time.time;
 			m_StateLength = length;
+			m_RootMotion = rootMotion;
+			m_RootBlend = blend;
+		}
+
+		/// <summary>Applies this frame's root motion, as the engine does after Update when
+		/// applyRootMotion is on: through the CharacterController if there is one.</summary>
+		internal void ApplyRootMotion(float dt)
+		{
+			if (!applyRootMotion || m_RootMotion == Vector3.zero) return;
+			Vector3 delta = transform.rotation * m_RootMotion * (m_RootBlend != null ? GetFloat(m_RootBlend) : 1f) * speed * dt;
+			CharacterController cc = GetComponent<CharacterController>();
+			if (cc != null && cc.enabled) cc.Move(delta);
+			else transform.position += delta;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

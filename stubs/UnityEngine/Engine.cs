@@ -1,9 +1,10 @@
 // The engine stand-in's player loop: it does the engine's part for the scripts and no more.
 // It keeps the scene's objects, calls the messages by name (Awake, OnEnable, Start, FixedUpdate,
 // Update, LateUpdate, OnGUI, OnDisable, OnDestroy, the trigger messages, OnLevelWasLoaded), runs
-// coroutines and Invoke, destroys at the end of the frame and loads scenes (a loaded scene is
-// empty unless the start or a test has registered a builder for it). Only the start (host/) and
-// the tests drive it, through its internal members.
+// coroutines and Invoke, applies animators' root motion before LateUpdate, destroys at the end
+// of the frame and loads scenes (a loaded scene is empty unless the start or a test has
+// registered a builder for it). Only the start (host/) and the tests drive it, through its
+// internal members.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -251,6 +252,7 @@ namespace UnityEngine
 			}
 			s_Coroutines.RemoveAll(c => c.m_Done);
 			foreach (MonoBehaviour mb in s_Components.OfType<MonoBehaviour>().ToList()) mb.m_Coroutines.RemoveAll(c => c.m_Done);
+			foreach (Animator a in Object.FindObjectsOfType<Animator>()) if (a.enabled) a.ApplyRootMotion(Time.deltaTime);
 			Call("LateUpdate");
 			Event.s_Current = Input.FrameEvent();
 			Call("OnGUI");
