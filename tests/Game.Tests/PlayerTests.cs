@@ -63,7 +63,8 @@ public class PlayerTests : GameTest
 		lvl = Scene.BuildLevel(players: p =>
 		{
 			p.GetComponent<PlayerAnimationController>().arrAnimInfo = states;
-			p.GetComponent<PlayerBehaviour>().commands = new[] { "jump", "dodge", "attack", "transformation", "skill0", "skill1" }.Select(Command).ToArray();
+			p.GetComponent<PlayerAnimationController>().chargedConditions = new[] { "beam3" };
+			p.GetComponent<PlayerBehaviour>().commands = new[] { "jump", "dodge", "attack", "transformation", "skill0", "skill1", "skill2", "skill3" }.Select(Command).ToArray();
 			p.GetComponent<PlayerAnimationController>().skillBlockedSound = new AudioClip("blocked", 0.3f);
 		});
 		pData = PersistentData.pData;
@@ -204,5 +205,192 @@ public class PlayerTests : GameTest
 		Assert.InRange(Attr.KiPower, cost * 0.5f, cost * 0.5f + 30f);
 		Assert.True(Engine.RunUntil(() => Anim.GetBool("fly"), 4f));
 		Assert.InRange(Time.time - blockedAt, 3f, 3.1f);
+	}
+
+	// ---------------------------------------------------------------- 34. Combos
+
+	static AnimInfo Costly(string name, int ki, int zeon, float cd, params string[] combos)
+	{
+		AnimInfo a = State(name, combos);
+		a.ki = ki;
+		a.zeon = zeon;
+		a.cd = cd;
+		return a;
+	}
+
+	bool Played(string clip)
+	{
+		return Player.GetComponentsInChildren<AudioSource>().Any(a => a.m_Played.Any(c => c.name == clip));
+	}
+
+	[Fact]
+	public void AttackInsideTheComboWindowMovesOnAndPaysTheCost()
+	{
+		Level(State("IdleRun", "attack", "combo1", "combo1"), Costly("combo1", 500, 0, 0f, "attack", "combo2", "combo2"), Costly("combo2", 0, 300, 0f));
+		float ki = Attr.KiPower, zeon = Attr.Zeon;
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		Assert.True(Anim.GetBool("combo1"));
+		Enter("combo1");
+		Assert.False(Anim.GetBool("combo1"));
+		Assert.InRange(Attr.KiPower, ki - 500f, ki - 499f);
+
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		Assert.True(Anim.GetBool("combo2"));
+		Enter("combo2");
+		Assert.InRange(Attr.Zeon, zeon - 300f, zeon - 299f);
+		Assert.False(Played("blocked"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(5000, 0, 0f, true, false)]
+	[InlineData(0, 5000, 0f, false, true)]
+	[InlineData(0, 0, 5f, false, false)]
+	public void ARefusedComboPlaysTheBlockedSoundAndFlashesTheShortBar(int ki, int zeon, float cd, bool kiShort, bool zeonShort)
+	{
+		Level(State("IdleRun", "attack", "combo1", "combo1"), Costly("combo1", ki, zeon, cd));
+		Attr.zeroKi();
+		Attr.zeroZeon();
+		Attr.AddKi(1000f);
+		Attr.AddZeon(1000f);
+		if (cd > 0f)
+		{
+			Enter("combo1");
+			Enter("IdleRun");
+		}
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		Engine.Step();
+
+		Assert.False(Anim.GetBool("combo1"));
+		Assert.True(Played("blocked"));
+		Assert.Equal(kiShort, BarManager.Instance.kiBar.color == Color.red);
+		Assert.Equal(zeonShort, BarManager.Instance.zeonBar.color == Color.red);
+	}
+
+	[Theory]
+	[InlineData(true, true, true)]
+	[InlineData(false, true, false)]
+	[InlineData(true, false, false)]
+	public void ACommandNeedsAllTheKeysOfOneOfItsConditionsAndControl(bool holdUp, bool canControl, bool issued)
+	{
+		Level(State("IdleRun", "upattack", "launcher", "launcher"));
+		Player.GetComponent<PlayerBehaviour>().commands = new[] { new ActionCommand { name = "upattack", condition = new[]
+		{
+			new CmdCondition { keyNames = new[] { "dodge", "attack" }, pressStyle = new[] { PressStyle.ANY, PressStyle.DOWN } },
+			new CmdCondition { keyNames = new[] { "up", "attack" }, pressStyle = new[] { PressStyle.ANY, PressStyle.DOWN } }
+		} } };
+		Player.GetComponent<PlayerBehaviour>().CanControl = canControl;
+		Input.SetKey(KeyCode.W, holdUp);
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		Assert.Equal(issued, Anim.GetBool("launcher"));
+	}
+
+	// ---------------------------------------------------------------- 35. Skills
+
+	static AnimInfo Skilled(AnimInfo a, params string[] skills)
+	{
+		a.allowedSkills = skills.Select(k => new SkillWindow { condition = k, frameRange = new FrameRange(0f, 99f) }).ToArray();
+		return a;
+	}
+
+	void Skills()
+	{
+		Level(Skilled(State("IdleRun"), "launcher", "beam3"), Skilled(State("combo1"), "strongattack"), Skilled(State("Subida"), "airbeam"),
+			Events(State("beam3"), true, "CheckBeam"));
+	}
+
+	[Theory]
+	[InlineData("IdleRun", KeyCode.Alpha1, "launcher")]
+	[InlineData("IdleRun", KeyCode.Alpha3, null)]
+	[InlineData("combo1", KeyCode.Alpha4, "strongattack")]
+	[InlineData("Subida", KeyCode.Alpha2, "airbeam")]
+	public void SkillKeysUseTheSkillsOfTheirSlots(string state, KeyCode key, string skill)
+	{
+		Skills();
+		Enter(state);
+		Press(key);
+		Engine.Step();
+		Assert.Equal(new[] { "launcher", "beam3", "strongattack", "airbeam" }.Where(k => k == skill), new[] { "launcher", "beam3", "strongattack", "airbeam" }.Where(Anim.GetBool));
+		Assert.Equal("", pData.getSkill(2, true));
+	}
+
+	[Fact]
+	public void AChargedBeamGrowsWhileItsKeyIsHeldAndEndsOnRelease()
+	{
+		Skills();
+		Input.SetKey(KeyCode.Alpha2, true);
+		Engine.Step();
+		Assert.True(Anim.GetBool("beam3"));
+		Enter("beam3", 0.2f);
+		Engine.Run(0.5f);
+		Assert.Equal(3, Anim.GetInteger("beampower"));
+		Assert.False(Anim.GetBool("endbeam"));
+
+		Input.SetKey(KeyCode.Alpha2, false);
+		Engine.Step();
+		Assert.True(Anim.GetBool("endbeam"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---------------------------------------------------------------- 36. Transformation
+
+	void Transforming(float kiCost = 0f)
+	{
+		AnimInfo idle = State("IdleRun");
+		idle.transformWindow = new TransformWindow { frameRange = new FrameRange(0f, 99f), forcedState = "IdleRun", kiCost = kiCost };
+		Level(idle);
+	}
+
+	[Fact]
+	public void TransformationKeySwitchesBetweenBearerAndErgo()
+	{
+		Transforming();
+		GameObject bearer = lvl.GetBearer(), ergo = lvl.GetErgo();
+		Press(KeyCode.E);
+		Engine.Step();
+		Assert.Same(ergo, Player);
+		Assert.True(ergo.activeSelf && ergo.CompareTag("Player"));
+		Assert.False(bearer.activeSelf || bearer.CompareTag("Player"));
+		Assert.False(pData.usingBearer);
+		Assert.True(Ctrl.isInState("IdleRun"));
+
+		Engine.Run(0.5f);
+		Press(KeyCode.E);
+		Engine.Step();
+		Assert.Same(bearer, Player);
+		Assert.True(bearer.activeSelf && bearer.CompareTag("Player"));
+		Assert.False(ergo.activeSelf || ergo.CompareTag("Player"));
+		Assert.True(pData.usingBearer);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData("", 0f, 0f, true)]
+	[InlineData("saved game", 0f, 0f, false)]
+	[InlineData("saved game, Ergo met", 0f, 0f, true)]
+	[InlineData("blocked", 0f, 0f, false)]
+	[InlineData("", 500f, 1000f, true)]
+	[InlineData("", 500f, 400f, false)]
+	public void TransformingNeedsTheStoryTheLevelAndTheOtherFormsKi(string state, float kiCost, float ki, bool transforms)
+	{
+		Transforming(kiCost);
+		GameObject bearer = Player;
+		Attr.zeroKi();
+		Attr.AddKi(ki);
+		if (state.StartsWith("saved game")) pData.Slot = 1;
+		if (state.EndsWith("Ergo met")) pData.Switchs.Active(E_PSwitchs.CUTSCENE_ERGOAPPEARS);
+		if (state == "blocked") lvl.BlockTransformation();
+		else lvl.RestoreTransformation();
+		Press(KeyCode.E);
+		Engine.Step();
+
+		Assert.Equal(transforms, Player != bearer);
+		Assert.Equal(!transforms, pData.usingBearer && bearer.activeSelf && bearer.CompareTag("Player"));
+		Assert.Equal(!transforms && kiCost > 0f, Played("blocked"));
+		if (transforms) Assert.InRange(Attr.KiPower, ki - kiCost, ki - kiCost + 1f);
 	}
 }
