@@ -31,7 +31,7 @@ public static class GameData
 
 	public static Gear[] AllGear()
 	{
-		return Enumerable.Range(0, GearCount).Select(i => new Gear { id = i, name = "gear" + i, gearType = GearType.Other }).ToArray();
+		return Enumerable.Range(0, GearCount).Select(i => new Gear { id = i, name = "gear" + i, gearType = GearType.Other, buffs = new Buffs[0] }).ToArray();
 	}
 
 	public static LvlImprove[] Spheres()

@@ -148,6 +148,7 @@ public static class Scene
 			b.comboTimeBar = Widget<UISprite>("Time", b.comboBar.transform);
 			b.comboStepBar = Widget<UISprite>("Step", b.comboBar.transform);
 			b.consumableFiller = Enumerable.Range(0, 3).Select(i => Widget<UISprite>("Filler" + i, hud)).ToArray();
+			foreach (UISprite filler in b.consumableFiller) filler.fillAmount = 0f;
 			b.consumableName = Enumerable.Range(0, 3).Select(i => Widget<UILabel>("Item" + i, hud)).ToArray();
 		});
 		Animator title = Widget<Animator>("LevelTitle", gui);

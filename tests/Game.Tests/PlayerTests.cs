@@ -220,7 +220,7 @@ public class PlayerTests : GameTest
 
 	bool Played(string clip)
 	{
-		return Player.GetComponentsInChildren<AudioSource>().Any(a => a.m_Played.Any(c => c.name == clip));
+		return Object.FindObjectsOfType<AudioSource>().Any(a => a.m_Played.Any(c => c.name == clip));
 	}
 
 	[Fact]
@@ -392,5 +392,127 @@ public class PlayerTests : GameTest
 		Assert.Equal(!transforms, pData.usingBearer && bearer.activeSelf && bearer.CompareTag("Player"));
 		Assert.Equal(!transforms && kiCost > 0f, Played("blocked"));
 		if (transforms) Assert.InRange(Attr.KiPower, ki - kiCost, ki - kiCost + 1f);
+	}
+
+	// ---------------------------------------------------------------- 37. Lock-on
+
+	/// <summary>An enemy as a wave spawns it, its behaviour tree not running.</summary>
+	EnemyAttributes Enemy(float z, bool lockable = true)
+	{
+		GameObject go = new GameObject("Enemy" + z);
+		go.tag = "Enemy";
+		go.transform.position = new Vector3(0f, 0f, z);
+		EnemyAttributes ea = go.AddComponent<EnemyAttributes>();
+		ea.hasSelfBar = false;
+		ea.canBeLocked = lockable;
+		go.AddComponent<GenericIA>().enabled = false;
+		lvl.AddEnemy(go);
+		return ea;
+	}
+
+	[Fact]
+	public void NextTargetLocksTheClosestEnemyAndRestoreCameraMovesOn()
+	{
+		Level(State("IdleRun"));
+		Transform near = Enemy(5f).transform, far = Enemy(10f).transform;
+		Press(KeyCode.Tab);
+		Engine.Step();
+		Assert.Same(near, lvl.GetTarget());
+		Assert.NotNull(near.Find("lockon(Clone)"));
+		Engine.Step();
+		Assert.Same(near, MouseCamera.GetMouseCamera().secondaryTarget);
+
+		Press(KeyCode.R);
+		Engine.Step();
+		Assert.Same(far, lvl.GetTarget());
+		Press(KeyCode.R);
+		Engine.Step();
+		Assert.Same(near, lvl.GetTarget());
+
+		near.position = new Vector3(0f, 0f, 51f);
+		Engine.Step();
+		Assert.Null(lvl.GetTarget());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(5f, true, 10f, "Enemy5")]
+	[InlineData(5f, false, 10f, "Enemy10")]
+	[InlineData(5f, false, 60f, null)]
+	public void NextTargetTakesOnlyALockableEnemyInRange(float nearZ, bool nearLockable, float farZ, string locked)
+	{
+		Level(State("IdleRun"));
+		Enemy(nearZ, nearLockable);
+		Enemy(farZ);
+		Press(KeyCode.Tab);
+		Engine.Step();
+		Assert.Equal(locked, lvl.GetTarget() != null ? lvl.GetTarget().name : null);
+
+		Press(KeyCode.Tab);
+		Engine.Step();
+		Assert.Null(lvl.GetTarget());
+	}
+
+	// ---------------------------------------------------------------- 38. Consumables
+
+	/// <summary>Gear 60 as a consumable in quick slot 1, two in the inventory.</summary>
+	Gear Consumable(float exp, float ki)
+	{
+		Level(State("IdleRun"));
+		Gear item = pData.getGear(60);
+		item.gearType = GearType.Consumable;
+		item.onConsumeExp = exp;
+		item.onConsumeKi = ki;
+		pData.AddToInventory(60);
+		item.amount = 2;
+		pData.assignedConsumable[0] = 60;
+		return item;
+	}
+
+	[Fact]
+	public void HoldingAQuickSlotFillsItThenUsesTheItem()
+	{
+		Gear item = Consumable(500f, 0f);
+		pData.totalExp = 12000f;
+		Input.SetKey(KeyCode.Z, true);
+		Engine.Run(0.5f);
+		Assert.InRange(BarManager.Instance.consumableFiller[0].fillAmount, 0.4f, 0.6f);
+		Assert.Equal(12000f, pData.totalExp);
+
+		Engine.Run(0.55f);
+		Assert.Equal(12500f, pData.totalExp);
+		Assert.Equal(1, item.amount);
+		Assert.Equal(0f, BarManager.Instance.consumableFiller[0].fillAmount);
+		Assert.True(Played("itemUsedSound"));
+		Assert.StartsWith("+500 ", TextManager.Instance.exp.text);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(0.5f, 2, false)]
+	[InlineData(2f, 0, true)]
+	public void ALetGoOrEmptySlotUsesNothing(float hold, int amount, bool offSound)
+	{
+		Gear item = Consumable(500f, 0f);
+		item.amount = amount;
+		Input.SetKey(KeyCode.Z, true);
+		Engine.Step();
+		Assert.Equal(offSound, Played("consumableOff"));
+		Hold(KeyCode.Z, hold);
+		Engine.Run(1f);
+		Assert.Equal(0f, pData.totalExp);
+		Assert.Equal(amount, item.amount);
+		Assert.Equal(0f, BarManager.Instance.consumableFiller[0].fillAmount);
+	}
+
+	[Fact]
+	public void AKiItemReleasesItsKiOverNineSeconds()
+	{
+		Consumable(0f, 900f);
+		Attr.zeroKi();
+		Hold(KeyCode.Z, 1.1f);
+		float start = Attr.KiPower;
+		Engine.Run(4.5f);
+		Assert.InRange(Attr.KiPower - start, 450f + 80f, 450f + 100f);
 	}
 }
