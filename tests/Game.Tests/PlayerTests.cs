@@ -515,4 +515,75 @@ public class PlayerTests : GameTest
 		Engine.Run(4.5f);
 		Assert.InRange(Attr.KiPower - start, 450f + 80f, 450f + 100f);
 	}
+
+	// ---------------------------------------------------------------- 39. Push blocks
+
+	/// <summary>A block 5 ahead whose map runs 6 further, saving its switch at the end, inside a
+	/// "Use" area the player stands in.</summary>
+	PushObject Block(float z = 5f, bool saved = false)
+	{
+		Level(State("IdleRun"));
+		if (saved) pData.Switchs.IncreaseUpTo(E_PSwitchs.UPCUBE_INFIERNO, 1);
+		GameObject block = new GameObject("Block");
+		block.transform.position = new Vector3(0f, 0.5f, z);
+		block.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 2f);
+		block.AddComponent<AudioSource>();
+		PushMap map = block.AddComponent<PushMap>();
+		map.allowedPaths = new[] { new PushDirection { fromPosition = new Vector3(0f, 0.5f, 5f), toPosition = new Vector3(0f, 0.5f, 11f) } };
+		PushObject push = block.AddComponent<PushObject>();
+		push.movementMap = map;
+		push.pushSwitch = E_PSwitchs.UPCUBE_INFIERNO;
+		push.initPosWithoutSwitch = block.transform.position;
+		push.initPosWithSwitch = new Vector3(0f, 0.5f, 11f);
+		GameObject area = Scene.Object("PushArea");
+		area.transform.position = new Vector3(0f, 1f, 5f);
+		BoxCollider zone = area.AddComponent<BoxCollider>();
+		zone.isTrigger = true;
+		zone.size = new Vector3(4f, 2f, 14f);
+		Scene.Add<InteractArea>(area, a =>
+		{
+			a.target = block;
+			a.triggerMode = TriggerMode.Use;
+		});
+		Scene.Activate();
+		Engine.Step();
+		return push;
+	}
+
+	[Fact]
+	public void HoldingTheUseKeyPushesTheBlockToTheEndOfItsMap()
+	{
+		PushObject block = Block();
+		Input.SetKey(KeyCode.E, true);
+		Assert.True(Engine.RunUntil(() => Anim.GetBool("pushing"), 5f));
+		Assert.InRange(Player.transform.position.z, 2.3f, 2.7f);
+		Enter("pushloop");
+		float gap = block.transform.position.z - Player.transform.position.z;
+		Input.SetKey(KeyCode.W, true);
+		Engine.Run(6f);
+
+		Assert.Equal(new Vector3(0f, 0.5f, 11f), block.transform.position);
+		Assert.Equal(gap, block.transform.position.z - Player.transform.position.z, 3);
+		Assert.Equal(1, pData.Switchs.GetValue(E_PSwitchs.UPCUBE_INFIERNO));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(7f, false, KeyCode.S, 5f)]
+	[InlineData(7f, false, KeyCode.D, 7f)]
+	[InlineData(7f, true, KeyCode.W, 11f)]
+	public void TheStickPullsOrPushesAlongTheMapFromWhereTheSwitchLeftIt(float z, bool saved, KeyCode stick, float end)
+	{
+		PushObject block = Block(z, saved);
+		Input.SetKey(KeyCode.E, true);
+		Assert.True(Engine.RunUntil(() => Anim.GetBool("pushing"), 5f));
+		Enter("pushloop");
+		Input.SetKey(stick, true);
+		Engine.Run(5f);
+		Assert.Equal(end, block.transform.position.z);
+
+		Input.SetKey(KeyCode.E, false);
+		Engine.Step();
+		Assert.False(Anim.GetBool("pushing"));
+	}
 }
