@@ -208,8 +208,9 @@ namespace UnityEngine
 				Bounds b = c.bounds;
 				b.size += Vector3.one * radius * 2f;
 				float d;
+				// A sphere touches the box at the box's point nearest to its centre.
 				if (b.IntersectRay(origin, dir, out d) && d <= maxDistance)
-					hits.Add(new RaycastHit { m_Collider = c, m_Distance = d, m_Point = origin + dir * d });
+					hits.Add(new RaycastHit { m_Collider = c, m_Distance = d, m_Point = c.bounds.ClosestPoint(origin + dir * d) });
 			}
 			return hits.OrderBy(h => h.m_Distance).ToList();
 		}

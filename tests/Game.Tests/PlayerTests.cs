@@ -586,4 +586,70 @@ public class PlayerTests : GameTest
 		Engine.Step();
 		Assert.False(Anim.GetBool("pushing"));
 	}
+
+	// ---------------------------------------------------------------- 40. Surfaces
+
+	/// <summary>A 4 x 4 surface under the player, its top 0.2 above the floor. A slide under the
+	/// player's edge pushes it away from the contact point.</summary>
+	GameObject Surface(string tag)
+	{
+		GameObject surface = new GameObject(tag);
+		surface.tag = tag;
+		surface.AddComponent<BoxCollider>().size = new Vector3(4f, 0.4f, 4f);
+		return surface;
+	}
+
+	[Fact]
+	public void APlayerOnAMovingPlatformRidesIt()
+	{
+		Level(State("IdleRun"));
+		GameObject platform = Surface("PlataformaMovil");
+		Engine.Step();
+		Assert.Same(platform.transform, Player.transform.parent);
+
+		for (int i = 0; i < 60; i++)
+		{
+			platform.transform.position += new Vector3(0.05f, 0f, 0f);
+			Engine.Step();
+		}
+		Assert.Equal(new Vector3(3f, 0.2f, 0f), Player.transform.position);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void APlatformZoneCarriesTheOtherCharacterWhileThePlayerIsOverThePlatform()
+	{
+		Level(State("IdleRun"));
+		GameObject platform = Surface("Untagged");
+		platform.layer = 8;
+		GameObject zone = new GameObject("PlatformZone");
+		zone.layer = 2;
+		BoxCollider trigger = zone.AddComponent<BoxCollider>();
+		trigger.isTrigger = true;
+		trigger.size = new Vector3(10f, 4f, 10f);
+		zone.AddComponent<MovilPlatformManager>().hitLayer = 1 << 8;
+		Engine.Run(0.1f);
+		Assert.Same(platform.transform, lvl.GetErgo().transform.parent);
+
+		Hold(KeyCode.W, 1.5f);
+		Assert.Null(lvl.GetErgo().transform.parent);
+	}
+
+	[Theory]
+	[InlineData("Slide", false, 0f, false)]
+	[InlineData("Slide", true, 0f, true)]
+	[InlineData("Slide", false, 3f, true)]
+	[InlineData("SuperSlide", false, 0f, true)]
+	public void SlidesPushThePlayerOffWhenFallingOrDodgingSuperSlidesAlways(string tag, bool dodging, float drop, bool pushed)
+	{
+		Level(State("IdleRun"));
+		Surface(tag).transform.position = new Vector3(2.2f, 0f, 0f);
+		Engine.Step();
+		if (dodging) Player.SendMessage("StartDodge");
+		Player.transform.position += Vector3.up * drop;
+		Engine.Run(0.5f);
+		Assert.Equal(pushed, Player.transform.position.x < -0.4f);
+		Assert.Equal(pushed, Player.transform.position.x != 0f);
+		Assert.Equal(tag == "SuperSlide" || drop > 0f, Anim.GetBool("fall"));
+	}
 }
