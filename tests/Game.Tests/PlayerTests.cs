@@ -18,8 +18,8 @@ public class PlayerTests : GameTest
 	PlayerAttributes Attr { get { return Player.GetComponent<PlayerAttributes>(); } }
 	Animator Anim { get { return Player.GetComponent<Animator>(); } }
 
-	/// <summary>An animation's inspector data: a looping state that lets the character turn, with
-	/// its cancel windows (command, condition, next state) open over the whole clip.</summary>
+	/// <summary>An animation's inspector data: a looping root-motion state that lets the character
+	/// turn, with its cancel windows (command, condition, next state) open over the whole clip.</summary>
 	static AnimInfo State(string name, params string[] combos)
 	{
 		AnimInfo a = new AnimInfo(name)
@@ -46,7 +46,7 @@ public class PlayerTests : GameTest
 	static AnimInfo Events(AnimInfo a, bool loop, params string[] messages)
 	{
 		a.isLoop = loop;
-		a.arrMsgWnds = messages.Select(m => new MessageAnimWindow(0, m.Split('@')[0], MsgStyle.Timed) { iFrame = m.Contains('@') ? float.Parse(m.Split('@')[1]) : 0f }).ToArray();
+		a.arrMsgWnds = messages.Select(m => new MessageAnimWindow(0, m.Split('@')[0], MsgStyle.Timed) { iFrame = m.Contains('@') ? float.Parse(m.Split('@')[1], System.Globalization.CultureInfo.InvariantCulture) : 0f }).ToArray();
 		return a;
 	}
 
@@ -56,8 +56,8 @@ public class PlayerTests : GameTest
 		return new ActionCommand { name = name, condition = new[] { new CmdCondition { keyNames = new[] { name }, pressStyle = new[] { PressStyle.DOWN } } } };
 	}
 
-	/// <summary>The level with both characters carrying these states and the usual commands; the
-	/// player is running the first state ("IdleRun", moving by the run clip at Speed).</summary>
+	/// <summary>The level with both characters carrying these states and the usual commands, the
+	/// player in "IdleRun", whose clip moves it at RunSpeed times the Speed parameter.</summary>
 	void Level(params AnimInfo[] states)
 	{
 		lvl = Scene.BuildLevel(players: p =>
@@ -651,5 +651,92 @@ public class PlayerTests : GameTest
 		Assert.Equal(pushed, Player.transform.position.x < -0.4f);
 		Assert.Equal(pushed, Player.transform.position.x != 0f);
 		Assert.Equal(tag == "SuperSlide" || drop > 0f, Anim.GetBool("fall"));
+	}
+
+	// ---------------------------------------------------------------- 41. Zones
+
+	GameObject Zone(string name, Vector3 at)
+	{
+		GameObject zone = new GameObject(name);
+		zone.transform.position = at;
+		BoxCollider box = zone.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(4f, 4f, 4f);
+		return zone;
+	}
+
+	[Theory]
+	[InlineData(KeyCode.W, 0f, 4f)]
+	[InlineData(KeyCode.D, 8f, 2f)]
+	public void LevelBoundsAndForceZHoldThePlayersDepth(KeyCode key, float minX, float z)
+	{
+		Level(State("IdleRun"));
+		GameObject zones = new GameObject("Zones");
+		if (key == KeyCode.W) zones.AddComponent<LevelBounds>().bounds = new Vector4(0f, 0f, -5f, 4f);
+		else zones.AddComponent<ForceZ>().forcedZ = 2f;
+		Hold(key, 3f);
+		Engine.Run(4f);
+		Assert.True(Player.transform.position.x >= minX);
+		Assert.Equal(z, Player.transform.position.z);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData("IdleRun", false, false)]
+	[InlineData("dodge", false, true)]
+	[InlineData("hardhurt", false, true)]
+	[InlineData("hardhurt", true, false)]
+	public void AnExcluderWallStandsUnlessThePlayersStateMayPass(string state, bool hardHurtCanPass, bool wallUp)
+	{
+		Level(State("IdleRun"));
+		GameObject wall = new GameObject("Wall");
+		ExcluderWall excluder = Zone("Excluder", Vector3.zero).AddComponent<ExcluderWall>();
+		excluder.wall = wall;
+		excluder.hardHurtCanPass = hardHurtCanPass;
+		Enter(state);
+		Engine.Step();
+		Assert.Equal(wallUp, wall.activeSelf);
+	}
+
+	[Fact]
+	public void ARootMotionExcluderStopsThePlayersRootMotionWhileInside()
+	{
+		Level(State("IdleRun"));
+		GameObject pivot = Scene.Prefab("RootMotionHelper");
+		Scene.Object("RootMotion_node", pivot.transform);
+		RootMotion motion = Player.AddComponent<RootMotion>();
+		motion.RootMotionGObj = pivot;
+		Zone("Excluder", new Vector3(0f, 0f, 10f)).AddComponent<RootMotionExcluder>().eStopType = RootMotion.RootMotionStopType.BOTH;
+		Engine.Step();
+		Assert.False(motion.CheckExcluder());
+
+		Player.transform.position = new Vector3(0f, 0f, 10f);
+		Engine.Step();
+		Assert.True(motion.CheckExcluder());
+		Player.transform.position = Vector3.zero;
+		Engine.Step();
+		Assert.False(motion.CheckExcluder());
+	}
+
+	class Repositioned : MonoBehaviour
+	{
+		internal System.Collections.Generic.List<RepositionBox.RepositionType> got = new System.Collections.Generic.List<RepositionBox.RepositionType>();
+		void MsgRepositionBox(RepositionBox.RepositionType type) { got.Add(type); }
+	}
+
+	[Fact]
+	public void ARepositionBoxTellsEnemiesEnteringAndLeavingIt()
+	{
+		Level(State("IdleRun"));
+		Zone("Box", new Vector3(0f, 0f, 10f)).AddComponent<RepositionBox>().eRepositionType = RepositionBox.RepositionType.LEFT;
+		GameObject enemy = new GameObject("Enemy");
+		enemy.tag = "Enemy";
+		enemy.AddComponent<BoxCollider>();
+		Repositioned told = enemy.AddComponent<Repositioned>();
+		enemy.transform.position = new Vector3(0f, 0f, 10f);
+		Engine.Step();
+		enemy.transform.position = new Vector3(0f, 0f, 20f);
+		Engine.Step();
+		Assert.Equal(new[] { RepositionBox.RepositionType.LEFT, RepositionBox.RepositionType.NULL }, told.got);
 	}
 }
