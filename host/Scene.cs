@@ -228,8 +228,9 @@ public static class Scene
 		return lvl;
 	}
 
-	/// <summary>A player prefab: the scripts the character carries, its controller standing on the
-	/// floor's layer, the audio source its sounds copy, a hand bone and the "ClosedZone Light".</summary>
+	/// <summary>A player prefab: the scripts the character carries (with blank hit particles), its
+	/// controller standing on the floor's layer, the audio source its sounds copy, a hand bone and
+	/// the "ClosedZone Light".</summary>
 	static GameObject Player(string name, bool bearer, Action<GameObject> setup)
 	{
 		GameObject p = Prefab(name);
@@ -243,7 +244,11 @@ public static class Scene
 			a.isTheBearer = bearer;
 			a.handBone = hand;
 		});
-		p.AddComponent<PlayerBehaviour>();
+		Add<PlayerBehaviour>(p, b =>
+		{
+			b.damageParticle = Prefab("damageParticle");
+			b.parryParticle = Prefab("parryParticle");
+		});
 		Add<PlayerAnimationController>(p, c => c.groundLayer = 1);
 		Object("ClosedZone Light", p.transform).AddComponent<Light>();
 		if (setup != null) setup(p);
