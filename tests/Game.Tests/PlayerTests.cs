@@ -1,0 +1,742 @@
+// Jobs 31-41: the player as the game joins it on each character (PlayerAnimationController,
+// AnimationController, CommandController, InputManager, PlayerAttributes, PlayerBehaviour), in a
+// level from Scene.BuildLevel, driven from Update by keys and axes. What the animator's assets do
+// (a transition entering a state, the clip's root motion) the test does through the stand-in's
+// animator; animation events are the states' own message windows.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PlayerTests : GameTest
+{
+	const float RunSpeed = 6f;
+	LevelEnemies lvl;
+	PersistentData pData;
+
+	GameObject Player { get { return lvl.PlayerGObj; } }
+	PlayerAnimationController Ctrl { get { return lvl.playerInfo; } }
+	PlayerAttributes Attr { get { return Player.GetComponent<PlayerAttributes>(); } }
+	Animator Anim { get { return Player.GetComponent<Animator>(); } }
+
+	/// <summary>An animation's inspector data: a looping root-motion state that lets the character
+	/// turn, with its cancel windows (command, condition, next state) open over the whole clip.</summary>
+	static AnimInfo State(string name, params string[] combos)
+	{
+		AnimInfo a = new AnimInfo(name)
+		{
+			isLoop = true,
+			bRootMotion = true,
+			allowsRotation = new[] { new FrameRange(0f, 99f) },
+			rotationSpeed = new[] { 1f },
+			arrSoundWnds = new SoundAnimWindow[0], uncheckedSound = new SoundAnimWindow[0],
+			arrMsgWnds = new MessageAnimWindow[0], uncheckedMsg = new MessageAnimWindow[0],
+			uncheckedEff = new EffectWindow[0], uncheckedDef = new DefenseWindow[0],
+			transformWindow = new TransformWindow(), allowedSkills = new SkillWindow[0], assignedSkills = new SkillWindow[0],
+			reducedCosts = new int[0], skillSpeeds = new float[0],
+			arrComboWnds = Enumerable.Range(0, combos.Length / 3).Select(i => new CancelComboWindow
+			{
+				iOnFrame = 0f, iOffFrame = 99f, command = combos[3 * i], sCancelCondition = combos[3 * i + 1], nextAnim = combos[3 * i + 2]
+			}).ToArray()
+		};
+		return a;
+	}
+
+	/// <summary>Messages the state sends ("name" at its start, "name@seconds" later), on each loop
+	/// if it loops, as its animation events would.</summary>
+	static AnimInfo Events(AnimInfo a, bool loop, params string[] messages)
+	{
+		a.isLoop = loop;
+		a.arrMsgWnds = messages.Select(m => new MessageAnimWindow(0, m.Split('@')[0], MsgStyle.Timed) { iFrame = m.Contains('@') ? float.Parse(m.Split('@')[1], System.Globalization.CultureInfo.InvariantCulture) : 0f }).ToArray();
+		return a;
+	}
+
+	/// <summary>A command issued by pressing the key of the same name.</summary>
+	static ActionCommand Command(string name)
+	{
+		return new ActionCommand { name = name, condition = new[] { new CmdCondition { keyNames = new[] { name }, pressStyle = new[] { PressStyle.DOWN } } } };
+	}
+
+	/// <summary>The level with both characters carrying these states and the usual commands, the
+	/// player in "IdleRun", whose clip moves it at RunSpeed times the Speed parameter.</summary>
+	void Level(params AnimInfo[] states)
+	{
+		lvl = Scene.BuildLevel(players: p =>
+		{
+			p.GetComponent<PlayerAnimationController>().arrAnimInfo = states;
+			p.GetComponent<PlayerAnimationController>().chargedConditions = new[] { "beam3" };
+			p.GetComponent<PlayerBehaviour>().commands = new[] { "jump", "dodge", "attack", "transformation", "skill0", "skill1", "skill2", "skill3" }.Select(Command).ToArray();
+			p.GetComponent<PlayerAnimationController>().skillBlockedSound = new AudioClip("blocked", 0.3f);
+		});
+		pData = PersistentData.pData;
+		Engine.Step();
+		Enter("IdleRun");
+	}
+
+	void Enter(string state, float length = 1f)
+	{
+		if (state == "IdleRun") Anim.Enter(state, length, Vector3.forward * RunSpeed, "Speed");
+		else Anim.Enter(state, length);
+		Engine.Step();
+	}
+
+	void Hold(KeyCode key, float seconds)
+	{
+		Input.SetKey(key, true);
+		Engine.Run(seconds);
+		Input.SetKey(key, false);
+	}
+
+	// ---------------------------------------------------------------- 31. Movement
+
+	[Theory]
+	[InlineData(KeyCode.W, false, 1f, 0f, 0f)]
+	[InlineData(KeyCode.D, false, 0f, -1f, 1f)]
+	[InlineData(KeyCode.W, true, -1f, 0f, 0f)]
+	[InlineData(KeyCode.D, true, 0f, 1f, -1f)]
+	public void MoveKeysTurnAndRunTheCharacterRelativeToTheCamera(KeyCode key, bool confused, float x, float z, float direction)
+	{
+		Level(State("IdleRun"));
+		MouseCamera.GetMouseCamera().SetCamRot(Quaternion.Euler(0f, 90f, 0f));
+		Engine.Run(0.5f);
+		Attr.Confused = confused;
+
+		Hold(key, 3f);
+
+		Vector3 way = new Vector3(x, 0f, z);
+		Assert.True(Anim.GetFloat("Speed") > 0.9f);
+		Assert.Equal(direction, Anim.GetFloat("Direction"));
+		Assert.True(Vector3.Dot(Player.transform.forward, way) > 0.99f);
+		Assert.True(Vector3.Dot(Player.transform.position, way) > 10f && Player.transform.position.magnitude < 20f);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---------------------------------------------------------------- 32. Jump
+
+	void Jumping(params AnimInfo[] more)
+	{
+		Level(new[] { State("IdleRun", "jump", "jump", "Subida"), Events(State("Subida", "jump", "doublejump", "doublejump"), false, "MakeJump"),
+			Events(State("doublejump"), false, "MakeJump"), Events(State("land"), false, "ResetDoubleJump") }.Concat(more).ToArray());
+	}
+
+	/// <summary>The height at which the rise at jump speed ends (the arc then tops out under
+	/// gravity).</summary>
+	float RiseEnd()
+	{
+		Assert.True(Engine.RunUntil(() => Ctrl.getJumpState() == JumpState.GoingDown, 2f));
+		return Player.transform.position.y;
+	}
+
+	[Fact]
+	public void JumpKeyJumpsAndJumpsAgainInTheAir()
+	{
+		Jumping();
+		Press(KeyCode.Space);
+		Engine.Step();
+		Assert.True(Anim.GetBool("jump"));
+		Enter("Subida", 2f);
+		Assert.InRange(RiseEnd(), 8f, 10f);
+		Assert.True(Anim.GetBool("doubleJAvailable"));
+		Assert.False(Anim.GetBool("doubleJDone"));
+
+		Press(KeyCode.Space);
+		Engine.Step();
+		Assert.True(Anim.GetBool("doublejump"));
+		float from = Player.transform.position.y;
+		Enter("doublejump", 2f);
+		Assert.True(Anim.GetBool("doubleJDone"));
+		Assert.InRange(RiseEnd(), from + 8f, from + 10f);
+
+		Assert.True(Engine.RunUntil(() => Ctrl.IsGrounded, 6f));
+		Enter("land");
+		Assert.False(Anim.GetBool("doubleJDone"));
+		Assert.Equal(0f, Player.transform.position.y, 3);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(false, 8f)]
+	[InlineData(true, 11f)]
+	public void HoldingJumpRisesHigher(bool held, float height)
+	{
+		Jumping();
+		Input.SetKey(KeyCode.Space, true);
+		Engine.Step();
+		Input.SetKey(KeyCode.Space, held);
+		Enter("Subida", 2f);
+		Assert.InRange(RiseEnd(), height, height + 2f);
+	}
+
+	// ---------------------------------------------------------------- 33. Dodge and fly
+
+	[Fact]
+	public void DodgeKeyDodges()
+	{
+		Level(State("IdleRun", "dodge", "dodge", "dodge"), Events(State("dodge"), false, "StartDodge", "FinishDodge@0.4"));
+		Press(KeyCode.LeftShift);
+		Engine.Step();
+		Assert.True(Anim.GetBool("dodge"));
+
+		Enter("dodge");
+		Assert.True(Attr.IsDodging);
+		Assert.Equal(20, Player.layer);
+		Engine.Run(0.5f);
+		Assert.False(Attr.IsDodging);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(0, 1000f)]
+	[InlineData(1, 750f)]
+	public void HoldingDodgeWhileRunningFliesOnKiThenWaitsThreeSeconds(int runSphere, float cost)
+	{
+		Level(State("IdleRun"), Events(State("fly"), true, "ConsumeKiFly"));
+		pData.FindSphere(ImproveSkill.BRun).nivel = runSphere;
+		Attr.zeroKi();
+		Attr.AddKi(cost * 1.5f);
+		Input.SetKey(KeyCode.W, true);
+		Input.SetKey(KeyCode.LeftShift, true);
+		Assert.True(Engine.RunUntil(() => Anim.GetBool("fly"), 1f));
+
+		Enter("fly", 0.5f);
+		Assert.InRange(Attr.KiPower, cost * 0.5f - 1f, cost * 0.5f + 30f);
+		Assert.True(Engine.RunUntil(() => !Anim.GetBool("fly"), 1f));
+		float blockedAt = Time.time;
+		Enter("IdleRun");
+		Assert.InRange(Attr.KiPower, cost * 0.5f, cost * 0.5f + 30f);
+		Assert.True(Engine.RunUntil(() => Anim.GetBool("fly"), 4f));
+		Assert.InRange(Time.time - blockedAt, 3f, 3.1f);
+	}
+
+	// ---------------------------------------------------------------- 34. Combos
+
+	static AnimInfo Costly(string name, int ki, int zeon, float cd, params string[] combos)
+	{
+		AnimInfo a = State(name, combos);
+		a.ki = ki;
+		a.zeon = zeon;
+		a.cd = cd;
+		return a;
+	}
+
+	bool Played(string clip)
+	{
+		return Object.FindObjectsOfType<AudioSource>().Any(a => a.m_Played.Any(c => c.name == clip));
+	}
+
+	[Fact]
+	public void AttackInsideTheComboWindowMovesOnAndPaysTheCost()
+	{
+		Level(State("IdleRun", "attack", "combo1", "combo1"), Costly("combo1", 500, 0, 0f, "attack", "combo2", "combo2"), Costly("combo2", 0, 300, 0f));
+		float ki = Attr.KiPower, zeon = Attr.Zeon;
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		Assert.True(Anim.GetBool("combo1"));
+		Enter("combo1");
+		Assert.False(Anim.GetBool("combo1"));
+		Assert.InRange(Attr.KiPower, ki - 500f, ki - 499f);
+
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		Assert.True(Anim.GetBool("combo2"));
+		Enter("combo2");
+		Assert.InRange(Attr.Zeon, zeon - 300f, zeon - 299f);
+		Assert.False(Played("blocked"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(5000, 0, 0f, true, false)]
+	[InlineData(0, 5000, 0f, false, true)]
+	[InlineData(0, 0, 5f, false, false)]
+	public void ARefusedComboPlaysTheBlockedSoundAndFlashesTheShortBar(int ki, int zeon, float cd, bool kiShort, bool zeonShort)
+	{
+		Level(State("IdleRun", "attack", "combo1", "combo1"), Costly("combo1", ki, zeon, cd));
+		Attr.zeroKi();
+		Attr.zeroZeon();
+		Attr.AddKi(1000f);
+		Attr.AddZeon(1000f);
+		if (cd > 0f)
+		{
+			Enter("combo1");
+			Enter("IdleRun");
+		}
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		Engine.Step();
+
+		Assert.False(Anim.GetBool("combo1"));
+		Assert.True(Played("blocked"));
+		Assert.Equal(kiShort, BarManager.Instance.kiBar.color == Color.red);
+		Assert.Equal(zeonShort, BarManager.Instance.zeonBar.color == Color.red);
+	}
+
+	[Theory]
+	[InlineData(true, true, true)]
+	[InlineData(false, true, false)]
+	[InlineData(true, false, false)]
+	public void ACommandNeedsAllTheKeysOfOneOfItsConditionsAndControl(bool holdUp, bool canControl, bool issued)
+	{
+		Level(State("IdleRun", "upattack", "launcher", "launcher"));
+		Player.GetComponent<PlayerBehaviour>().commands = new[] { new ActionCommand { name = "upattack", condition = new[]
+		{
+			new CmdCondition { keyNames = new[] { "dodge", "attack" }, pressStyle = new[] { PressStyle.ANY, PressStyle.DOWN } },
+			new CmdCondition { keyNames = new[] { "up", "attack" }, pressStyle = new[] { PressStyle.ANY, PressStyle.DOWN } }
+		} } };
+		Player.GetComponent<PlayerBehaviour>().CanControl = canControl;
+		Input.SetKey(KeyCode.W, holdUp);
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		Assert.Equal(issued, Anim.GetBool("launcher"));
+	}
+
+	// ---------------------------------------------------------------- 35. Skills
+
+	static AnimInfo Skilled(AnimInfo a, params string[] skills)
+	{
+		a.allowedSkills = skills.Select(k => new SkillWindow { condition = k, frameRange = new FrameRange(0f, 99f) }).ToArray();
+		return a;
+	}
+
+	void Skills()
+	{
+		Level(Skilled(State("IdleRun"), "launcher", "beam3"), Skilled(State("combo1"), "strongattack"), Skilled(State("Subida"), "airbeam"),
+			Events(State("beam3"), true, "CheckBeam"));
+	}
+
+	[Theory]
+	[InlineData("IdleRun", KeyCode.Alpha1, "launcher")]
+	[InlineData("IdleRun", KeyCode.Alpha3, null)]
+	[InlineData("combo1", KeyCode.Alpha4, "strongattack")]
+	[InlineData("Subida", KeyCode.Alpha2, "airbeam")]
+	public void SkillKeysUseTheSkillsOfTheirSlots(string state, KeyCode key, string skill)
+	{
+		Skills();
+		Enter(state);
+		Press(key);
+		Engine.Step();
+		Assert.Equal(new[] { "launcher", "beam3", "strongattack", "airbeam" }.Where(k => k == skill), new[] { "launcher", "beam3", "strongattack", "airbeam" }.Where(Anim.GetBool));
+		Assert.Equal("", pData.getSkill(2, true));
+	}
+
+	[Fact]
+	public void AChargedBeamGrowsWhileItsKeyIsHeldAndEndsOnRelease()
+	{
+		Skills();
+		Input.SetKey(KeyCode.Alpha2, true);
+		Engine.Step();
+		Assert.True(Anim.GetBool("beam3"));
+		Enter("beam3", 0.2f);
+		Engine.Run(0.5f);
+		Assert.Equal(3, Anim.GetInteger("beampower"));
+		Assert.False(Anim.GetBool("endbeam"));
+
+		Input.SetKey(KeyCode.Alpha2, false);
+		Engine.Step();
+		Assert.True(Anim.GetBool("endbeam"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// ---------------------------------------------------------------- 36. Transformation
+
+	void Transforming(float kiCost = 0f)
+	{
+		AnimInfo idle = State("IdleRun");
+		idle.transformWindow = new TransformWindow { frameRange = new FrameRange(0f, 99f), forcedState = "IdleRun", kiCost = kiCost };
+		Level(idle);
+	}
+
+	[Fact]
+	public void TransformationKeySwitchesBetweenBearerAndErgo()
+	{
+		Transforming();
+		GameObject bearer = lvl.GetBearer(), ergo = lvl.GetErgo();
+		Press(KeyCode.E);
+		Engine.Step();
+		Assert.Same(ergo, Player);
+		Assert.True(ergo.activeSelf && ergo.CompareTag("Player"));
+		Assert.False(bearer.activeSelf || bearer.CompareTag("Player"));
+		Assert.False(pData.usingBearer);
+		Assert.True(Ctrl.isInState("IdleRun"));
+
+		Engine.Run(0.5f);
+		Press(KeyCode.E);
+		Engine.Step();
+		Assert.Same(bearer, Player);
+		Assert.True(bearer.activeSelf && bearer.CompareTag("Player"));
+		Assert.False(ergo.activeSelf || ergo.CompareTag("Player"));
+		Assert.True(pData.usingBearer);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData("", 0f, 0f, true)]
+	[InlineData("saved game", 0f, 0f, false)]
+	[InlineData("saved game, Ergo met", 0f, 0f, true)]
+	[InlineData("blocked", 0f, 0f, false)]
+	[InlineData("", 500f, 1000f, true)]
+	[InlineData("", 500f, 400f, false)]
+	public void TransformingNeedsTheStoryTheLevelAndTheOtherFormsKi(string state, float kiCost, float ki, bool transforms)
+	{
+		Transforming(kiCost);
+		GameObject bearer = Player;
+		Attr.zeroKi();
+		Attr.AddKi(ki);
+		if (state.StartsWith("saved game")) pData.Slot = 1;
+		if (state.EndsWith("Ergo met")) pData.Switchs.Active(E_PSwitchs.CUTSCENE_ERGOAPPEARS);
+		if (state == "blocked") lvl.BlockTransformation();
+		else lvl.RestoreTransformation();
+		Press(KeyCode.E);
+		Engine.Step();
+
+		Assert.Equal(transforms, Player != bearer);
+		Assert.Equal(!transforms, pData.usingBearer && bearer.activeSelf && bearer.CompareTag("Player"));
+		Assert.Equal(!transforms && kiCost > 0f, Played("blocked"));
+		if (transforms) Assert.InRange(Attr.KiPower, ki - kiCost, ki - kiCost + 1f);
+	}
+
+	// ---------------------------------------------------------------- 37. Lock-on
+
+	/// <summary>An enemy as a wave spawns it, its behaviour tree not running.</summary>
+	EnemyAttributes Enemy(float z, bool lockable = true)
+	{
+		GameObject go = new GameObject("Enemy" + z);
+		go.tag = "Enemy";
+		go.transform.position = new Vector3(0f, 0f, z);
+		EnemyAttributes ea = go.AddComponent<EnemyAttributes>();
+		ea.hasSelfBar = false;
+		ea.canBeLocked = lockable;
+		go.AddComponent<GenericIA>().enabled = false;
+		lvl.AddEnemy(go);
+		return ea;
+	}
+
+	[Fact]
+	public void NextTargetLocksTheClosestEnemyAndRestoreCameraMovesOn()
+	{
+		Level(State("IdleRun"));
+		Transform near = Enemy(5f).transform, far = Enemy(10f).transform;
+		Press(KeyCode.Tab);
+		Engine.Step();
+		Assert.Same(near, lvl.GetTarget());
+		Assert.NotNull(near.Find("lockon(Clone)"));
+		Engine.Step();
+		Assert.Same(near, MouseCamera.GetMouseCamera().secondaryTarget);
+
+		Press(KeyCode.R);
+		Engine.Step();
+		Assert.Same(far, lvl.GetTarget());
+		Press(KeyCode.R);
+		Engine.Step();
+		Assert.Same(near, lvl.GetTarget());
+
+		near.position = new Vector3(0f, 0f, 51f);
+		Engine.Step();
+		Assert.Null(lvl.GetTarget());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(5f, true, 10f, "Enemy5")]
+	[InlineData(5f, false, 10f, "Enemy10")]
+	[InlineData(5f, false, 60f, null)]
+	public void NextTargetTakesOnlyALockableEnemyInRange(float nearZ, bool nearLockable, float farZ, string locked)
+	{
+		Level(State("IdleRun"));
+		Enemy(nearZ, nearLockable);
+		Enemy(farZ);
+		Press(KeyCode.Tab);
+		Engine.Step();
+		Assert.Equal(locked, lvl.GetTarget() != null ? lvl.GetTarget().name : null);
+
+		Press(KeyCode.Tab);
+		Engine.Step();
+		Assert.Null(lvl.GetTarget());
+	}
+
+	// ---------------------------------------------------------------- 38. Consumables
+
+	/// <summary>Gear 60 as a consumable in quick slot 1, two in the inventory.</summary>
+	Gear Consumable(float exp, float ki)
+	{
+		Level(State("IdleRun"));
+		Gear item = pData.getGear(60);
+		item.gearType = GearType.Consumable;
+		item.onConsumeExp = exp;
+		item.onConsumeKi = ki;
+		pData.AddToInventory(60);
+		item.amount = 2;
+		pData.assignedConsumable[0] = 60;
+		return item;
+	}
+
+	[Fact]
+	public void HoldingAQuickSlotFillsItThenUsesTheItem()
+	{
+		Gear item = Consumable(500f, 0f);
+		pData.totalExp = 12000f;
+		Input.SetKey(KeyCode.Z, true);
+		Engine.Run(0.5f);
+		Assert.InRange(BarManager.Instance.consumableFiller[0].fillAmount, 0.4f, 0.6f);
+		Assert.Equal(12000f, pData.totalExp);
+
+		Engine.Run(0.55f);
+		Assert.Equal(12500f, pData.totalExp);
+		Assert.Equal(1, item.amount);
+		Assert.Equal(0f, BarManager.Instance.consumableFiller[0].fillAmount);
+		Assert.True(Played("itemUsedSound"));
+		Assert.StartsWith("+500 ", TextManager.Instance.exp.text);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(0.5f, 2, false)]
+	[InlineData(2f, 0, true)]
+	public void ALetGoOrEmptySlotUsesNothing(float hold, int amount, bool offSound)
+	{
+		Gear item = Consumable(500f, 0f);
+		item.amount = amount;
+		Input.SetKey(KeyCode.Z, true);
+		Engine.Step();
+		Assert.Equal(offSound, Played("consumableOff"));
+		Hold(KeyCode.Z, hold);
+		Engine.Run(1f);
+		Assert.Equal(0f, pData.totalExp);
+		Assert.Equal(amount, item.amount);
+		Assert.Equal(0f, BarManager.Instance.consumableFiller[0].fillAmount);
+	}
+
+	[Fact]
+	public void AKiItemReleasesItsKiOverNineSeconds()
+	{
+		Consumable(0f, 900f);
+		Attr.zeroKi();
+		Hold(KeyCode.Z, 1.1f);
+		float start = Attr.KiPower;
+		Engine.Run(4.5f);
+		Assert.InRange(Attr.KiPower - start, 450f + 80f, 450f + 100f);
+	}
+
+	// ---------------------------------------------------------------- 39. Push blocks
+
+	/// <summary>A block 5 ahead whose map runs 6 further, saving its switch at the end, inside a
+	/// "Use" area the player stands in.</summary>
+	PushObject Block(float z = 5f, bool saved = false)
+	{
+		Level(State("IdleRun"));
+		if (saved) pData.Switchs.IncreaseUpTo(E_PSwitchs.UPCUBE_INFIERNO, 1);
+		GameObject block = new GameObject("Block");
+		block.transform.position = new Vector3(0f, 0.5f, z);
+		block.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 2f);
+		block.AddComponent<AudioSource>();
+		PushMap map = block.AddComponent<PushMap>();
+		map.allowedPaths = new[] { new PushDirection { fromPosition = new Vector3(0f, 0.5f, 5f), toPosition = new Vector3(0f, 0.5f, 11f) } };
+		PushObject push = block.AddComponent<PushObject>();
+		push.movementMap = map;
+		push.pushSwitch = E_PSwitchs.UPCUBE_INFIERNO;
+		push.initPosWithoutSwitch = block.transform.position;
+		push.initPosWithSwitch = new Vector3(0f, 0.5f, 11f);
+		GameObject area = Scene.Object("PushArea");
+		area.transform.position = new Vector3(0f, 1f, 5f);
+		BoxCollider zone = area.AddComponent<BoxCollider>();
+		zone.isTrigger = true;
+		zone.size = new Vector3(4f, 2f, 14f);
+		Scene.Add<InteractArea>(area, a =>
+		{
+			a.target = block;
+			a.triggerMode = TriggerMode.Use;
+		});
+		Scene.Activate();
+		Engine.Step();
+		return push;
+	}
+
+	[Fact]
+	public void HoldingTheUseKeyPushesTheBlockToTheEndOfItsMap()
+	{
+		PushObject block = Block();
+		Input.SetKey(KeyCode.E, true);
+		Assert.True(Engine.RunUntil(() => Anim.GetBool("pushing"), 5f));
+		Assert.InRange(Player.transform.position.z, 2.3f, 2.7f);
+		Enter("pushloop");
+		float gap = block.transform.position.z - Player.transform.position.z;
+		Input.SetKey(KeyCode.W, true);
+		Engine.Run(6f);
+
+		Assert.Equal(new Vector3(0f, 0.5f, 11f), block.transform.position);
+		Assert.Equal(gap, block.transform.position.z - Player.transform.position.z, 3);
+		Assert.Equal(1, pData.Switchs.GetValue(E_PSwitchs.UPCUBE_INFIERNO));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(7f, false, KeyCode.S, 5f)]
+	[InlineData(7f, false, KeyCode.D, 7f)]
+	[InlineData(7f, true, KeyCode.W, 11f)]
+	public void TheStickPullsOrPushesAlongTheMapFromWhereTheSwitchLeftIt(float z, bool saved, KeyCode stick, float end)
+	{
+		PushObject block = Block(z, saved);
+		Input.SetKey(KeyCode.E, true);
+		Assert.True(Engine.RunUntil(() => Anim.GetBool("pushing"), 5f));
+		Enter("pushloop");
+		Input.SetKey(stick, true);
+		Engine.Run(5f);
+		Assert.Equal(end, block.transform.position.z);
+
+		Input.SetKey(KeyCode.E, false);
+		Engine.Step();
+		Assert.False(Anim.GetBool("pushing"));
+	}
+
+	// ---------------------------------------------------------------- 40. Surfaces
+
+	/// <summary>A 4 x 4 surface under the player, its top 0.2 above the floor. A slide under the
+	/// player's edge pushes it away from the contact point.</summary>
+	GameObject Surface(string tag)
+	{
+		GameObject surface = new GameObject(tag);
+		surface.tag = tag;
+		surface.AddComponent<BoxCollider>().size = new Vector3(4f, 0.4f, 4f);
+		return surface;
+	}
+
+	[Fact]
+	public void APlayerOnAMovingPlatformRidesIt()
+	{
+		Level(State("IdleRun"));
+		GameObject platform = Surface("PlataformaMovil");
+		Engine.Step();
+		Assert.Same(platform.transform, Player.transform.parent);
+
+		for (int i = 0; i < 60; i++)
+		{
+			platform.transform.position += new Vector3(0.05f, 0f, 0f);
+			Engine.Step();
+		}
+		Assert.Equal(new Vector3(3f, 0.2f, 0f), Player.transform.position);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void APlatformZoneCarriesTheOtherCharacterWhileThePlayerIsOverThePlatform()
+	{
+		Level(State("IdleRun"));
+		GameObject platform = Surface("Untagged");
+		platform.layer = 8;
+		GameObject zone = new GameObject("PlatformZone");
+		zone.layer = 2;
+		BoxCollider trigger = zone.AddComponent<BoxCollider>();
+		trigger.isTrigger = true;
+		trigger.size = new Vector3(10f, 4f, 10f);
+		zone.AddComponent<MovilPlatformManager>().hitLayer = 1 << 8;
+		Engine.Run(0.1f);
+		Assert.Same(platform.transform, lvl.GetErgo().transform.parent);
+
+		Hold(KeyCode.W, 1.5f);
+		Assert.Null(lvl.GetErgo().transform.parent);
+	}
+
+	[Theory]
+	[InlineData("Slide", false, 0f, false)]
+	[InlineData("Slide", true, 0f, true)]
+	[InlineData("Slide", false, 3f, true)]
+	[InlineData("SuperSlide", false, 0f, true)]
+	public void SlidesPushThePlayerOffWhenFallingOrDodgingSuperSlidesAlways(string tag, bool dodging, float drop, bool pushed)
+	{
+		Level(State("IdleRun"));
+		Surface(tag).transform.position = new Vector3(2.2f, 0f, 0f);
+		Engine.Step();
+		if (dodging) Player.SendMessage("StartDodge");
+		Player.transform.position += Vector3.up * drop;
+		Engine.Run(0.5f);
+		Assert.Equal(pushed, Player.transform.position.x < -0.4f);
+		Assert.Equal(pushed, Player.transform.position.x != 0f);
+		Assert.Equal(tag == "SuperSlide" || drop > 0f, Anim.GetBool("fall"));
+	}
+
+	// ---------------------------------------------------------------- 41. Zones
+
+	GameObject Zone(string name, Vector3 at)
+	{
+		GameObject zone = new GameObject(name);
+		zone.transform.position = at;
+		BoxCollider box = zone.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(4f, 4f, 4f);
+		return zone;
+	}
+
+	[Theory]
+	[InlineData(KeyCode.W, 0f, 4f)]
+	[InlineData(KeyCode.D, 8f, 2f)]
+	public void LevelBoundsAndForceZHoldThePlayersDepth(KeyCode key, float minX, float z)
+	{
+		Level(State("IdleRun"));
+		GameObject zones = new GameObject("Zones");
+		if (key == KeyCode.W) zones.AddComponent<LevelBounds>().bounds = new Vector4(0f, 0f, -5f, 4f);
+		else zones.AddComponent<ForceZ>().forcedZ = 2f;
+		Hold(key, 3f);
+		Engine.Run(4f);
+		Assert.True(Player.transform.position.x >= minX);
+		Assert.Equal(z, Player.transform.position.z);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData("IdleRun", false, false)]
+	[InlineData("dodge", false, true)]
+	[InlineData("hardhurt", false, true)]
+	[InlineData("hardhurt", true, false)]
+	public void AnExcluderWallStandsUnlessThePlayersStateMayPass(string state, bool hardHurtCanPass, bool wallUp)
+	{
+		Level(State("IdleRun"));
+		GameObject wall = new GameObject("Wall");
+		ExcluderWall excluder = Zone("Excluder", Vector3.zero).AddComponent<ExcluderWall>();
+		excluder.wall = wall;
+		excluder.hardHurtCanPass = hardHurtCanPass;
+		Enter(state);
+		Engine.Step();
+		Assert.Equal(wallUp, wall.activeSelf);
+	}
+
+	[Fact]
+	public void ARootMotionExcluderStopsThePlayersRootMotionWhileInside()
+	{
+		Level(State("IdleRun"));
+		GameObject pivot = Scene.Prefab("RootMotionHelper");
+		Scene.Object("RootMotion_node", pivot.transform);
+		RootMotion motion = Player.AddComponent<RootMotion>();
+		motion.RootMotionGObj = pivot;
+		Zone("Excluder", new Vector3(0f, 0f, 10f)).AddComponent<RootMotionExcluder>().eStopType = RootMotion.RootMotionStopType.BOTH;
+		Engine.Step();
+		Assert.False(motion.CheckExcluder());
+
+		Player.transform.position = new Vector3(0f, 0f, 10f);
+		Engine.Step();
+		Assert.True(motion.CheckExcluder());
+		Player.transform.position = Vector3.zero;
+		Engine.Step();
+		Assert.False(motion.CheckExcluder());
+	}
+
+	class Repositioned : MonoBehaviour
+	{
+		internal System.Collections.Generic.List<RepositionBox.RepositionType> got = new System.Collections.Generic.List<RepositionBox.RepositionType>();
+		void MsgRepositionBox(RepositionBox.RepositionType type) { got.Add(type); }
+	}
+
+	[Fact]
+	public void ARepositionBoxTellsEnemiesEnteringAndLeavingIt()
+	{
+		Level(State("IdleRun"));
+		Zone("Box", new Vector3(0f, 0f, 10f)).AddComponent<RepositionBox>().eRepositionType = RepositionBox.RepositionType.LEFT;
+		GameObject enemy = new GameObject("Enemy");
+		enemy.tag = "Enemy";
+		enemy.AddComponent<BoxCollider>();
+		Repositioned told = enemy.AddComponent<Repositioned>();
+		enemy.transform.position = new Vector3(0f, 0f, 10f);
+		Engine.Step();
+		enemy.transform.position = new Vector3(0f, 0f, 20f);
+		Engine.Step();
+		Assert.Equal(new[] { RepositionBox.RepositionType.LEFT, RepositionBox.RepositionType.NULL }, told.got);
+	}
+}
