@@ -356,7 +356,8 @@ public static class Scene
 	}
 
 	/// <summary>A player prefab: the scripts the character carries, its controller standing on the
-	/// floor's layer, the audio source its sounds copy, a hand bone and the "ClosedZone Light".</summary>
+	/// floor's layer, the audio source its sounds copy, a hand bone, the "ClosedZone Light" and the
+	/// hit and parry effects PlayerBehaviour spawns when hit.</summary>
 	static GameObject Player(string name, bool bearer, Action<GameObject> setup)
 	{
 		GameObject p = Prefab(name);
@@ -370,7 +371,11 @@ public static class Scene
 			a.isTheBearer = bearer;
 			a.handBone = hand;
 		});
-		p.AddComponent<PlayerBehaviour>();
+		Add<PlayerBehaviour>(p, b =>
+		{
+			b.damageParticle = Prefab("hit");
+			b.parryParticle = Prefab("parry");
+		});
 		Add<PlayerAnimationController>(p, c => c.groundLayer = 1);
 		Object("ClosedZone Light", p.transform).AddComponent<Light>();
 		if (setup != null) setup(p);

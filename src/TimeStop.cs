@@ -18,8 +18,9 @@ public class TimeStop : MonoBehaviour
 	private void Update()
 	{
 		if (lerpTime > 0.0f) {
-			// The scale drops from 30% of the level's time scale to zero in about a sixth of a
-			// second (1.0 / 6 per second), then stays at zero.
+			// The scale drops from 30% of the level's time scale towards zero. deltaTime is scaled
+			// by that same scale, so the drop slows as it goes: about 2.5 real seconds until the
+			// snap to zero below, where it stays.
 			lerpTime -= Time.deltaTime * speedTime;			
 		}
 		
