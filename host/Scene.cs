@@ -271,12 +271,14 @@ public static class Scene
 			int n = Enum.GetValues(typeof(BarManager.IconTypes)).Length;
 			b.icons = Enumerable.Range(0, n).Select(i => Object("Icon" + i, b.iconGrid.transform)).ToArray();
 			b.plusIcons = Enumerable.Range(0, n).Select(i => Object("Plus" + i, b.icons[i].transform)).ToArray();
+			foreach (GameObject icon in b.icons.Concat(b.plusIcons).Append(b.dizzyIcon)) icon.SetActive(false);
 			b.comboBar = Object("Combo", hud);
 			b.comboLabel = Widget<UILabel>("Count", b.comboBar.transform);
 			b.comboMultLabel = Widget<UILabel>("Mult", b.comboBar.transform);
 			b.comboTimeBar = Widget<UISprite>("Time", b.comboBar.transform);
 			b.comboStepBar = Widget<UISprite>("Step", b.comboBar.transform);
 			b.consumableFiller = Enumerable.Range(0, 3).Select(i => Widget<UISprite>("Filler" + i, hud)).ToArray();
+			foreach (UISprite filler in b.consumableFiller) filler.fillAmount = 0f;
 			b.consumableName = Enumerable.Range(0, 3).Select(i => Widget<UILabel>("Item" + i, hud)).ToArray();
 		});
 		Animator title = Widget<Animator>("LevelTitle", gui);
