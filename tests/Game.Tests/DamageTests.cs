@@ -219,14 +219,31 @@ public class DamageTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
+	[Fact]
+	public void ADelayedBombGoesOffForFiftyTrueDamageEightSecondsAfterTheHit()
+	{
+		Level();
+		EnemyAttributes enemy = Enemy(3f, g => g.GetComponent<EnemyAttributes>().fArmor = 0.5f);
+		Attack("Enemy", 100f, EnemyBody, a => a.forceDelayedBomb = true);
+		Engine.Step();
+		Engine.Run(7.9f, 0.05f);
+		Assert.Equal(950f, enemy.Health);
+		Engine.Run(0.2f);
+		Assert.Equal(900f, enemy.Health);
+		Assert.Empty(Engine.Errors);
+	}
+
 	/// <summary>A 1000-damage enemy hit on the player: difficulty, armour buff and gear armour,
-	/// and the number shown divided by 100.</summary>
+	/// the number shown divided by 100, and the reaction to the attack type.</summary>
 	[Theory]
-	[InlineData("medium", 19000f)]
-	[InlineData("easy", 19500f)]
-	[InlineData("armourBuff", 19300f)]
-	[InlineData("gearArmour", 19250f)]
-	public void DamageTakenByThePlayer(string rule, float health)
+	[InlineData("medium", 19000f, "minorhurt")]
+	[InlineData("easy", 19500f, "minorhurt")]
+	[InlineData("armourBuff", 19300f, "minorhurt")]
+	[InlineData("gearArmour", 19250f, "minorhurt")]
+	[InlineData("hard", 19000f, "hardhurt")]
+	[InlineData("launcher", 19000f, "launcherhurt")]
+	[InlineData("none", 19000f, null)]
+	public void DamageTakenByThePlayer(string rule, float health, string reaction)
 	{
 		LevelEnemies lvl = Level();
 		PersistentData pData = PersistentData.pData;
@@ -239,12 +256,15 @@ public class DamageTests : GameTest
 			pData.setGear(5, 0, true);
 		}
 
-		Attack("Player", 1000f, new Vector3(0f, 1f, 0f));
+		Attack("Player", 1000f, new Vector3(0f, 1f, 0f), a => a.AttackType =
+			rule == "hard" ? AttackType.HARD : rule == "launcher" ? AttackType.LAUNCHER : rule == "none" ? AttackType.NONE : AttackType.SOFT);
 		Engine.Step();
 
 		Assert.Equal(health, player.Health);
 		Assert.Equal(((int)(20000f - health) / 100).ToString(), player.currDmgNumber.GetComponent<UILabel>().text);
-		Assert.True(lvl.PlayerGObj.GetComponent<Animator>().GetBool("minorhurt"));
+		Animator animator = lvl.PlayerGObj.GetComponent<Animator>();
+		Assert.Equal(reaction, new[] { "minorhurt", "hardhurt", "launcherhurt" }.SingleOrDefault(animator.GetBool));
+		Assert.Equal(reaction != null, Engine.LiveObjects().Any(g => g.name == "hit(Clone)"));
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -248,4 +248,51 @@ public class StatusTests : GameTest
 		Assert.False(Shown(Icon.LifeSteal));
 		Assert.Empty(Engine.Errors);
 	}
+
+	/// <summary>One second of LevelEnemies.Update with the player (the bearer, or the ergo) at
+	/// 10000 HP and 5000 ki and zeon, and the inactive character at 10000 HP: the change of each.
+	/// Only the ergo's own regeneration sphere speeds it up while inactive.</summary>
+	[Theory]
+	[InlineData("none", 0f, 20f, 25f)]
+	[InlineData("healthRegenGear", 4f, 20f, 25f)]
+	[InlineData("lifeRegenBuff", 8f, 20f, 25f)]
+	[InlineData("kiRegenBuff", 0f, 30f, 25f)]
+	[InlineData("kiPoison", 0f, -40f, 25f)]
+	[InlineData("potion", 100f, 20f, 25f)]
+	[InlineData("regenOutSphere", 0f, 20f, 50f)]
+	[InlineData("ergoActive", 0f, 20f, 25f)]
+	[InlineData("poisonedPlayer", -1200f, 20f, 25f)]
+	public void RegenerationPerSecond(string rule, float hp, float ki, float inactiveHp)
+	{
+		LevelEnemies lvl = DamageTests.Level();
+		PersistentData pData = PersistentData.pData;
+		if (rule == "ergoActive") lvl.UseCharacter(false);
+		PlayerAttributes player = DamageTests.Player(lvl);
+		PlayerAttributes inactive = (rule == "ergoActive" ? lvl.GetBearer() : lvl.GetErgo()).GetComponent<PlayerAttributes>();
+		player.Health = inactive.Health = 10000f;
+		player.AddKi(-5000f);
+		player.AddZeon(-5000f);
+		switch (rule)
+		{
+			case "healthRegenGear":
+				pData.allGear[3].healthRegen = true;
+				pData.setGear(3, 0, true);
+				break;
+			case "lifeRegenBuff": player.SendMessage("PowerUpLife"); break;
+			case "kiRegenBuff": player.SendMessage("PowerUpKi"); break;
+			case "kiPoison": lvl.SendMessage("KiPoisonOn"); break;
+			case "potion": pData.HealEffect(9f, 900f); break;
+			case "regenOutSphere":
+			case "ergoActive": pData.FindSphere(ImproveSkill.ERegenOut).nivel = 1; break;
+			case "poisonedPlayer": lvl.playerPoisoned = PlayerNames.Bearer; break;
+		}
+
+		Engine.Run(1f);
+
+		Assert.Equal(10000f + hp, player.Health, 0);
+		Assert.Equal(5000f + ki, player.KiPower, 0);
+		Assert.Equal(5020f, player.Zeon, 0);
+		Assert.Equal(10000f + inactiveHp, inactive.Health, 0);
+		Assert.Empty(Engine.Errors);
+	}
 }
