@@ -271,6 +271,7 @@ public static class Scene
 			int n = Enum.GetValues(typeof(BarManager.IconTypes)).Length;
 			b.icons = Enumerable.Range(0, n).Select(i => Object("Icon" + i, b.iconGrid.transform)).ToArray();
 			b.plusIcons = Enumerable.Range(0, n).Select(i => Object("Plus" + i, b.icons[i].transform)).ToArray();
+			foreach (GameObject icon in b.icons.Concat(b.plusIcons).Append(b.dizzyIcon)) icon.SetActive(false);
 			b.comboBar = Object("Combo", hud);
 			b.comboLabel = Widget<UILabel>("Count", b.comboBar.transform);
 			b.comboMultLabel = Widget<UILabel>("Mult", b.comboBar.transform);
@@ -376,8 +377,8 @@ public static class Scene
 		});
 		Add<PlayerBehaviour>(p, b =>
 		{
-			b.damageParticle = Prefab("damageParticle");
-			b.parryParticle = Prefab("parryParticle");
+			b.damageParticle = Prefab("hit");
+			b.parryParticle = Prefab("parry");
 		});
 		Add<PlayerAnimationController>(p, c => c.groundLayer = 1);
 		Object("ClosedZone Light", p.transform).AddComponent<Light>();
