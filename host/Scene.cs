@@ -229,8 +229,9 @@ public static class Scene
 	/// the LevelEnemies, out of menu mode, with TextManager beside it. The two player prefabs are
 	/// put where PersistentData loads them from ("PrefabPlayers/bearer prefab", "ergo prefab");
 	/// players sets up each before the LevelEnemies spawns them at the CheckPoint. Objects the test
-	/// built with Object before this call wake with the level.</summary>
-	public static LevelEnemies BuildLevel(string entryPoint = null, Action<GameObject> players = null)
+	/// built with Object before this call wake with the level; setup sets the LevelEnemies' other
+	/// inspector fields before it wakes.</summary>
+	public static LevelEnemies BuildLevel(string entryPoint = null, Action<GameObject> players = null, Action<LevelEnemies> setup = null)
 	{
 		PersistentData pd = PersistentData.FindPersistenData() ?? Add<PersistentData>(Object("PersistentData"), GameData.Fill);
 		if (entryPoint != null || string.IsNullOrEmpty(pd.entryPoint)) pd.entryPoint = entryPoint ?? "Start";
@@ -320,6 +321,7 @@ public static class Scene
 			l.lockonPrefab.AddComponent<MeshRenderer>();
 			l.itemUsedSound = new AudioClip("itemUsedSound", 0.5f);
 			l.consumableOff = new AudioClip("consumableOff", 0.5f);
+			if (setup != null) setup(l);
 		});
 		Add<TextManager>(level, t =>
 		{

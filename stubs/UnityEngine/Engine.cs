@@ -226,6 +226,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame of dt real seconds (scaled by Time.timeScale for game time).</summary>
 		internal static void Step(float dt = 1f / 60f)
 		{
+			DestroyPending();  // asked for between frames (in Awake at a load): gone before Start
 			Time.Advance(dt);
 			foreach (MonoBehaviour mb in Running())
 				if (!mb.m_Started && !mb.m_Destroyed && mb.enabled && mb.m_GameObject.live)
@@ -255,12 +256,7 @@ namespace UnityEngine
 			Event.s_Current = Input.FrameEvent();
 			Call("OnGUI");
 			Event.s_Current = null;
-			while (s_ToDestroy.Count > 0)
-			{
-				Object o = s_ToDestroy[0];
-				s_ToDestroy.RemoveAt(0);
-				DestroyNow(o);
-			}
+			DestroyPending();
 			if (s_PendingAsync != null)
 			{
 				s_PendingAsync.Advance();
@@ -274,6 +270,16 @@ namespace UnityEngine
 			}
 			if (s_PendingLevel != null) LoadLevelNow();
 			Input.EndFrame();
+		}
+
+		static void DestroyPending()
+		{
+			while (s_ToDestroy.Count > 0)
+			{
+				Object o = s_ToDestroy[0];
+				s_ToDestroy.RemoveAt(0);
+				DestroyNow(o);
+			}
 		}
 
 		/// <summary>Runs frames for the given real seconds.</summary>

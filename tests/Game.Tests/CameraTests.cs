@@ -333,4 +333,135 @@ public class CameraTests : GameTest
 		Assert.Equal(new Vector3(0f, 3.5f, 5f), cam.transform.position);
 		Assert.Equal(0f, Angle(cam.transform.forward, Vector3.forward), 1);
 	}
+
+	// ---------------------------------------------------------------- job 95
+
+	/// <summary>The minimap of the level's interface: the map texture under the panel it hides with,
+	/// the player's arrow (turned against the minimap's root, three levels up), the enemy mark,
+	/// and one floor zone with the maps of the ground and of that floor.</summary>
+	static LevelEnemies MinimapLevel(Vector3 floorAt)
+	{
+		Transform root = Scene.Object("Minimap").transform;
+		Transform panel = Scene.Object("MapPanel", root).transform;
+		Transform map = Scene.Object("MapTexture", panel).transform;
+		map.localPosition = new Vector3(1f, 0f, 2f);
+		Transform arrow = Scene.Object("Arrow", Scene.Object("Items", Scene.Object("Frame", root).transform).transform).transform;
+		GameObject mark = Scene.Prefab("EnemyMark");
+		GameObject[] floors = { Scene.Object("GroundMap", panel), Scene.Object("FloorMap", panel) };
+		foreach (GameObject f in floors) f.SetActive(false);
+		PlayerInsider floor = Scene.Add<PlayerInsider>(Zone("Floor1", floorAt));
+		return Scene.BuildLevel(null, null, l =>
+		{
+			l.mapTexture = map;
+			l.playerArrow = arrow;
+			l.enemyMark = mark;
+			l.floorColliders = new[] { floor };
+			l.floorMinimaps = floors;
+		});
+	}
+
+	static EnemyAttributes Enemy(Vector3 at)
+	{
+		GameObject go = Scene.Object("Enemy");
+		go.transform.position = at;
+		EnemyAttributes ea = Scene.Add<EnemyAttributes>(go, e => { e.hasSelfBar = false; e.bIsInvulnerable = true; });  // out of the player's aim, which would ask its IA
+		Scene.Activate();
+		LevelEnemies.GetLevelEnemies().AddEnemy(go);
+		return ea;
+	}
+
+	[Fact]
+	public void TheMinimapMovesUnderThePlayerTurnsItsArrowAndMarksEachEnemy()
+	{
+		LevelEnemies lvl = MinimapLevel(new Vector3(50f, 0f, 0f));
+		Engine.Step();
+		Transform player = lvl.PlayerGObj.transform;
+		EnemyAttributes near = Enemy(new Vector3(13f, 0f, 5f));
+		Enemy(new Vector3(10f, 0f, 9f));
+
+		player.position = new Vector3(10f, 0f, 5f);
+		player.rotation = Quaternion.Euler(0f, 90f, 0f);
+		Engine.Step();
+
+		Assert.Equal(new Vector3(-9f, 0f, -3f), lvl.mapTexture.position);
+		Assert.Equal(270f, lvl.playerArrow.localEulerAngles.z, 0.01f);
+		Transform[] marks = lvl.playerArrow.parent.Cast<Transform>().Where(t => t.name.StartsWith("EnemyMark")).ToArray();
+		Assert.Equal(new[] { new Vector3(3f, 0f, 0f), new Vector3(0f, 0f, 4f) }, marks.Select(m => m.position - lvl.playerArrow.position));
+		Assert.All(marks, m => Assert.True(m.gameObject.activeSelf));
+
+		lvl.RemoveFromList(near.gameObject);
+		Engine.Step();
+		Assert.Equal(new Vector3(0f, 0f, 4f), lvl.playerArrow.parent.Cast<Transform>().Single(t => t.name.StartsWith("EnemyMark")).position - lvl.playerArrow.position);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheOptionHidesTheMinimapAndShowingItPicksTheMapOfTheFloorThePlayerIsOn()
+	{
+		Vector3 floor = new Vector3(50f, 0f, 0f);
+		LevelEnemies lvl = MinimapLevel(floor);
+		UIIntergate ui = Scene.Options();
+		GameObject panel = lvl.mapTexture.parent.gameObject;
+		GameObject[] maps = lvl.floorMinimaps;
+		Engine.Run(1f);
+		Assert.Equal(new[] { true, false }, maps.Select(m => m.activeSelf));
+
+		lvl.PlayerGObj.transform.position = floor;
+		Engine.Step();
+		ui.showMinimap.value = false;
+		Engine.Step();
+		Assert.False(panel.activeSelf);
+		Assert.Equal(new[] { false, false }, maps.Select(m => m.activeSelf));
+
+		ui.showMinimap.value = true;
+		Engine.Run(1f);
+		Assert.True(panel.activeSelf);
+		Assert.Equal(new[] { false, true }, maps.Select(m => m.activeSelf));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(TriggerMode.TriggerEnter)]
+	[InlineData(TriggerMode.Start)]
+	public void MapUnlockerRaisesItsMapSwitchShowsItsPartAndIsGoneOnceTheSwitchIsSet(TriggerMode mode)
+	{
+		GameObject part = null, zone = null;
+		Engine.Scenes["Test"] = () =>
+		{
+			part = Scene.Object("MapPart", Scene.Object("Minimap").transform);
+			part.SetActive(false);
+			zone = Zone("Unlocker", new Vector3(20f, 0f, 0f));
+			Scene.Add<MapUnlocker>(zone, m => { m.triggerMode = mode; m.mapSwitch = E_PSwitchs.MAP_MANSION1ST; m.activateMinimapPart = part; });
+			Scene.BuildLevel();
+		};
+		for (int visit = 0; visit < 2; visit++)
+		{
+			Application.LoadLevel("Test");
+			Engine.Run(0.5f);
+			Assert.Equal(mode == TriggerMode.Start && visit == 0, part.activeSelf);
+			Assert.Equal(mode == TriggerMode.Start || visit == 1, zone == null);
+
+			LevelEnemies.GetLevelEnemies().PlayerGObj.transform.position = new Vector3(20f, 0f, 0f);
+			Engine.Run(0.1f);
+			Assert.True(PersistentData.pData.Switchs.EqualValue(E_PSwitchs.MAP_MANSION1ST, 1));
+			Assert.Equal(visit == 0, part.activeSelf);
+			Assert.True(zone == null);
+		}
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheStandaloneMinimapShiftsItsMapAndTurnsItsArrow()
+	{
+		Transform map = Point("Map", new Vector3(5f, 0f, 5f));
+		Transform arrow = Point("Arrow", Vector3.zero);
+		Scene.Add<Minimap>(Scene.Object("Minimap"), m => { m.mapTexture = map; m.playerArrow = arrow; });
+		LevelEnemies lvl = Level();
+		lvl.PlayerGObj.transform.position = new Vector3(2f, 0f, 3f);
+		lvl.PlayerGObj.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		Engine.Step();
+
+		Assert.Equal(new Vector3(3f, 0f, 2f), map.position);
+		Assert.Equal(270f, arrow.localEulerAngles.z, 0.01f);
+	}
 }
