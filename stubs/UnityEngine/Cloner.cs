@@ -158,6 +158,7 @@ namespace UnityEngine
 			{
 				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt);
 				CopyFields(value, copy, map, vt, typeof(object));
+				InitSerialized(copy, vt, 1);  // serialization holds no null array, string or class inside
 				result = copy;
 				return true;
 			}

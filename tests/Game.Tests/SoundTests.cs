@@ -1,0 +1,196 @@
+// Jobs 97 and 98: the music themes and their fades, the sound players and their volumes, the steps
+// by the ground's tag, and the ambient sound dropping while a memory is narrated.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SoundTests : GameTest
+{
+	static readonly AudioClip Main = new AudioClip("main", 60f), Battle = new AudioClip("battle", 60f), Boss = new AudioClip("boss", 60f);
+
+	/// <summary>The scene's MusicHandler with its two themes, awake and playing.</summary>
+	static AudioSource Music()
+	{
+		StartGame();
+		MusicHandler music = Scene.Music();
+		music.mainTheme = Main;
+		music.battleTheme = Battle;
+		music.battleThemeVolume = 0.6f;
+		Scene.Activate();
+		Engine.Step();
+		return music.GetComponent<AudioSource>();
+	}
+
+	// ---------------------------------------------------------------- job 97
+
+	[Fact]
+	public void TheMusicFadesOutAndInBetweenMainBattleAndCustomThemes()
+	{
+		AudioSource source = Music();
+		MusicHandler music = MusicHandler.GetMusicHandler();
+		Assert.Equal(Main, source.clip);
+		Assert.Equal(0.5f, source.volume);
+
+		music.SetBattleTheme();
+		Engine.Run(0.2f);
+		Assert.Equal(Main, source.clip);
+		Assert.InRange(source.volume, 0.01f, 0.4f);
+		Assert.True(Engine.RunUntil(() => source.clip == Battle, 1f));
+		Assert.Equal(0f, source.volume);
+		Engine.Run(1.5f);
+		Assert.Equal(0.3f, source.volume);  // music 0.5 x battle theme 0.6
+		Assert.True(source.isPlaying && source.loop);
+
+		music.SetMusic(Boss, 0.8f);
+		Engine.Run(1.5f);
+		Assert.Equal(Boss, source.clip);
+		Assert.Equal(0.4f, source.volume);
+
+		music.SetMainTheme();
+		Engine.Run(3f);
+		Assert.Equal(Main, source.clip);
+		Assert.Equal(0.5f, source.volume);
+	}
+
+	[Fact]
+	public void TheMusicAndMusicSoundsFollowTheMusicOptionAndTheLevelFadesOutInRealTime()
+	{
+		AudioSource source = Music();
+		AudioSource song = Sound(s => { s.isSfx = false; s.isMusic = true; });
+		UIIntergate ui = Scene.Options();
+		Engine.Step();
+
+		ui.musicScroll.value = 0.2f;
+		Engine.Step();
+		Assert.Equal(0.2f, source.volume);
+		Assert.Equal(0.1f, song.volume, 4);
+
+		Time.timeScale = 0f;
+		MusicHandler.GetMusicHandler().FadeOutLevel();
+		Engine.Run(0.25f);
+		Assert.Equal(0.5f, AudioListener.volume, 1);
+		Engine.Run(0.3f);
+		Assert.Equal(0f, AudioListener.volume);
+	}
+
+	// ---------------------------------------------------------------- job 98
+
+	/// <summary>A PlaySound on a new object, set up before it wakes, playing a 4 s clip.</summary>
+	static AudioSource Sound(System.Action<PlaySound> setup)
+	{
+		GameObject go = Scene.Object("Sound");
+		Scene.Add<PlaySound>(go, s => { s.playAudio = new AudioClip("sound", 4f); s.volume = 0.5f; setup(s); });
+		Scene.Activate();
+		Engine.Step();
+		return go.GetComponent<AudioSource>();
+	}
+
+	[Theory]
+	[InlineData(true, false, false, "Test", 0.2f)]
+	[InlineData(false, true, false, "Test", 0.3f)]
+	[InlineData(false, false, true, "Test", 0.4f)]
+	[InlineData(false, false, false, "Test", 0.5f)]
+	[InlineData(true, false, false, "Loading", 0.2f)]
+	public void PlaySoundPlaysAtItsCategorysVolumeExceptWhileLoading(bool sfx, bool music, bool voice, string level, float volume)
+	{
+		NewProcess(level);
+		GameConfig config = GameConfig.Instance;
+		config.SfxVolume = 0.4f;
+		config.MusicVolume = 0.6f;
+		config.VoiceVolume = 0.8f;
+
+		AudioSource source = Sound(s => { s.isSfx = sfx; s.isMusic = music; s.isVoice = voice; });
+
+		Assert.Equal(volume, source.volume, 4);
+		Assert.Equal(level != "Loading", source.isPlaying);
+	}
+
+	[Fact]
+	public void AVolumeCurveLerpsBetweenItsKeysFromTheFirstOnAndTheSoundGoesWhenTheClipEnds()
+	{
+		AudioSource source = Sound(s => s.volumeAtTime = new[] { new Vector2(1f, 0.5f), new Vector2(3f, 0f) });
+		float sfx = GameConfig.Instance.SfxVolume;
+
+		Engine.Run(0.5f);
+		Assert.Equal(0.75f * 0.5f * sfx, source.volume, 2);  // from 1 toward the first key
+		Engine.Run(1.5f);
+		Assert.Equal(0.25f * 0.5f * sfx, source.volume, 2);  // halfway from (1, 0.5) to (3, 0)
+		Engine.Run(1.5f);
+		Assert.Equal(0f, source.volume);
+		Engine.Run(0.6f);
+		Assert.True(source == null);
+	}
+
+	[Fact]
+	public void SoundUpdaterKeepsItsSoundsAtTheCurrentVolume()
+	{
+		AudioSource source = Sound(s => { });
+		Scene.Add<SoundUpdater>(Scene.Object("Updater"), u => u.soundsAfected = new[] { source.GetComponent<PlaySound>() });
+		Scene.Activate();
+
+		GameConfig.Instance.SfxVolume = 0.2f;
+		Engine.Step();
+
+		Assert.Equal(0.1f, source.volume, 4);
+	}
+
+	static AnimInfo Anim(string name, AudioClip step)
+	{
+		return new AnimInfo(name) { isLoop = true, arrSoundWnds = new[] { new SoundAnimWindow(step) { iFrame = 0.1f } } };
+	}
+
+	[Fact]
+	public void RunningStepsSoundAsTheGroundsTagAndTheDefaultElsewhere()
+	{
+		AudioClip step = new AudioClip("step", 0.2f);
+		LevelEnemies lvl = Scene.BuildLevel(null, p => p.GetComponent<PlayerAnimationController>().arrAnimInfo = new[] { Anim("run", step), Anim("land", step) });
+		StepSoundManager steps = Object.FindObjectOfType<StepSoundManager>();
+		steps.defaultClip = new AudioClip("ground", 0.2f);
+		steps.soundTags = new[] { "Water" };
+		steps.soundClips = new[] { new AudioClip("water", 0.2f) };
+		BoxCollider lake = new GameObject("Lake") { tag = "Water" }.AddComponent<BoxCollider>();
+		lake.center = new Vector3(150f, -0.5f, 0f);
+		lake.size = new Vector3(20f, 1f, 20f);
+		Transform player = lvl.PlayerGObj.transform;
+		player.GetComponent<Animator>().Enter("run", 0.5f);
+
+		System.Func<string, bool> sounds = clip => Engine.RunUntil(() => player.Cast<Transform>().Any(t => t.name == "Snd:" + clip), 1f);
+		Assert.True(sounds("step"));
+		player.position = new Vector3(150f, 0f, 0f);
+		Assert.True(sounds("water"));
+		player.position = Vector3.zero;
+		Assert.True(sounds("ground"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AmbientSoundsDropWhileAMemoryIsNarratedAndComeBackAfter()
+	{
+		AudioClip tale = new AudioClip("tale", 30f);
+		Resources.Put("Sounds/MessengerTales/tale", tale);
+		GameObject page = Scene.Object("MemoryReader");
+		MemoryReader reader = Scene.Add<MemoryReader>(page, m =>
+		{
+			m.titleMemory = Scene.Child<UILabel>("Title", page.transform);
+			m.contentMemory = Scene.Child<UILabel>("Content", page.transform);
+			m.scroll = Scene.Child<UIScrollBar>("Scroll", page.transform);
+		});
+		LevelEnemies lvl = Scene.BuildLevel();
+		Engine.Step();
+		AudioSource music = MusicHandler.GetMusicHandler().GetComponent<AudioSource>();
+		Assert.Equal(0.5f, music.volume);
+
+		reader.ShowText("title", "content", "tale");
+		Engine.Run(1f);
+		Assert.Equal(0f, music.volume);
+		Assert.Equal(0f, GameConfig.Instance.SfxMusicVolumes);
+		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip == tale && s.isPlaying);
+
+		reader.HideText();
+		Engine.Run(1f);
+		Assert.Equal(0.5f, music.volume);
+		Assert.Equal(1f, GameConfig.Instance.SfxMusicVolumes);
+		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.clip == tale && s.isPlaying);
+		Assert.Empty(Engine.Errors);
+	}
+}
