@@ -1,4 +1,4 @@
-// Jobs 92-94: the player's orbit camera, the scripted camera zones and the standalone camera rigs.
+// Jobs 92-95: the player's orbit camera, the scripted camera zones, the standalone camera rigs and the minimap.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -216,6 +216,29 @@ public class CameraTests : GameTest
 
 		Assert.Equal(new[] { false, true, false }, Walk(lvl, at, taken));
 		Assert.Equal(6f, Vector3.Distance(cam.position, Vector3.up * 2f), 0);
+	}
+
+	[Fact]
+	public void ZoneEntryKeepsThePlayersInputFrameAtTheOldViewUntilADirectionKeyChanges()
+	{
+		Vector3 at = new Vector3(20f, 0f, 0f);
+		Transform shot = Point("Shot", new Vector3(20f, 8f, -5f), 40f);
+		GameObject zone = Zone("Point", at);
+		Scene.Add<CameraZoneSon>(Zone("Entry", at, zone.transform));
+		Scene.Add<PointCamera>(zone, p => p.camPosition = shot.gameObject);
+		LevelEnemies lvl = Level();
+		Quaternion view = Camera.main.transform.rotation;
+
+		lvl.PlayerGObj.transform.position = at;
+		Engine.Run(3f);
+		GameObject frame = UnityEngine.Object.FindObjectsOfType<GameObject>().Single(g => g.name == "ForcedCamPos");
+		Assert.Equal(view, frame.transform.rotation);
+		Assert.Equal(shot.rotation, Camera.main.transform.rotation);
+
+		Press(KeyCode.D);
+		Engine.Step();
+		Engine.Step();
+		Assert.True(frame == null);
 	}
 
 	[Theory]
