@@ -24,6 +24,11 @@ public class InventoryManager : MonoBehaviour {
 
 	public float scrollSpeed = 0.2f;
 
+	/// <summary>
+	/// The page tabs, at the indexes LevelEnemies.startMenuIn names (2 items, 4 map).
+	/// </summary>
+	public GameObject[] pages;
+
 	private UIScrollBar scroll;
 
 	/// <summary>
@@ -52,6 +57,16 @@ public class InventoryManager : MonoBehaviour {
 
 	public void SetScroll(UIScrollBar newScroll) {
 		scroll = newScroll;
+	}
+
+	/// <summary>
+	/// Opens on the page startMenuIn asks for (the first when 0) and clears it, as the map key
+	/// waits for it to be 0 again.
+	/// </summary>
+	void OnEnable() {
+		LevelEnemies lvlEnemies = LevelEnemies.GetLevelEnemies();
+		pages[lvlEnemies.startMenuIn].SendMessage("OnSelect", true);
+		lvlEnemies.startMenuIn = 0;
 	}
 
 	/// <summary>

@@ -243,8 +243,10 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Plays the clip from its start; on a paused source it resumes where it paused, as the engine does.</summary>
 		public void Play()
 		{
+			if (m_Paused) { UnPause(); return; }
 			m_Playing = true;
 			m_Paused = false;
 			m_Start = Time.realtimeSinceStartup;
