@@ -211,4 +211,173 @@ public class PauseTests : GameTest
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 10f));
 		Assert.Empty(Engine.Errors);
 	}
+
+	// ---------------------------------------------------------------- job 30
+
+	/// <summary>A menu button whose click shows or hides objects, each by a UIButtonActivate.</summary>
+	static GameObject Button(string name, Transform parent, params (GameObject target, bool state)[] acts)
+	{
+		GameObject bt = Scene.Object(name, parent);
+		bt.AddComponent<BoxCollider>();
+		foreach (var a in acts) Scene.Add<UIButtonActivate>(bt, b => { b.target = a.target; b.state = a.state; });
+		return bt;
+	}
+
+	[Fact]
+	public void EscClosesTheOpenSubWindowFirstAndThenMenuBackGoesBack()
+	{
+		LevelEnemies lvl = Level();
+		Transform menu = Instance("pauseMenu").transform;
+		GameObject buttons = Scene.Object("Buttons", menu), options = Scene.Object("Options", menu);
+		GameObject keys = Scene.Object("Keys", options.transform);
+		GameObject optionsBt = Button("OptionsButton", buttons.transform, (options, true), (buttons, false));
+		GameObject keysBt = Button("KeysButton", options.transform);
+		Scene.Add<UIButtonActivate>(keysBt, b => b.target = keys);
+		Scene.Add<UIButtonActivate>(keysBt, b => { b.target = keysBt; b.state = false; });
+		keysBt.AddComponent<UIButtonKeys>();
+		ExitOnEsc exit = Scene.Add<ExitOnEsc>(keys, e => { e.enableOnClose = keysBt; e.sendMsgOnClose = keysBt; e.msg = "SelectNow"; });
+		exit.back = Scene.Add<MenuBack>(options, b => b.backButton = Button("Back", options.transform, (options, false), (buttons, true)));
+		options.SetActive(false);
+		keys.SetActive(false);
+
+		Press(KeyCode.Escape);
+		Engine.Step();
+		UICamera.Notify(optionsBt, "OnClick", null);
+		Engine.Step();
+		UICamera.Notify(keysBt, "OnClick", null);
+		Engine.Step();
+		Assert.True(keys.activeSelf);
+		Assert.False(keysBt.activeSelf);
+
+		Press(KeyCode.Escape);
+		Engine.Step();
+		Assert.False(keys.activeSelf);
+		Assert.True(keysBt.activeSelf);
+		Assert.Same(keysBt, UICamera.hoveredObject);
+		Assert.True(options.activeSelf);
+
+		Press(KeyCode.Escape);
+		Engine.Step();
+		Assert.False(options.activeSelf);
+		Assert.True(buttons.activeSelf);
+		Assert.True(lvl.IsPaused);
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>A window with a MenuBack whose back button hides it, outside any level.</summary>
+	static MenuBack Window()
+	{
+		GameObject wnd = Scene.Object("Window");
+		MenuBack back = Scene.Add<MenuBack>(wnd, b => b.backButton = Button("Back", wnd.transform, (wnd, false)));
+		Scene.Activate();
+		Engine.Step();
+		return back;
+	}
+
+	[Theory]
+	[InlineData("disabled")]
+	[InlineData("playing")]
+	public void MenuBackIgnoresEscWhileBlockedOrPlaying(string why)
+	{
+		MenuBack back = Window();
+		Animation anim = Scene.Child<Animation>("Anim", back.transform);
+		anim.AddClip(new AnimationClip("show", 1f), "show");
+		if (why == "disabled") back.DisableEsc();
+		else anim.gameObject.AddComponent<UIPlayAnimation>().Play(true);
+
+		Press(KeyCode.Escape);
+		Engine.Step();
+		Assert.True(back.gameObject.activeSelf);
+
+		if (why == "disabled") back.EnableEsc();
+		else Engine.Run(1f);
+		Input.SetButton("1", true);
+		Engine.Step();
+		Input.SetButton("1", false);
+		Assert.False(back.gameObject.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(true, "1", true)]
+	[InlineData(false, "7", true)]
+	[InlineData(false, "esc", false)]
+	public void ExitOnEscTakesPadCancelInOrOutOfALevelAndMayKeepItsWindow(bool inLevel, string button, bool turnOff)
+	{
+		if (inLevel) Level();
+		MenuBack back = Window();
+		GameObject sub = Scene.Object("Sub");
+		GameObject shown = Scene.Object("Shown");
+		shown.SetActive(false);
+		Scene.Add<ExitOnEsc>(sub, e => { e.back = back; e.enableOnClose = shown; e.turnOffThisOnEsc = turnOff; });
+		Scene.Activate();
+		Engine.Step();
+
+		if (button == "esc") Press(KeyCode.Escape);
+		else Input.SetButton(button, true);
+		Engine.Step();
+
+		Assert.True(shown.activeSelf);
+		Assert.Equal(!turnOff, sub.activeSelf);
+		Assert.True(back.gameObject.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void AWindowClosedOtherwiseGivesEscBackOnlyWithRestoreEscOnDisable(bool restore)
+	{
+		MenuBack back = Window();
+		GameObject sub = Scene.Object("Sub");
+		Scene.Add<ExitOnEsc>(sub, e => { e.back = back; e.restoreEscOnDisable = restore; });
+		Scene.Activate();
+		Engine.Step();
+
+		sub.SetActive(false);
+		Engine.Step();
+		Press(KeyCode.Escape);
+		Engine.Step();
+
+		Assert.Equal(!restore, back.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void UIToggledComponentsFollowTheToggleWhileEnabled()
+	{
+		GameObject go = Scene.Object("Toggle");
+		MenuBack on = Scene.Child<MenuBack>("On", go.transform), off = Scene.Child<MenuBack>("Off", go.transform);
+		UIToggledComponents tc = Scene.Add<UIToggledComponents>(go, t => { t.activate.Add(on); t.deactivate.Add(off); });
+		Scene.Activate();
+
+		UICamera.Notify(go, "OnClick", null);
+		Assert.True(on.enabled);
+		Assert.False(off.enabled);
+		UICamera.Notify(go, "OnClick", null);
+		Assert.False(on.enabled);
+		Assert.True(off.enabled);
+		tc.enabled = false;
+		UICamera.Notify(go, "OnClick", null);
+		Assert.False(on.enabled);
+	}
+
+	[Theory]
+	[InlineData("centerOnChild", -3f, 0f)]
+	[InlineData("clipped", -3f, 0f)]
+	[InlineData("unclipped", 0f, 0f)]
+	public void UICenterOnClickSpringsThePanelToTheClickedItem(string kind, float x, float y)
+	{
+		GameObject panel = Scene.Object("Panel");
+		panel.AddComponent<UIScrollView>();
+		panel.GetComponent<UIPanel>().clipping = kind == "unclipped" ? UIDrawCall.Clipping.None : UIDrawCall.Clipping.SoftClip;
+		Transform parent = kind == "centerOnChild" ? Scene.Child<UICenterOnChild>("Grid", panel.transform).transform : panel.transform;
+		GameObject item = Scene.Object("Item", parent);
+		item.transform.localPosition = new Vector3(3f, 2f, 0f);
+		item.AddComponent<UICenterOnClick>();
+		Scene.Activate();
+
+		UICamera.Notify(item, "OnClick", null);
+		Engine.Run(3f);
+
+		Assert.Equal(new Vector3(x, y, 0f), panel.transform.localPosition);
+	}
 }
