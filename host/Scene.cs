@@ -318,6 +318,12 @@ public static class Scene
 			l.savingImage = saving;
 			l.lockonPrefab = Prefab("lockon");
 			l.lockonPrefab.AddComponent<MeshRenderer>();
+			l.minibarPrefab = Prefab("minibar");
+			Add<BarInfo>(l.minibarPrefab, b =>
+			{
+				b.hpBar = Widget<UISprite>("HP", l.minibarPrefab.transform);
+				b.nameLabel = Widget<UILabel>("Name", l.minibarPrefab.transform);
+			});
 			l.itemUsedSound = new AudioClip("itemUsedSound", 0.5f);
 			l.consumableOff = new AudioClip("consumableOff", 0.5f);
 		});
@@ -375,6 +381,33 @@ public static class Scene
 		Object("ClosedZone Light", p.transform).AddComponent<Light>();
 		if (setup != null) setup(p);
 		return p;
+	}
+
+	/// <summary>An enemy prefab run by the AI T, whose behaviour tree is the text tree (IANode
+	/// format): tagged "Enemy", with the animator, controller and audio source its scripts use,
+	/// EnemyAttributes (100 HP, named as the prefab, no orbs), EnemyAnimationController and the hit
+	/// and parry particles the AI spawns when hit; setup sets up each before it is spawned.</summary>
+	public static GameObject Enemy<T>(string name, string tree, Action<GameObject> setup = null) where T : IA
+	{
+		GameObject e = Prefab(name);
+		e.tag = "Enemy";
+		e.AddComponent<Animator>();
+		e.AddComponent<CharacterController>().center = Vector3.up;
+		e.AddComponent<AudioSource>();
+		Add<EnemyAttributes>(e, a =>
+		{
+			a.iHealth = 100f;
+			a.name = name;
+		});
+		e.AddComponent<EnemyAnimationController>();
+		Add<T>(e, ia =>
+		{
+			ia.treeAsset = new TextAsset(tree);
+			ia.damageParticle = Prefab("hit");
+			ia.parryParticle = Prefab("parry");
+		});
+		if (setup != null) setup(e);
+		return e;
 	}
 
 	static T Widget<T>(string name, Transform parent) where T : Component

@@ -1,0 +1,202 @@
+// Jobs 49-50: the enemy AI loop (IA, its text behaviour tree, EnemyAttributes, EnemyAnimationController,
+// LevelEnemies) and each AI class through it, in a level built by Scene.BuildLevel with the enemy
+// spawned by a wave from the "Enemy" pool (or placed in the level, as bosses are).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PathologicalGames;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The enemies' animator controller in its plainest form: a listed condition takes the
+/// animator from any state into the state of its name, which goes back to idle at its end.</summary>
+class AnimatorStates : MonoBehaviour
+{
+	public string[] states = { "spawn", "spawntype1", "spawntype2", "hardhurt", "death" };
+
+	void Update()
+	{
+		Animator a = GetComponent<Animator>();
+		AnimatorStateInfo s = a.GetCurrentAnimatorStateInfo(0);
+		string next = states.FirstOrDefault(c => a.GetBool(c) && !s.IsName(c));
+		if (next != null) a.Enter(next, 0.2f);
+		else if (!s.IsName("idle") && s.normalizedTime >= 1f) a.Enter("idle", 1f);
+	}
+}
+
+public class EnemyTests : GameTest
+{
+	internal static readonly Vector3 WavePos = new Vector3(0f, 0f, 10f);
+
+	/// <summary>A level holding a wave (trigger at WavePos, wave set up by wave, one spawn point a
+	/// unit past it with one sub-wave of the prefabs, all at once), the prefabs in the "Enemy" pool
+	/// in that order.</summary>
+	internal static LevelEnemies Level(Action<EnemiesWave> wave, params GameObject[] prefabs)
+	{
+		GameObject w = Scene.Object("Wave");
+		w.transform.position = WavePos;
+		BoxCollider box = w.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(4f, 4f, 4f);
+		Scene.Add<EnemiesWave>(w, wave);
+		GameObject spawn = Scene.Object("SpawnPoint", w.transform);
+		spawn.transform.position = WavePos + Vector3.forward;
+		Scene.Add<SpawnPointEnemy>(spawn, s => s.arrSubWaves = new[] { new SpawnPointSubWave
+		{
+			arrIndexEnemies = Enumerable.Range(0, prefabs.Length).ToArray(),
+			arrTimeEnemies = new float[prefabs.Length]
+		} });
+		LevelEnemies lvl = Scene.BuildLevel();
+		PoolManager.Pools["Enemy"]._perPrefabPoolOptions.AddRange(prefabs.Select(p => new PrefabPool { prefab = p.transform }));
+		return lvl;
+	}
+
+	/// <summary>The player walks into the wave's trigger.</summary>
+	internal static void Enter(LevelEnemies lvl)
+	{
+		lvl.PlayerGObj.transform.position = WavePos;
+		Engine.Step();
+	}
+
+	/// <summary>An enemy prefab of AI T with the plain animator controller.</summary>
+	internal static GameObject Prefab<T>(string tree, Action<GameObject> setup = null) where T : IA
+	{
+		return Scene.Enemy<T>(typeof(T).Name, tree, e =>
+		{
+			e.AddComponent<AnimatorStates>();
+			if (setup != null) setup(e);
+		});
+	}
+
+	/// <summary>A hit as an AttackInfo sends it; true damage lands whole.</summary>
+	internal static void Hit(Component enemy, float damage, DamageType type = DamageType.PHYSICAL)
+	{
+		enemy.SendMessage("ApplyDamage", new DamageInfo(damage, AttackType.HARD, type, true));
+	}
+
+	/// <summary>A tree: the root's condition and action, then its children's texts.</summary>
+	static string Node(int condition, int action, params string[] links)
+	{
+		return "#" + condition + "\n" + action + "\n" + string.Concat(links) + "&\n";
+	}
+
+	const int Near = 0, Punch = 3, Breath = 4;
+
+	/// <summary>A Procasian spawned by the wave on the given difficulty, with the player a unit away,
+	/// run until it is awake.</summary>
+	static ProcasianIA Procasian(string tree, Action<GameObject> setup = null, E_DLevel level = E_DLevel.MEDIUM)
+	{
+		LevelEnemies lvl = Level(null, Prefab<ProcasianIA>(tree, setup));
+		PersistentData.pData.setDificultyLevel(level);
+		Enter(lvl);
+		Engine.Run(0.05f);
+		return UnityEngine.Object.FindObjectOfType<ProcasianIA>();
+	}
+
+	[Fact]
+	public void TheLoopRunsTheTreesActionEveryPeriodAndTheDeadEnemyDropsAndLeaves()
+	{
+		ProcasianIA ia = Procasian(Node(-1, -1, "$\n" + Node(Near, Punch)), e =>
+		{
+			e.GetComponent<ProcasianIA>().EvaluateByDifficulty = new[] { 3f, 2f, 1f, 1f };
+			EnemyAttributes a = e.GetComponent<EnemyAttributes>();
+			a.experiencia = 300;
+			a.expPrefab = Scene.Prefab("orb").AddComponent<SoulScript>();
+			a.expPrefab.gameObject.AddComponent<ParticleSystem>();
+			a.fExpFactor = new Vector2(3f, 3f);
+		});
+		Animator anim = ia.GetComponent<Animator>();
+		Assert.True(Engine.RunUntil(() => anim.GetBool("singlepunch"), 0.5f));
+		anim.SetBool("singlepunch", false);
+		Engine.Run(1.9f);
+		Assert.False(anim.GetBool("singlepunch"));
+		Assert.True(Engine.RunUntil(() => anim.GetBool("singlepunch"), 0.2f));
+
+		PersistentData pData = PersistentData.pData;
+		float exp = pData.totalExp;
+		Hit(ia, 100000f);
+		Assert.True(Engine.RunUntil(() => ia == null, 3f));
+		Assert.Equal(300f, pData.totalExp - exp);
+		Assert.Equal(3, Engine.LiveObjects().Count(g => g.name == "orb(Clone)"));
+		Assert.Equal(0, LevelEnemies.Instance.CountEnemies());
+		Assert.Empty(Engine.Errors);
+	}
+
+	static float Period(Animator anim, string condition)
+	{
+		Assert.True(Engine.RunUntil(() => anim.GetBool(condition), 0.5f));
+		anim.SetBool(condition, false);
+		float from = Time.time;
+		Assert.True(Engine.RunUntil(() => anim.GetBool(condition), 5f));
+		return Time.time - from;
+	}
+
+	[Theory]
+	[InlineData(E_DLevel.EASY, 3f, Punch, 3f, "singlepunch")]
+	[InlineData(E_DLevel.MEDIUM, 0f, Punch, 1.5f, "singlepunch")]
+	[InlineData(E_DLevel.NEWGAMEPLUS, 1f, Breath, 1f, "breath")]
+	public void ThePeriodFollowsTheDifficultyAndNewGamePlusHasItsOwnTree(E_DLevel level, float entry, int plusAction, float period, string ran)
+	{
+		ProcasianIA ia = Procasian(Node(-1, Punch), e =>
+		{
+			ProcasianIA p = e.GetComponent<ProcasianIA>();
+			p.fEvaluatePeriod = 1.5f;
+			p.EvaluateByDifficulty = new[] { 0f, 0f, 0f, 0f };
+			p.EvaluateByDifficulty[(int)level - 1] = entry;
+			p.newGamePlusTree = new TextAsset(Node(-1, plusAction));
+		}, level);
+		Assert.Equal(period, Period(ia.GetComponent<Animator>(), ran), 1);
+	}
+
+	[Theory]
+	[InlineData(0, -1, "breath")]
+	[InlineData(100, -1, "singlepunch")]
+	[InlineData(100, 5, "")]
+	[InlineData(-1, 5, "breath")]
+	[InlineData(-1, -1, "singlepunch")]
+	public void TheFirstLinkThatHoldsEndsTheSiblingsAndARandomGateHoldsWhenPassed(int gate, int condition, string ran)
+	{
+		string first = (gate < 0 ? "$\n" : "%" + gate + "\n") + Node(condition, Punch);
+		Animator anim = Procasian(Node(-1, -1, first, "$\n" + Node(-1, Breath))).GetComponent<Animator>();
+		Engine.Run(0.5f);
+		Assert.Equal(ran, string.Concat(new[] { "singlepunch", "breath" }.Where(anim.GetBool)));
+	}
+
+	[Fact]
+	public void AnHpThresholdSendsItsActionOnceWhenCrossed()
+	{
+		ProcasianIA ia = Procasian(Node(-1, -1), e =>
+		{
+			ProcasianIA p = e.GetComponent<ProcasianIA>();
+			p.hpPercentToAction = new[] { 0.5f };
+			p.hpPercentAction = new[] { "AffectedByErgo" };
+		});
+		foreach (PlayableCharacters expected in new[] { PlayableCharacters.Both, PlayableCharacters.Ergo })
+		{
+			Hit(ia, 30f, DamageType.TRUE);
+			Engine.Step();
+			Assert.Equal(expected, ia.vulnerableToChar);
+		}
+		ia.vulnerableToChar = PlayableCharacters.Both;
+		Hit(ia, 30f, DamageType.TRUE);
+		Engine.Step();
+		Assert.Equal(PlayableCharacters.Both, ia.vulnerableToChar);
+		Assert.Equal(10f, ia.enemyAttributes.Health);
+	}
+
+	[Fact]
+	public void AnEnemyFallingIntoAFallTriggerDies()
+	{
+		GameObject fall = Scene.Object("Fall");
+		fall.transform.position = new Vector3(0f, -20f, 0f);
+		BoxCollider box = fall.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(50f, 4f, 50f);
+		Scene.Add<FallTrigger>(fall);
+		ProcasianIA ia = Procasian(Node(-1, -1));
+		ia.transform.position = new Vector3(0f, -20f, 0f);
+		Assert.True(Engine.RunUntil(() => ia == null, 6f));
+		Assert.Equal(0, LevelEnemies.Instance.CountEnemies());
+		Assert.Empty(Engine.Errors);
+	}
+}

@@ -1,0 +1,80 @@
+// Job 48: a wave spawns its enemies from the "Enemy" pool when the player walks in, closes its zone
+// and plays the battle theme; when they are dead it opens the zone and is remembered. Its zone and
+// light rules. The level is built by Scene.BuildLevel, the wave by EnemyTests.Level.
+using System;
+using System.Linq;
+using PathologicalGames;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The object a wave's msgOnFinish is sent to.</summary>
+class Inbox : MonoBehaviour
+{
+	public int got;
+	void Done() { got++; }
+}
+
+public class WaveTests : GameTest
+{
+	const E_PSwitchs Switch = E_PSwitchs.NAMELESS_FINALFIGHT;
+
+	GameObject barrier;
+	Inbox inbox;
+	AudioClip battle = new AudioClip("battle", 60f);
+
+	/// <summary>A level whose wave closes a zone (one barrier), raises Switch to 1 and sends
+	/// "Done" to an inbox at its end; its enemy is a GenericIA.</summary>
+	LevelEnemies Level(bool infinite = false)
+	{
+		GameObject zone = Scene.Object("ClosedZone");
+		barrier = Scene.Object("Barrier", zone.transform);
+		Scene.Add<ClosedZone>(zone);
+		inbox = Scene.Add<Inbox>(Scene.Object("Inbox"));
+		LevelEnemies lvl = EnemyTests.Level(w =>
+		{
+			w.GObjClosedZone = zone;
+			w.waveSwitch = Switch;
+			w.msgOnFinish = "Done";
+			w.msgTarget = inbox.gameObject;
+			w.IsInfinite = infinite;
+		}, EnemyTests.Prefab<GenericIA>("#-1\n0\n&\n"));
+		MusicHandler.GetMusicHandler().battleTheme = battle;
+		return lvl;
+	}
+
+	static GenericIA Spawned()
+	{
+		Engine.Run(0.1f);
+		return UnityEngine.Object.FindObjectsOfType<GenericIA>().Single();
+	}
+
+	[Fact]
+	public void EnteringAWaveSpawnsItsEnemiesAndClosesTheZoneUntilTheyAreDead()
+	{
+		LevelEnemies lvl = Level();
+		Engine.Step();
+		Assert.False(barrier.activeSelf);
+		EnemyTests.Enter(lvl);
+		GenericIA enemy = Spawned();
+
+		Assert.Same(PoolManager.Pools["Enemy"].transform, enemy.transform.parent);
+		Assert.Equal(1, lvl.CountEnemies());
+		Assert.True(barrier.activeSelf);
+		Assert.True(Engine.RunUntil(() => MusicHandler.GetMusicHandler().GetComponent<AudioSource>().clip == battle, 3f));
+
+		EnemyTests.Hit(enemy, 100000f);
+		Assert.True(Engine.RunUntil(() => !barrier.activeSelf, 6f));
+		Assert.Equal(1, inbox.got);
+		Assert.Equal(1, PersistentData.pData.Switchs.GetValue(Switch));
+		Assert.Equal(0, lvl.CountEnemies());
+		Assert.Empty(Engine.Errors);
+
+		PersistentData.pData.Switchs.SetValue(Switch, 0);
+		Engine.Scenes["Level"] = () => Level();
+		Application.LoadLevel("Level");
+		Engine.Step();
+		EnemyTests.Enter(LevelEnemies.Instance);
+		Engine.Run(0.5f);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<GenericIA>());
+	}
+}
