@@ -77,4 +77,58 @@ public class WaveTests : GameTest
 		Engine.Run(0.5f);
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<GenericIA>());
 	}
+
+	[Fact]
+	public void AnInfiniteWaveStartsAgainWhenItsEnemiesAreDead()
+	{
+		LevelEnemies lvl = Level(true);
+		EnemyTests.Enter(lvl);
+		GenericIA first = Spawned();
+		EnemyTests.Hit(first, 100000f);
+		Assert.True(Engine.RunUntil(() => first == null, 6f));
+
+		Assert.NotNull(Spawned());
+		Assert.True(barrier.activeSelf);
+		Assert.Equal(0, inbox.got);
+		Assert.Equal(0, PersistentData.pData.Switchs.GetValue(Switch));
+	}
+
+	[Theory]
+	[InlineData(false, 2f, 0.73f)]
+	[InlineData(true, 2f, 1.73f)]
+	[InlineData(true, 0.5f, 4.73f)]
+	public void AnOpenedZoneHidesItsBarriersAfterItsEndAnimationIfItPlaysOne(bool playOnEnd, float speed, float hidesAt)
+	{
+		GameObject zone = Scene.Object("ClosedZone");
+		GameObject barrier = Scene.Object("Barrier", zone.transform);
+		Animation anim = zone.AddComponent<Animation>();
+		anim.AddClip(new AnimationClip("open", 2f), "open");
+		Scene.Add<ClosedZone>(zone, z =>
+		{
+			z.anim = anim;
+			z.playOnEnd = playOnEnd;
+			z.animSpeed = speed;
+		});
+		Scene.BuildLevel();
+		Engine.Step();
+		zone.SendMessage("CloseZone");
+		zone.SendMessage("OpenZone");
+
+		Engine.Run(hidesAt - 0.05f);
+		Assert.True(barrier.activeSelf);
+		Engine.Run(0.1f);
+		Assert.False(barrier.activeSelf);
+	}
+
+	[Fact]
+	public void TheInstantPlayerLightComesOnAtFullIntensity()
+	{
+		LevelEnemies lvl = Scene.BuildLevel();
+		Engine.Step();
+		lvl.SendMessage("TurnOnPlayerLight");
+		Engine.Run(0.5f);
+		Light[] lights = new[] { lvl.GetBearer(), lvl.GetErgo() }.Select(p => p.transform.Find("ClosedZone Light").GetComponent<Light>()).ToArray();
+		Assert.All(lights, l => Assert.True(l.gameObject.activeSelf));
+		Assert.All(lights, l => Assert.Equal(3f, l.intensity));
+	}
 }
