@@ -9,10 +9,17 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The enemies' animator controller in its plainest form: a listed condition takes the
-/// animator from any state into the state of its name, which goes back to idle at its end.</summary>
+/// animator from any state into the state of its name, which goes back to the idle state (the
+/// entry state) at its end.</summary>
 class AnimatorStates : MonoBehaviour
 {
-	public string[] states = { "spawn", "spawntype1", "spawntype2", "hardhurt", "death" };
+	public string idle = "idle";
+	public string[] states = { "spawn", "spawntype1", "spawntype2", "aparece", "visible", "hardhurt", "death" };
+
+	void Start()
+	{
+		GetComponent<Animator>().Enter(idle, 1f);
+	}
 
 	void Update()
 	{
@@ -20,7 +27,7 @@ class AnimatorStates : MonoBehaviour
 		AnimatorStateInfo s = a.GetCurrentAnimatorStateInfo(0);
 		string next = states.FirstOrDefault(c => a.GetBool(c) && !s.IsName(c));
 		if (next != null) a.Enter(next, 0.2f);
-		else if (!s.IsName("idle") && s.normalizedTime >= 1f) a.Enter("idle", 1f);
+		else if (!s.IsName(idle) && s.normalizedTime >= 1f) a.Enter(idle, 1f);
 	}
 }
 
@@ -198,5 +205,72 @@ public class EnemyTests : GameTest
 		Assert.True(Engine.RunUntil(() => ia == null, 6f));
 		Assert.Equal(0, LevelEnemies.Instance.CountEnemies());
 		Assert.Empty(Engine.Errors);
+	}
+
+	static T Part<T>(GameObject e, string name) where T : Component
+	{
+		return Scene.Object(name, e.transform).AddComponent<T>();
+	}
+
+	/// <summary>The inspector data each AI's scripts need beyond the plain enemy.</summary>
+	static readonly Dictionary<Type, Action<GameObject>> Inspector = new Dictionary<Type, Action<GameObject>>
+	{
+		{ typeof(MehirimIA), e =>
+		{
+			MehirimIA m = e.GetComponent<MehirimIA>();
+			m.sparkRScythe = Part<ParticleSystem>(e, "SparkR");
+			m.sparkLScythe = Part<ParticleSystem>(e, "SparkL");
+			m.deathSequence = Part<InteractArea>(e, "DeathCut");
+		} },
+		{ typeof(KappelIA), e => e.GetComponent<KappelIA>().fallingPlayer = Part<PlayerInsider>(e, "Falling") },
+		{ typeof(MalekithIA), e => e.GetComponent<EnemyAttributes>().isBoss = true },
+		{ typeof(MalachiIA), e => e.GetComponent<MalachiIA>().activeAgainst = PlayerNames.Bearer },
+		{ typeof(ErgoIA), e => e.GetComponent<AnimatorStates>().idle = "IdleRun" },
+		{ typeof(DarkSoulIA), e => e.GetComponent<AnimatorStates>().idle = "chase" },
+	};
+
+	/// <summary>An enemy of AI type ai spawned by the wave a unit from the player, run a while.</summary>
+	static IA Spawn(Type ai, string tree, Action<GameObject> setup = null)
+	{
+		Action<GameObject> inspector;
+		Inspector.TryGetValue(ai, out inspector);
+		GameObject prefab = (GameObject)typeof(EnemyTests).GetMethod("Prefab", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+			.MakeGenericMethod(ai).Invoke(null, new object[] { tree, inspector + setup });
+		Enter(Level(null, prefab));
+		Engine.Run(0.05f);
+		IA ia = (IA)UnityEngine.Object.FindObjectOfType(ai);
+		if (ai == typeof(WandererIA)) ia.SendMessage("Aparece");
+		return ia;
+	}
+
+	[Theory]
+	[InlineData(typeof(MarionetteIA), 3, "combo1")]
+	[InlineData(typeof(CherubIA), 4, "combo")]
+	[InlineData(typeof(DjinIA), 3, "attack1")]
+	[InlineData(typeof(DroneIA), 3, "attack")]
+	[InlineData(typeof(NothFishIA), 3, "attackmaw1")]
+	[InlineData(typeof(ProcasianIA), 3, "singlepunch")]
+	[InlineData(typeof(HumanothIA), 3, "tail")]
+	[InlineData(typeof(AngelGolemIA), 3, "sword")]
+	[InlineData(typeof(DarkstarIA), 1, "magicbeam")]
+	[InlineData(typeof(DarkSoulIA), 1, "sidevar0")]
+	[InlineData(typeof(DragonWormIA), 2, "attack1")]
+	[InlineData(typeof(WandererIA), 1, "fadeout")]
+	[InlineData(typeof(MehirimIA), 3, "smash")]
+	[InlineData(typeof(KappelIA), 6, "attack1")]
+	[InlineData(typeof(MalekithIA), 5, "charge")]
+	[InlineData(typeof(MalachiIA), 1, "lateralwalk")]
+	[InlineData(typeof(NamelessIA), 3, "combo1")]
+	[InlineData(typeof(RedLadyIA), 1, "beam")]
+	[InlineData(typeof(RomeoIA), 5, "swordsphere")]
+	[InlineData(typeof(ErgoIA), 5, "combo1")]
+	[InlineData(typeof(BaalHumanIA), 10, "movlateral")]
+	[InlineData(typeof(BaalGateIA), 1, "handbeam")]
+	public void EachAiRunsItsOwnActionWhenItsConditionHolds(Type ai, int action, string condition)
+	{
+		Animator anim = Spawn(ai, Node(Near, action)).GetComponent<Animator>();
+		bool ok = Engine.RunUntil(() => anim.GetBool(condition), 3f);
+		Assert.Empty(Engine.Errors);
+		Assert.True(ok);
 	}
 }
