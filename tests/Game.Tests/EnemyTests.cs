@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using PathologicalGames;
 using UnityEngine;
 using Xunit;
@@ -226,8 +227,36 @@ public class EnemyTests : GameTest
 		{ typeof(MalekithIA), e => e.GetComponent<EnemyAttributes>().isBoss = true },
 		{ typeof(MalachiIA), e => e.GetComponent<MalachiIA>().activeAgainst = PlayerNames.Bearer },
 		{ typeof(ErgoIA), e => e.GetComponent<AnimatorStates>().idle = "IdleRun" },
+		{ typeof(ElienaiIA), e => Talks(e.GetComponent<ElienaiIA>()) },
+		{ typeof(WandererIA), e => Talks(e.GetComponent<WandererIA>()) },
+		{ typeof(RedLadyIA), e =>
+		{
+			RedLadyIA r = e.GetComponent<RedLadyIA>();
+			r.hatPos = Scene.Object("Hat", e.transform);
+			r.hatPhys = Scene.Prefab("hat");
+			r.hatPhys.AddComponent<MeshCollider>();
+		} },
+		{ typeof(GateIA), e =>
+		{
+			GateIA g = e.GetComponent<GateIA>();
+			g.fireWall = Part<ParticleSystem>(e, "FireWall");
+			g.passBlock = Part<BoxCollider>(e, "PassBlock");
+		} },
 		{ typeof(DarkSoulIA), e => e.GetComponent<AnimatorStates>().idle = "chase" },
 	};
+
+	/// <summary>The talk zone and the visible switch of the enemies that talk.</summary>
+	static void Talks(IA ia)
+	{
+		InteractArea talk = Part<InteractArea>(ia.gameObject, "Talk");
+		talk.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		talk.triggerMode = TriggerMode.TriggerEnter;
+		AnimatorSetBool visible = Part<AnimatorSetBool>(ia.gameObject, "Visible");
+		visible.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		visible.animator = ia.GetComponent<Animator>();
+		ia.GetType().GetField("talkBox").SetValue(ia, talk);
+		ia.GetType().GetField("visibleController").SetValue(ia, visible);
+	}
 
 	/// <summary>An enemy of AI type ai spawned by the wave a unit from the player, run a while.</summary>
 	static IA Spawn(Type ai, string tree, Action<GameObject> setup = null)
@@ -272,5 +301,47 @@ public class EnemyTests : GameTest
 		bool ok = Engine.RunUntil(() => anim.GetBool(condition), 3f);
 		Assert.Empty(Engine.Errors);
 		Assert.True(ok);
+	}
+
+	const E_PSwitchs Own = E_PSwitchs.NAMELESS_FINALFIGHT;
+
+	[Theory]
+	[InlineData(typeof(MehirimIA), E_PSwitchs.MEHIRIM_DEFEATED)]
+	[InlineData(typeof(WandererIA), Own)]
+	[InlineData(typeof(ElienaiIA), Own)]
+	public void ItsDeathSetsTheEnemysSwitch(Type ai, E_PSwitchs sw)
+	{
+		IA ia = Spawn(ai, Node(-1, -1), e =>
+		{
+			FieldInfo f = ai.GetField(ai.Name.Replace("IA", "").ToLower() + "Switch");
+			if (f != null) f.SetValue(e.GetComponent(ai), sw);
+		});
+		Engine.Run(0.5f);
+		Hit(ia, 100000f, DamageType.TRUE);
+		Assert.True(Engine.RunUntil(() => PersistentData.pData.Switchs.IsActive(sw), 5f));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(typeof(GenericIA), "onDeathMsgTarget")]
+	[InlineData(typeof(GateIA), "targetMsg")]
+	[InlineData(typeof(NamelessIA), "targetMsg")]
+	[InlineData(typeof(RedLadyIA), "targetMsg")]
+	[InlineData(typeof(RomeoIA), "targetMsg")]
+	public void ItsDeathSendsItsMessage(Type ai, string target)
+	{
+		Inbox inbox = null;
+		IA ia = Spawn(ai, Node(-1, -1), e =>
+		{
+			inbox = Scene.Add<Inbox>(Scene.Object("Inbox"));
+			ai.GetField("onDeathMsg").SetValue(e.GetComponent(ai), "Done");
+			ai.GetField(target).SetValue(e.GetComponent(ai), inbox.gameObject);
+		});
+		Engine.Run(0.5f);
+		Hit(ia, 100000f, DamageType.TRUE);
+		Assert.True(Engine.RunUntil(() => inbox.got > 0, 6f));
+		Engine.Run(1f);
+		Assert.Equal(1, inbox.got);
+		Assert.Empty(Engine.Errors);
 	}
 }
