@@ -242,7 +242,13 @@ public class EnemyTests : GameTest
 			g.fireWall = Part<ParticleSystem>(e, "FireWall");
 			g.passBlock = Part<BoxCollider>(e, "PassBlock");
 		} },
-		{ typeof(DarkSoulIA), e => e.GetComponent<AnimatorStates>().idle = "chase" },
+		{ typeof(DarkSoulIA), e =>
+		{
+			DarkSoulIA d = e.GetComponent<DarkSoulIA>();
+			e.GetComponent<AnimatorStates>().idle = "chase";
+			d.attackCollider = Part<BoxCollider>(e, "Bite");
+			d.selfLight = Part<Light>(e, "Light");
+		} },
 	};
 
 	/// <summary>The talk zone and the visible switch of the enemies that talk.</summary>
@@ -343,5 +349,22 @@ public class EnemyTests : GameTest
 		Engine.Run(1f);
 		Assert.Equal(1, inbox.got);
 		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ADarkSoulsDeathRunsOnce()
+	{
+		Inbox trail = null;
+		IA ia = Spawn(typeof(DarkSoulIA), Node(-1, -1), e =>
+		{
+			trail = Scene.Add<Inbox>(Scene.Object("Trail"));
+			DarkSoulIA d = e.GetComponent<DarkSoulIA>();
+			d.trailGob = new[] { trail.gameObject };
+			d.deathEffectWait = 0.1f;
+			d.afterEffectDeathIn = 1f;
+		});
+		Hit(ia, 100000f, DamageType.TRUE);
+		Assert.True(Engine.RunUntil(() => ia == null, 5f));
+		Assert.Equal(1, trail.got);
 	}
 }

@@ -7,11 +7,13 @@ using PathologicalGames;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The object a wave's msgOnFinish is sent to.</summary>
+/// <summary>An object that counts the messages sent to it: a wave's or an enemy's "Done", a
+/// trail's "DestroyThis".</summary>
 class Inbox : MonoBehaviour
 {
 	public int got;
 	void Done() { got++; }
+	void DestroyThis() { got++; }
 }
 
 public class WaveTests : GameTest
