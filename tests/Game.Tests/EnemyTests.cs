@@ -367,4 +367,139 @@ public class EnemyTests : GameTest
 		Assert.True(Engine.RunUntil(() => ia == null, 5f));
 		Assert.Equal(1, trail.got);
 	}
+
+	/// <summary>An enemy placed in the level, as a boss scene holds it, a unit from the player.</summary>
+	static T Place<T>(GameObject prefab) where T : IA
+	{
+		return ((GameObject)UnityEngine.Object.Instantiate(prefab, WavePos + Vector3.forward, Quaternion.identity)).GetComponent<T>();
+	}
+
+	static bool Active(E_PSwitchs sw) { return PersistentData.pData.Switchs.IsActive(sw); }
+
+	[Fact]
+	public void MalachisTwoFormsMustBothDieToDefeatIt()
+	{
+		GameObject prefab = Prefab<MalachiIA>(Node(-1, -1), e =>
+		{
+			MalachiIA m = e.GetComponent<MalachiIA>();
+			m.deathCut = Part<InteractArea>(e, "DeathCut");
+			m.resurrectionCut = Part<InteractArea>(e, "Resurrection");
+		});
+		Enter(Level(null));
+		MalachiIA bearer = Place<MalachiIA>(prefab), ergo = Place<MalachiIA>(prefab);
+		bearer.activeAgainst = PlayerNames.Bearer;
+		ergo.activeAgainst = PlayerNames.Ergo;
+		bearer.otherForm = ergo;
+		ergo.otherForm = bearer;
+		Engine.Run(0.5f);
+
+		Hit(bearer, 100000f, DamageType.TRUE);
+		Engine.Run(1f);
+		Assert.False(Active(E_PSwitchs.NAMELESS_DEFEATED));
+		Hit(ergo, 100000f, DamageType.TRUE);
+		Assert.True(Engine.RunUntil(() => Active(E_PSwitchs.NAMELESS_DEFEATED), 3f));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void KappelsLastPhaseTakesAFixedDamagePerHitAndItsEndSetsItsSwitch()
+	{
+		KappelIA k = (KappelIA)Spawn(typeof(KappelIA), Node(-1, -1), e =>
+		{
+			KappelIA a = e.GetComponent<KappelIA>();
+			a.ultimaFaseCutscene = Part<InteractArea>(e, "LastPhase");
+			a.preWhiteFade = Part<InteractArea>(e, "WhiteFade");
+			a.endBossCut = Part<InteractArea>(e, "End");
+			a.lastPhaseBossPoint = a.lastPhasePlayerPoint = Scene.Object("Point", e.transform).transform;
+			a.effectsLastPhase = new[] { Scene.Prefab("ray") };
+			a.effectsLastPhaseOffset = new[] { Vector3.zero };
+			a.delayRayosLastPhase = new[] { 1f };
+			a.ultimaFaseHP = 60;
+		});
+		Engine.Run(0.5f);
+		Hit(k, 100000f, DamageType.TRUE);
+		Engine.Run(4.5f);
+		Assert.Equal(60f, k.enemyAttributes.Health);
+		Assert.False(Active(E_PSwitchs.JONATHAN_DEFEATED));
+
+		Hit(k, 1f, DamageType.TRUE);
+		Engine.Run(2.5f);
+		Assert.Equal(10f, k.enemyAttributes.Health);
+		Hit(k, 1f, DamageType.TRUE);
+		Assert.True(Engine.RunUntil(() => Active(E_PSwitchs.JONATHAN_DEFEATED), 1f));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TheBaalGateLaunchesItsChainsWhileThePlayerIsInsideAChainActivator(bool inside)
+	{
+		GameObject prefab = Prefab<BaalGateIA>(Node(-1, -1), e =>
+		{
+			BaalGateIA b = e.GetComponent<BaalGateIA>();
+			b.staticChains = new EnemyAttributes[0];
+			b.chainWaitRange = new Vector2(0.5f, 0.5f);
+			b.groundLayer = 1;
+		});
+		Level(null);
+		GameObject chain = Scene.Object("Chain");
+		EnemyAttributes chainAttributes = Scene.Add<EnemyAttributes>(chain, a => a.iHealth = 10f);
+		GameObject activator = new GameObject("ChainActivator");
+		activator.transform.position = inside ? WavePos : -WavePos;
+		activator.AddComponent<BoxCollider>().isTrigger = true;
+		BaalGateIA baal = Place<BaalGateIA>(prefab);
+		baal.throwableChains = new[] { chainAttributes };
+		Scene.Add<ChainActivator>(activator, c => c.baal = baal);
+		Enter(LevelEnemies.Instance);
+
+		Engine.Run(2f);
+		Assert.Equal(inside, chain.activeSelf);
+		if (inside) Assert.Equal(WavePos.z, chain.transform.position.z);
+		Assert.Empty(Engine.Errors);
+	}
+
+	static T Trigger<T>(string name, Vector3 at) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = at;
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		return go.AddComponent<T>();
+	}
+
+	[Fact]
+	public void LeavingEverySafeZoneWhileMalekithSearchesKillsThePlayer()
+	{
+		GameObject prefab = Prefab<MalekithIA>(Node(-1, -1), e =>
+		{
+			MalekithIA m = e.GetComponent<MalekithIA>();
+			m.searcherMalekith = true;
+			m.searchCut = Part<InteractArea>(e, "SearchCut");
+		});
+		LevelEnemies lvl = Level(null);
+		MalekithIA malekith = Place<MalekithIA>(prefab);
+		MalekithSearcher searcher = new GameObject("Searcher").AddComponent<MalekithSearcher>();
+		searcher.malekith = malekith;
+		Trigger<MalekithSearchSafeZone>("SafeZone", WavePos).malekithSearch = searcher;
+		MalekithSearchNewZone zone = Trigger<MalekithSearchNewZone>("NewZone", WavePos);
+		zone.malekith = malekith;
+		zone.closePoint = new GameObject("Close").AddComponent<TeleportPoint>();
+		zone.farPoint = new GameObject("Far").AddComponent<TeleportPoint>();
+		zone.startsClose = true;
+		Enter(lvl);
+		Animator anim = malekith.GetComponent<Animator>();
+		Assert.True(anim.GetBool("forceDown"));
+		foreach (string animationEvent in new[] { "SearchDown", "StartSearch" }) malekith.SendMessage(animationEvent);
+		Engine.Run(0.5f);
+		Assert.True(malekith.searching);
+		Assert.False(anim.GetBool("kill"));
+
+		lvl.PlayerGObj.transform.position = -WavePos;
+		Engine.Run(0.1f);
+		Assert.True(anim.GetBool("kill"));
+		foreach (string animationEvent in new[] { "RemovePlayerControl", "DeathScreen" }) malekith.SendMessage(animationEvent);
+		Engine.Step();
+		Assert.Single(Engine.LiveObjects().Where(g => g.name == "deathMenu(Clone)"));
+		Assert.Empty(Engine.Errors);
+	}
 }
