@@ -502,4 +502,62 @@ public class EnemyTests : GameTest
 		Assert.Single(Engine.LiveObjects().Where(g => g.name == "deathMenu(Clone)"));
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Fact]
+	public void AMinorHydraHeadHurtsItsGreaterHeadAndRespawnsUntilTheGreaterHeadDies()
+	{
+		GameObject minor = Prefab<DragonWormIA>(Node(-1, -1));
+		GameObject greater = Prefab<DragonWormIA>(Node(-1, -1), e =>
+		{
+			DragonWormIA d = e.GetComponent<DragonWormIA>();
+			d.isGreater = true;
+			d.minorHydraPrefab = minor;
+			d.minorAppearsIn = Vector2.zero;
+			d.minorHydraDeathDamage = 30;
+			d.minorHydraRespawnTime = 1f;
+		});
+		Enter(Level(w => Scene.Object("MinorPoint", w.transform).AddComponent<TeleportPoint>().specialValue = 1, greater));
+		Engine.Run(0.5f);
+		DragonWormIA[] heads = UnityEngine.Object.FindObjectsOfType<DragonWormIA>();
+		DragonWormIA head = heads.Single(h => h.isGreater), first = heads.Single(h => !h.isGreater);
+
+		Hit(first, 100000f, DamageType.TRUE);
+		Assert.True(Engine.RunUntil(() => first == null, 3f));
+		Assert.Equal(70f, head.enemyAttributes.Health);
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<DragonWormIA>().Length == 2, 2f));
+
+		Hit(head, 100000f, DamageType.TRUE);
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<DragonWormIA>().Length == 0, 6f));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheFolkloreRockKeepsItsStateInItsSwitchAndItsLastStateDropsItsSouls()
+	{
+		GameObject prefab = Prefab<FolkRockIA>(Node(-1, -1), e =>
+		{
+			FolkRockIA r = e.GetComponent<FolkRockIA>();
+			GameObject platform = Scene.Object("Platform", e.transform);
+			platform.SetActive(false);
+			r.platforms = new[] { platform };
+			r.rays = new GameObject[0];
+			e.GetComponent<EnemyAttributes>().experiencia = 300;
+		});
+		Enter(Level(null));
+		FolkRockIA rock = Place<FolkRockIA>(prefab);
+		GameObject platform = rock.platforms[0];
+		Engine.Run(0.5f);
+		PersistentData pData = PersistentData.pData;
+		float exp = pData.totalExp;
+
+		rock.SendMessage("IncreaseState");
+		Assert.True(platform.activeSelf);
+		Assert.Equal(1, pData.Switchs.GetValue(E_PSwitchs.FOLKLORE_ROCK));
+		for (int i = 0; i < 3; i++) rock.SendMessage("IncreaseState");
+		Engine.Run(0.5f);
+		Assert.False(platform.activeSelf);
+		Assert.Equal(4, pData.Switchs.GetValue(E_PSwitchs.FOLKLORE_ROCK));
+		Assert.Equal(300f, pData.totalExp - exp);
+		Assert.Empty(Engine.Errors);
+	}
 }
