@@ -170,14 +170,32 @@ public class EnemyTests : GameTest
 		Assert.Equal(ran, string.Concat(new[] { "singlepunch", "breath" }.Where(anim.GetBool)));
 	}
 
-	[Fact]
-	public void AnHpThresholdSendsItsActionOnceWhenCrossed()
+	/// <summary>A scene's cutscene zone (started by message) whose one cutscene sends "Done" to
+	/// inbox as it starts.</summary>
+	static InteractArea Cutscene(Inbox inbox)
 	{
+		InteractArea cut = Scene.Add<InteractArea>(Scene.Object("Cutscene"));
+		cut.posibleCutscenes = new[] { Scene.Add<CutscenePlayer>(Scene.Object("Cutscene", cut.transform), c =>
+		{
+			c.canSkipSequence = false;
+			c.msgOnStart = "Done";
+			c.startMsgTarget = inbox.gameObject;
+		}) };
+		return cut;
+	}
+
+	[Fact]
+	public void AnHpThresholdStartsItsTalkAndSendsItsActionOnceWhenCrossed()
+	{
+		Inbox inbox = null;
 		ProcasianIA ia = Procasian(Node(-1, -1), e =>
 		{
 			ProcasianIA p = e.GetComponent<ProcasianIA>();
 			p.hpPercentToAction = new[] { 0.5f };
 			p.hpPercentAction = new[] { "AffectedByErgo" };
+			inbox = Scene.Add<Inbox>(Scene.Object("Inbox"));
+			p.hpPercentToTalk = new[] { 0.5f };
+			p.combatTalk = new[] { Cutscene(inbox) };
 		});
 		foreach (PlayableCharacters expected in new[] { PlayableCharacters.Both, PlayableCharacters.Ergo })
 		{
@@ -186,10 +204,12 @@ public class EnemyTests : GameTest
 			Assert.Equal(expected, ia.vulnerableToChar);
 		}
 		ia.vulnerableToChar = PlayableCharacters.Both;
+		Engine.Run(5f);
 		Hit(ia, 30f, DamageType.TRUE);
-		Engine.Step();
+		Engine.Run(1f);
 		Assert.Equal(PlayableCharacters.Both, ia.vulnerableToChar);
 		Assert.Equal(10f, ia.enemyAttributes.Health);
+		Assert.Equal(1, inbox.got);
 	}
 
 	[Fact]
@@ -558,6 +578,27 @@ public class EnemyTests : GameTest
 		Assert.False(platform.activeSelf);
 		Assert.Equal(4, pData.Switchs.GetValue(E_PSwitchs.FOLKLORE_ROCK));
 		Assert.Equal(300f, pData.totalExp - exp);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(typeof(ErgoIA))]
+	[InlineData(typeof(BaalHumanIA))]
+	[InlineData(typeof(BaalGateIA))]
+	public void ItsDeathPlaysItsDeathCutscene(Type ai)
+	{
+		Inbox inbox = null;
+		IA ia = Spawn(ai, Node(-1, -1), e =>
+		{
+			inbox = Scene.Add<Inbox>(Scene.Object("Inbox"));
+			ai.GetField("deathCut").SetValue(e.GetComponent(ai), Cutscene(inbox));
+			e.GetComponent<EnemyAttributes>().isBoss = true;
+			FieldInfo rays = ai.GetField("rayRemover");
+			if (rays != null) rays.SetValue(e.GetComponent(ai), Scene.Object("RayRemover", e.transform));
+		});
+		Engine.Run(0.5f);
+		Hit(ia, 100000f, DamageType.TRUE);
+		Assert.True(Engine.RunUntil(() => inbox.got > 0, 6f));
 		Assert.Empty(Engine.Errors);
 	}
 }
