@@ -601,4 +601,27 @@ public class EnemyTests : GameTest
 		Assert.True(Engine.RunUntil(() => inbox.got > 0, 6f));
 		Assert.Empty(Engine.Errors);
 	}
+
+	[Theory]
+	[InlineData(5, 16f)]
+	[InlineData(4, 21f)]
+	public void ATeleportGoesToTheChosenPointOfItsWave(int action, float z)
+	{
+		IA ia = null;
+		LevelEnemies lvl = Level(w =>
+		{
+			foreach (float at in new[] { 11.5f, 16f, 21f })
+			{
+				TeleportPoint p = Scene.Object("TeleportPoint", w.transform).AddComponent<TeleportPoint>();
+				p.transform.position = new Vector3(0f, 0f, at);
+				p.allowedDistance = 0f;
+			}
+		}, Prefab<DarkstarIA>(Node(-1, action), e => e.GetComponent<DarkstarIA>().ignoredNearTpDist = 2f));
+		Enter(lvl);
+		Engine.Run(0.05f);
+		ia = UnityEngine.Object.FindObjectOfType<DarkstarIA>();
+		Assert.True(Engine.RunUntil(() => ia.GetComponent<Animator>().GetBool("teleport"), 3f));
+		ia.SendMessage("TeleportToPlace");
+		Assert.Equal(z, ia.transform.position.z);
+	}
 }
