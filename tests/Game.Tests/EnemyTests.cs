@@ -284,16 +284,18 @@ public class EnemyTests : GameTest
 		ia.GetType().GetField("visibleController").SetValue(ia, visible);
 	}
 
-	/// <summary>An enemy of AI type ai spawned by the wave a unit from the player, run a while.</summary>
+	/// <summary>An enemy of AI type ai, with its inspector data and setup, spawned by the wave a unit
+	/// from the player and run a little.</summary>
 	static IA Spawn(Type ai, string tree, Action<GameObject> setup = null)
 	{
 		Action<GameObject> inspector;
 		Inspector.TryGetValue(ai, out inspector);
-		GameObject prefab = (GameObject)typeof(EnemyTests).GetMethod("Prefab", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+		GameObject prefab = (GameObject)typeof(EnemyTests).GetMethod("Prefab", BindingFlags.Static | BindingFlags.NonPublic)
 			.MakeGenericMethod(ai).Invoke(null, new object[] { tree, inspector + setup });
 		Enter(Level(null, prefab));
 		Engine.Run(0.05f);
 		IA ia = (IA)UnityEngine.Object.FindObjectOfType(ai);
+		// A wanderer shows itself when its scene says so (nothing in the scripts starts it).
 		if (ai == typeof(WandererIA)) ia.SendMessage("Aparece");
 		return ia;
 	}
