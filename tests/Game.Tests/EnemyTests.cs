@@ -626,4 +626,43 @@ public class EnemyTests : GameTest
 		ia.SendMessage("TeleportToPlace");
 		Assert.Equal(z, ia.transform.position.z);
 	}
+
+	[Fact]
+	public void TheCathedralGateEventSpawnsTheGateForThirtySecondsThenOpensThePass()
+	{
+		GameObject door = Scene.Object("Door");
+		door.AddComponent<AudioSource>();
+		Animation anim = door.AddComponent<Animation>();
+		foreach (string clip in new[] { "cat-puerta-pasillo-sube", "cat-puerta-pasillo-baja" }) anim.AddClip(new AnimationClip(clip, 1f), clip);
+		GameObject camera = Scene.Object("CameraSeal");
+		camera.AddComponent<BoxCollider>().isTrigger = true;
+		GameObject clock = Scene.Object("Clock");
+		GateOfCatedral cathedral = Scene.Add<GateOfCatedral>(Scene.Object("Cathedral"), c =>
+		{
+			c.doorAnim = anim;
+			c.enemyGate = Prefab<GateIA>(Node(-1, -1), Inspector[typeof(GateIA)]).GetComponent<GateIA>();
+			c.sealFastText = Scene.Add<InteractArea>(Scene.Object("SealText"), i => i.triggerMode = TriggerMode.TriggerEnter);
+			c.pasilloCamara = Scene.Add<InteractArea>(Scene.Object("Corridor"), i => i.triggerMode = TriggerMode.TriggerEnter);
+			c.cameraSeal = Scene.Add<FollowCamera>(camera);
+			c.clockGob = clock;
+			c.clockTimer = clock.AddComponent<UISprite>();
+		});
+		LevelEnemies lvl = Level(null);
+		cathedral.defenderGate = cathedral.enemyGate.otherEnemiesWave = UnityEngine.Object.FindObjectOfType<EnemiesWave>();
+		Engine.Step();
+
+		cathedral.SendMessage("ActivateEvent");
+		Engine.Run(29f);
+		GateIA gate = UnityEngine.Object.FindObjectOfType<GateIA>();
+		Assert.NotNull(gate);
+		Assert.Equal(1, lvl.CountEnemies());
+		Assert.True(clock.activeSelf);
+		Engine.Run(1.5f);
+		Assert.False(clock.activeSelf);
+		Assert.False(gate.fireWall.enableEmission);
+		Engine.Run(4f);
+		Assert.False(gate.passBlock.enabled);
+		Assert.False(gate.gameObject.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
 }
