@@ -45,11 +45,11 @@ namespace UnityEngine
 			get { return materials[0]; }
 			set { materials = new[] { value }; }
 		}
+		/// <summary>Set once StaticBatchingUtility.Combine has taken this renderer.</summary>
+		internal bool isPartOfStaticBatch;
 		[NonSerialized] bool m_Instanced;
 		// As in the engine, a renderer's materials are copied for it on first use, so that
 		// changing them changes this renderer alone.
-		/// <summary>Set once StaticBatchingUtility.Combine has taken this renderer.</summary>
-		internal bool isPartOfStaticBatch;
 		public Material[] materials
 		{
 			get
@@ -156,12 +156,12 @@ namespace UnityEngine
 
 	public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
 
-	/// <summary>The project's quality levels (its settings are not in the scripts): six, named
-	/// from "Very Low" to "Ultra".</summary>
+	/// <summary>The project's quality levels (its settings are not in the scripts): five, as many
+	/// as LevelEnemies' shadow table holds, named from "Very Low" to "Very High".</summary>
 	public class QualitySettings
 	{
 		static int s_Level;
-		public static string[] names { get { return new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" }; } }
+		public static string[] names { get { return new[] { "Very Low", "Low", "Medium", "High", "Very High" }; } }
 		public static int GetQualityLevel() { return s_Level; }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Math.Max(0, Math.Min(index, names.Length - 1)); }
 		public static QualityLevel currentLevel { get { return (QualityLevel)s_Level; } }
