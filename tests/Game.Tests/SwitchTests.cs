@@ -1,0 +1,394 @@
+// Jobs 66-67: the story switches (PersistentSwitchs) and the objects that set and read them, and
+// the trigger activators, each in a level built as the scene holds it, the player standing at
+// the origin. LevelTest is shared by TrapTests and PuzzleTests.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public abstract class LevelTest : GameTest
+{
+	/// <summary>The living PersistentData, made as the scene's first object.</summary>
+	protected static PersistentData Data
+	{
+		get
+		{
+			if (PersistentData.FindPersistenData() == null)
+			{
+				Scene.Add<PersistentData>(Scene.Object("PersistentData"), GameData.Fill);
+				Scene.Activate();
+			}
+			return PersistentData.pData;
+		}
+	}
+
+	protected static PersistentSwitchs Switchs { get { return Data.Switchs; } }
+
+	/// <summary>The level (Scene.BuildLevel), waking with the objects the test built before, and
+	/// its first frame.</summary>
+	protected static LevelEnemies Level()
+	{
+		Data.ToString();
+		LevelEnemies l = Scene.BuildLevel();
+		Engine.Step();
+		return l;
+	}
+
+	protected static GameObject Player { get { return LevelEnemies.Instance.PlayerGObj; } }
+
+	/// <summary>A trigger box 2 wide at x on the floor, away from the player.</summary>
+	protected static GameObject Trigger(string name, float x = 10f)
+	{
+		GameObject go = Scene.Object(name);
+		go.transform.position = new Vector3(x, 0f, 0f);
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.size = new Vector3(2f, 2f, 2f);
+		return go;
+	}
+
+	/// <summary>The player walks into the object's trigger (or back to the origin) and a frame runs.</summary>
+	protected static void Walk(GameObject to = null)
+	{
+		Player.transform.position = to != null ? to.transform.position : Vector3.zero;
+		Engine.Step();
+	}
+
+	/// <summary>An attack collider (AttackInfo for tag, named cube: "AttackCone" is the physical
+	/// attack) appears on target for a frame, as the player's swing or beam reaches it.</summary>
+	protected static void Hit(GameObject target, string cube = "AttackCone", string tag = "Untagged", bool confuses = false)
+	{
+		GameObject a = new GameObject(cube);
+		a.SetActive(false);
+		a.tag = tag;
+		a.transform.position = target.transform.position;
+		a.AddComponent<BoxCollider>().isTrigger = true;
+		Scene.Add<AttackInfo>(a, i => { i.Tag = target.tag; i.forceConfuses = confuses; });
+		a.SetActive(true);
+		Engine.Step();
+		UnityEngine.Object.Destroy(a);
+		Engine.Step();
+	}
+
+	/// <summary>A legacy Animation holding clips of the given names, each a second long.</summary>
+	protected static Animation Clips(GameObject go, params string[] names)
+	{
+		Animation anim = go.AddComponent<Animation>();
+		foreach (string n in names) anim.AddClip(new AnimationClip(n, 1f), n);
+		return anim;
+	}
+}
+
+public class SwitchTests : LevelTest
+{
+	const E_PSwitchs A = E_PSwitchs.PS_DUNGEON2A1, B = E_PSwitchs.PS_DUNGEON2A2;
+
+	/// <summary>An object with TurnOffReceiver: the message "TurnOff" puts it out.</summary>
+	static GameObject Receiver()
+	{
+		GameObject go = Scene.Object("Receiver");
+		go.AddComponent<TurnOffReceiver>();
+		return go;
+	}
+
+	static SwitchState State(GameObject go, TriggerMode mode, SwitchTriggerType action, int value, E_PSwitchs s = A, SwitchValue need = SwitchValue.GreaterOrEqual, int needed = 0)
+	{
+		return Scene.Add<SwitchState>(go, st =>
+		{
+			st.switchNames = new[] { s };
+			st.stateNeeded = new[] { needed };
+			st.neededReq = new[] { need };
+			st.stateTriggered = new[] { value };
+			st.triggeredAction = new[] { action };
+			st.triggerMode = new[] { mode };
+		});
+	}
+
+	// Job 66
+	[Fact]
+	public void EnteringASwitchStateRaisesItsSwitchMessagesItsTargetAndRemovesIt()
+	{
+		GameObject zone = Trigger("Zone"), door = Receiver();
+		State(zone, TriggerMode.TriggerEnter, SwitchTriggerType.IncreaseUpTo, 2).onTriggerMsg = new[] { "TurnOff" };
+		zone.GetComponent<SwitchState>().msgTarget = new[] { door };
+		Level();
+		Assert.Equal(0, Switchs.GetValue(A));
+
+		Walk(zone);
+
+		Assert.Equal(2, Switchs.GetValue(A));
+		Assert.False(door.activeSelf);
+		Assert.True(zone == null);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 66
+	[Fact]
+	public void TheSwitchReadersRemoveOrDisableTheirObjectsAtStart()
+	{
+		Switchs.SetValue(A, 3);
+		Data.setDificultyLevel(E_DLevel.EASY);
+		QualitySettings.SetQualityLevel(1, true);
+		GameObject bySwitch = Scene.Object("BySwitch"), byDifficulty = Scene.Object("ByDifficulty"), byQuality = Scene.Object("ByQuality"), multi = Scene.Object("Multi");
+		Scene.Add<DestroyBySwitch>(bySwitch, d => d.refSwitch = A);
+		Scene.Add<DestroyByDificulty>(byDifficulty, d => { d.stateToDestroy = SwitchValue.Equal; d.destroyGob = false; });
+		Scene.Add<DestroyByQuality>(byQuality, d => { d.quality = QualityLevel.Fast; d.stateToDestroy = SwitchValue.LesserOrEqual; });
+		DestroyBySwitch vote = Scene.Add<DestroyBySwitch>(Scene.Object("Vote"), d => { d.refSwitch = A; d.triggerMode = TriggerMode.Message; });
+		Scene.Add<DestroyMultiOption>(multi, m => m.allDestroyers = new[] { vote });
+		Level();
+
+		Assert.True(bySwitch == null);
+		Assert.False(byDifficulty.activeSelf);
+		Assert.True(byQuality == null);
+		Assert.True(multi == null);
+		Assert.True(vote != null);
+	}
+
+	/// <summary>A door that goes when A is on, checked on the "CheckSwitchs" message.</summary>
+	static GameObject Door()
+	{
+		GameObject door = Scene.Object("Door");
+		Scene.Add<DestroyBySwitch>(door, d => { d.refSwitch = A; d.triggerMode = TriggerMode.Message; });
+		return door;
+	}
+
+	static ActivateSwitchOnHit OnHit(SwitchTriggerStyle style, params GameObject[] listeners)
+	{
+		GameObject go = Scene.Object("HitSwitch");
+		go.AddComponent<BoxCollider>();
+		return Scene.Add<ActivateSwitchOnHit>(go, h =>
+		{
+			h.onDestroyTrigger = new[] { new Switch { switchCode = A, triggerStyle = style, triggerValue = 2 } };
+			h.sendTriggerInfoOnChange = listeners;
+		});
+	}
+
+	static ActivateSwitchOnKame OnKame()
+	{
+		GameObject go = Scene.Object("KameSwitch");
+		go.AddComponent<BoxCollider>();
+		return Scene.Add<ActivateSwitchOnKame>(go, k =>
+		{
+			k.onDestroyTrigger = new[] { new Switch { switchCode = A } };
+			k.animator = go.AddComponent<Animator>();
+			k.destroyOnTrigger = false;
+		});
+	}
+
+	// Job 66
+	[Fact]
+	public void ThePlayersAttackRaisesTheHitSwitchOpensItsDoorAndRemovesIt()
+	{
+		GameObject door = Door();
+		GameObject hitSwitch = OnHit(SwitchTriggerStyle.Activate, door).gameObject;
+		Level();
+
+		Hit(hitSwitch);
+
+		Assert.Equal(2, Switchs.GetValue(A));
+		Assert.True(door == null);
+		Assert.True(hitSwitch == null);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 66
+	[Fact]
+	public void ThePlayersBeamTurnsTheKameSwitchOnAndOff()
+	{
+		ActivateSwitchOnKame kame = OnKame();
+		Level();
+
+		Hit(kame.gameObject, "Kame", "missile");
+		Assert.True(Switchs.IsActive(A));
+		Assert.True(kame.animator.GetBool("on"));
+
+		kame.animator.Play("on");
+		Engine.Run(1.1f);
+		Hit(kame.gameObject, "Kame", "missile");
+		Assert.False(Switchs.IsActive(A));
+		Assert.False(kame.animator.GetBool("on"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(SwitchTriggerType.IncreaseUpTo, 3, 2, 3)]
+	[InlineData(SwitchTriggerType.IncreaseUpTo, 1, 2, 2)]
+	[InlineData(SwitchTriggerType.DecreaseUpTo, 3, 1, 1)]
+	[InlineData(SwitchTriggerType.DecreaseUpTo, 0, 1, 0)]
+	[InlineData(SwitchTriggerType.ForceValue, 3, 1, 1)]
+	public void ASwitchStateEntryRaisesLowersOrSetsItsSwitch(SwitchTriggerType action, int before, int value, int after)
+	{
+		Switchs.SetValue(A, before);
+		GameObject go = Scene.Object("State");
+		State(go, TriggerMode.Message, action, value).destroyIfAllActive = false;
+		Level();
+		go.SendMessage("ActivateTriggers");
+		Assert.Equal(after, Switchs.GetValue(A));
+	}
+
+	[Theory]
+	[InlineData(TriggerMode.Start, 0)]
+	[InlineData(TriggerMode.Enable, 0)]
+	[InlineData(TriggerMode.Message, 1)]
+	[InlineData(TriggerMode.Hit, 2)]
+	[InlineData(TriggerMode.TriggerEnter, 3)]
+	public void ASwitchStateEntryFiresOnlyOnItsOwnEvent(TriggerMode mode, int firesAt)
+	{
+		GameObject zone = Trigger("Zone");
+		State(zone, mode, SwitchTriggerType.IncreaseUpTo, 1).destroyIfAllActive = false;
+		Level();
+		Action[] events = { () => { }, () => zone.SendMessage("ActivateTriggers"), () => Hit(zone), () => Walk(zone) };
+		for (int i = 0; i < events.Length; i++)
+		{
+			events[i]();
+			Assert.Equal(i >= firesAt, Switchs.IsActive(A));
+		}
+	}
+
+	[Theory]
+	[InlineData(SwitchValue.Equal, 1, true)]
+	[InlineData(SwitchValue.Equal, 2, false)]
+	[InlineData(SwitchValue.Different, 2, true)]
+	[InlineData(SwitchValue.LesserOrEqual, 2, false)]
+	[InlineData(SwitchValue.GreaterOrEqual, 2, true)]
+	[InlineData(SwitchValue.GreaterOrEqual, 0, false)]
+	public void ASwitchStateEntryFiresOnlyWhileItsRequirementHolds(SwitchValue need, int before, bool fires)
+	{
+		Switchs.SetValue(A, before);
+		GameObject go = Scene.Object("State");
+		State(go, TriggerMode.Message, SwitchTriggerType.ForceValue, 5, need: need, needed: 1);
+		Level();
+		go.SendMessage("ActivateTriggers");
+		Engine.Step();
+		Assert.Equal(fires ? 5 : before, Switchs.GetValue(A));
+		Assert.Equal(fires, go == null);
+	}
+
+	[Theory]
+	[InlineData(1, true, true)]
+	[InlineData(1, false, false)]
+	[InlineData(0, true, false)]
+	public void ASwitchStateWhoseResultIsSavedGoesAtLoad(int before, bool destroyIfAllActive, bool gone)
+	{
+		Switchs.SetValue(A, before);
+		GameObject go = Scene.Object("State");
+		State(go, TriggerMode.Message, SwitchTriggerType.IncreaseUpTo, 1).destroyIfAllActive = destroyIfAllActive;
+		Level();
+		Engine.Step();
+		Assert.Equal(gone, go == null);
+	}
+
+	[Theory]
+	[InlineData(SwitchTriggerStyle.Inverse, 0, 1)]
+	[InlineData(SwitchTriggerStyle.Inverse, 1, 0)]
+	[InlineData(SwitchTriggerStyle.Activate, 1, 2)]
+	[InlineData(SwitchTriggerStyle.Deactivate, 3, 0)]
+	public void AHitSwitchFlipsRaisesOrLowersByItsStyle(SwitchTriggerStyle style, int before, int after)
+	{
+		Switchs.SetValue(A, before);
+		GameObject go = OnHit(style).gameObject;
+		Level();
+		Hit(go);
+		Assert.Equal(after, Switchs.GetValue(A));
+	}
+
+	[Theory]
+	[InlineData("Box002", false, true)]
+	[InlineData("Kame", false, false)]
+	[InlineData("AttackCone", true, false)]
+	public void OnlyAPhysicalAttackThatDoesNotConfuseSetsAHitSwitch(string cube, bool confuses, bool sets)
+	{
+		GameObject go = OnHit(SwitchTriggerStyle.Activate).gameObject;
+		Level();
+		Hit(go, cube, confuses: confuses);
+		Assert.Equal(sets, Switchs.IsActive(A));
+		Assert.Equal(sets, go == null);
+	}
+
+	[Fact]
+	public void AHitSwitchAlreadySatisfiedLoopsAndGoesAtLoad()
+	{
+		Switchs.SetValue(A, 2);
+		ActivateSwitchOnHit hit = OnHit(SwitchTriggerStyle.Activate);
+		hit.destroyIfAnyActive = true;
+		hit.destroyOnlyCollider = true;
+		Animation anim = Clips(hit.gameObject, "inicio", "loop", "final");
+		Level();
+		Engine.Step();
+		Assert.True(anim.IsPlaying("loop"));
+		Assert.Null(hit.GetComponent<Collider>());
+	}
+
+	[Theory]
+	[InlineData(-1, false, "missile", true)]
+	[InlineData(0, true, "missile", true)]
+	[InlineData(0, false, "missile", false)]
+	[InlineData(-1, false, "Untagged", false)]
+	public void TheKameSwitchTakesOnlyABeamOnceBeamsAreEnabled(int slot, bool kameSwitcher, string tag, bool sets)
+	{
+		Switchs.Active(E_PSwitchs.KAME_SWITCHER, kameSwitcher);
+		Data.Slot = slot;
+		ActivateSwitchOnKame kame = OnKame();
+		kame.invalidHitEffect = Scene.Prefab("Invalid");
+		Level();
+		Hit(kame.gameObject, "Kame", tag);
+		Assert.Equal(sets, Switchs.IsActive(A));
+		Assert.Equal(sets ? 0 : 1, Engine.LiveObjects().Count(g => g.name == "Invalid(Clone)"));
+	}
+
+	[Theory]
+	[InlineData(2, 2, SwitchValue.GreaterOrEqual, true, true)]
+	[InlineData(1, 2, SwitchValue.GreaterOrEqual, true, false)]
+	[InlineData(1, 2, SwitchValue.LesserOrEqual, true, true)]
+	[InlineData(2, 2, SwitchValue.Equal, false, false)]
+	[InlineData(1, 2, SwitchValue.Different, true, true)]
+	[InlineData(1, -1, SwitchValue.Equal, false, false)]
+	[InlineData(0, -1, SwitchValue.Equal, false, true)]
+	public void ADestroyBySwitchComparesItsSwitch(int value, int switchValue, SwitchValue op, bool destroyIfTrue, bool gone)
+	{
+		Switchs.SetValue(A, value);
+		GameObject go = Scene.Object("Gate");
+		Scene.Add<DestroyBySwitch>(go, d =>
+		{
+			d.refSwitch = A;
+			d.switchValue = switchValue;
+			d.switchValueStateToDestroy = op;
+			d.destroyIfTrue = destroyIfTrue;
+		});
+		Level();
+		Assert.Equal(gone, go == null);
+	}
+
+	[Theory]
+	[InlineData(SwitchValue.GreaterOrEqual, 2, true)]
+	[InlineData(SwitchValue.Equal, 1, false)]
+	[InlineData(SwitchValue.LesserOrEqual, 1, false)]
+	[InlineData(SwitchValue.Different, 1, true)]
+	public void ADestroyBySwitchCanCountItsActiveSwitches(SwitchValue op, int count, bool gone)
+	{
+		Switchs.Active(A);
+		Switchs.Active(E_PSwitchs.PS_DUNGEON2A3);
+		GameObject go = Scene.Object("Gate");
+		Scene.Add<DestroyBySwitch>(go, d =>
+		{
+			d.byActiveCount = new[] { A, B, E_PSwitchs.PS_DUNGEON2A3 };
+			d.switchValue = count;
+			d.switchValueStateToDestroy = op;
+		});
+		Level();
+		Assert.Equal(gone, go == null);
+	}
+
+	[Theory]
+	[InlineData(E_DLevel.MEDIUM, 1, false)]
+	[InlineData(E_DLevel.MEDIUM, 5, true)]
+	[InlineData(E_DLevel.NEWGAMEPLUS, 1, true)]
+	public void AMultiOptionObjectSurvivesOnItsVotesAndThePlayerLevelOutsideNewGamePlus(E_DLevel level, int levelNeeded, bool gone)
+	{
+		Data.setDificultyLevel(level);
+		GameObject go = Scene.Object("Multi");
+		Scene.Add<DestroyMultiOption>(go, m => { m.levelNeeded = levelNeeded; m.destroyGob = false; });
+		Level();
+		Assert.Equal(gone, !go.activeSelf);
+	}
+}
