@@ -391,4 +391,197 @@ public class SwitchTests : LevelTest
 		Level();
 		Assert.Equal(gone, !go.activeSelf);
 	}
+
+	/// <summary>A blade trap (CuchillaTrap) with its short swing and one spike.</summary>
+	protected static CuchillaTrap Blade()
+	{
+		GameObject go = Scene.Object("Blade");
+		Clips(go, "cuchilla-corta", "cuchilla-larga");
+		GameObject spike = Scene.Object("Spike", go.transform);
+		spike.SetActive(false);
+		return Scene.Add<CuchillaTrap>(go, c => c.pinchos = new[] { spike });
+	}
+
+	// Job 67
+	[Fact]
+	public void EnteringAZoneTurnsOnItsItemsLightsAndTrapsAndMessagesLeavingTurnsThemOff()
+	{
+		GameObject zone = Trigger("Zone"), item = Scene.Object("Item"), receiver = Receiver();
+		Trigger("Entry").transform.parent = zone.transform;
+		zone.transform.Find("Entry").gameObject.AddComponent<CameraZoneSon>();
+		CuchillaTrap blade = Blade();
+		Scene.Add<Activator>(zone, a => a.activableItems = new[] { item });
+		zone.AddComponent<ClosedZoneLightsActivator>();
+		Scene.Add<TrapActivator>(zone, t => t.allTraps = new[] { blade.gameObject });
+		Scene.Add<SendMessageOnEnter>(zone, m => { m.target = receiver; m.message = "TurnOff"; });
+		Level();
+		Light light = Player.transform.Find("ClosedZone Light").GetComponent<Light>();
+		Assert.False(item.activeSelf);
+		Assert.False(light.gameObject.activeSelf);
+
+		Walk(zone);
+		Engine.Run(1f);
+		Assert.True(item.activeSelf);
+		Assert.True(light.gameObject.activeSelf && light.intensity > 2f);
+		Assert.True(blade.pinchos[0].activeSelf);
+		Assert.False(receiver.activeSelf);
+
+		Walk();
+		Engine.Run(4f);
+		Assert.False(item.activeSelf);
+		Assert.True(light.intensity < 0.01f);
+		Assert.False(blade.pinchos[0].activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 67
+	[Fact]
+	public void EnablingAnObjectMessagesItsTargetAndDisablingItsOtherTarget()
+	{
+		GameObject panel = Scene.Object("Panel", Scene.Object("Menu").transform), door = Receiver(), other = Receiver();
+		panel.SetActive(false);
+		Scene.Add<OnEnableSendMessage>(panel, o =>
+		{
+			o.target = door;
+			o.message = "TurnOff";
+			o.disableTarget = other;
+			o.disableMessage = "TurnOff";
+		});
+		Level();
+
+		panel.SetActive(true);
+		Assert.False(door.activeSelf);
+		Assert.True(other.activeSelf);
+		panel.SetActive(false);
+		Assert.False(other.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>A zone with an Activator over two items (the first with a child), set up by setup.</summary>
+	static Activator Activator(Action<Activator> setup, out GameObject[] items)
+	{
+		GameObject zone = Trigger("Zone");
+		GameObject[] all = items = new[] { Scene.Object("Item1"), Scene.Object("Item2") };
+		Scene.Object("Child", all[0].transform).AddComponent<TurnOffReceiver>();
+		return Scene.Add<Activator>(zone, a =>
+		{
+			a.activableItems = all;
+			setup(a);
+		});
+	}
+
+	static bool[] Active(params GameObject[] items) { return items.Select(g => g.activeSelf).ToArray(); }
+
+	[Theory]
+	[InlineData(true, false)]
+	[InlineData(false, true)]
+	public void AReversedActivatorTurnsItsItemsOffWhileThePlayerIsInside(bool reversed, bool inside)
+	{
+		GameObject[] items;
+		Activator a = Activator(x => x.reversed = reversed, out items);
+		Level();
+		Assert.Equal(new[] { !inside, !inside }, Active(items));
+		Walk(a.gameObject);
+		Assert.Equal(new[] { inside, inside }, Active(items));
+		Walk();
+		Assert.Equal(new[] { !inside, !inside }, Active(items));
+	}
+
+	[Fact]
+	public void AnActivatorWithTimesSwitchesItsItemsOneByOneAndFlattensChildren()
+	{
+		GameObject[] items;
+		Activator a = Activator(x => { x.enterTime = 1.5f; x.getChildrensFromActivables = true; }, out items);
+		Level();
+		GameObject child = items[0].transform.GetChild(0).gameObject;
+		Assert.Equal(new[] { false, false, false }, Active(items[0], child, items[1]));
+		Walk(a.gameObject);
+		Engine.Run(0.6f);
+		Assert.Equal(new[] { true, true, false }, Active(items[0], child, items[1]));
+		Engine.Run(0.5f);
+		Assert.Equal(new[] { true, true, true }, Active(items[0], child, items[1]));
+	}
+
+	[Fact]
+	public void AnActivatorWithMessagesSendsThemAndLeavesTheItemOn()
+	{
+		GameObject[] items;
+		Activator a = Activator(x => { x.activableItems = new[] { x.activableItems[0].transform.GetChild(0).gameObject }; x.messageOff = "TurnOff"; }, out items);
+		GameObject receiver = a.activableItems[0];
+		receiver.transform.parent = null;
+		Level();
+		Walk(a.gameObject);
+		Assert.True(receiver.activeSelf);
+		Walk();
+		Assert.False(receiver.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(true, false)]
+	[InlineData(false, true)]
+	public void AnActivatorThatItsSwitchRemovesIsInertAndOnlyThePlayerEnters(bool removed, bool switches)
+	{
+		Switchs.Active(A, removed);
+		GameObject[] items;
+		Activator a = Activator(x => { }, out items);
+		Scene.Add<DestroyBySwitch>(a.gameObject, d => { d.refSwitch = A; d.triggerMode = TriggerMode.Message; });
+		GameObject stranger = Scene.Object("Stranger");
+		stranger.AddComponent<BoxCollider>();
+		Level();
+		Assert.Equal(new[] { removed, removed }, Active(items));
+		stranger.transform.position = a.transform.position;
+		Engine.Step();
+		Assert.Equal(new[] { removed, removed }, Active(items));
+		Walk(a.gameObject);
+		Assert.Equal(new[] { switches || removed, switches || removed }, Active(items));
+	}
+
+	[Theory]
+	[InlineData(false, false, false, false)]
+	[InlineData(true, false, false, true)]
+	[InlineData(true, true, false, true)]
+	[InlineData(true, false, true, true)]
+	public void SendMessageOnEnterSkipsAnInactiveTargetUnlessToldToWakeIt(bool wake, bool destroyOnUse, bool destroyAlsoGob, bool delivered)
+	{
+		GameObject zone = Trigger("Zone"), target = Scene.Object("Target", Scene.Object("Holder").transform);
+		target.SetActive(false);
+		Scene.Add<TurnOffReceiver>(target, r => r.target = Scene.Object("Door"));
+		SendMessageOnEnter m = Scene.Add<SendMessageOnEnter>(zone, x =>
+		{
+			x.target = target;
+			x.message = "TurnOff";
+			x.activateTargetIfInactive = wake;
+			x.destroyOnUse = destroyOnUse;
+			x.destroyAlsoGob = destroyAlsoGob;
+		});
+		Level();
+		GameObject door = target.GetComponent<TurnOffReceiver>().target;
+		Walk(zone);
+		Assert.Equal(delivered, target.activeSelf);
+		Assert.Equal(!delivered, door.activeSelf);
+		Assert.Equal(destroyOnUse, m == null);
+		Assert.Equal(destroyOnUse && destroyAlsoGob, zone == null);
+	}
+
+	[Theory]
+	[InlineData(true, "TurnOff", "", false, false, false)]
+	[InlineData(true, "", "TurnOff", false, true, false)]
+	[InlineData(false, "TurnOff", "", true, true, true)]
+	[InlineData(true, "", "", true, true, true)]
+	public void SendMessageOnEnterSendsItsExitMessageOrGoesWithoutTargetOrMessage(bool hasTarget, string message, string exit, bool zoneGone, bool onInside, bool onAfter)
+	{
+		GameObject zone = Trigger("Zone"), target = Receiver();
+		Scene.Add<SendMessageOnEnter>(zone, x =>
+		{
+			x.target = hasTarget ? target : null;
+			x.message = message;
+			x.exitMessage = exit;
+		});
+		Level();
+		Assert.Equal(zoneGone, zone == null);
+		Walk(zone);
+		Assert.Equal(onInside, target.activeSelf);
+		Walk();
+		Assert.Equal(onAfter, target.activeSelf);
+	}
 }
