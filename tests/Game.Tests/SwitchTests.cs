@@ -25,13 +25,18 @@ public abstract class LevelTest : GameTest
 	protected static PersistentSwitchs Switchs { get { return Data.Switchs; } }
 
 	/// <summary>The level (Scene.BuildLevel), waking with the objects the test built before, and
-	/// its first frame.</summary>
+	/// its first frame. The players' hit effect is a blank prefab.</summary>
 	protected static LevelEnemies Level()
 	{
 		Data.ToString();
-		LevelEnemies l = Scene.BuildLevel();
+		LevelEnemies l = Build();
 		Engine.Step();
 		return l;
+	}
+
+	protected static LevelEnemies Build()
+	{
+		return Scene.BuildLevel(players: p => p.GetComponent<PlayerBehaviour>().damageParticle = Scene.Prefab("Blood"));
 	}
 
 	protected static GameObject Player { get { return LevelEnemies.Instance.PlayerGObj; } }
@@ -68,6 +73,16 @@ public abstract class LevelTest : GameTest
 		Engine.Step();
 		UnityEngine.Object.Destroy(a);
 		Engine.Step();
+	}
+
+	/// <summary>A blade trap (CuchillaTrap) with its short swing and one spike.</summary>
+	protected static CuchillaTrap Blade()
+	{
+		GameObject go = Scene.Object("Blade");
+		Clips(go, "cuchilla-corta", "cuchilla-larga");
+		GameObject spike = Scene.Object("Spike", go.transform);
+		spike.SetActive(false);
+		return Scene.Add<CuchillaTrap>(go, c => c.pinchos = new[] { spike });
 	}
 
 	/// <summary>A legacy Animation holding clips of the given names, each a second long.</summary>
@@ -390,16 +405,6 @@ public class SwitchTests : LevelTest
 		Scene.Add<DestroyMultiOption>(go, m => { m.levelNeeded = levelNeeded; m.destroyGob = false; });
 		Level();
 		Assert.Equal(gone, !go.activeSelf);
-	}
-
-	/// <summary>A blade trap (CuchillaTrap) with its short swing and one spike.</summary>
-	protected static CuchillaTrap Blade()
-	{
-		GameObject go = Scene.Object("Blade");
-		Clips(go, "cuchilla-corta", "cuchilla-larga");
-		GameObject spike = Scene.Object("Spike", go.transform);
-		spike.SetActive(false);
-		return Scene.Add<CuchillaTrap>(go, c => c.pinchos = new[] { spike });
 	}
 
 	// Job 67
