@@ -15,8 +15,10 @@ public abstract class LevelTest : GameTest
 		{
 			if (PersistentData.FindPersistenData() == null)
 			{
-				Scene.Add<PersistentData>(Scene.Object("PersistentData"), GameData.Fill);
-				Scene.Activate();
+				GameObject go = new GameObject("PersistentData");
+				go.SetActive(false);
+				Scene.Add<PersistentData>(go, GameData.Fill);
+				go.SetActive(true);
 			}
 			return PersistentData.pData;
 		}
@@ -24,8 +26,7 @@ public abstract class LevelTest : GameTest
 
 	protected static PersistentSwitchs Switchs { get { return Data.Switchs; } }
 
-	/// <summary>The level (Scene.BuildLevel), waking with the objects the test built before, and
-	/// its first frame. The players' hit effect is a blank prefab.</summary>
+	/// <summary>The level, waking with the objects the test built before, and its first frame.</summary>
 	protected static LevelEnemies Level()
 	{
 		Data.ToString();
@@ -34,9 +35,14 @@ public abstract class LevelTest : GameTest
 		return l;
 	}
 
+	/// <summary>The level with its talk and cutscene interface (TextTests.TalkLevel); the players'
+	/// hit effect is a blank prefab.</summary>
 	protected static LevelEnemies Build()
 	{
-		return Scene.BuildLevel(players: p => p.GetComponent<PlayerBehaviour>().damageParticle = Scene.Prefab("Blood"));
+		TextTests.TalkLevel();
+		LevelEnemies l = LevelEnemies.Instance;
+		foreach (GameObject p in new[] { l.GetBearer(), l.GetErgo() }) p.GetComponent<PlayerBehaviour>().damageParticle = Scene.Prefab("Blood");
+		return l;
 	}
 
 	protected static GameObject Player { get { return LevelEnemies.Instance.PlayerGObj; } }
@@ -83,6 +89,24 @@ public abstract class LevelTest : GameTest
 		GameObject spike = Scene.Object("Spike", go.transform);
 		spike.SetActive(false);
 		return Scene.Add<CuchillaTrap>(go, c => c.pinchos = new[] { spike });
+	}
+
+	/// <summary>An object that starts inactive (under a holder).</summary>
+	protected static GameObject Hidden(string name)
+	{
+		GameObject go = Scene.Object(name, Scene.Object(name + "Holder").transform);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>A cutscene zone (InteractArea started by message) whose one action shows shown.</summary>
+	protected static InteractArea Cutscene(GameObject shown)
+	{
+		GameObject go = Scene.Object("Cutscene");
+		go.AddComponent<AudioSource>();
+		CutscenePlayer cut = Scene.Child<CutscenePlayer>("Cut", go.transform);
+		cut.actions = new[] { new CutsceneAction("Show", ActionType.ActivateGameObject) { target = shown, instantAction = true } };
+		return Scene.Add<InteractArea>(go, a => { a.cutscene = cut; a.triggerMode = TriggerMode.Message; });
 	}
 
 	/// <summary>A legacy Animation holding clips of the given names, each a second long.</summary>
