@@ -41,4 +41,245 @@ public class PuzzleTests : LevelTest
 		Assert.Equal("close", audio.m_Played.Last().name);
 		Assert.Empty(Engine.Errors);
 	}
+
+	/// <summary>A door that goes when A is on, checked by the puzzle (CheckSwitchs).</summary>
+	static DestroyBySwitch Door()
+	{
+		return Scene.Add<DestroyBySwitch>(Scene.Object("Door"), d => { d.refSwitch = A; d.triggerMode = TriggerMode.Message; });
+	}
+
+	/// <summary>The letter-wheel lock under its talk: one wheel per correct value, ten letters each.</summary>
+	static PuzleRueca Rueca(InteractArea show, DestroyBySwitch door, params int[] correct)
+	{
+		GameObject talk = Scene.Object("RuecaTalk");
+		talk.AddComponent<AudioSource>();
+		talk.AddComponent<InteractArea>();
+		GameObject go = Scene.Object("Puzzle", talk.transform);
+		go.SetActive(false);
+		RuecaInfo[] wheels = correct.Select((c, i) =>
+		{
+			Transform group = Scene.Object("Wheel" + i, go.transform).transform;
+			return new RuecaInfo { rueca = Scene.Object("Rueca", Scene.Object("Axis", group).transform).transform, flechas = Scene.Object("Arrows", group), correctValue = c };
+		}).ToArray();
+		return Scene.Add<PuzleRueca>(go, r =>
+		{
+			r.puzzleCreator = wheels;
+			r.allRuecas = wheels.Select(w => w.rueca.parent.parent.gameObject).ToArray();
+			r.puzzleSwitch = A;
+			r.allPuzzles = new[] { A, B };
+			r.showTrigger = show;
+			r.toDeleteDoors = new[] { door };
+			r.giraSound = r.otraRuecaSound = r.completedSound = new AudioClip("click", 0.2f);
+		});
+	}
+
+	/// <summary>The talk opens the lock as its SendMessage action does: it wakes the object first.</summary>
+	static void Open(Component puzzle)
+	{
+		puzzle.gameObject.SetActive(true);
+		puzzle.SendMessage("ActivatePuzzle");
+	}
+
+	static void Turn(Component puzzle, params string[] moves)
+	{
+		foreach (string m in moves)
+		{
+			puzzle.SendMessage(m);
+			Engine.Run(0.5f);
+		}
+	}
+
+	// Job 69
+	[Fact]
+	public void TheLetterWheelsSetTheLockSwitchOpenTheDoorAndPlayTheCutscene()
+	{
+		GameObject shown = Hidden("Shown");
+		DestroyBySwitch door = Door();
+		PuzleRueca rueca = Rueca(Cutscene(shown), door, 1, 9);
+		Level();
+		Open(rueca);
+		Assert.True(rueca.puzzleCreator[0].flechas.activeSelf);
+
+		Turn(rueca, "MoveDown", "NextRueca", "MoveUp");
+		Engine.Run(0.5f);
+		Assert.True(Switchs.IsActive(A));
+		Assert.True(door == null);
+		Assert.True(shown.activeSelf);
+		Assert.False(rueca.gameObject.activeSelf);
+		Assert.Equal(-36f, rueca.puzzleCreator[1].rueca.localEulerAngles.z - 360f, 1);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 69
+	[Fact]
+	public void PushingThePillarsOntoTheirMarksOpensTheDungeonDoorBeforeTheCamera()
+	{
+		GameObject go = Scene.Object("Door3B"), camPos = Scene.Object("CamPos");
+		camPos.transform.position = new Vector3(3f, 4f, 5f);
+		go.AddComponent<AudioSource>();
+		Animation anim = Clips(go, "Dungeon3B puerta");
+		PushObject[] pillars = Enumerable.Range(0, 2).Select(i => Scene.Object("Pillar" + i)).Select(p => { p.AddComponent<AudioSource>(); return p.AddComponent<PushObject>(); }).ToArray();
+		Scene.Add<Dungeon3BPuerta>(go, d =>
+		{
+			d.doorSwitch = A;
+			d.allPillars = pillars;
+			d.correctCoords = new[] { new Vector3(4f, 0f, 0f), new Vector3(8f, 0f, 0f) };
+			d.camPos = camPos.transform;
+		});
+		LevelEnemies lvl = Level();
+
+		pillars[0].transform.position = new Vector3(4f, 0f, 0f);
+		go.SendMessage("PushFinishedMsg");
+		Assert.False(Switchs.IsActive(A));
+		pillars[1].transform.position = new Vector3(8.05f, 0f, 0f);
+		go.SendMessage("PushFinishedMsg");
+
+		Assert.True(Switchs.IsActive(A));
+		Assert.True(anim.IsPlaying("Dungeon3B puerta"));
+		Assert.False(pillars[0].enabled || pillars[1].enabled);
+		Assert.Equal(camPos.transform.position, Camera.main.transform.position);
+		Assert.False(lvl.playerHasControl);
+		Engine.Run(1.2f);
+		Assert.True(lvl.playerHasControl);
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>Four door effects and their correct forms, and the two entrance forms.</summary>
+	static GameObject[] Objects(string name, int n)
+	{
+		return Enumerable.Range(0, n).Select(i => Scene.Object(name + i)).ToArray();
+	}
+
+	static SpringGates Gates(GameObject reward, InteractArea camera)
+	{
+		return Scene.Add<SpringGates>(Scene.Object("Gates"), g =>
+		{
+			g.doorEffects = Objects("Effect", 4);
+			g.correctDoorEffects = Objects("Correct", 4);
+			g.alterEntrance = Objects("Entrance", 2);
+			g.correctDoors = new[] { 2, 4, 1, 3 };
+			g.puzzleCompleted = A;
+			g.memoryReward = reward;
+			g.rewardCamera = camera;
+		});
+	}
+
+	// Job 69
+	[Fact]
+	public void TheSpringGatesInTheRightOrderReleaseTheMemoryAndCamera()
+	{
+		GameObject memory = Hidden("Memory"), shown = Hidden("Shown");
+		SpringGates gates = Gates(memory, Cutscene(shown));
+		Level();
+
+		Turn(gates, "Door2", "Door4", "Door1");
+		Assert.Equal(new[] { false, false, true, false }, gates.correctDoorEffects.Select(e => e.activeSelf));
+		Assert.False(Switchs.IsActive(A));
+		Turn(gates, "Door3");
+		Assert.True(Switchs.IsActive(A));
+		Assert.True(memory.activeSelf);
+		Assert.True(shown.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>The coloured columns: each seal with its turning rune, under the ruins manager.</summary>
+	static RuinasFolkloreManager Columns(InteractArea show, DestroyBySwitch door, params int[] required)
+	{
+		GameObject go = Scene.Object("Ruinas");
+		RuinasFolkloreManager manager = go.AddComponent<RuinasFolkloreManager>();
+		manager.columns = Enumerable.Range(0, 2).Select(i =>
+		{
+			GameObject seal = Scene.Object("Seal" + i, go.transform);
+			seal.AddComponent<AudioSource>();
+			GameObject rune = Scene.Object("Rune", seal.transform);
+			rune.AddComponent<MeshRenderer>();
+			ColorChargeSeal c = seal.AddComponent<ColorChargeSeal>();
+			c.manager = manager;
+			c.rotator = rune.AddComponent<rotateThis>();
+			c.rotator.enabled = false;
+			return c;
+		}).ToArray();
+		manager.requiredStates = required;
+		manager.puzzleSwitch = A;
+		manager.toDeleteDoors = new[] { door };
+		manager.showTrigger = show;
+		return manager;
+	}
+
+	/// <summary>The seal's talk sends ActivateSeal; the player's animator takes the "activate"
+	/// state as the condition's transition would, and the charge runs its time.</summary>
+	static void Charge(Component seal)
+	{
+		seal.SendMessage("ActivateSeal");
+		Engine.Step();
+		Player.GetComponent<Animator>().Play("activate");
+		Engine.Run(2f);
+	}
+
+	// Job 69
+	[Fact]
+	public void ChargingEveryColumnByItsCharacterSolvesTheRuins()
+	{
+		GameObject shown = Hidden("Shown");
+		DestroyBySwitch door = Door();
+		RuinasFolkloreManager ruins = Columns(Cutscene(shown), door, 1, 0);
+		Level();
+		Charge(ruins.columns[0]);
+		Assert.Equal(1, ruins.columns[0].GetState());
+		Assert.Equal(Color.blue.ToString(), ruins.columns[0].rotator.GetComponent<Renderer>().material.GetColor("_Color").ToString());
+		Assert.True(ruins.columns[0].rotator.enabled);
+		Assert.False(Switchs.IsActive(A));
+
+		Charge(ruins.columns[1]);
+		Assert.True(Switchs.IsActive(A));
+		Assert.True(door == null);
+		Assert.True(shown.activeSelf);
+		Assert.False(Player.GetComponent<Animator>().GetBool("activate"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	static PreBossRoomManager Columns(InteractArea rises)
+	{
+		GameObject go = Scene.Object("PreBoss");
+		return Scene.Add<PreBossRoomManager>(go, m =>
+		{
+			m.columnSwitchs = new[] { A, B, E_PSwitchs.PS_DUNGEON2A3 };
+			m.columnAnimations = m.columnSwitchs.Select((s, i) =>
+			{
+				GameObject c = Scene.Object("Column" + i, go.transform);
+				Scene.Add<PlaySound>(c, p => p.enabled = false);
+				return Clips(c, "rise");
+			}).ToArray();
+			m.columnInteracts = m.columnSwitchs.Select((s, i) =>
+			{
+				GameObject talk = Trigger("ColumnTalk" + i, 10f + 3f * i);
+				talk.AddComponent<AudioSource>();
+				return talk.AddComponent<InteractArea>();
+			}).ToArray();
+			m.buildingAnims = Clips(Scene.Object("Building"), "idle");
+			m.buildingRises = rises;
+		});
+	}
+
+	// Job 69
+	[Fact]
+	public void ThreeMemoriesRaiseTheColumnsAndTheBuilding()
+	{
+		GameObject shown = Hidden("Shown");
+		PreBossRoomManager room = Columns(Cutscene(shown));
+		Data.allGear[65].amount = 3;
+		Level();
+		Assert.True(room.buildingAnims.isPlaying);
+
+		Turn(room, "ActivateMemory1", "ActivateMemory2");
+		Assert.False(shown.activeSelf);
+		Turn(room, "ActivateMemory2", "ActivateMemory3");
+		Assert.Equal(0, Data.allGear[65].amount);
+		Assert.Equal(3, Switchs.Count(room.columnSwitchs));
+		Assert.True(shown.activeSelf);
+		Assert.True(room.columnAnimations[2].isPlaying);
+		Assert.All(room.columnAnimations, a => Assert.True(a.GetComponent<PlaySound>().enabled));
+		Assert.All(room.columnInteracts, t => Assert.False(t.GetComponent<Collider>().enabled));
+		Assert.Empty(Engine.Errors);
+	}
 }
