@@ -282,4 +282,168 @@ public class PuzzleTests : LevelTest
 		Assert.All(room.columnInteracts, t => Assert.False(t.GetComponent<Collider>().enabled));
 		Assert.Empty(Engine.Errors);
 	}
+
+	const E_PSwitchs Statues = E_PSwitchs.FOLKLORE_ENTRANCESTATUES;
+
+	// Job 69
+	[Fact]
+	public void TheSecondStatueDestroyedShowsTheDoorThenWakesTheWavesAndIsMarkedSeen()
+	{
+		Switchs.SetValue(Statues, 1);
+		GameObject shown = Hidden("Shown"), wave = Hidden("Wave"), statue = Scene.Object("Statue");
+		EstatuasFolkloreManager manager = Scene.Add<EstatuasFolkloreManager>(Scene.Object("Estatuas"), m =>
+		{
+			m.showDoor = Cutscene(shown);
+			m.statue = statue;
+			m.smokeStatue = Scene.Object("Smoke").AddComponent<ParticleSystem>();
+			m.activateWithWaves = new[] { wave };
+		});
+		Level();
+		Assert.True(statue != null);
+
+		manager.SendMessage("EstatuaDestruida");
+		Assert.Equal(3, Switchs.GetValue(Statues));
+		Assert.False(manager.smokeStatue.enableEmission);
+		manager.SendMessage("WaitEvents");
+		Engine.Run(1f);
+		Assert.True(shown.activeSelf);
+		Assert.True(wave.activeSelf);
+		Assert.True(Switchs.IsActive(E_PSwitchs.FOLKLORE_SEALDOOR));
+		Assert.False(manager.gameObject.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 69
+	[Fact]
+	public void BothBossEntranceStatuesSaveTheirCheckpointsAndOpenTheDoor()
+	{
+		GameObject shown = Hidden("Shown"), door = Scene.Object("BossDoor");
+		CheckPoint[] points = { Scene.Object("Statue1").AddComponent<CheckPoint>(), Scene.Object("Statue2").AddComponent<CheckPoint>() };
+		FolkloreBossEntrance entrance = Scene.Add<FolkloreBossEntrance>(Scene.Object("Entrance"), e =>
+		{
+			e.showDoor = Cutscene(shown);
+			e.checkPoints = points;
+			e.door = door;
+		});
+		Level();
+
+		entrance.SendMessage("DestroyStatue2");
+		Assert.Equal((6, "Statue2"), (Switchs.GetValue(Statues), Data.entryPoint));
+		Assert.False(shown.activeSelf);
+		entrance.SendMessage("DestroyStatue1");
+		Engine.Run(0.5f);
+		Assert.Equal((7, "Statue1"), (Switchs.GetValue(Statues), Data.entryPoint));
+		Assert.True(shown.activeSelf);
+		entrance.SendMessage("CutsceneOpenDoor");
+		Assert.False(door.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 69
+	[Fact]
+	public void AsManySealsAsDeadMessengersOpenTheFinalFight()
+	{
+		Switchs.Active(E_PSwitchs.ERIOL_DEFEATED);
+		Switchs.Active(E_PSwitchs.MEHIRIM_DEFEATED);
+		Switchs.SetValue(E_PSwitchs.ERGOSEALS, 2);
+		Data.ReloadDeadMessengers();
+		ErgoPrebossManager manager = Scene.Add<ErgoPrebossManager>(Scene.Object("Preboss"), m =>
+			m.finalFight = Scene.Add<ChangeScene>(Scene.Object("FinalFight"), c => { c.nextLevel = "Final"; c.save = false; }));
+		Level();
+		Assert.Equal(0, Switchs.GetValue(E_PSwitchs.ERGOSEALS));
+
+		Turn(manager, "ActivateSeal");
+		Engine.Run(2f);
+		Assert.Equal("Test", Application.loadedLevelName);
+		manager.SendMessage("ActivateSeal");
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Final", 5f));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 69
+	[Fact]
+	public void TheBeamSwitchOnceEnabledTogglesTheCathedralFireWall()
+	{
+		Data.Slot = 0;
+		GameObject shown = Hidden("Shown");
+		GameObject go = Scene.Object("FireWall");
+		go.AddComponent<BoxCollider>().enabled = false;
+		ActivateSwitchOnKame kame = Scene.Add<ActivateSwitchOnKame>(Scene.Object("BeamTarget"), k =>
+		{
+			k.gameObject.AddComponent<BoxCollider>();
+			k.animator = k.gameObject.AddComponent<Animator>();
+			k.onDestroyTrigger = new[] { new Switch { switchCode = A } };
+			k.destroyOnTrigger = false;
+			k.sendTriggerInfoOnChange = new[] { go };
+		});
+		CatedralBeamSwitch beam = Scene.Add<CatedralBeamSwitch>(go, b =>
+		{
+			b.fireWall = go.AddComponent<ParticleSystem>();
+			b.blockWall = go.GetComponent<Collider>();
+			b.activatorObj = kame;
+			b.shotItTalk = Cutscene(shown);
+		});
+		beam.fireWall.enableEmission = false;
+		Level();
+		Hit(kame.gameObject, "Kame", "missile");
+		Assert.False(beam.blockWall.enabled);
+
+		beam.EnableKames();
+		Assert.True(Switchs.IsActive(E_PSwitchs.KAME_SWITCHER));
+		Assert.True(beam.shotItTalk.canPlayCutscene);
+		Hit(kame.gameObject, "Kame", "missile");
+		Assert.True(beam.blockWall.enabled && beam.fireWall.enableEmission);
+		kame.animator.Play("on");
+		Engine.Run(1.1f);
+		Hit(kame.gameObject, "Kame", "missile");
+		Assert.False(beam.blockWall.enabled || beam.fireWall.enableEmission);
+		Assert.False(beam.shotItTalk.canPlayCutscene);
+		Assert.Empty(Engine.Errors);
+	}
+
+	static Timer Clock(GameObject start, GameObject finish, params GameObject[] seals)
+	{
+		GameObject go = Scene.Object("Timer"), clock = Scene.Object("Clock", go.transform);
+		clock.SetActive(false);
+		return Scene.Add<Timer>(go, t =>
+		{
+			t.duration = 10f;
+			t.clock = clock;
+			t.clockTimer = Scene.Object("Fill", clock.transform).AddComponent<UISprite>();
+			t.OnStartTarget = start;
+			t.OnStartMsg = "TurnOff";
+			t.OnFinishTarget = finish;
+			t.OnFinishMsg = "TurnOff";
+			t.sellos = seals.Select(s => { s.AddComponent<MeshRenderer>().material.SetColor("_TintColor", Color.white); return s.AddComponent<SelloDesaparece>(); }).ToArray();
+		});
+	}
+
+	static GameObject Receiver(string name)
+	{
+		GameObject go = Scene.Object(name);
+		go.AddComponent<TurnOffReceiver>();
+		return go;
+	}
+
+	// Job 69
+	[Fact]
+	public void TheObjectiveMetInTimeFadesTheSealsWithoutTheTimeOverMessage()
+	{
+		GameObject start = Receiver("Start"), finish = Receiver("Finish"), seal = Scene.Object("Seal");
+		Timer timer = Clock(start, finish, seal);
+		Level();
+
+		timer.StartTiming();
+		Engine.Run(5f);
+		Assert.True(timer.clock.activeSelf);
+		Assert.Equal(0.5f, timer.clockTimer.fillAmount, 1);
+		Assert.False(start.activeSelf);
+		timer.ObjectiveCompleted();
+		Engine.Run(2f);
+		Assert.True(seal == null);
+		Assert.False(timer.clock.activeSelf);
+		Engine.Run(5f);
+		Assert.True(finish.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
 }
