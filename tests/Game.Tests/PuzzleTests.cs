@@ -446,4 +446,125 @@ public class PuzzleTests : LevelTest
 		Assert.True(finish.activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
+
+	/// <summary>A wave under its own parent, far from the player.</summary>
+	static EnemiesWave Wave(string name)
+	{
+		GameObject go = Scene.Object(name, Scene.Object(name + "Parent").transform);
+		go.transform.position = new Vector3(60f, 0f, 0f);
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		return go.AddComponent<EnemiesWave>();
+	}
+
+	static BosqueInicialNocheSello Forest()
+	{
+		GameObject go = Scene.Object("Sello");
+		GameObject seal = Scene.Object("SealMesh");
+		seal.AddComponent<MeshRenderer>().material.SetColor("_TintColor", Color.white);
+		GameObject zone = Trigger("RedLadyZone", 40f);
+		return Scene.Add<BosqueInicialNocheSello>(go, b =>
+		{
+			b.sealTriggers = new[] { A, B, E_PSwitchs.PS_DUNGEON2A3 };
+			b.oleadasSeal = b.sealTriggers.Select((t, i) => Wave("SealWave" + i)).ToArray();
+			b.sealTexts = b.sealTriggers.Select(t => Cutscene(Hidden("Text"))).ToArray();
+			b.particles = b.sealTriggers.Select((t, i) => Scene.Object("Particles" + i).AddComponent<ParticleEmitter>()).ToArray();
+			b.wallParticle = go.AddComponent<ParticleSystem>();
+			b.wallCollider = go.AddComponent<BoxCollider>();
+			b.selloFade = seal.GetComponent<MeshRenderer>();
+			b.waterActivator = Scene.Add<Activator>(Trigger("Water", 30f), a => a.activableItems = new[] { Scene.Object("WaterFx") });
+			b.switchCutscene = Scene.Add<SwitchState>(Scene.Object("SwitchCutscene"));
+			b.redLadySequence = Cutscene(Hidden("RedLadyTalk"));
+			b.runawaySequence = Cutscene(Hidden("Runaway"));
+			b.runawaySequence.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			b.redLadyEnemy = Hidden("RedLady");
+			b.redLadyActivator = zone;
+			b.redLadyCheckpoint = Scene.Object("RedLadyCheckpoint").AddComponent<CheckPoint>();
+			b.redLadyCheckpoint.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		});
+	}
+
+	// Job 69
+	[Fact]
+	public void BreakingTheThreeForestSealsRemovesTheirWavesAndOpensTheWall()
+	{
+		Switchs.SetValue(E_PSwitchs.PS_BOSQUENOCHE_WATCHSEAL, 3);
+		BosqueInicialNocheSello forest = Forest();
+		Level();
+		Assert.True(forest.oleadasSeal.All(w => w.GetComponent<Collider>().enabled));
+
+		foreach (string m in new[] { "ActivateSealOne", "ActivateSealTwo", "ActivateSealThree" })
+		{
+			forest.SendMessage(m);
+			Engine.Run(3.5f);
+		}
+		Assert.Equal(3, Switchs.Count(forest.sealTriggers));
+		Assert.Equal("RedLadyCheckpoint", Data.entryPoint);
+		Assert.All(forest.oleadasSeal, w => Assert.True(w == null));
+		Assert.All(forest.particles, p => Assert.False(p.emit));
+		Assert.False(forest.wallCollider.enabled || forest.wallParticle.enableEmission);
+		Assert.True(forest.selloFade == null);
+		Assert.True(forest.sealTexts[2].cutscene.actions[0].target.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	/// <summary>The gate enemy the event clones: an inactive GateIA with its fire wall and block.</summary>
+	static GateIA GateEnemy(GameObject target)
+	{
+		GameObject go = Hidden("GateEnemy");
+		go.tag = "Enemy";
+		go.AddComponent<CharacterController>().center = Vector3.up;
+		go.AddComponent<Animator>();
+		go.AddComponent<AudioSource>();
+		Scene.Add<EnemyAttributes>(go, e => { e.iHealth = 100f; e.hasSelfBar = false; });
+		go.AddComponent<EnemyAnimationController>();
+		return Scene.Add<GateIA>(go, g =>
+		{
+			g.fireWall = Scene.Object("Fire", go.transform).AddComponent<ParticleSystem>();
+			g.passBlock = Scene.Object("Block", go.transform).AddComponent<BoxCollider>();
+			g.targetMsg = target;
+			g.damageParticle = Scene.Prefab("blood");
+			g.parryParticle = Scene.Prefab("parry");
+		});
+	}
+
+	// Job 69
+	[Fact]
+	public void TheCathedralGateOpensForItsThirtySecondsThenCloses()
+	{
+		GameObject go = Scene.Object("Gate"), door = Scene.Object("Door");
+		door.AddComponent<AudioSource>();
+		Animation anim = Clips(door, "cat-puerta-pasillo-sube", "cat-puerta-pasillo-baja");
+		GameObject clock = Hidden("Clock");
+		GameObject seal = Trigger("CameraSeal", 30f);
+		GateOfCatedral gate = Scene.Add<GateOfCatedral>(go, g =>
+		{
+			g.doorAnim = anim;
+			g.enemyGate = GateEnemy(go);
+			g.defenderGate = Wave("Defenders");
+			g.sealFastText = Cutscene(Hidden("SealText"));
+			g.cameraSeal = seal.AddComponent<FollowCamera>();
+			g.clockGob = clock;
+			g.clockTimer = Scene.Object("Fill", clock.transform).AddComponent<UISprite>();
+			g.pasilloCamara = Cutscene(Hidden("Pasillo"));
+			g.soundDoorAnim = new AudioClip("door", 1f);
+		});
+		Level();
+		Assert.False(gate.sealFastText.canPlayCutscene);
+
+		gate.ActivateEvent();
+		Engine.Run(10f);
+		Assert.True(anim["cat-puerta-pasillo-sube"].time > 0f && !anim.IsPlaying("cat-puerta-pasillo-baja"));
+		Assert.True(clock.activeSelf);
+		Assert.Equal(1f / 3f, gate.clockTimer.fillAmount, 1);
+		Assert.True(gate.sealFastText.canPlayCutscene && seal.GetComponent<Collider>().enabled);
+		Assert.Equal(2, Engine.LiveObjects().Count(g => g.name.StartsWith("GateEnemy")));
+
+		Engine.Run(20.1f);
+		Assert.False(clock.activeSelf);
+		Assert.True(anim.IsPlaying("cat-puerta-pasillo-baja"));
+		Assert.True(gate.defenderGate.bStarted && !gate.defenderGate.triggerAllowed);
+		Assert.False(gate.sealFastText.canPlayCutscene || seal.GetComponent<Collider>().enabled);
+		Assert.Equal(2, door.GetComponent<AudioSource>().m_Played.Count);
+		Assert.Empty(Engine.Errors);
+	}
 }
