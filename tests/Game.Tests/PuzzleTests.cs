@@ -444,6 +444,9 @@ public class PuzzleTests : LevelTest
 		Assert.False(timer.clock.activeSelf);
 		Engine.Run(5f);
 		Assert.True(finish.activeSelf);
+		timer.StartTiming();
+		Engine.Step();
+		Assert.False(timer.clock.activeSelf);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -494,6 +497,7 @@ public class PuzzleTests : LevelTest
 
 		foreach (string m in new[] { "ActivateSealOne", "ActivateSealTwo", "ActivateSealThree" })
 		{
+			Assert.True(forest.wallCollider.enabled);
 			forest.SendMessage(m);
 			Engine.Run(3.5f);
 		}
@@ -565,6 +569,172 @@ public class PuzzleTests : LevelTest
 		Assert.True(gate.defenderGate.bStarted && !gate.defenderGate.triggerAllowed);
 		Assert.False(gate.sealFastText.canPlayCutscene || seal.GetComponent<Collider>().enabled);
 		Assert.Equal(2, door.GetComponent<AudioSource>().m_Played.Count);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData("1,2,4,1,3", true)]
+	[InlineData("2,1,4,1,3", false)]
+	[InlineData("2,1,2,4,1,3", true)]
+	public void AWrongGateRestartsTheRunFromTheFirstDoor(string doors, bool solved)
+	{
+		SpringGates gates = Gates(null, null);
+		Level();
+		Turn(gates, doors.Split(',').Select(d => "Door" + d).ToArray());
+		Assert.Equal(solved, Switchs.IsActive(A));
+	}
+
+	[Theory]
+	[InlineData("ENG", false)]
+	[InlineData("KOR", true)]
+	public void TheWheelsInUseDependOnTheLanguage(string language, bool solved)
+	{
+		PuzleRueca rueca = Rueca(null, null, 5, 1, 1, 5);
+		rueca.amountRuecasKor = 2;
+		Level();
+		PersistentData.language = language;
+		Open(rueca);
+		Turn(rueca, "MoveDown", "NextRueca", "MoveDown");
+		Assert.Equal(solved, Switchs.IsActive(A));
+		Assert.Equal(!solved, rueca.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void LeavingTheWheelsUnsolvedShowsNoCutsceneAndASolvedLockStaysShut()
+	{
+		GameObject shown = Hidden("Shown");
+		PuzleRueca rueca = Rueca(Cutscene(shown), null, 1), solved = Rueca(null, null, 1);
+		Level();
+		Open(rueca);
+		Turn(rueca, "MoveUp");
+		rueca.SendMessage("OnSelect", true);
+		Assert.False(rueca.gameObject.activeSelf || shown.activeSelf || Switchs.IsActive(A));
+
+		Switchs.Active(A);
+		Open(solved);
+		Assert.Equal(1, solved.puzzleCreator[0].currPos);
+		Turn(solved, "MoveUp");
+		Assert.Equal(1, solved.puzzleCreator[0].currPos);
+		Assert.False(solved.puzzleCreator[0].flechas.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(new[] { 2, 0 }, false)]
+	[InlineData(new int[0], true)]
+	public void ColumnsChargedByTheWrongCharacterLeaveTheRuinsShut(int[] required, bool solved)
+	{
+		RuinasFolkloreManager ruins = Columns(null, null, required);
+		Level();
+		Charge(ruins.columns[0]);
+		Charge(ruins.columns[1]);
+		Assert.Equal(solved, Switchs.IsActive(A));
+	}
+
+	[Theory]
+	[InlineData(0, false, 0)]
+	[InlineData(0, true, 3)]
+	[InlineData(2, false, 2)]
+	public void ColumnsNeedAMemoryEachAndSavedOnesRiseAtLoadForFree(int memories, bool saved, int risen)
+	{
+		GameObject shown = Hidden("Shown");
+		PreBossRoomManager room = Columns(Cutscene(shown));
+		Data.allGear[65].amount = memories;
+		foreach (E_PSwitchs c in room.columnSwitchs) Switchs.Active(c, saved);
+		Level();
+		Turn(room, "ActivateMemory1", "ActivateMemory2", "ActivateMemory3");
+		Assert.Equal(risen, Switchs.Count(room.columnSwitchs));
+		Assert.Equal(risen, room.columnInteracts.Count(t => !t.GetComponent<Collider>().enabled));
+		Assert.Equal(!saved, room.buildingAnims.isPlaying || risen < 3);
+		Assert.False(shown.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(0, 2, false)]
+	[InlineData(2, 3, true)]
+	public void AStatueDestroyedFirstGivesItsLevelValueAndTheSecondMarksTheDoorSeen(int before, int after, bool seen)
+	{
+		Switchs.SetValue(Statues, before);
+		EstatuasFolkloreManager manager = Scene.Add<EstatuasFolkloreManager>(Scene.Object("Estatuas"), m => m.showDoor = Cutscene(Hidden("Shown")));
+		Level();
+		manager.SendMessage("EstatuaDestruida");
+		manager.SendMessage("WaitEvents");
+		Engine.Run(1f);
+		Assert.Equal(after, Switchs.GetValue(Statues));
+		Assert.Equal(seen, Switchs.IsActive(E_PSwitchs.FOLKLORE_SEALDOOR));
+		Assert.Equal(!seen, manager.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void SolvedDoorsAreOpenAtLoadAndTakeNoMoreInput()
+	{
+		Switchs.Active(A);
+		Switchs.Active(E_PSwitchs.MAP_CATEDRAL, true);
+		Switchs.SetValue(E_PSwitchs.MAP_CATEDRAL, 4);
+		GameObject cathedral = Scene.Object("Door"), open = Scene.Object("Open"), d3b = Scene.Object("Door3B"), pillar = Scene.Object("Pillar"), gate = Scene.Object("Gate");
+		Scene.Add<PuertaCatedral>(cathedral, d =>
+		{
+			d.openDoor = open;
+			d.closedDoor = Scene.Object("Closed");
+			d.puerta = Scene.Object("Puerta", cathedral.transform).AddComponent<Animator>();
+			d.doorSwitch = A;
+		});
+		Animation anim = Clips(d3b, "Dungeon3B puerta");
+		pillar.AddComponent<AudioSource>();
+		Scene.Add<Dungeon3BPuerta>(d3b, d => { d.doorSwitch = A; d.allPillars = new[] { pillar.AddComponent<PushObject>() }; d.correctCoords = new[] { Vector3.one }; });
+		GameObject gateDoor = Scene.Object("GateDoor");
+		Scene.Add<GateOfCatedral>(gate, g =>
+		{
+			g.doorAnim = Clips(gateDoor, "cat-puerta-pasillo-sube");
+			g.sealFastText = Cutscene(Hidden("SealText"));
+			g.cameraSeal = Trigger("CameraSeal", 30f).AddComponent<FollowCamera>();
+			g.clockGob = Hidden("Clock");
+		});
+		LevelEnemies lvl = Level();
+
+		cathedral.SendMessage("Symbol0");
+		Assert.True(open.activeSelf);
+		Assert.Equal(0, cathedral.transform.childCount);
+		Assert.Equal((Vector3.one, false, true), (pillar.transform.position, pillar.GetComponent<PushObject>().enabled, anim.isPlaying));
+		Assert.True(lvl.playerHasControl);
+		gate.GetComponent<GateOfCatedral>().ActivateEvent();
+		Assert.True(gateDoor == null);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TheTimeOverMessageGoesWhenTheObjectiveWasNotMetDuringTheRun(bool completeBefore)
+	{
+		GameObject finish = Receiver("Finish"), seal = Scene.Object("Seal");
+		Timer timer = Clock(null, finish, seal);
+		Level();
+		if (completeBefore) timer.ObjectiveCompleted();
+		timer.StartTiming();
+		Engine.Run(11f);
+		Assert.Equal((false, true, false), (finish.activeSelf, seal != null, timer.clock.activeSelf));
+	}
+
+	[Fact]
+	public void TheRedLadyWaitsForTheLockOnKeyThenFleesRaisingTheSeal()
+	{
+		BosqueInicialNocheSello forest = Forest();
+		LevelEnemies lvl = Level();
+		Assert.False(forest.selloFade.enabled || forest.oleadasSeal[0].GetComponent<Collider>().enabled || forest.redLadyCheckpoint.GetComponent<Collider>().enabled);
+
+		forest.SendMessage("ApareceRedLady");
+		Engine.Run(1f);
+		Assert.False(lvl.playerHasControl || forest.redLadyEnemy.activeSelf);
+		Press(KeyCode.Tab);
+		Engine.Step();
+		Assert.True(lvl.playerHasControl && forest.redLadyEnemy.activeSelf);
+		Assert.True(forest.redLadyActivator == null);
+
+		forest.SendMessage("RedLadyRunaway");
+		Engine.Run(3.5f);
+		Assert.Equal(1, Switchs.GetValue(E_PSwitchs.PS_BOSQUENOCHE_WATCHSEAL));
+		Assert.True(forest.selloFade.enabled && forest.particles[0].emit);
+		Assert.True(forest.redLadyCheckpoint.GetComponent<Collider>().enabled && forest.runawaySequence.GetComponent<Collider>().enabled);
 		Assert.Empty(Engine.Errors);
 	}
 }
