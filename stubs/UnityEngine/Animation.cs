@@ -105,8 +105,9 @@ namespace UnityEngine
 		/// <summary>Adds a clip under a name, as the engine's editor would.</summary>
 		internal void AddClip(AnimationClip clip, string newName)
 		{
+			List<AnimationState> states = States;
 			m_Clips.Add(clip);
-			States.Add(new AnimationState { m_Name = newName, m_Clip = clip });
+			states.Add(new AnimationState { m_Name = newName, m_Clip = clip });
 			if (m_Clip == null) m_Clip = clip;
 		}
 

@@ -737,4 +737,171 @@ public class PuzzleTests : LevelTest
 		Assert.True(forest.redLadyCheckpoint.GetComponent<Collider>().enabled && forest.runawaySequence.GetComponent<Collider>().enabled);
 		Assert.Empty(Engine.Errors);
 	}
+
+	/// <summary>A magic platform: the platform with its two clips (appear 1.5 s, vanish 1 s) and
+	/// its particles.</summary>
+	static MagicPlatform Platform(bool startTriggered)
+	{
+		GameObject go = Scene.Object("MagicPlatform"), plat = Scene.Object("Platform", go.transform);
+		Animation anim = plat.AddComponent<Animation>();
+		anim.AddClip(new AnimationClip("aparece", 1.5f), "plataforma aparece");
+		anim.AddClip(new AnimationClip("desaparece", 1f), "plataforma desaparece");
+		return Scene.Add<MagicPlatform>(go, m =>
+		{
+			m.platform = plat;
+			m.particles = Scene.Object("Particles", go.transform);
+			m.particles.AddComponent<ParticleSystem>();
+			m.startTriggered = startTriggered;
+		});
+	}
+
+	// Job 70
+	[Fact]
+	public void AHitOnTheActivatorRunsItsPlatformsCycleAndASecondStopsThem()
+	{
+		MagicPlatform plat = Platform(false);
+		GameObject go = Scene.Object("Activator");
+		go.AddComponent<BoxCollider>();
+		Animation anim = Clips(go, "inicio", "loop", "final");
+		Scene.Add<MagicPlatformActivator>(go, a => a.activablePlatforms = new[] { plat });
+		Level();
+		Engine.Run(2f);
+		Assert.False(plat.platform.activeSelf);
+
+		Hit(go);
+		Assert.True(anim.IsPlaying("loop"));
+		Engine.Run(1.05f);
+		Assert.True(plat.platform.activeSelf && plat.platform.GetComponent<Animation>().IsPlaying("plataforma aparece"));
+		Assert.True(plat.particles.GetComponent<ParticleSystem>().enableEmission);
+		Engine.Run(1f);
+		Assert.False(plat.particles.GetComponent<ParticleSystem>().enableEmission);
+		Engine.Run(1.55f);
+		Assert.True(plat.platform.GetComponent<Animation>().IsPlaying("plataforma desaparece"));
+		Engine.Run(1f);
+		Assert.False(plat.platform.activeSelf);
+		Engine.Run(1f);
+		Assert.True(plat.platform.activeSelf);
+
+		Hit(go);
+		Engine.Run(1.5f);
+		Assert.False(plat.platform.activeSelf || plat.isActive);
+		Assert.True(anim.IsPlaying("final"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 70
+	[Fact]
+	public void AHitSwitchMovesTheDualAndTheNextAnimationPlatforms()
+	{
+		GameObject dual = Scene.Object("Dual"), next = Scene.Object("Next"), camPos = Scene.Object("CamPos");
+		camPos.transform.position = new Vector3(0f, 9f, 0f);
+		Animation dualAnim = Clips(dual, "UpAnim", "DownAnim"), nextAnim = Clips(next, "pos1", "pos2", "state On");
+		foreach (GameObject g in new[] { dual, next }) g.AddComponent<AudioSource>();
+		Scene.Add<DualAnimPlatformTrigger>(dual, d => { d.trigger = A; d.camPos = camPos; d.movementSound = d.finishSound = new AudioClip("move", 1f); });
+		Scene.Add<NextAnimPlatformTrigger>(next, n => { n.trigger = B; n.animNames = new[] { "pos1", "pos2" }; });
+		GameObject hit = Scene.Object("HitSwitch");
+		hit.AddComponent<BoxCollider>();
+		Scene.Add<ActivateSwitchOnHit>(hit, h =>
+		{
+			h.onDestroyTrigger = new[] { new Switch { switchCode = A, triggerStyle = SwitchTriggerStyle.Activate } };
+			h.sendTriggerInfoOnChange = new[] { dual, next };
+			h.destroyOnTrigger = false;
+		});
+		LevelEnemies lvl = Level();
+		Engine.Run(1.1f);
+
+		Hit(hit);
+		Assert.True(dualAnim.IsPlaying("UpAnim") && nextAnim.IsPlaying("pos1"));
+		Assert.Equal(camPos.transform.position, Camera.main.transform.position);
+		Assert.False(lvl.playerHasControl);
+		Engine.Run(1.1f);
+		Assert.True(lvl.playerHasControl);
+		Assert.True(camPos == null);
+		Assert.Equal(2, dual.GetComponent<AudioSource>().m_Played.Count);
+		next.SendMessage("CheckSwitchs");
+		Assert.True(nextAnim.IsPlaying("pos2"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(true, 1)]
+	[InlineData(false, 2)]
+	public void APlatformStartedAtLoadRunsItsCycleOnceOrOnAndOn(bool once, int appearances)
+	{
+		MagicPlatform plat = Platform(true);
+		plat.playOnlyOnce = once;
+		Level();
+		int seen = 0;
+		bool was = false;
+		for (int f = 0; f < 540; f++)
+		{
+			if (plat.platform.activeSelf && !was) seen++;
+			was = plat.platform.activeSelf;
+			Engine.Step();
+		}
+		Assert.Equal(appearances, seen);
+	}
+
+	[Fact]
+	public void TheDoorSymbolsStartAndStopTheCathedralPlatformsWhenItHasThem()
+	{
+		MagicPlatform plat = Platform(false);
+		GameObject go = Scene.Object("Door");
+		PuertaCatedral door = Scene.Add<PuertaCatedral>(go, d =>
+		{
+			d.correctSymbols = new[] { 1 };
+			d.platformActivator = Scene.Add<MagicPlatformActivator>(Scene.Object("Activator"), a => a.activablePlatforms = new[] { plat });
+		});
+		Level();
+		go.SendMessage("Symbol1");
+		Engine.Run(1.5f);
+		Assert.True(plat.isActive && plat.platform.activeSelf);
+		go.SendMessage("Symbol2");
+		Engine.Run(2f);
+		Assert.False(plat.isActive || plat.platform.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(0, "DownAnim", 0)]
+	[InlineData(1, "UpAnim", 0)]
+	public void ADualPlatformShowsItsSavedStateAtLoadWithoutSound(int saved, string state, int sounds)
+	{
+		Switchs.SetValue(A, saved);
+		GameObject dual = Scene.Object("Dual");
+		dual.AddComponent<AudioSource>();
+		Animation anim = Clips(dual, "UpAnim", "DownAnim");
+		Scene.Add<DualAnimPlatformTrigger>(dual, d => { d.trigger = A; d.movementSound = new AudioClip("move", 1f); });
+		Level();
+		Assert.True(anim.IsPlaying(state));
+		Assert.Equal(sounds, dual.GetComponent<AudioSource>().m_Played.Count);
+		Engine.Run(1.1f);
+		Switchs.SetValue(A, 1 - saved);
+		dual.SendMessage("CheckSwitchs");
+		Assert.False(anim.IsPlaying(state));
+		Assert.Equal(1, dual.GetComponent<AudioSource>().m_Played.Count);
+	}
+
+	[Theory]
+	[InlineData(0, "state On", "pos1")]
+	[InlineData(1, "pos2", "state On")]
+	public void ASwitchDrivenPlatformTogglesBetweenItsOnStateAndItsNextPosition(int saved, string first, string second)
+	{
+		Switchs.SetValue(B, saved);
+		GameObject next = Scene.Object("Next");
+		next.AddComponent<AudioSource>();
+		Animation anim = Clips(next, "pos1", "pos2", "state On");
+		Scene.Add<NextAnimPlatformTrigger>(next, n => { n.trigger = B; n.firstPosBlocker = A; n.triggerBySwitch = true; n.animNames = new[] { "pos1", "pos2" }; });
+		Level();
+		Assert.Equal((saved, saved == 1), (Switchs.GetValue(A), anim.IsPlaying("state On")));
+		Engine.Run(1.1f);
+		Switchs.SetValue(B, 1 - saved);
+		next.SendMessage("CheckSwitchs");
+		Assert.True(anim.IsPlaying(first));
+		Switchs.SetValue(B, saved);
+		next.SendMessage("CheckSwitchs");
+		Assert.True(anim.IsPlaying(first));
+		Engine.Run(1.1f);
+		next.SendMessage("CheckSwitchs");
+		Assert.True(anim.IsPlaying(second));
+	}
 }
