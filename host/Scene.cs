@@ -229,8 +229,9 @@ public static class Scene
 	/// the LevelEnemies, out of menu mode, with TextManager beside it. The two player prefabs are
 	/// put where PersistentData loads them from ("PrefabPlayers/bearer prefab", "ergo prefab");
 	/// players sets up each before the LevelEnemies spawns them at the CheckPoint. Objects the test
-	/// built with Object before this call wake with the level.</summary>
-	public static LevelEnemies BuildLevel(string entryPoint = null, Action<GameObject> players = null)
+	/// built with Object before this call wake with the level; setup sets the LevelEnemies' other
+	/// inspector fields before it wakes.</summary>
+	public static LevelEnemies BuildLevel(string entryPoint = null, Action<GameObject> players = null, Action<LevelEnemies> setup = null)
 	{
 		PersistentData pd = PersistentData.FindPersistenData() ?? Add<PersistentData>(Object("PersistentData"), GameData.Fill);
 		if (entryPoint != null || string.IsNullOrEmpty(pd.entryPoint)) pd.entryPoint = entryPoint ?? "Start";
@@ -271,12 +272,14 @@ public static class Scene
 			int n = Enum.GetValues(typeof(BarManager.IconTypes)).Length;
 			b.icons = Enumerable.Range(0, n).Select(i => Object("Icon" + i, b.iconGrid.transform)).ToArray();
 			b.plusIcons = Enumerable.Range(0, n).Select(i => Object("Plus" + i, b.icons[i].transform)).ToArray();
+			foreach (GameObject icon in b.icons.Concat(b.plusIcons).Append(b.dizzyIcon)) icon.SetActive(false);
 			b.comboBar = Object("Combo", hud);
 			b.comboLabel = Widget<UILabel>("Count", b.comboBar.transform);
 			b.comboMultLabel = Widget<UILabel>("Mult", b.comboBar.transform);
 			b.comboTimeBar = Widget<UISprite>("Time", b.comboBar.transform);
 			b.comboStepBar = Widget<UISprite>("Step", b.comboBar.transform);
 			b.consumableFiller = Enumerable.Range(0, 3).Select(i => Widget<UISprite>("Filler" + i, hud)).ToArray();
+			foreach (UISprite filler in b.consumableFiller) filler.fillAmount = 0f;
 			b.consumableName = Enumerable.Range(0, 3).Select(i => Widget<UILabel>("Item" + i, hud)).ToArray();
 		});
 		Animator title = Widget<Animator>("LevelTitle", gui);
@@ -320,6 +323,7 @@ public static class Scene
 			l.lockonPrefab.AddComponent<MeshRenderer>();
 			l.itemUsedSound = new AudioClip("itemUsedSound", 0.5f);
 			l.consumableOff = new AudioClip("consumableOff", 0.5f);
+			if (setup != null) setup(l);
 		});
 		Add<TextManager>(level, t =>
 		{
@@ -357,8 +361,9 @@ public static class Scene
 		return lvl;
 	}
 
-	/// <summary>A player prefab: the scripts the character carries, its controller standing on the
-	/// floor's layer, the audio source its sounds copy, a hand bone and the "ClosedZone Light".</summary>
+	/// <summary>A player prefab: the scripts the character carries (with blank hit particles), its
+	/// controller standing on the floor's layer, the audio source its sounds copy, a hand bone and
+	/// the "ClosedZone Light".</summary>
 	static GameObject Player(string name, bool bearer, Action<GameObject> setup)
 	{
 		GameObject p = Prefab(name);
@@ -372,7 +377,11 @@ public static class Scene
 			a.isTheBearer = bearer;
 			a.handBone = hand;
 		});
-		p.AddComponent<PlayerBehaviour>();
+		Add<PlayerBehaviour>(p, b =>
+		{
+			b.damageParticle = Prefab("hit");
+			b.parryParticle = Prefab("parry");
+		});
 		Add<PlayerAnimationController>(p, c => c.groundLayer = 1);
 		Object("ClosedZone Light", p.transform).AddComponent<Light>();
 		if (setup != null) setup(p);

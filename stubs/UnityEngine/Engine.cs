@@ -1,9 +1,10 @@
 // The engine stand-in's player loop: it does the engine's part for the scripts and no more.
 // It keeps the scene's objects, calls the messages by name (Awake, OnEnable, Start, FixedUpdate,
 // Update, LateUpdate, OnGUI, OnDisable, OnDestroy, the trigger messages, OnLevelWasLoaded), runs
-// coroutines and Invoke, destroys at the end of the frame and loads scenes (a loaded scene is
-// empty unless the start or a test has registered a builder for it). Only the start (host/) and
-// the tests drive it, through its internal members.
+// coroutines and Invoke, applies animators' root motion before LateUpdate, destroys at the end
+// of the frame and loads scenes (a loaded scene is empty unless the start or a test has
+// registered a builder for it). Only the start (host/) and the tests drive it, through its
+// internal members.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -226,6 +227,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame of dt real seconds (scaled by Time.timeScale for game time).</summary>
 		internal static void Step(float dt = 1f / 60f)
 		{
+			DestroyPending();  // asked for between frames (in Awake at a load): gone before Start
 			Time.Advance(dt);
 			foreach (MonoBehaviour mb in Running())
 				if (!mb.m_Started && !mb.m_Destroyed && mb.enabled && mb.m_GameObject.live)
@@ -251,16 +253,12 @@ namespace UnityEngine
 			}
 			s_Coroutines.RemoveAll(c => c.m_Done);
 			foreach (MonoBehaviour mb in s_Components.OfType<MonoBehaviour>().ToList()) mb.m_Coroutines.RemoveAll(c => c.m_Done);
+			foreach (Animator a in Object.FindObjectsOfType<Animator>()) if (a.enabled) a.ApplyRootMotion(Time.deltaTime);
 			Call("LateUpdate");
 			Event.s_Current = Input.FrameEvent();
 			Call("OnGUI");
 			Event.s_Current = null;
-			while (s_ToDestroy.Count > 0)
-			{
-				Object o = s_ToDestroy[0];
-				s_ToDestroy.RemoveAt(0);
-				DestroyNow(o);
-			}
+			DestroyPending();
 			if (s_PendingAsync != null)
 			{
 				s_PendingAsync.Advance();
@@ -274,6 +272,16 @@ namespace UnityEngine
 			}
 			if (s_PendingLevel != null) LoadLevelNow();
 			Input.EndFrame();
+		}
+
+		static void DestroyPending()
+		{
+			while (s_ToDestroy.Count > 0)
+			{
+				Object o = s_ToDestroy[0];
+				s_ToDestroy.RemoveAt(0);
+				DestroyNow(o);
+			}
 		}
 
 		/// <summary>Runs frames for the given real seconds.</summary>
