@@ -904,4 +904,139 @@ public class PuzzleTests : LevelTest
 		next.SendMessage("CheckSwitchs");
 		Assert.True(anim.IsPlaying(second));
 	}
+
+	static AudioClip Theme(string name)
+	{
+		MusicHandler music = MusicHandler.GetMusicHandler();
+		AudioClip clip = new AudioClip(name, 60f);
+		if (name == "battle") music.battleTheme = clip;
+		else music.mainTheme = clip;
+		return clip;
+	}
+
+	static AudioClip Playing() { return MusicHandler.GetMusicHandler().GetComponent<AudioSource>().clip; }
+
+	/// <summary>The arcane exterior's manager with its cutscenes, bosses and zones (all hidden).</summary>
+	static ExteriorArcaneManager Exterior()
+	{
+		return Scene.Add<ExteriorArcaneManager>(Scene.Object("Exterior"), m =>
+		{
+			m.redLadyGoAway = Scene.Object("GoAway").AddComponent<AnimatorSetBool>();
+			m.redLadyGoAway.animator = m.redLadyGoAway.gameObject.AddComponent<Animator>();
+			m.ergoAppearsCutscene = Scene.Object("ErgoAppears");
+			m.oleadaMarionetas = Hidden("Marionetas");
+			m.espumaCascada = Scene.Object("Espuma");
+			m.redLady = Hidden("RedLady");
+			m.redLadyClosedZone = Scene.Object("RedLadyZone");
+			m.preRedLadyFightCutscene = Hidden("PreRedLady");
+			m.nameless = Hidden("Nameless");
+			m.namelessClosedZone = Scene.Object("NamelessZone");
+			m.redLadyDiesCutscene = Hidden("RedLadyDies");
+			m.lastCutscene = Hidden("Last");
+			m.endingCutscene = Cutscene(Hidden("Ending"));
+			m.nextLevel = Scene.Add<ChangeScene>(Scene.Object("Next"), c => { c.nextLevel = "Next"; c.save = false; });
+			m.checkPoint = Scene.Object("Waterfall").AddComponent<CheckPoint>();
+			m.tutorialFirstBattle = Scene.Add<TutorialText>(Hidden("Tutorial"), t => t.triggerMode = TriggerMode.Message);
+			m.surviveTime = 5f;
+		});
+	}
+
+	// Job 71
+	[Fact]
+	public void SurvivingTheNamelessEndsTheFightAtLevelThreeAndTheManagerChangesLevel()
+	{
+		ExteriorArcaneManager m = Exterior();
+		LevelEnemies lvl = Level();
+		AudioClip battle = Theme("battle"), main = Theme("main");
+		Assert.False(m.redLadyClosedZone.activeSelf || m.namelessClosedZone.activeSelf);
+
+		m.SendMessage("ActivateNameless");
+		Engine.Run(2f);
+		Assert.True(m.nameless.activeSelf && m.namelessClosedZone.activeSelf);
+		Assert.Equal(battle, Playing());
+		Assert.Equal("Nameless", lvl.titleLabel.text);
+		Engine.Run(4f);
+		Assert.False(m.nameless.activeSelf || m.namelessClosedZone.activeSelf);
+		Assert.True(m.lastCutscene.activeSelf);
+		Assert.True(Switchs.IsActive(E_PSwitchs.CUTSCENE_REDLADYDIES));
+		Assert.Equal((3, 6, 6), (Data.GetPlayerLevel(), Data.spherePoints, Data.spherePointsErgo));
+		Engine.Run(2f);
+		Assert.Equal(main, Playing());
+
+		m.SendMessage("ChangeLevel");
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Next", 5f));
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 71
+	[Fact]
+	public void TheRedLadyTalkStartsTheTutorialWaveAndItsTextsThenThePostCombatTalk()
+	{
+		GameObject talk = Hidden("PostCombat");
+		CiudadInicialManager city = Scene.Add<CiudadInicialManager>(Scene.Object("Ciudad"), c =>
+		{
+			c.firstWave = Wave("Tutorial wave");
+			c.redLady = Scene.Object("RedLady").AddComponent<AnimatorSetBool>();
+			c.redLady.animator = c.redLady.gameObject.AddComponent<Animator>();
+			c.firstTutorial = Hidden("First");
+			c.fightTutorials = new[] { Hidden("Fight1"), Hidden("Fight2") };
+			c.fightWaits = new[] { 1f, 2f };
+			c.talkBoxPostCombat = talk;
+		});
+		Level();
+
+		city.SendMessage("ShowFirstTutorial");
+		city.SendMessage("RedLadyFirstTalk");
+		Assert.True(city.firstTutorial.activeSelf);
+		Assert.True(city.firstWave.bStarted);
+		Assert.True(city.redLady.animator.GetBool("visible"));
+		Engine.Run(1.1f);
+		Assert.Equal(new[] { true, false }, city.fightTutorials.Select(t => t.activeSelf));
+		Engine.Run(2f);
+		Assert.True(city.fightTutorials[1].activeSelf);
+
+		city.SendMessage("TutorialWaveFinished");
+		Engine.Run(0.9f);
+		Assert.False(talk.activeSelf);
+		Engine.Run(0.2f);
+		Assert.True(talk.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 71
+	[Fact]
+	public void FreeingAPrisonerSpendsAKeySetsItsSwitchAndPlaysTheCutscene()
+	{
+		Switchs.Active(E_PSwitchs.PRISONERCAT);
+		GameObject shown = Hidden("Shown");
+		Mansion4Manager mansion = Scene.Add<Mansion4Manager>(Scene.Object("Mansion4"), m =>
+		{
+			m.wandererSwitchs = new[] { E_PSwitchs.PRISONERBIRD, E_PSwitchs.PRISONERCAT };
+			m.wanderers = new[] { Scene.Object("Bird"), Scene.Object("Cat") };
+			m.wanderers[0].AddComponent<BoxCollider>();
+			m.freeWanderersCut = Cutscene(shown);
+		});
+		Data.allGear[64].amount = 2;
+		Level();
+		Assert.True(mansion.wanderers[1] == null);
+
+		mansion.SendMessage("FreeWanderer1");
+		Engine.Run(0.5f);
+		Assert.Equal(1, Data.allGear[64].amount);
+		Assert.True(Switchs.IsActive(E_PSwitchs.PRISONERBIRD));
+		Assert.False(mansion.wanderers[0].GetComponent<Collider>().enabled);
+		Assert.True(shown.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	// Job 71
+	[Fact]
+	public void DefeatingTheNamelessInHallFiveLoadsTheDemoEnd()
+	{
+		Hall5Manager hall = Scene.Object("Hall5").AddComponent<Hall5Manager>();
+		Level();
+		hall.SendMessage("NamelessDefeated");
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "enddemo", 1f));
+		Assert.Empty(Engine.Errors);
+	}
 }
