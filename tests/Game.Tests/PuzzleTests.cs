@@ -1039,4 +1039,58 @@ public class PuzzleTests : LevelTest
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "enddemo", 1f));
 		Assert.Empty(Engine.Errors);
 	}
+
+	/// <summary>A boss standing hidden in the scene, made from an enemy prefab (Scene.Enemy) that
+	/// idles.</summary>
+	static T Boss<T>(Action<GameObject> setup = null) where T : IA
+	{
+		GameObject prefab = Scene.Enemy<T>(typeof(T).Name, "#-1\n-1\n&\n", setup);
+		prefab.SetActive(false);
+		return ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<T>();
+	}
+
+	// Job 71
+	[Fact]
+	public void TheTwoBossStageBringsInTheLadyAndRomeoAndEndsOnRomeosDefeat()
+	{
+		GameObject shown = Hidden("Shown"), zone = Hidden("ClosedZone");
+		AudioClip ladyMusic = new AudioClip("lady", 60f);
+		RomeoStageManager stage = Scene.Add<RomeoStageManager>(Scene.Object("Stage"), r =>
+		{
+			r.romeo = Boss<RomeoIA>(e => e.GetComponent<RomeoIA>().secondaryTrees = new[] { new TextAsset("#-1\n-1\n&\n") });
+			r.lady = Boss<RedLadyIA>(e =>
+			{
+				RedLadyIA l = e.GetComponent<RedLadyIA>();
+				l.hatPos = Scene.Object("Hat", e.transform);
+				l.hatPhys = Scene.Prefab("hat");
+			});
+			r.victoryCut = Cutscene(shown);
+			r.closedZone = zone;
+			r.ladyMusic = ladyMusic;
+		});
+		RomeoIA romeo = stage.romeo;
+		RedLadyIA lady = stage.lady;
+		LevelEnemies lvl = Level();
+		AudioClip battle = Theme("battle"), main = Theme("main");
+		Light light = Player.transform.Find("ClosedZone Light").GetComponent<Light>();
+
+		stage.SendMessage("RedLadyAparece");
+		Engine.Run(2f);
+		Assert.True(lady.gameObject.activeSelf && zone.activeSelf && light.gameObject.activeSelf);
+		Assert.Equal(ladyMusic, Playing());
+		stage.SendMessage("ActivateRomeo");
+		Engine.Run(2.5f);
+		Assert.True(romeo.gameObject.activeSelf);
+		Assert.Equal(battle, Playing());
+
+		stage.SendMessage("RedLadyDerrotada");
+		stage.SendMessage("RomeoDerrotado");
+		Engine.Run(2.5f);
+		Assert.False(zone.activeSelf || lady.CanControl);
+		Assert.True(shown.activeSelf);
+		Assert.Equal(main, Playing());
+		Assert.True(light.intensity < 0.5f);
+		Assert.Equal(6f, Camera.main.GetComponent<MouseCamera>().GetBaseDistance());
+		Assert.Empty(Engine.Errors);
+	}
 }
