@@ -8,8 +8,6 @@ using Xunit;
 
 public class PuzzleTests : LevelTest
 {
-	const E_PSwitchs A = E_PSwitchs.PS_DUNGEON2A1, B = E_PSwitchs.PS_DUNGEON2A2;
-
 	// Job 69
 	[Fact]
 	public void TheCathedralDoorOpensOnItsSymbolSequenceAndClosesOnAWrongOne()
@@ -40,12 +38,6 @@ public class PuzzleTests : LevelTest
 		Assert.False(open.activeSelf);
 		Assert.Equal("close", audio.m_Played.Last().name);
 		Assert.Empty(Engine.Errors);
-	}
-
-	/// <summary>A door that goes when A is on, checked by the puzzle (CheckSwitchs).</summary>
-	static DestroyBySwitch Door()
-	{
-		return Scene.Add<DestroyBySwitch>(Scene.Object("Door"), d => { d.refSwitch = A; d.triggerMode = TriggerMode.Message; });
 	}
 
 	/// <summary>The letter-wheel lock under its talk: one wheel per correct value, ten letters each.</summary>
@@ -80,6 +72,7 @@ public class PuzzleTests : LevelTest
 		puzzle.SendMessage("ActivatePuzzle");
 	}
 
+	/// <summary>Sends each message (as the puzzle's talk, switch or key would) half a second apart.</summary>
 	static void Turn(Component puzzle, params string[] moves)
 	{
 		foreach (string m in moves)
@@ -144,7 +137,7 @@ public class PuzzleTests : LevelTest
 		Assert.Empty(Engine.Errors);
 	}
 
-	/// <summary>Four door effects and their correct forms, and the two entrance forms.</summary>
+	/// <summary>n plain scene objects named name0, name1...</summary>
 	static GameObject[] Objects(string name, int n)
 	{
 		return Enumerable.Range(0, n).Select(i => Scene.Object(name + i)).ToArray();
@@ -418,13 +411,6 @@ public class PuzzleTests : LevelTest
 		});
 	}
 
-	static GameObject Receiver(string name)
-	{
-		GameObject go = Scene.Object(name);
-		go.AddComponent<TurnOffReceiver>();
-		return go;
-	}
-
 	// Job 69
 	[Fact]
 	public void TheObjectiveMetInTimeFadesTheSealsWithoutTheTimeOverMessage()
@@ -511,26 +497,6 @@ public class PuzzleTests : LevelTest
 		Assert.Empty(Engine.Errors);
 	}
 
-	/// <summary>The gate enemy the event clones: an inactive GateIA with its fire wall and block.</summary>
-	static GateIA GateEnemy(GameObject target)
-	{
-		GameObject go = Hidden("GateEnemy");
-		go.tag = "Enemy";
-		go.AddComponent<CharacterController>().center = Vector3.up;
-		go.AddComponent<Animator>();
-		go.AddComponent<AudioSource>();
-		Scene.Add<EnemyAttributes>(go, e => { e.iHealth = 100f; e.hasSelfBar = false; });
-		go.AddComponent<EnemyAnimationController>();
-		return Scene.Add<GateIA>(go, g =>
-		{
-			g.fireWall = Scene.Object("Fire", go.transform).AddComponent<ParticleSystem>();
-			g.passBlock = Scene.Object("Block", go.transform).AddComponent<BoxCollider>();
-			g.targetMsg = target;
-			g.damageParticle = Scene.Prefab("blood");
-			g.parryParticle = Scene.Prefab("parry");
-		});
-	}
-
 	// Job 69
 	[Fact]
 	public void TheCathedralGateOpensForItsThirtySecondsThenCloses()
@@ -543,7 +509,11 @@ public class PuzzleTests : LevelTest
 		GateOfCatedral gate = Scene.Add<GateOfCatedral>(go, g =>
 		{
 			g.doorAnim = anim;
-			g.enemyGate = GateEnemy(go);
+			g.enemyGate = Boss<GateIA>(e =>
+			{
+				e.GetComponent<GateIA>().fireWall = Scene.Object("Fire", e.transform).AddComponent<ParticleSystem>();
+				e.GetComponent<GateIA>().passBlock = Scene.Object("Block", e.transform).AddComponent<BoxCollider>();
+			});
 			g.defenderGate = Wave("Defenders");
 			g.sealFastText = Cutscene(Hidden("SealText"));
 			g.cameraSeal = seal.AddComponent<FollowCamera>();
@@ -561,7 +531,7 @@ public class PuzzleTests : LevelTest
 		Assert.True(clock.activeSelf);
 		Assert.Equal(1f / 3f, gate.clockTimer.fillAmount, 1);
 		Assert.True(gate.sealFastText.canPlayCutscene && seal.GetComponent<Collider>().enabled);
-		Assert.Equal(2, Engine.LiveObjects().Count(g => g.name.StartsWith("GateEnemy")));
+		Assert.Equal(1, Engine.LiveObjects().Count(g => g.name.StartsWith("GateIA")));
 
 		Engine.Run(20.1f);
 		Assert.False(clock.activeSelf);
@@ -916,7 +886,7 @@ public class PuzzleTests : LevelTest
 
 	static AudioClip Playing() { return MusicHandler.GetMusicHandler().GetComponent<AudioSource>().clip; }
 
-	/// <summary>The arcane exterior's manager with its cutscenes, bosses and zones (all hidden).</summary>
+	/// <summary>The arcane exterior's manager with its cutscenes, bosses and zones; survival lasts 5 s.</summary>
 	static ExteriorArcaneManager Exterior()
 	{
 		return Scene.Add<ExteriorArcaneManager>(Scene.Object("Exterior"), m =>
@@ -935,7 +905,7 @@ public class PuzzleTests : LevelTest
 			m.lastCutscene = Hidden("Last");
 			m.endingCutscene = Cutscene(Hidden("Ending"));
 			m.nextLevel = Scene.Add<ChangeScene>(Scene.Object("Next"), c => { c.nextLevel = "Next"; c.save = false; });
-			m.checkPoint = Scene.Object("Waterfall").AddComponent<CheckPoint>();
+			m.checkPoint = Scene.Add<CheckPoint>(Scene.Object("Waterfall"), c => c.spawnPoint = Scene.Object("Spawn", c.transform));
 			m.tutorialFirstBattle = Scene.Add<TutorialText>(Hidden("Tutorial"), t => t.triggerMode = TriggerMode.Message);
 			m.surviveTime = 5f;
 		});
@@ -1092,5 +1062,87 @@ public class PuzzleTests : LevelTest
 		Assert.True(light.intensity < 0.5f);
 		Assert.Equal(6f, Camera.main.GetComponent<MouseCamera>().GetBaseDistance());
 		Assert.Empty(Engine.Errors);
+	}
+
+	[Theory]
+	[InlineData(1, 0, 0, "PreRedLady")]
+	[InlineData(1, 1, 0, "RedLadyDies")]
+	[InlineData(1, 1, 1, "")]
+	[InlineData(0, 1, 1, "")]
+	public void TheExteriorRestoresTheNextUnseenCutsceneAtLoad(int first, int second, int third, string shown)
+	{
+		Switchs.SetValue(E_PSwitchs.CUTSCENE_ERGOAPPEARS, first);
+		Switchs.SetValue(E_PSwitchs.CUTSCENE_REDLADYFIGHT, second);
+		Switchs.SetValue(E_PSwitchs.CUTSCENE_REDLADYDIES, third);
+		ExteriorArcaneManager m = Exterior();
+		Level();
+		Assert.Equal(first == 0, m.ergoAppearsCutscene != null && m.espumaCascada.activeSelf);
+		Assert.Equal(shown == "PreRedLady", m.preRedLadyFightCutscene.activeSelf);
+		Assert.Equal(shown == "RedLadyDies", m.redLadyDiesCutscene.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TheRedLadyFightEndsInItsCutsceneUnlessThePlayerIsDead(bool dead)
+	{
+		ExteriorArcaneManager m = Exterior();
+		m.waitTimeAfterWave = 1f;
+		Level();
+		m.SendMessage("ActivateRedLady");
+		Assert.True(m.redLady.activeSelf && m.redLadyClosedZone.activeSelf);
+		if (dead) Player.GetComponent<PlayerAttributes>().Health = 0f;
+		m.SendMessage("RedLadyDerrotada");
+		m.SendMessage("OleadaMarionetasSuperada");
+		Engine.Run(1.1f);
+		Assert.Equal(!dead, Switchs.IsActive(E_PSwitchs.CUTSCENE_REDLADYFIGHT));
+		Assert.Equal(dead, m.redLadyClosedZone.activeSelf);
+		Assert.Equal(!dead, m.redLadyDiesCutscene.activeSelf && m.preRedLadyFightCutscene.activeSelf);
+		Assert.Equal(dead ? "Start" : "Waterfall", Data.entryPoint);
+	}
+
+	[Theory]
+	[InlineData(true, "")]
+	[InlineData(false, "Tutorial")]
+	public void TheMarionetteWaveStartsAsErgoAndTeachesTheTransformationOutsideNewGamePlus(bool plus, string shows)
+	{
+		ExteriorArcaneManager m = Exterior();
+		LevelEnemies lvl = Level();
+		if (plus) Data.setDificultyLevel(E_DLevel.NEWGAMEPLUS);
+		m.SendMessage("OleadaMarionetas");
+		Engine.Step();
+		Assert.True(m.oleadaMarionetas.activeSelf && Switchs.IsActive(E_PSwitchs.CUTSCENE_ERGOAPPEARS));
+		Assert.Equal("Waterfall", Data.entryPoint);
+		Assert.True(m.redLadyGoAway.animator.GetBool("visible"));
+		Assert.Equal(lvl.GetErgo(), lvl.PlayerGObj);
+		lvl.ForceBearer();
+		Engine.Run(10.5f);
+		Assert.Equal(shows == "Tutorial", m.tutorialFirstBattle.gameObject.activeSelf);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void KillingTheNamelessInTimePlaysTheEndingAndTheClockThenChangesNothing()
+	{
+		ExteriorArcaneManager m = Exterior();
+		Level();
+		int level = Data.GetPlayerLevel();
+		m.SendMessage("ActivateNameless");
+		m.SendMessage("NamelessDerrotado");
+		Engine.Run(6f);
+		Assert.True(m.endingCutscene.cutscene.actions[0].target.activeSelf);
+		Assert.False(m.lastCutscene.activeSelf || m.namelessClosedZone.activeSelf);
+		Assert.Equal(level, Data.GetPlayerLevel());
+	}
+
+	[Fact]
+	public void AfterTheFirstTalkTheCityHasNoRedLady()
+	{
+		Switchs.Active(E_PSwitchs.CITY_FIRSTREDLADY);
+		AnimatorSetBool lady = Scene.Object("RedLady").AddComponent<AnimatorSetBool>();
+		Scene.Add<CiudadInicialManager>(Scene.Object("Ciudad"), c => c.redLady = lady);
+		Level();
+		Engine.Step();
+		Assert.True(lady == null);
 	}
 }

@@ -8,6 +8,8 @@ using Xunit;
 
 public abstract class LevelTest : GameTest
 {
+	protected const E_PSwitchs A = E_PSwitchs.PS_DUNGEON2A1, B = E_PSwitchs.PS_DUNGEON2A2;
+
 	/// <summary>The living PersistentData, made as the scene's first object.</summary>
 	protected static PersistentData Data
 	{
@@ -29,7 +31,7 @@ public abstract class LevelTest : GameTest
 	/// <summary>The level, waking with the objects the test built before, and its first frame.</summary>
 	protected static LevelEnemies Level()
 	{
-		Data.ToString();
+		_ = Data;
 		LevelEnemies l = Build();
 		Engine.Step();
 		return l;
@@ -109,6 +111,20 @@ public abstract class LevelTest : GameTest
 		return Scene.Add<InteractArea>(go, a => { a.cutscene = cut; a.triggerMode = TriggerMode.Message; });
 	}
 
+	/// <summary>An object with TurnOffReceiver: the message "TurnOff" puts it out.</summary>
+	protected static GameObject Receiver(string name = "Receiver")
+	{
+		GameObject go = Scene.Object(name);
+		go.AddComponent<TurnOffReceiver>();
+		return go;
+	}
+
+	/// <summary>A door that goes when A is on, checked on the "CheckSwitchs" message.</summary>
+	protected static DestroyBySwitch Door()
+	{
+		return Scene.Add<DestroyBySwitch>(Scene.Object("Door"), d => { d.refSwitch = A; d.triggerMode = TriggerMode.Message; });
+	}
+
 	/// <summary>A legacy Animation holding clips of the given names, each a second long.</summary>
 	protected static Animation Clips(GameObject go, params string[] names)
 	{
@@ -120,21 +136,11 @@ public abstract class LevelTest : GameTest
 
 public class SwitchTests : LevelTest
 {
-	const E_PSwitchs A = E_PSwitchs.PS_DUNGEON2A1, B = E_PSwitchs.PS_DUNGEON2A2;
-
-	/// <summary>An object with TurnOffReceiver: the message "TurnOff" puts it out.</summary>
-	static GameObject Receiver()
-	{
-		GameObject go = Scene.Object("Receiver");
-		go.AddComponent<TurnOffReceiver>();
-		return go;
-	}
-
-	static SwitchState State(GameObject go, TriggerMode mode, SwitchTriggerType action, int value, E_PSwitchs s = A, SwitchValue need = SwitchValue.GreaterOrEqual, int needed = 0)
+	static SwitchState State(GameObject go, TriggerMode mode, SwitchTriggerType action, int value, SwitchValue need = SwitchValue.GreaterOrEqual, int needed = 0)
 	{
 		return Scene.Add<SwitchState>(go, st =>
 		{
-			st.switchNames = new[] { s };
+			st.switchNames = new[] { A };
 			st.stateNeeded = new[] { needed };
 			st.neededReq = new[] { need };
 			st.stateTriggered = new[] { value };
@@ -183,14 +189,6 @@ public class SwitchTests : LevelTest
 		Assert.True(vote != null);
 	}
 
-	/// <summary>A door that goes when A is on, checked on the "CheckSwitchs" message.</summary>
-	static GameObject Door()
-	{
-		GameObject door = Scene.Object("Door");
-		Scene.Add<DestroyBySwitch>(door, d => { d.refSwitch = A; d.triggerMode = TriggerMode.Message; });
-		return door;
-	}
-
 	static ActivateSwitchOnHit OnHit(SwitchTriggerStyle style, params GameObject[] listeners)
 	{
 		GameObject go = Scene.Object("HitSwitch");
@@ -218,7 +216,7 @@ public class SwitchTests : LevelTest
 	[Fact]
 	public void ThePlayersAttackRaisesTheHitSwitchOpensItsDoorAndRemovesIt()
 	{
-		GameObject door = Door();
+		GameObject door = Door().gameObject;
 		GameObject hitSwitch = OnHit(SwitchTriggerStyle.Activate, door).gameObject;
 		Level();
 
@@ -373,6 +371,21 @@ public class SwitchTests : LevelTest
 		Hit(kame.gameObject, "Kame", tag);
 		Assert.Equal(sets, Switchs.IsActive(A));
 		Assert.Equal(sets ? 0 : 1, Engine.LiveObjects().Count(g => g.name == "Invalid(Clone)"));
+	}
+
+	[Fact]
+	public void AKameSwitchTurnedOffOnlyByMessageRefusesASecondBeam()
+	{
+		ActivateSwitchOnKame kame = OnKame();
+		kame.deactivateWithMessageOnly = true;
+		kame.invalidHitEffect = Scene.Prefab("Invalid");
+		Level();
+		Hit(kame.gameObject, "Kame", "missile");
+		kame.animator.Play("on");
+		Engine.Run(1.1f);
+		Hit(kame.gameObject, "Kame", "missile");
+		Assert.True(Switchs.IsActive(A) && kame.animator.GetBool("on"));
+		Assert.Equal(1, Engine.LiveObjects().Count(g => g.name == "Invalid(Clone)"));
 	}
 
 	[Theory]
