@@ -106,9 +106,8 @@ namespace UnityEngine
 		/// <summary>Adds a clip under a name, as the engine's editor would.</summary>
 		internal void AddClip(AnimationClip clip, string newName)
 		{
-			List<AnimationState> states = States;
 			m_Clips.Add(clip);
-			states.Add(new AnimationState { m_Name = newName, m_Clip = clip });
+			States.Add(new AnimationState { m_Name = newName, m_Clip = clip });
 			if (m_Clip == null) m_Clip = clip;
 		}
 
