@@ -172,14 +172,7 @@ public static class Scene
 	public static UIIntergate BuildMenu(string firstLevel, string entry)
 	{
 		MenuLevel();
-		GameObject texts = Object("TextManager");
-		Add<TextManager>(texts, m =>
-		{
-			Transform talk = Object("Panel", Object("Talk", texts.transform).transform).transform;
-			m.title = Child<UILabel>("Title", talk);
-			m.talkBackground = Child<UISprite>("Background", talk);
-			m.souls = Child<UILabel>("Souls", texts.transform);
-		});
+		Texts();
 		UIIntergate ui = Intergate(true);
 		ChangeScene first = Add<ChangeScene>(Object("New Game Scene"), c =>
 		{
@@ -259,37 +252,35 @@ public static class Scene
 		Transform hud = Object("HUD", gui).transform;
 		Add<BarManager>(hud.gameObject, b =>
 		{
-			b.hpBar = Widget<UISprite>("HP", playerBar.transform);
-			b.kiBar = Widget<UISprite>("Ki", playerBar.transform);
-			b.zeonBar = Widget<UISprite>("Zeon", playerBar.transform);
+			b.hpBar = Child<UISprite>("HP", playerBar.transform);
+			b.kiBar = Child<UISprite>("Ki", playerBar.transform);
+			b.zeonBar = Child<UISprite>("Zeon", playerBar.transform);
 			b.bearerFace = Object("BearerFace", playerBar.transform);
 			b.ergoFace = Object("ErgoFace", playerBar.transform);
 			b.dizzyIcon = Object("Dizzy", playerBar.transform);
 			b.bossBar = bossBar;
-			b.bossHPBar = Widget<UISprite>("BossHP", bossBar.transform);
-			b.bossNameLabel = Widget<UILabel>("BossName", bossBar.transform);
-			b.iconGrid = Widget<UIGrid>("Icons", hud);
+			b.bossHPBar = Child<UISprite>("BossHP", bossBar.transform);
+			b.bossNameLabel = Child<UILabel>("BossName", bossBar.transform);
+			b.iconGrid = Child<UIGrid>("Icons", hud);
 			int n = Enum.GetValues(typeof(BarManager.IconTypes)).Length;
 			b.icons = Enumerable.Range(0, n).Select(i => Object("Icon" + i, b.iconGrid.transform)).ToArray();
 			b.plusIcons = Enumerable.Range(0, n).Select(i => Object("Plus" + i, b.icons[i].transform)).ToArray();
 			foreach (GameObject icon in b.icons.Concat(b.plusIcons).Append(b.dizzyIcon)) icon.SetActive(false);
 			b.comboBar = Object("Combo", hud);
-			b.comboLabel = Widget<UILabel>("Count", b.comboBar.transform);
-			b.comboMultLabel = Widget<UILabel>("Mult", b.comboBar.transform);
-			b.comboTimeBar = Widget<UISprite>("Time", b.comboBar.transform);
-			b.comboStepBar = Widget<UISprite>("Step", b.comboBar.transform);
-			b.consumableFiller = Enumerable.Range(0, 3).Select(i => Widget<UISprite>("Filler" + i, hud)).ToArray();
+			b.comboLabel = Child<UILabel>("Count", b.comboBar.transform);
+			b.comboMultLabel = Child<UILabel>("Mult", b.comboBar.transform);
+			b.comboTimeBar = Child<UISprite>("Time", b.comboBar.transform);
+			b.comboStepBar = Child<UISprite>("Step", b.comboBar.transform);
+			b.consumableFiller = Enumerable.Range(0, 3).Select(i => Child<UISprite>("Filler" + i, hud)).ToArray();
 			foreach (UISprite filler in b.consumableFiller) filler.fillAmount = 0f;
-			b.consumableName = Enumerable.Range(0, 3).Select(i => Widget<UILabel>("Item" + i, hud)).ToArray();
+			b.consumableName = Enumerable.Range(0, 3).Select(i => Child<UILabel>("Item" + i, hud)).ToArray();
 		});
-		Animator title = Widget<Animator>("LevelTitle", gui);
+		Animator title = Child<Animator>("LevelTitle", gui);
 		title.gameObject.SetActive(false);
 		GameObject saving = Object("Saving", gui);
 		saving.SetActive(false);
 
-		GameObject music = Object("Music");
-		music.AddComponent<AudioSource>();
-		music.AddComponent<MusicHandler>();
+		Music();
 		Add<HitManager>(Object("HitManager"));
 		Add<StepSoundManager>(Object("StepSoundManager"));
 		foreach (string pool in new[] { "Enemy", "Effect" })
@@ -316,16 +307,16 @@ public static class Scene
 			l.playerBar = playerBar;
 			l.bossBar = bossBar;
 			l.levelTitle = title;
-			l.titleLabel = Widget<UILabel>("Title", title.transform);
-			l.subtitleLabel = Widget<UILabel>("Subtitle", title.transform);
+			l.titleLabel = Child<UILabel>("Title", title.transform);
+			l.subtitleLabel = Child<UILabel>("Subtitle", title.transform);
 			l.savingImage = saving;
 			l.lockonPrefab = Prefab("lockon");
 			l.lockonPrefab.AddComponent<MeshRenderer>();
 			l.minibarPrefab = Prefab("minibar");
 			Add<BarInfo>(l.minibarPrefab, b =>
 			{
-				b.hpBar = Widget<UISprite>("HP", l.minibarPrefab.transform);
-				b.nameLabel = Widget<UILabel>("Name", l.minibarPrefab.transform);
+				b.hpBar = Child<UISprite>("HP", l.minibarPrefab.transform);
+				b.nameLabel = Child<UILabel>("Name", l.minibarPrefab.transform);
 			});
 			l.itemUsedSound = new AudioClip("itemUsedSound", 0.5f);
 			l.consumableOff = new AudioClip("consumableOff", 0.5f);
@@ -334,33 +325,33 @@ public static class Scene
 		Add<TextManager>(level, t =>
 		{
 			Transform talk = Object("Talk", Object("TalkPanel", gui).transform).transform;
-			t.title = Widget<UILabel>("Title", talk);
-			t.titleRight = Widget<UILabel>("TitleRight", talk);
-			t.text = Widget<UILabel>("Text", talk);
-			t.biggerText = Widget<UILabel>("BiggerText", talk);
-			t.talkBackground = Widget<UISprite>("Background", talk);
-			t.nextText = Widget<UISprite>("Next", talk);
-			t.interactText = Widget<UILabel>("Interact", Object("Interact", Object("InteractPanel", gui).transform).transform);
+			t.title = Child<UILabel>("Title", talk);
+			t.titleRight = Child<UILabel>("TitleRight", talk);
+			t.text = Child<UILabel>("Text", talk);
+			t.biggerText = Child<UILabel>("BiggerText", talk);
+			t.talkBackground = Child<UISprite>("Background", talk);
+			t.nextText = Child<UISprite>("Next", talk);
+			t.interactText = Child<UILabel>("Interact", Object("Interact", Object("InteractPanel", gui).transform).transform);
 			t.interactText.transform.parent.parent.gameObject.SetActive(false);
-			t.tutorialText = Widget<UILabel>("Text", Object("Tutorial", Object("TutorialPanel", gui).transform).transform);
+			t.tutorialText = Child<UILabel>("Text", Object("Tutorial", Object("TutorialPanel", gui).transform).transform);
 			t.tutorialText.transform.parent.parent.gameObject.SetActive(false);
-			t.souls = Widget<UILabel>("Souls", Object("Souls", Object("SoulsPanel", gui).transform).transform);
+			t.souls = Child<UILabel>("Souls", Object("Souls", Object("SoulsPanel", gui).transform).transform);
 			t.souls.transform.parent.parent.gameObject.SetActive(false);
-			t.exp = Widget<UILabel>("Exp", Object("ExpPanel", gui).transform);
+			t.exp = Child<UILabel>("Exp", Object("ExpPanel", gui).transform);
 			t.exp.transform.parent.gameObject.SetActive(false);
-			t.dmgNum = Widget<UILabel>("DamageNumber", gui);
+			t.dmgNum = Child<UILabel>("DamageNumber", gui);
 			t.dmgNum.gameObject.AddComponent<UIFloatingNumber>();
 			t.dmgNum.gameObject.SetActive(false);
 			t.unasignedPoints = Object("UnasignedPoints", gui);
 			t.levelUp = Object("LevelUp", gui);
 			t.unasignedPoints.SetActive(false);
 			t.levelUp.SetActive(false);
-			t.cutsceneFade = Widget<UITexture>("CutsceneFade", Object("Fade", Object("FadePanel", gui).transform).transform);
+			t.cutsceneFade = Child<UITexture>("CutsceneFade", Object("Fade", Object("FadePanel", gui).transform).transform);
 			t.cutsceneFade.transform.parent.parent.gameObject.SetActive(false);
 			Transform models = Object("Models", Object("ModelsCamera", gui).transform).transform;
 			models.parent.gameObject.AddComponent<AntialiasingAsPostEffect>();
-			t.leftModels = Widget<ConversationModelsPool>("Left", models);
-			t.rightModels = Widget<ConversationModelsPool>("Right", models);
+			t.leftModels = Child<ConversationModelsPool>("Left", models);
+			t.rightModels = Child<ConversationModelsPool>("Right", models);
 			t.guiCam = gui.GetComponent<Camera>();
 		});
 		Activate();
@@ -421,19 +412,6 @@ public static class Scene
 		return e;
 	}
 
-	static UILabel Label(string name, Transform parent)
-	{
-		return Object(name, parent).AddComponent<UILabel>();
-	}
-
-	static T Widget<T>(string name, Transform parent, params string[] items) where T : Component
-	{
-		T w = Object(name, parent).AddComponent<T>();
-		UIPopupList popup = w as UIPopupList;
-		if (popup != null) popup.items = items.ToList();
-		return w;
-	}
-
 	/// <summary>A key button of the options: UISetKey with its "KeyName" and "KeyCode" labels.</summary>
 	static GameObject KeyButton(string keyName, bool isPad, Transform panel)
 	{
@@ -444,8 +422,8 @@ public static class Scene
 			k.keyName = keyName;
 			k.isPad = isPad;
 		});
-		Label("KeyName", button.transform).text = keyName;
-		Label("KeyCode", button.transform);
+		Child<UILabel>("KeyName", button.transform).text = keyName;
+		Child<UILabel>("KeyCode", button.transform);
 		return button;
 	}
 
@@ -456,39 +434,21 @@ public static class Scene
 	/// is wired to the handlers as the inspector wires it, after Awake has filled the widgets.</summary>
 	public static UIIntergate Options()
 	{
-		Transform root = Object("Options").transform;
+		UIIntergate ui = Intergate(false);
+		Transform root = ui.transform;
 		KeyCommand[] defaults = GameData.Keys();
 		GameObject keys = Object("Keys", root), pads = Object("PadKeys", root);
-		UIIntergate ui = Add<UIIntergate>(root.gameObject, u =>
-		{
-			u.musicScroll = Widget<UIScrollBar>("Music", root); u.musicPercent = Label("MusicPercent", root);
-			u.sfxScroll = Widget<UIScrollBar>("Sfx", root); u.sfxPercent = Label("SfxPercent", root);
-			u.voicesScroll = Widget<UIScrollBar>("Voices", root); u.voicesPercent = Label("VoicesPercent", root);
-			u.mouseScroll = Widget<UIScrollBar>("Mouse", root); u.mousePercent = Label("MousePercent", root);
-			u.resList = Widget<UIPopupList>("Resolution", root);
-			u.qualityList = Widget<UIPopupList>("Quality", root);
-			u.framerate = Widget<UIPopupList>("FrameRate", root, "-1", "60", "30");
-			u.vSync = Widget<UIPopupList>("VSync", root, "0", "1", "2");
-			u.blur = Widget<UIPopupList>("Blur", root, "0", "1", "2");
-			u.antialiasing = Widget<UIPopupList>("Antialiasing", root, "None", "Low", "High");
-			u.language = Widget<UIPopupList>("Language", root, "ENG", "ESP", "FRE", "KOR");
-			u.dificulty = Widget<UIPopupList>("Dificulty", root, "EASY", "MEDIUM");
-			u.dificulty.gameObject.AddComponent<BoxCollider>();
-			u.dificultColor = u.dificulty.gameObject.AddComponent<UIButtonColor>();
-			u.invertY = Widget<UIToggle>("InvertY", root);
-			u.showEnemyDmg = Widget<UIToggle>("EnemyDamage", root);
-			u.showPlayerDmg = Widget<UIToggle>("PlayerDamage", root);
-			u.showEnemyLifebars = Widget<UIToggle>("EnemyLifebars", root);
-			u.autoRotateCam = Widget<UIToggle>("AutoRotate", root);
-			u.smoothCamera = Widget<UIToggle>("SmoothCamera", root);
-			u.showMinimap = Widget<UIToggle>("Minimap", root);
-			u.blackBarText = Label("BlackBar", root);
-			u.keyNames = defaults.Select(k => k.name).ToArray();
-			u.origKeys = defaults.Select(k => k.primaryKey).ToArray();
-			u.padWin = defaults.Select(k => k.padKey).ToArray();
-			u.keys = defaults.Select(k => KeyButton(k.name, false, keys.transform)).ToArray();
-			u.padKeys = defaults.Select(k => KeyButton(k.name, true, pads.transform)).ToArray();
-		});
+		ui.showEnemyDmg = Child<UIToggle>("EnemyDamage", root);
+		ui.showPlayerDmg = Child<UIToggle>("PlayerDamage", root);
+		ui.showEnemyLifebars = Child<UIToggle>("EnemyLifebars", root);
+		ui.autoRotateCam = Child<UIToggle>("AutoRotate", root);
+		ui.smoothCamera = Child<UIToggle>("SmoothCamera", root);
+		ui.showMinimap = Child<UIToggle>("Minimap", root);
+		ui.keyNames = defaults.Select(k => k.name).ToArray();
+		ui.origKeys = defaults.Select(k => k.primaryKey).ToArray();
+		ui.padWin = defaults.Select(k => k.padKey).ToArray();
+		ui.keys = defaults.Select(k => KeyButton(k.name, false, keys.transform)).ToArray();
+		ui.padKeys = defaults.Select(k => KeyButton(k.name, true, pads.transform)).ToArray();
 		foreach (GameObject panel in new[] { keys, pads })
 		{
 			panel.AddComponent<MenuBack>();
@@ -506,7 +466,6 @@ public static class Scene
 		EventDelegate.Add(ui.blur.onChange, ui.SetBlur);
 		EventDelegate.Add(ui.antialiasing.onChange, ui.SetAntialiasing);
 		EventDelegate.Add(ui.language.onChange, ui.SetLanguage);
-		EventDelegate.Add(ui.dificulty.onChange, ui.SelectDificult);
 		EventDelegate.Add(ui.invertY.onChange, ui.StorePadUse);
 		EventDelegate.Add(ui.showEnemyDmg.onChange, ui.ShowEnemyDamage);
 		EventDelegate.Add(ui.showPlayerDmg.onChange, ui.ShowPlayerDamage);
@@ -533,9 +492,9 @@ public static class Scene
 		Transform panel = Object("Panel", Object("Talk", root).transform).transform;
 		return Add<TextManager>(root.gameObject, t =>
 		{
-			t.title = Label("Title", panel);
-			t.talkBackground = Object("Background", panel).AddComponent<UISprite>();
-			t.souls = Label("Souls", root);
+			t.title = Child<UILabel>("Title", panel);
+			t.talkBackground = Child<UISprite>("Background", panel);
+			t.souls = Child<UILabel>("Souls", root);
 		});
 	}
 }

@@ -8,14 +8,6 @@ using Xunit;
 
 public class DamageTests : GameTest
 {
-	/// <summary>A level with its player (the bearer, 20000 HP) at the origin, awake.</summary>
-	internal static LevelEnemies Level()
-	{
-		LevelEnemies lvl = Scene.BuildLevel();
-		Engine.Step();
-		return lvl;
-	}
-
 	internal static PlayerAttributes Player(LevelEnemies lvl)
 	{
 		return lvl.PlayerGObj.GetComponent<PlayerAttributes>();

@@ -45,6 +45,14 @@ public abstract class GameTest : IDisposable
 		return PersistentData.pData;
 	}
 
+	/// <summary>A level scene (Scene.BuildLevel) with its player at the entry, after its first frame.</summary>
+	protected static LevelEnemies Level()
+	{
+		LevelEnemies lvl = Scene.BuildLevel();
+		Engine.Step();
+		return lvl;
+	}
+
 	protected static void Press(KeyCode key) { Input.Tap(key); }
 
 	public void Dispose()

@@ -7,13 +7,6 @@ using Xunit;
 
 public class PauseTests : GameTest
 {
-	static LevelEnemies Level()
-	{
-		LevelEnemies lvl = Scene.BuildLevel();
-		Engine.Step();
-		return lvl;
-	}
-
 	/// <summary>The (inactive) instance LevelEnemies made of one of its menu prefabs.</summary>
 	internal static GameObject Instance(string prefab)
 	{

@@ -9,13 +9,6 @@ public class ProgressTests : GameTest
 {
 	static PersistentData pData { get { return PersistentData.pData; } }
 
-	static LevelEnemies Level()
-	{
-		LevelEnemies lvl = Scene.BuildLevel();
-		Engine.Step();
-		return lvl;
-	}
-
 	/// <summary>Puts item in quick slot `slot` and holds that slot's key until its filler is full.</summary>
 	static void UseFromSlot(int item, int slot = 0)
 	{

@@ -45,13 +45,6 @@ public class ToolTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
-	static LevelEnemies Level()
-	{
-		LevelEnemies lvl = Scene.BuildLevel();
-		Engine.Step();
-		return lvl;
-	}
-
 	static GameObject[] Named(string name) { return UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name).ToArray(); }
 
 	[Fact]

@@ -7,13 +7,6 @@ public class TutorialTests : GameTest
 	static TextManager Texts { get { return TextManager.FindTextManager(); } }
 	static bool Showing { get { return Texts.tutorialText.transform.parent.parent.gameObject.activeSelf; } }
 
-	static LevelEnemies Level()
-	{
-		LevelEnemies lvl = Scene.BuildLevel();
-		Engine.Step();
-		return lvl;
-	}
-
 	static TutorialText Tip(string code, E_PSwitchs seen = E_PSwitchs.PS_NULL, TriggerMode mode = TriggerMode.Message)
 	{
 		GameObject go = Scene.Object("Tip " + code);
