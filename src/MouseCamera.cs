@@ -748,7 +748,7 @@ public class MouseCamera : MonoBehaviour
 
 			x += Mathf.Clamp(mouseX * auxSpeed.x, -maxSpeed.x * sensibility, maxSpeed.x * sensibility) * deltaTime;
 			y -= Mathf.Clamp(mouseY * auxSpeed.y, -maxSpeed.y * sensibility, maxSpeed.y * sensibility) * deltaTime * pData.InvertY;
-			y = ClampAngle(y, yMinLimit, yMaxLimit);
+			y = ClampAngle(y, minYBackAngle, yMaxLimit);
 
 			if (restoringCamRot)
 				y = Mathf.Lerp(y, 0, deltaTime * .75f);

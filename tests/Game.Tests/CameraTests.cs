@@ -219,6 +219,20 @@ public class CameraTests : GameTest
 	}
 
 	[Fact]
+	public void InAHighCameraZoneThePitchFloorRisesToTheWaterLimit()
+	{
+		Vector3 at = new Vector3(20f, 0f, 0f);
+		Scene.Add<HighCameraPoint>(Zone("High", at));
+		LevelEnemies lvl = Level();
+		lvl.PlayerGObj.transform.position = at;
+		Engine.Run(1f);
+
+		Hold("Axis5", 0.2f);
+
+		Assert.Equal(5f, Pitch(Camera.main.transform), 0.5f);  // -31.7 outside such a zone
+	}
+
+	[Fact]
 	public void ZoneEntryKeepsThePlayersInputFrameAtTheOldViewUntilADirectionKeyChanges()
 	{
 		Vector3 at = new Vector3(20f, 0f, 0f);
