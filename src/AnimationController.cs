@@ -683,7 +683,7 @@ public abstract class AnimationController : MonoBehaviour {
 	}
 
 	protected bool HurtConditions(string markedCondition, string newAnim) {
-		if(newAnim == "hardhurt" && markedCondition == "minorHurt") return false;
+		if(newAnim == "hardhurt" && markedCondition == "minorhurt") return false;
         // Entering parry drops every pending condition.
         if(newAnim == "parry") return false;
         // hardhurt stays pending until the hardhurt anim itself starts.

@@ -215,6 +215,8 @@ public abstract class CharacterAttributes : MonoBehaviour
 	
 	public void CritAction(DamageInfo dmInfo, int totalDamage, bool IsEnemy)
 	{
+		if(IsEnemy)
+			HitManager.GetHitManager().CriticalHit(dmInfo.hitPoint);
 	}
 	
 	public void ShowDamage(bool IsEnemy, DamageInfo dmInfo, int totalDamage, float critMult)

@@ -104,10 +104,9 @@ public class TalkManager : MonoBehaviour {
                 // Map back to the original slot so the label uses that cutscene's text id.
                 int id = FindIndex(availableCuts[i]);
                 questionLabels[i].text = Translate(questionTextIds[id]);
+                questionLabels[i].transform.parent.gameObject.SetActive(true);
             }
             else {
-                // Hides the label's parent; nothing here re-enables it if more options become
-                // available on a later enable.
                 questionLabels[i].transform.parent.gameObject.SetActive(false);
             }
         }

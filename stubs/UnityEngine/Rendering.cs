@@ -163,13 +163,19 @@ namespace UnityEngine
 		static int s_Level;
 		public static string[] names { get { return new[] { "Very Low", "Low", "Medium", "High", "Very High" }; } }
 		public static int GetQualityLevel() { return s_Level; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Math.Max(0, Math.Min(index, names.Length - 1)); }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges)
+		{
+			s_Level = Math.Max(0, Math.Min(index, names.Length - 1));
+			PlayerPrefs.SetInt(LevelKey, s_Level);
+		}
 		public static QualityLevel currentLevel { get { return (QualityLevel)s_Level; } }
 		public static float shadowDistance { get; set; }
 		public static int vSyncCount { get; set; }
+		/// <summary>The level is kept between starts, as the engine keeps it, in the PlayerPrefs file.</summary>
+		const string LevelKey = "Engine QualityLevel";
 		internal static void Reset()
 		{
-			s_Level = 3;
+			s_Level = PlayerPrefs.GetInt(LevelKey, 3);
 			shadowDistance = 150f;
 			vSyncCount = 1;
 		}
@@ -200,8 +206,19 @@ namespace UnityEngine
 			Screen.width = width;
 			Screen.height = height;
 			fullScreen = fullscreen;
+			PlayerPrefs.SetInt(WidthKey, width);
+			PlayerPrefs.SetInt(HeightKey, height);
+			PlayerPrefs.SetInt(FullScreenKey, fullscreen ? 1 : 0);
 		}
-		internal static void Reset() { SetResolution(1280, 720, true); }
+		/// <summary>Size and full screen are kept between starts, as the engine keeps them, in the
+		/// PlayerPrefs file.</summary>
+		const string WidthKey = "Engine Screen Width", HeightKey = "Engine Screen Height", FullScreenKey = "Engine Screen FullScreen";
+		internal static void Reset()
+		{
+			width = PlayerPrefs.GetInt(WidthKey, 1280);
+			height = PlayerPrefs.GetInt(HeightKey, 720);
+			fullScreen = PlayerPrefs.GetInt(FullScreenKey, 1) == 1;
+		}
 	}
 
 	public enum CursorLockMode { None, Locked, Confined }

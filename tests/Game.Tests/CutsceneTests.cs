@@ -306,7 +306,7 @@ public class CutsceneTests : GameTest
 			m.questionKeys = labels.Select(l => l.transform.parent.GetComponent<UIButtonKeys>()).ToArray();
 			m.questionTextIds = new[] { "Ergo", "Bearer", "Nameless" };
 			m.cutsceneAnswers = new[] { Cut("a0", launcher.transform, Say("Ergo")), Cut("a1", launcher.transform, Say("Bearer")), Cut("a2", launcher.transform, Say("Nameless")) };
-			m.cutsceneAnswers[0].optionCondition = If(ConditionType.Switch, SwitchValue.Equal, 1);
+			m.cutsceneAnswers[0].optionCondition = If(ConditionType.Item, SwitchValue.GreaterOrEqual, 1);
 			m.apagarDuranteTexto = new[] { labels[0].transform.parent.gameObject };
 		});
 		Scene.Activate();
@@ -319,6 +319,11 @@ public class CutsceneTests : GameTest
 		Press(KeyCode.Mouse0);
 		Engine.Run(1f);
 		Assert.Equal((false, true), (txt.ShowingGui, labels[0].transform.parent.gameObject.activeSelf));
+
+		PersistentData.pData.allGear[3].amount = 1;
+		menu.SetActive(false);
+		menu.SetActive(true);
+		Assert.Equal(("Ergo", "Nameless", true), (labels[0].text, labels[2].text, labels[2].transform.parent.gameObject.activeSelf));
 		Assert.Empty(Engine.Errors);
 	}
 

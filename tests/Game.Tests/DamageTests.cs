@@ -208,6 +208,7 @@ public class DamageTests : GameTest
 		Assert.Equal(effect, new[] { "blood", "parry" }.SingleOrDefault(n => Engine.LiveObjects().Any(g => g.name == n + "(Clone)")));
 		Animator animator = enemy.GetComponent<Animator>();
 		Assert.Equal(reaction, new[] { "minorhurt", "block" }.SingleOrDefault(animator.GetBool));
+		Assert.Equal(rule == "critical", Engine.LiveObjects().Any(g => g.name == "Critical(Clone)"));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -258,6 +259,22 @@ public class DamageTests : GameTest
 		Assert.Equal(reaction, new[] { "minorhurt", "hardhurt", "launcherhurt" }.SingleOrDefault(animator.GetBool));
 		Assert.Equal(reaction != null, Engine.LiveObjects().Any(g => g.name == "hit(Clone)"));
 		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void EnteringHardHurtDropsAPendingMinorHurt()
+	{
+		LevelEnemies lvl = Level();
+		Animator animator = lvl.PlayerGObj.GetComponent<Animator>();
+		Attack("Player", 1000f, new Vector3(0f, 1f, 0f));
+		Engine.Step();
+		Attack("Player", 1000f, new Vector3(0f, 1f, 0f), a => a.AttackType = AttackType.HARD);
+		Engine.Step();
+		Assert.True(animator.GetBool("minorhurt") && animator.GetBool("hardhurt"));
+
+		animator.Enter("hardhurt", 1f);
+		Engine.Step();
+		Assert.False(animator.GetBool("minorhurt"));
 	}
 
 	const E_PSwitchs Broken = E_PSwitchs.PS_DUNGEON2A1;

@@ -120,10 +120,8 @@ public class OptionsTests : GameTest
 		ui.blur.value = "2";
 		ui.GetCurrValues();
 
-		Assert.Equal(new[] { 1920, 1080 }, new[] { Screen.width, Screen.height });
 		Assert.Equal(Screen.resolutions.Length, ui.resList.items.Count);
 		Assert.Equal("Low", ui.qualityList.value);
-		Assert.Equal(1, QualitySettings.GetQualityLevel());
 		Assert.Equal(300f, QualitySettings.shadowDistance);
 		AssertApplied();
 		NewProcess();
@@ -134,6 +132,7 @@ public class OptionsTests : GameTest
 
 	static void AssertApplied()
 	{
+		Assert.Equal(new[] { 1920, 1080, 1 }, new[] { Screen.width, Screen.height, QualitySettings.GetQualityLevel() });
 		Assert.Equal(0, QualitySettings.vSyncCount);
 		Assert.Equal(60, Application.targetFrameRate);
 		AntialiasingAsPostEffect aa = Camera.main.GetComponent<AntialiasingAsPostEffect>();
