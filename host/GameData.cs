@@ -2,6 +2,7 @@
 // in the project: key bindings under the names the code reads, one gear entry per id and one
 // sphere per skill. Plainest working form: names, default keys and ids, no tuning.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -24,6 +25,14 @@ public static class GameData
 		"-Axis7", "+Axis7", "-Axis6", "+Axis6", "2", "0", "1", "3", "9", "8", "6", "14", "4", "5", "+Axis3", "-Axis3", "10", "11", "12", "13"
 	};
 
+	/// <summary>The skills the preset spheres unlock (PresetSkills), those the player prefabs'
+	/// states allow (Scene.Moves); "airbeam" is an air skill.</summary>
+	static readonly Dictionary<ImproveSkill, string> skills = new Dictionary<ImproveSkill, string>
+	{
+		{ ImproveSkill.BAirBeam, "airbeam" }, { ImproveSkill.BAssault, "assaultbegin" }, { ImproveSkill.BMagicBeam, "beam3" },
+		{ ImproveSkill.EAirBeam, "airbeam" }, { ImproveSkill.EAssault, "assaultbegin" }, { ImproveSkill.ELauncher, "launcher" }
+	};
+
 	public static KeyCommand[] Keys()
 	{
 		return keyNames.Select((n, i) => new KeyCommand { name = n, primaryKey = keys[i], padKey = pads[i] }).ToArray();
@@ -42,6 +51,8 @@ public static class GameData
 			LvlImprove l = new LvlImprove
 			{
 				skill = s,
+				unlockedSkill = skills.ContainsKey(s) ? skills[s] : string.Empty,
+				isAir = skills.ContainsKey(s) && skills[s] == "airbeam",
 				lvlReq = new[] { 1 },
 				linkDependencia = new ImproveLink[0],
 				player = n.StartsWith("B") ? PlayerNames.Bearer : n.StartsWith("E") ? PlayerNames.Ergo : n.StartsWith("N") && s != ImproveSkill.None ? PlayerNames.Nameless : PlayerNames.Any

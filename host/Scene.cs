@@ -110,7 +110,8 @@ public static class Scene
 	/// <summary>A UIIntergate with the option widgets its Awake reads (popup items stand for their
 	/// values) and the difficulty popup and its confirmation wired as in the scenes. With mainMenu it
 	/// also holds the main menu panels: login, slot list (selectMenu, five slot labels) and the skin
-	/// choice, one skin per requirement kind (free, completed game, pack).</summary>
+	/// choice, one skin per requirement kind (free, completed game, pack), named by its text code,
+	/// each a player prefab.</summary>
 	public static UIIntergate Intergate(bool mainMenu)
 	{
 		GameObject go = Object(mainMenu ? "Main Menu" : "Options");
@@ -154,11 +155,11 @@ public static class Scene
 			ui.continueText = Child<UILabel>("ContinueText", t);
 			ui.bearerSkinName = Child<UILabel>("BearerSkin", t);
 			ui.ergoSkinName = Child<UILabel>("ErgoSkin", t);
-			ui.bearerSkins = new[] { "bearer prefab", "bearer skinned", "bearer inquisitor" };
-			ui.ergoSkins = new[] { "ergo prefab", "ergo trueform", "ergo brucelee" };
+			ui.bearerSkins = new[] { "Default", "White Lady", "Inquisitor" };
+			ui.ergoSkins = new[] { "Default", "True Form", "Martial Artist" };
 			ui.bearerReq = ui.ergoReq = new[] { 0, 1, 2 };
-			ui.bearerPrefabs = ui.bearerSkins.Select(n => Prefab(n).transform).ToArray();
-			ui.ergoPrefabs = ui.ergoSkins.Select(n => Prefab(n).transform).ToArray();
+			ui.bearerPrefabs = new[] { "bearer prefab", "bearer skinned", "bearer inquisitor" }.Select(n => Player(n, true, null).transform).ToArray();
+			ui.ergoPrefabs = new[] { "ergo prefab", "ergo trueform", "ergo brucelee" }.Select(n => Player(n, false, null).transform).ToArray();
 			ui.bearerImgs = ui.bearerSkins.Select(n => Child<UITexture>(n, t).gameObject).ToArray();
 			ui.ergoImgs = ui.ergoSkins.Select(n => Child<UITexture>(n, t).gameObject).ToArray();
 		});
@@ -219,7 +220,8 @@ public static class Scene
 	/// one is kept, e.g. after StartGame), the main camera with MouseCamera, the interface (bars,
 	/// texts, level title), MusicHandler, HitManager, StepSoundManager, the "Enemy" and "Effect"
 	/// pools, a floor, the CheckPoint named entryPoint (else pData's entry point, else "Start"), and
-	/// the LevelEnemies, out of menu mode, with TextManager beside it. The two player prefabs are
+	/// the LevelEnemies, out of menu mode, its enemy masks on the enemies' layer (Tangible), with
+	/// TextManager beside it. The two player prefabs are
 	/// put where PersistentData loads them from ("PrefabPlayers/bearer prefab", "ergo prefab");
 	/// players sets up each before the LevelEnemies spawns them at the CheckPoint. Objects the test
 	/// built with Object before this call wake with the level; setup sets the LevelEnemies' other
@@ -320,6 +322,7 @@ public static class Scene
 			});
 			l.itemUsedSound = new AudioClip("itemUsedSound", 0.5f);
 			l.consumableOff = new AudioClip("consumableOff", 0.5f);
+			l.enemiesLayer = l.enemiesWithoutAlwaysLayer = 1 << (int)CollisionLayers.Tangible;
 			if (setup != null) setup(l);
 		});
 		Add<TextManager>(level, t =>
@@ -359,8 +362,11 @@ public static class Scene
 	}
 
 	/// <summary>A player prefab: the scripts the character carries (with blank hit particles), its
-	/// controller standing on the floor's layer, the audio source its sounds copy, a hand bone and
-	/// the "ClosedZone Light".</summary>
+	/// controller standing on the floor's layer, the audio source its sounds copy, a hand bone, the
+	/// "ClosedZone Light", the "AttackCone" weapon (off) its combo switches on, RootMotion with its
+	/// helper prefab holding "RootMotion_node", the commands (each issued when the key of its name
+	/// goes down), the states of Moves, the charged beam "beam3", the blocked sound and the
+	/// recuperation effect.</summary>
 	static GameObject Player(string name, bool bearer, Action<GameObject> setup)
 	{
 		GameObject p = Prefab(name);
@@ -369,6 +375,13 @@ public static class Scene
 		p.AddComponent<CharacterController>().center = Vector3.up;
 		p.AddComponent<AudioSource>();
 		Transform hand = Object("Hand", p.transform).transform;
+		GameObject cone = Object("AttackCone", p.transform);
+		BoxCollider box = cone.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.center = new Vector3(0f, 1f, 1.5f);
+		box.size = new Vector3(2f, 2f, 2f);
+		Add<AttackInfo>(cone, a => a.Tag = "Enemy");
+		cone.SetActive(false);
 		Add<PlayerAttributes>(p, a =>
 		{
 			a.isTheBearer = bearer;
@@ -378,17 +391,88 @@ public static class Scene
 		{
 			b.damageParticle = Prefab("hit");
 			b.parryParticle = Prefab("parry");
+			b.commands = new[] { "jump", "dodge", "attack", "transformation", "skill0", "skill1", "skill2", "skill3" }.Select(k => new ActionCommand
+			{
+				name = k,
+				condition = new[] { new CmdCondition { keyNames = new[] { k }, pressStyle = new[] { PressStyle.DOWN } } }
+			}).ToArray();
 		});
-		Add<PlayerAnimationController>(p, c => c.groundLayer = 1);
+		Add<PlayerAnimationController>(p, c =>
+		{
+			c.groundLayer = 1;
+			c.arrAnimInfo = Moves(cone);
+			c.chargedConditions = new[] { "beam3" };
+			c.skillBlockedSound = new AudioClip("skillBlockedSound", 0.3f);
+			c.recuperationEffect = Prefab("recuperation");
+		});
+		GameObject helper = Prefab("RootMotionHelper");
+		Object("RootMotion_node", helper.transform);
+		Add<RootMotion>(p, r => r.RootMotionGObj = helper);
 		Object("ClosedZone Light", p.transform).AddComponent<Light>();
 		if (setup != null) setup(p);
 		return p;
 	}
 
+	/// <summary>A state's inspector data (AnimInfo, named as its clip): the message its clip sends
+	/// at its start, if any, and its cancel windows (command, condition, next state), open over the
+	/// whole clip.</summary>
+	static AnimInfo State(string name, bool loop, string message, params string[] cancels)
+	{
+		return new AnimInfo(name)
+		{
+			isLoop = loop,
+			arrMsgWnds = message == null ? new MessageAnimWindow[0] : new[] { new MessageAnimWindow(0, message, MsgStyle.Timed) },
+			arrComboWnds = Enumerable.Range(0, cancels.Length / 3).Select(i => new CancelComboWindow
+			{
+				iOnFrame = 0f, iOffFrame = 99f, command = cancels[3 * i], sCancelCondition = cancels[3 * i + 1], nextAnim = cancels[3 * i + 2]
+			}).ToArray()
+		};
+	}
+
+	static SkillWindow[] Skills(params string[] conditions)
+	{
+		return conditions.Select(k => new SkillWindow { condition = k, frameRange = new FrameRange(0f, 99f) }).ToArray();
+	}
+
+	/// <summary>The states both characters go through: IdleRun (root motion, turning, cancels into
+	/// the jump, dodge and combo, the transformation back into IdleRun, the neutral skills), the
+	/// jump ("Subida", MakeJump, cancelled into the double jump, the air skill), doublejump, the fall
+	/// "Bajada" and "land" (ResetDoubleJump), the air states steered by the stick; dodge (StartDodge,
+	/// FinishDodge at 0.4 s), fly (ConsumeKiFly), combo1 (500 ki, cancelled into combo2, the combo
+	/// skill, its hit window switching on the cone and its effect "slash" from the "Effect" pool)
+	/// and combo2 (300 zeon), the charge "assaultbegin" (StartCharge) and the charged beam "beam3"
+	/// (CheckBeam), pushloop, and minorhurt and hardhurt, both cancelled into the dodge.</summary>
+	static AnimInfo[] Moves(GameObject cone)
+	{
+		AnimInfo idle = State("IdleRun", true, null, "jump", "jump", "Subida", "dodge", "dodge", "dodge", "attack", "combo1", "combo1");
+		idle.bRootMotion = true;
+		idle.allowsRotation = new[] { new FrameRange(0f, 99f) };
+		idle.rotationSpeed = new[] { 1f };
+		idle.transformWindow = new TransformWindow { frameRange = new FrameRange(0f, 99f), forcedState = "IdleRun" };
+		idle.allowedSkills = Skills("launcher", "beam3", "assaultbegin");
+		AnimInfo rise = State("Subida", false, "MakeJump", "jump", "doublejump", "doublejump");
+		rise.allowedSkills = Skills("airbeam");
+		AnimInfo dodge = State("dodge", false, "StartDodge");
+		dodge.arrMsgWnds = dodge.arrMsgWnds.Append(new MessageAnimWindow(0, "FinishDodge", MsgStyle.Timed) { iFrame = 0.4f }).ToArray();
+		AnimInfo combo1 = State("combo1", false, null, "attack", "combo2", "combo2");
+		combo1.ki = 500;
+		combo1.allowedSkills = Skills("strongattack");
+		combo1.arrHitWnds = new[] { new HitWindow(cone, new DamageInfo(100f, AttackType.SOFT, DamageType.PHYSICAL)) { frameRange = new[] { new FrameRange(0f, 0.5f) } } };
+		combo1.arrEffWnds = new[] { new EffectWindow(0, Prefab("slash"), null, Vector3.forward, Quaternion.identity, MsgStyle.Timed) };
+		AnimInfo combo2 = State("combo2", false, null);
+		combo2.zeon = 300;
+		AnimInfo[] air = { rise, State("doublejump", false, "MakeJump"), State("Bajada", true, null) };
+		foreach (AnimInfo a in air) a.allowsInputMovement = true;
+		return new[] { idle, dodge, combo1, combo2, State("assaultbegin", true, "StartCharge"), State("land", false, "ResetDoubleJump"), State("fly", true, "ConsumeKiFly"),
+			State("beam3", true, "CheckBeam"), State("pushloop", true, null), State("minorhurt", false, null, "dodge", "dodge", "dodge"),
+			State("hardhurt", false, null, "dodge", "dodge", "dodge") }.Concat(air).ToArray();
+	}
+
 	/// <summary>An enemy prefab run by the AI T, whose behaviour tree is the text tree (IANode
-	/// format): tagged "Enemy", with the animator, controller and audio source its scripts use,
-	/// EnemyAttributes (100 HP, named as the prefab, no orbs), EnemyAnimationController and the hit
-	/// and parry particles the AI spawns when hit; setup sets up each before it is spawned.</summary>
+	/// format): tagged "Enemy" on the enemies' layer, with the animator, controller and audio source
+	/// its scripts use, EnemyAttributes (100 HP, named as the prefab, no orbs),
+	/// EnemyAnimationController and the hit and parry particles the AI spawns when hit; setup sets up
+	/// each before it is spawned.</summary>
 	public static GameObject Enemy<T>(string name, string tree, Action<GameObject> setup = null) where T : IA
 	{
 		GameObject e = Prefab(name);
@@ -396,6 +480,7 @@ public static class Scene
 		e.AddComponent<Animator>();
 		e.AddComponent<CharacterController>().center = Vector3.up;
 		e.AddComponent<AudioSource>();
+		e.layer = (int)CollisionLayers.Tangible;
 		Add<EnemyAttributes>(e, a =>
 		{
 			a.iHealth = 100f;

@@ -73,30 +73,22 @@ public class InventoryTests : GameTest
 		Assert.Contains(shown + "\t" + shown + "\n", TextManager.FindTextManager().GetGearInfo(gear));
 	}
 
-	static AnimInfo Anim(string name, string skill)
-	{
-		return new AnimInfo(name) { allowedSkills = new[] { new SkillWindow { condition = skill } }, assignedSkills = new SkillWindow[0] };
-	}
-
 	[Fact]
 	public void SkillSlotsGoToTheirGroupsAnimationsNeutralComboAndAir()
 	{
-		Scene.BuildLevel(null, p => p.GetComponent<PlayerAnimationController>().arrAnimInfo =
-			new[] { Anim("IdleRun", "fire"), Anim("combo2", "slash"), Anim("aircombo1", "dive"), Anim("Bajada", "dive") });
-		Engine.Step();
+		Level();
 		PersistentData pData = PersistentData.pData;
-		string[] slots = { "fire", "", "", "", "", "slash", "", "", "dive", "fire", "", "" };
+		string[] slots = { "beam3", "", "", "", "", "strongattack", "", "", "airbeam", "beam3", "", "" };
 		for (int i = 0; i < slots.Length; i++) pData.setSkill(slots[i], i, true);
 		PlayerAnimationController pc = Lvl.GetBearer().GetComponent<PlayerAnimationController>();
-		AnimInfo[] anims = pc.arrAnimInfo;
 
 		pc.LoadSkills();
 
-		Assert.Equal("fire", anims[0].assignedSkills[0].condition);
-		Assert.Equal("slash", anims[1].assignedSkills[1].condition);
-		Assert.Equal("dive", anims[2].assignedSkills[0].condition);
-		Assert.Equal("dive", anims[3].assignedSkills[0].condition);
-		Assert.Equal("", anims[3].assignedSkills[1].condition);
+		Assert.Equal("beam3", pc.FindListItem("IdleRun").assignedSkills[0].condition);
+		Assert.Equal("strongattack", pc.FindListItem("combo2").assignedSkills[1].condition);
+		Assert.Equal("airbeam", pc.FindListItem("Subida").assignedSkills[0].condition);
+		Assert.Equal("airbeam", pc.FindListItem("Bajada").assignedSkills[0].condition);
+		Assert.Equal("", pc.FindListItem("Bajada").assignedSkills[1].condition);
 		Assert.Equal("", pData.getSkill(9, true));
 		Assert.Empty(Engine.Errors);
 	}

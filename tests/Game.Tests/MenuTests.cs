@@ -1,5 +1,5 @@
 // Jobs 7-16: the main menu (UIIntergate, StartGame, UIFade, the newGameScene ChangeScene), driven by
-// the messages NGUI would send, from the menu scene as the logos load it.
+// the messages NGUI would send, from the menu scene as the logos load it, into the level it loads.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,6 +11,7 @@ public class MenuTests : GameTest
 	static UIIntergate Menu()
 	{
 		Engine.Scenes["Main Menu"] = () => Scene.BuildMenu(First, "Start");
+		Engine.Scenes[First] = Engine.Scenes["Level B"] = () => Scene.BuildLevel();
 		StartGame();
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 20f));
 		Engine.Step();
@@ -28,6 +29,16 @@ public class MenuTests : GameTest
 		NewProcess();
 	}
 
+	/// <summary>The level the menu loads (Scene.BuildLevel), with the player of the chosen skins,
+	/// runs without errors.</summary>
+	static void InLevel(string level)
+	{
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == level, 3f));
+		Engine.Run(1f);
+		Assert.NotNull(LevelEnemies.Instance.PlayerGObj);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// Past the tester gate: what its success shows (LoginSuccesful), never a login.
 	static UIIntergate BehindGate()
 	{
@@ -42,19 +53,17 @@ public class MenuTests : GameTest
 		UIIntergate ui = BehindGate();
 		PersistentData pData = PersistentData.pData;
 		pData.coins = 50;
-		pData.FindSphere(ImproveSkill.BAirBeam).unlockedSkill = "airbeam";
 
 		ui.SendMessage("NewGame");
 		ui.SendMessage("SetSlot2");
 
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == First, 3f));
+		InLevel(First);
 		Assert.Equal(2, pData.Slot);
 		Assert.Equal(2, PlayerPrefs.GetInt("lastSlot"));
 		Assert.StartsWith(First + ";Start;", PlayerPrefs.GetString("currentPlace2"));
 		Assert.Equal(0, PlayerPrefs.GetInt("coins2"));
 		Assert.True(pData.Switchs.IsActive((E_PSwitchs)400));
-		Assert.Equal(new[] { "airbeam" }, pData.GetUnlockedSkills(true));
-		Assert.Empty(Engine.Errors);
+		Assert.Equal(new[] { "airbeam", "assaultbegin", "beam3" }, pData.GetUnlockedSkills(true));
 	}
 
 	[Fact]
@@ -66,10 +75,9 @@ public class MenuTests : GameTest
 
 		ui.SendMessage("ContinueGame");
 
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Level B", 3f));
+		InLevel("Level B");
 		Assert.Equal(3, PersistentData.pData.Slot);
 		Assert.Equal("Door2", PersistentData.pData.entryPoint);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -87,9 +95,8 @@ public class MenuTests : GameTest
 		Assert.Equal("- Empty -", ui.slotText[3].text);
 		Assert.Equal("Continue" + plus, ui.continueText.text);
 		ui.SendMessage("SetSlot4");
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == First, 3f));
+		InLevel(First);
 		Assert.Equal(4, PlayerPrefs.GetInt("lastSlot"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -102,7 +109,7 @@ public class MenuTests : GameTest
 		ui.SendMessage("LoadGame");
 		ui.SendMessage("SetSlot2");
 
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Level B", 3f));
+		InLevel("Level B");
 		Assert.Equal(2, PersistentData.pData.Slot);
 	}
 
@@ -216,6 +223,7 @@ public class MenuTests : GameTest
 		System.Action<string> send = m => ui.SendMessage(m.Replace("*", who));
 
 		send("Next*Skin");
+		Assert.Equal(who == "Bearer" ? "White Lady" : "True Form", (who == "Bearer" ? ui.bearerSkinName : ui.ergoSkinName).text);
 		send("Select*Skin");
 		Assert.Same(prefabs[0], worn());
 		PersistentData.pData.GameFinished();

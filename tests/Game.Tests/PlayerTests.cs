@@ -1,9 +1,11 @@
 // Jobs 31-41: the player as the game joins it on each character (PlayerAnimationController,
 // AnimationController, CommandController, InputManager, PlayerAttributes, PlayerBehaviour), in a
-// level from Scene.BuildLevel, driven from Update by keys and axes. What the animator's assets do
-// (a transition entering a state, the clip's root motion) the test does through the stand-in's
-// animator; animation events are the states' own message windows.
+// level from Scene.BuildLevel with the host's player prefabs (their states and commands), driven
+// from Update by keys and axes. What the animator's assets do (a transition entering a state, the
+// clip's root motion) the test does through the stand-in's animator; animation events are the
+// states' own message windows.
 using System.Linq;
+using PathologicalGames;
 using UnityEngine;
 using Xunit;
 
@@ -18,63 +20,20 @@ public class PlayerTests : GameTest
 	PlayerAttributes Attr { get { return Player.GetComponent<PlayerAttributes>(); } }
 	Animator Anim { get { return Player.GetComponent<Animator>(); } }
 
-	/// <summary>An animation's inspector data: a looping root-motion state that lets the character
-	/// turn, with its cancel windows (command, condition, next state) open over the whole clip.</summary>
-	static AnimInfo State(string name, params string[] combos)
+	/// <summary>The level, the player in "IdleRun".</summary>
+	void Running()
 	{
-		AnimInfo a = new AnimInfo(name)
-		{
-			isLoop = true,
-			bRootMotion = true,
-			allowsRotation = new[] { new FrameRange(0f, 99f) },
-			rotationSpeed = new[] { 1f },
-			arrSoundWnds = new SoundAnimWindow[0], uncheckedSound = new SoundAnimWindow[0],
-			arrMsgWnds = new MessageAnimWindow[0], uncheckedMsg = new MessageAnimWindow[0],
-			uncheckedEff = new EffectWindow[0], uncheckedDef = new DefenseWindow[0],
-			transformWindow = new TransformWindow(), allowedSkills = new SkillWindow[0], assignedSkills = new SkillWindow[0],
-			reducedCosts = new int[0], skillSpeeds = new float[0],
-			arrComboWnds = Enumerable.Range(0, combos.Length / 3).Select(i => new CancelComboWindow
-			{
-				iOnFrame = 0f, iOffFrame = 99f, command = combos[3 * i], sCancelCondition = combos[3 * i + 1], nextAnim = combos[3 * i + 2]
-			}).ToArray()
-		};
-		return a;
-	}
-
-	/// <summary>Messages the state sends ("name" at its start, "name@seconds" later), on each loop
-	/// if it loops, as its animation events would.</summary>
-	static AnimInfo Events(AnimInfo a, bool loop, params string[] messages)
-	{
-		a.isLoop = loop;
-		a.arrMsgWnds = messages.Select(m => new MessageAnimWindow(0, m.Split('@')[0], MsgStyle.Timed) { iFrame = m.Contains('@') ? float.Parse(m.Split('@')[1], System.Globalization.CultureInfo.InvariantCulture) : 0f }).ToArray();
-		return a;
-	}
-
-	/// <summary>A command issued by pressing the key of the same name.</summary>
-	static ActionCommand Command(string name)
-	{
-		return new ActionCommand { name = name, condition = new[] { new CmdCondition { keyNames = new[] { name }, pressStyle = new[] { PressStyle.DOWN } } } };
-	}
-
-	/// <summary>The level with both characters carrying these states and the usual commands, the
-	/// player in "IdleRun", whose clip moves it at RunSpeed times the Speed parameter.</summary>
-	void Level(params AnimInfo[] states)
-	{
-		lvl = Scene.BuildLevel(players: p =>
-		{
-			p.GetComponent<PlayerAnimationController>().arrAnimInfo = states;
-			p.GetComponent<PlayerAnimationController>().chargedConditions = new[] { "beam3" };
-			p.GetComponent<PlayerBehaviour>().commands = new[] { "jump", "dodge", "attack", "transformation", "skill0", "skill1", "skill2", "skill3" }.Select(Command).ToArray();
-			p.GetComponent<PlayerAnimationController>().skillBlockedSound = new AudioClip("blocked", 0.3f);
-		});
+		lvl = Level();
 		pData = PersistentData.pData;
-		Engine.Step();
 		Enter("IdleRun");
 	}
 
+	/// <summary>The state as a transition enters it; the run's clip moves the root ahead at
+	/// RunSpeed times the Speed parameter, the push loop's at RunSpeed.</summary>
 	void Enter(string state, float length = 1f)
 	{
 		if (state == "IdleRun") Anim.Enter(state, length, Vector3.forward * RunSpeed, "Speed");
+		else if (state == "pushloop") Anim.Enter(state, length, Vector3.forward * RunSpeed, null);
 		else Anim.Enter(state, length);
 		Engine.Step();
 	}
@@ -95,7 +54,7 @@ public class PlayerTests : GameTest
 	[InlineData(KeyCode.D, true, 0f, 1f, -1f)]
 	public void MoveKeysTurnAndRunTheCharacterRelativeToTheCamera(KeyCode key, bool confused, float x, float z, float direction)
 	{
-		Level(State("IdleRun"));
+		Running();
 		MouseCamera.GetMouseCamera().SetCamRot(Quaternion.Euler(0f, 90f, 0f));
 		Engine.Run(0.5f);
 		Attr.Confused = confused;
@@ -112,12 +71,6 @@ public class PlayerTests : GameTest
 
 	// ---------------------------------------------------------------- 32. Jump
 
-	void Jumping(params AnimInfo[] more)
-	{
-		Level(new[] { State("IdleRun", "jump", "jump", "Subida"), Events(State("Subida", "jump", "doublejump", "doublejump"), false, "MakeJump"),
-			Events(State("doublejump"), false, "MakeJump"), Events(State("land"), false, "ResetDoubleJump") }.Concat(more).ToArray());
-	}
-
 	/// <summary>The height at which the rise at jump speed ends (the arc then tops out under
 	/// gravity).</summary>
 	float RiseEnd()
@@ -127,14 +80,18 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void JumpKeyJumpsAndJumpsAgainInTheAir()
+	public void JumpKeyJumpsAndJumpsAgainInTheAirSteeredByTheStick()
 	{
-		Jumping();
+		Running();
+		System.Func<float> away = () => Vector3.Scale(Player.transform.position, new Vector3(1f, 0f, 1f)).magnitude;
 		Press(KeyCode.Space);
 		Engine.Step();
 		Assert.True(Anim.GetBool("jump"));
 		Enter("Subida", 2f);
+		Input.SetKey(KeyCode.W, true);
 		Assert.InRange(RiseEnd(), 8f, 10f);
+		float rose = away();
+		Assert.True(rose > 1f);
 		Assert.True(Anim.GetBool("doubleJAvailable"));
 		Assert.False(Anim.GetBool("doubleJDone"));
 
@@ -145,8 +102,13 @@ public class PlayerTests : GameTest
 		Enter("doublejump", 2f);
 		Assert.True(Anim.GetBool("doubleJDone"));
 		Assert.InRange(RiseEnd(), from + 8f, from + 10f);
+		Assert.True(away() > rose + 1f);
+		rose = away();
 
+		Enter("Bajada");
 		Assert.True(Engine.RunUntil(() => Ctrl.IsGrounded, 6f));
+		Assert.True(away() > rose + 5f);
+		Input.SetKey(KeyCode.W, false);
 		Enter("land");
 		Assert.False(Anim.GetBool("doubleJDone"));
 		Assert.Equal(0f, Player.transform.position.y, 3);
@@ -158,7 +120,7 @@ public class PlayerTests : GameTest
 	[InlineData(true, 11f)]
 	public void HoldingJumpRisesHigher(bool held, float height)
 	{
-		Jumping();
+		Running();
 		Input.SetKey(KeyCode.Space, true);
 		Engine.Step();
 		Input.SetKey(KeyCode.Space, held);
@@ -168,10 +130,13 @@ public class PlayerTests : GameTest
 
 	// ---------------------------------------------------------------- 33. Dodge and fly
 
-	[Fact]
-	public void DodgeKeyDodges()
+	[Theory]
+	[InlineData("IdleRun")]
+	[InlineData("minorhurt")]
+	public void DodgeKeyDodgesAndRecoversFromAHurt(string from)
 	{
-		Level(State("IdleRun", "dodge", "dodge", "dodge"), Events(State("dodge"), false, "StartDodge", "FinishDodge@0.4"));
+		Running();
+		Enter(from);
 		Press(KeyCode.LeftShift);
 		Engine.Step();
 		Assert.True(Anim.GetBool("dodge"));
@@ -179,6 +144,7 @@ public class PlayerTests : GameTest
 		Enter("dodge");
 		Assert.True(Attr.IsDodging);
 		Assert.Equal(20, Player.layer);
+		Assert.Equal(from != "IdleRun", PoolManager.Pools["Effect"].transform.Find("recuperation(Clone)") != null);
 		Engine.Run(0.5f);
 		Assert.False(Attr.IsDodging);
 		Assert.Empty(Engine.Errors);
@@ -189,7 +155,7 @@ public class PlayerTests : GameTest
 	[InlineData(1, 750f)]
 	public void HoldingDodgeWhileRunningFliesOnKiThenWaitsThreeSeconds(int runSphere, float cost)
 	{
-		Level(State("IdleRun"), Events(State("fly"), true, "ConsumeKiFly"));
+		Running();
 		pData.FindSphere(ImproveSkill.BRun).nivel = runSphere;
 		Attr.zeroKi();
 		Attr.AddKi(cost * 1.5f);
@@ -209,13 +175,10 @@ public class PlayerTests : GameTest
 
 	// ---------------------------------------------------------------- 34. Combos
 
-	static AnimInfo Costly(string name, int ki, int zeon, float cd, params string[] combos)
+	/// <summary>An enemy standing z ahead of the player.</summary>
+	static EnemyAttributes Foe(float z)
 	{
-		AnimInfo a = State(name, combos);
-		a.ki = ki;
-		a.zeon = zeon;
-		a.cd = cd;
-		return a;
+		return ((GameObject)Object.Instantiate(Scene.Enemy<GenericIA>("Foe", "#-1\n-1\n&\n"), new Vector3(0f, 0f, z), Quaternion.identity)).GetComponent<EnemyAttributes>();
 	}
 
 	bool Played(string clip)
@@ -224,9 +187,10 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void AttackInsideTheComboWindowMovesOnAndPaysTheCost()
+	public void AttackInsideTheComboWindowMovesOnPaysTheCostAndHits()
 	{
-		Level(State("IdleRun", "attack", "combo1", "combo1"), Costly("combo1", 500, 0, 0f, "attack", "combo2", "combo2"), Costly("combo2", 0, 300, 0f));
+		Running();
+		EnemyAttributes foe = Foe(2f);
 		float ki = Attr.KiPower, zeon = Attr.Zeon;
 		Press(KeyCode.Mouse0);
 		Engine.Step();
@@ -234,13 +198,17 @@ public class PlayerTests : GameTest
 		Enter("combo1");
 		Assert.False(Anim.GetBool("combo1"));
 		Assert.InRange(Attr.KiPower, ki - 500f, ki - 499f);
+		Engine.Step();
+		Assert.True(foe.iHealth < 100f);
+		Assert.NotNull(PoolManager.Pools["Effect"].transform.Find("slash(Clone)"));
 
 		Press(KeyCode.Mouse0);
 		Engine.Step();
 		Assert.True(Anim.GetBool("combo2"));
 		Enter("combo2");
 		Assert.InRange(Attr.Zeon, zeon - 300f, zeon - 299f);
-		Assert.False(Played("blocked"));
+		Assert.False(Player.transform.Find("AttackCone").gameObject.activeSelf);
+		Assert.False(Played("skillBlockedSound"));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -250,7 +218,11 @@ public class PlayerTests : GameTest
 	[InlineData(0, 0, 5f, false, false)]
 	public void ARefusedComboPlaysTheBlockedSoundAndFlashesTheShortBar(int ki, int zeon, float cd, bool kiShort, bool zeonShort)
 	{
-		Level(State("IdleRun", "attack", "combo1", "combo1"), Costly("combo1", ki, zeon, cd));
+		Running();
+		AnimInfo combo = Ctrl.FindListItem("combo1");
+		combo.ki = ki;
+		combo.zeon = zeon;
+		combo.cd = cd;
 		Attr.zeroKi();
 		Attr.zeroZeon();
 		Attr.AddKi(1000f);
@@ -265,7 +237,7 @@ public class PlayerTests : GameTest
 		Engine.Step();
 
 		Assert.False(Anim.GetBool("combo1"));
-		Assert.True(Played("blocked"));
+		Assert.True(Played("skillBlockedSound"));
 		Assert.Equal(kiShort, BarManager.Instance.kiBar.color == Color.red);
 		Assert.Equal(zeonShort, BarManager.Instance.zeonBar.color == Color.red);
 	}
@@ -276,52 +248,41 @@ public class PlayerTests : GameTest
 	[InlineData(true, false, false)]
 	public void ACommandNeedsAllTheKeysOfOneOfItsConditionsAndControl(bool holdUp, bool canControl, bool issued)
 	{
-		Level(State("IdleRun", "upattack", "launcher", "launcher"));
-		Player.GetComponent<PlayerBehaviour>().commands = new[] { new ActionCommand { name = "upattack", condition = new[]
+		Running();
+		Player.GetComponent<PlayerBehaviour>().commands.First(c => c.name == "attack").condition = new[]
 		{
 			new CmdCondition { keyNames = new[] { "dodge", "attack" }, pressStyle = new[] { PressStyle.ANY, PressStyle.DOWN } },
 			new CmdCondition { keyNames = new[] { "up", "attack" }, pressStyle = new[] { PressStyle.ANY, PressStyle.DOWN } }
-		} } };
+		};
 		Player.GetComponent<PlayerBehaviour>().CanControl = canControl;
 		Input.SetKey(KeyCode.W, holdUp);
 		Press(KeyCode.Mouse0);
 		Engine.Step();
-		Assert.Equal(issued, Anim.GetBool("launcher"));
+		Assert.Equal(issued, Anim.GetBool("combo1"));
 	}
 
 	// ---------------------------------------------------------------- 35. Skills
 
-	static AnimInfo Skilled(AnimInfo a, params string[] skills)
-	{
-		a.allowedSkills = skills.Select(k => new SkillWindow { condition = k, frameRange = new FrameRange(0f, 99f) }).ToArray();
-		return a;
-	}
-
-	void Skills()
-	{
-		Level(Skilled(State("IdleRun"), "launcher", "beam3"), Skilled(State("combo1"), "strongattack"), Skilled(State("Subida"), "airbeam"),
-			Events(State("beam3"), true, "CheckBeam"));
-	}
-
 	[Theory]
 	[InlineData("IdleRun", KeyCode.Alpha1, "launcher")]
-	[InlineData("IdleRun", KeyCode.Alpha3, null)]
+	[InlineData("IdleRun", KeyCode.Alpha4, null)]
 	[InlineData("combo1", KeyCode.Alpha4, "strongattack")]
 	[InlineData("Subida", KeyCode.Alpha2, "airbeam")]
 	public void SkillKeysUseTheSkillsOfTheirSlots(string state, KeyCode key, string skill)
 	{
-		Skills();
+		Running();
 		Enter(state);
 		Press(key);
 		Engine.Step();
-		Assert.Equal(new[] { "launcher", "beam3", "strongattack", "airbeam" }.Where(k => k == skill), new[] { "launcher", "beam3", "strongattack", "airbeam" }.Where(Anim.GetBool));
-		Assert.Equal("", pData.getSkill(2, true));
+		string[] all = { "launcher", "beam3", "assaultbegin", "strongattack", "airbeam" };
+		Assert.Equal(all.Where(k => k == skill), all.Where(Anim.GetBool));
+		Assert.Equal("", pData.getSkill(3, true));
 	}
 
 	[Fact]
 	public void AChargedBeamGrowsWhileItsKeyIsHeldAndEndsOnRelease()
 	{
-		Skills();
+		Running();
 		Input.SetKey(KeyCode.Alpha2, true);
 		Engine.Step();
 		Assert.True(Anim.GetBool("beam3"));
@@ -336,19 +297,26 @@ public class PlayerTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
-	// ---------------------------------------------------------------- 36. Transformation
-
-	void Transforming(float kiCost = 0f)
+	[Fact]
+	public void AChargeStopsAtAnEnemyAhead()
 	{
-		AnimInfo idle = State("IdleRun");
-		idle.transformWindow = new TransformWindow { frameRange = new FrameRange(0f, 99f), forcedState = "IdleRun", kiCost = kiCost };
-		Level(idle);
+		Running();
+		Foe(3f);
+		Press(KeyCode.Alpha3);
+		Engine.Step();
+		Assert.True(Anim.GetBool("assaultbegin"));
+		Enter("assaultbegin");
+		Assert.True(Ctrl.isInState("assaultend"));
+		Assert.False(Ctrl.IsCharging());
+		Assert.Empty(Engine.Errors);
 	}
+
+	// ---------------------------------------------------------------- 36. Transformation
 
 	[Fact]
 	public void TransformationKeySwitchesBetweenBearerAndErgo()
 	{
-		Transforming();
+		Running();
 		GameObject bearer = lvl.GetBearer(), ergo = lvl.GetErgo();
 		Press(KeyCode.E);
 		Engine.Step();
@@ -377,7 +345,8 @@ public class PlayerTests : GameTest
 	[InlineData("", 500f, 400f, false)]
 	public void TransformingNeedsTheStoryTheLevelAndTheOtherFormsKi(string state, float kiCost, float ki, bool transforms)
 	{
-		Transforming(kiCost);
+		Running();
+		Ctrl.FindListItem("IdleRun").transformWindow.kiCost = kiCost;
 		GameObject bearer = Player;
 		Attr.zeroKi();
 		Attr.AddKi(ki);
@@ -390,7 +359,7 @@ public class PlayerTests : GameTest
 
 		Assert.Equal(transforms, Player != bearer);
 		Assert.Equal(!transforms, pData.usingBearer && bearer.activeSelf && bearer.CompareTag("Player"));
-		Assert.Equal(!transforms && kiCost > 0f, Played("blocked"));
+		Assert.Equal(!transforms && kiCost > 0f, Played("skillBlockedSound"));
 		if (transforms) Assert.InRange(Attr.KiPower, ki - kiCost, ki - kiCost + 1f);
 	}
 
@@ -413,7 +382,7 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void NextTargetLocksTheClosestEnemyAndRestoreCameraMovesOn()
 	{
-		Level(State("IdleRun"));
+		Running();
 		Transform near = Enemy(5f).transform, far = Enemy(10f).transform;
 		Press(KeyCode.Tab);
 		Engine.Step();
@@ -441,7 +410,7 @@ public class PlayerTests : GameTest
 	[InlineData(5f, false, 60f, null)]
 	public void NextTargetTakesOnlyALockableEnemyInRange(float nearZ, bool nearLockable, float farZ, string locked)
 	{
-		Level(State("IdleRun"));
+		Running();
 		Enemy(nearZ, nearLockable);
 		Enemy(farZ);
 		Press(KeyCode.Tab);
@@ -458,7 +427,7 @@ public class PlayerTests : GameTest
 	/// <summary>Gear 60 as a consumable in quick slot 1, two in the inventory.</summary>
 	Gear Consumable(float exp, float ki)
 	{
-		Level(State("IdleRun"));
+		Running();
 		Gear item = pData.getGear(60);
 		item.gearType = GearType.Consumable;
 		item.onConsumeExp = exp;
@@ -522,7 +491,7 @@ public class PlayerTests : GameTest
 	/// "Use" area the player stands in.</summary>
 	PushObject Block(float z = 5f, bool saved = false)
 	{
-		Level(State("IdleRun"));
+		Running();
 		if (saved) pData.Switchs.IncreaseUpTo(E_PSwitchs.UPCUBE_INFIERNO, 1);
 		GameObject block = new GameObject("Block");
 		block.transform.position = new Vector3(0f, 0.5f, z);
@@ -602,7 +571,7 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void APlayerOnAMovingPlatformRidesIt()
 	{
-		Level(State("IdleRun"));
+		Running();
 		GameObject platform = Surface("PlataformaMovil");
 		Engine.Step();
 		Assert.Same(platform.transform, Player.transform.parent);
@@ -619,7 +588,7 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void APlatformZoneCarriesTheOtherCharacterWhileThePlayerIsOverThePlatform()
 	{
-		Level(State("IdleRun"));
+		Running();
 		GameObject platform = Surface("Untagged");
 		platform.layer = 8;
 		GameObject zone = new GameObject("PlatformZone");
@@ -642,7 +611,7 @@ public class PlayerTests : GameTest
 	[InlineData("SuperSlide", false, 0f, true)]
 	public void SlidesPushThePlayerOffWhenFallingOrDodgingSuperSlidesAlways(string tag, bool dodging, float drop, bool pushed)
 	{
-		Level(State("IdleRun"));
+		Running();
 		Surface(tag).transform.position = new Vector3(2.2f, 0f, 0f);
 		Engine.Step();
 		if (dodging) Player.SendMessage("StartDodge");
@@ -670,7 +639,7 @@ public class PlayerTests : GameTest
 	[InlineData(KeyCode.D, 8f, 2f)]
 	public void LevelBoundsAndForceZHoldThePlayersDepth(KeyCode key, float minX, float z)
 	{
-		Level(State("IdleRun"));
+		Running();
 		GameObject zones = new GameObject("Zones");
 		if (key == KeyCode.W) zones.AddComponent<LevelBounds>().bounds = new Vector4(0f, 0f, -5f, 4f);
 		else zones.AddComponent<ForceZ>().forcedZ = 2f;
@@ -688,7 +657,7 @@ public class PlayerTests : GameTest
 	[InlineData("hardhurt", true, false)]
 	public void AnExcluderWallStandsUnlessThePlayersStateMayPass(string state, bool hardHurtCanPass, bool wallUp)
 	{
-		Level(State("IdleRun"));
+		Running();
 		GameObject wall = new GameObject("Wall");
 		ExcluderWall excluder = Zone("Excluder", Vector3.zero).AddComponent<ExcluderWall>();
 		excluder.wall = wall;
@@ -701,11 +670,8 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void ARootMotionExcluderStopsThePlayersRootMotionWhileInside()
 	{
-		Level(State("IdleRun"));
-		GameObject pivot = Scene.Prefab("RootMotionHelper");
-		Scene.Object("RootMotion_node", pivot.transform);
-		RootMotion motion = Player.AddComponent<RootMotion>();
-		motion.RootMotionGObj = pivot;
+		Running();
+		RootMotion motion = Player.GetComponent<RootMotion>();
 		Zone("Excluder", new Vector3(0f, 0f, 10f)).AddComponent<RootMotionExcluder>().eStopType = RootMotion.RootMotionStopType.BOTH;
 		Engine.Step();
 		Assert.False(motion.CheckExcluder());
@@ -727,7 +693,7 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void ARepositionBoxTellsEnemiesEnteringAndLeavingIt()
 	{
-		Level(State("IdleRun"));
+		Running();
 		Zone("Box", new Vector3(0f, 0f, 10f)).AddComponent<RepositionBox>().eRepositionType = RepositionBox.RepositionType.LEFT;
 		GameObject enemy = new GameObject("Enemy");
 		enemy.tag = "Enemy";

@@ -83,15 +83,15 @@ public class ProgressTests : GameTest
 		Assert.Equal((level - 1) * 2, pData.spherePointsErgo);
 	}
 
-	/// <summary>Two linked bearer air spheres: Assault (unlocks "assaultskill", linked to Air Beam by
-	/// HP) and Air Beam (linked back by HP), both needing level 2 for their first rank.</summary>
+	/// <summary>Two linked bearer spheres, the table reset (the start's preset unlocks undone): Air
+	/// Beam (unlocks the air skill "airbeam", linked to Assault by HP) and Assault (unlocks
+	/// "assaultbegin", linked back by HP), both needing level 2 for their first rank.</summary>
 	static LvlImprove[] LinkedSpheres()
 	{
-		LvlImprove a = pData.FindSphere(ImproveSkill.BAssault), b = pData.FindSphere(ImproveSkill.BAirBeam);
-		a.unlockedSkill = "assaultskill";
-		a.isAir = true;
-		a.dependeDe = new[] { ImproveSkill.BAirBeam };
-		b.dependeDe = new[] { ImproveSkill.BAssault };
+		pData.ResetSphereTable();
+		LvlImprove a = pData.FindSphere(ImproveSkill.BAirBeam), b = pData.FindSphere(ImproveSkill.BAssault);
+		a.dependeDe = new[] { ImproveSkill.BAssault };
+		b.dependeDe = new[] { ImproveSkill.BAirBeam };
 		a.linkDependencia = b.linkDependencia = new[] { ImproveLink.VIDA };
 		a.lvlReq = b.lvlReq = new[] { 2 };
 		a.Reset();
@@ -117,15 +117,15 @@ public class ProgressTests : GameTest
 		LvlImprove[] s = LinkedSpheres();
 		pData.Exp(1000f);
 		Assert.True(Spend(s[0]));
-		Assert.Equal("assaultskill", pData.getSkill(11, true));
-		Assert.Contains("assaultskill", pData.GetUnlockedSkills(true));
+		Assert.Equal("airbeam", pData.getSkill(8, true));
+		Assert.Equal(new[] { "airbeam" }, pData.GetUnlockedSkills(true));
 		Assert.Equal(20000f, pData.GetHealth(true));
 		Assert.True(Spend(s[1]));
 		Assert.Equal(20500f, pData.GetHealth(true));
 		Assert.Equal(0, pData.spherePoints);
 		s[0].Activar();
 		Assert.Equal(20500f, pData.GetHealth(true));
-		Assert.Single(pData.GetUnlockedSkills(true), "assaultskill");
+		Assert.Equal(new[] { "airbeam", "assaultbegin" }, pData.GetUnlockedSkills(true));
 	}
 
 	[Theory]
@@ -186,7 +186,7 @@ public class ProgressTests : GameTest
 		Assert.Equal(plus ? 0f : 2250f, pData.totalExp);
 		Assert.Equal(new[] { plus ? 0 : 6, plus ? 0 : 6 }, new[] { pData.spherePoints, pData.spherePointsErgo });
 		Assert.Equal(plus ? 1 : 0, sphere.nivel);
-		Assert.Equal(plus ? "assaultskill" : "", pData.getSkill(11, true));
+		Assert.Equal(plus ? "airbeam" : "", pData.getSkill(8, true));
 	}
 
 	static Gear Equip(int id, GearType type, int slot, Action<Gear> stats)
