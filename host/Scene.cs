@@ -220,8 +220,7 @@ public static class Scene
 	/// one is kept, e.g. after StartGame), the main camera with MouseCamera, the interface (bars,
 	/// texts, level title), MusicHandler, HitManager, StepSoundManager, the "Enemy" and "Effect"
 	/// pools, a floor, the CheckPoint named entryPoint (else pData's entry point, else "Start"), and
-	/// the LevelEnemies, out of menu mode, its enemy masks on the enemies' layer (Tangible), with
-	/// TextManager beside it. The two player prefabs are
+	/// the LevelEnemies, out of menu mode, with TextManager beside it. The two player prefabs are
 	/// put where PersistentData loads them from ("PrefabPlayers/bearer prefab", "ergo prefab");
 	/// players sets up each before the LevelEnemies spawns them at the CheckPoint. Objects the test
 	/// built with Object before this call wake with the level; setup sets the LevelEnemies' other
@@ -429,6 +428,7 @@ public static class Scene
 		};
 	}
 
+	/// <summary>A state's skill windows, open over the whole clip.</summary>
 	static SkillWindow[] Skills(params string[] conditions)
 	{
 		return conditions.Select(k => new SkillWindow { condition = k, frameRange = new FrameRange(0f, 99f) }).ToArray();
@@ -463,16 +463,16 @@ public static class Scene
 		combo2.zeon = 300;
 		AnimInfo[] air = { rise, State("doublejump", false, "MakeJump"), State("Bajada", true, null) };
 		foreach (AnimInfo a in air) a.allowsInputMovement = true;
-		return new[] { idle, dodge, combo1, combo2, State("assaultbegin", true, "StartCharge"), State("land", false, "ResetDoubleJump"), State("fly", true, "ConsumeKiFly"),
-			State("beam3", true, "CheckBeam"), State("pushloop", true, null), State("minorhurt", false, null, "dodge", "dodge", "dodge"),
-			State("hardhurt", false, null, "dodge", "dodge", "dodge") }.Concat(air).ToArray();
+		return new[] { idle, dodge, combo1, combo2, State("assaultbegin", true, "StartCharge"), State("land", false, "ResetDoubleJump"),
+			State("fly", true, "ConsumeKiFly"), State("beam3", true, "CheckBeam"), State("pushloop", true, null),
+			State("minorhurt", false, null, "dodge", "dodge", "dodge"), State("hardhurt", false, null, "dodge", "dodge", "dodge") }.Concat(air).ToArray();
 	}
 
 	/// <summary>An enemy prefab run by the AI T, whose behaviour tree is the text tree (IANode
-	/// format): tagged "Enemy" on the enemies' layer, with the animator, controller and audio source
-	/// its scripts use, EnemyAttributes (100 HP, named as the prefab, no orbs),
-	/// EnemyAnimationController and the hit and parry particles the AI spawns when hit; setup sets up
-	/// each before it is spawned.</summary>
+	/// format): tagged "Enemy" on the enemies' layer (Tangible, as the level's masks), with the
+	/// animator, controller and audio source its scripts use, EnemyAttributes (100 HP, named as the
+	/// prefab, no orbs), EnemyAnimationController and the hit and parry particles the AI spawns when
+	/// hit; setup sets up each before it is spawned.</summary>
 	public static GameObject Enemy<T>(string name, string tree, Action<GameObject> setup = null) where T : IA
 	{
 		GameObject e = Prefab(name);

@@ -64,6 +64,7 @@ public class MenuTests : GameTest
 		Assert.Equal(0, PlayerPrefs.GetInt("coins2"));
 		Assert.True(pData.Switchs.IsActive((E_PSwitchs)400));
 		Assert.Equal(new[] { "airbeam", "assaultbegin", "beam3" }, pData.GetUnlockedSkills(true));
+		Assert.Equal(new[] { "airbeam", "assaultbegin", "launcher" }, pData.GetUnlockedSkills(false));
 	}
 
 	[Fact]

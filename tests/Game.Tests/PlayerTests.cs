@@ -131,12 +131,16 @@ public class PlayerTests : GameTest
 	// ---------------------------------------------------------------- 33. Dodge and fly
 
 	[Theory]
-	[InlineData("IdleRun")]
-	[InlineData("minorhurt")]
-	public void DodgeKeyDodgesAndRecoversFromAHurt(string from)
+	[InlineData("IdleRun", 0f)]
+	[InlineData("minorhurt", 0f)]
+	[InlineData("hardhurt", 10f)]
+	public void DodgeKeyDodgesAndRecoversFromAHurtOnTheGroundOrInTheAir(string from, float height)
 	{
 		Running();
+		Player.transform.position += Vector3.up * height;
+		Engine.Run(0.3f);
 		Enter(from);
+		Assert.Equal(height > 0f, Ctrl.getJumpState() == JumpState.GoingDown);
 		Press(KeyCode.LeftShift);
 		Engine.Step();
 		Assert.True(Anim.GetBool("dodge"));
