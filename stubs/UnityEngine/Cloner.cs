@@ -2,7 +2,8 @@
 // components, remapping references that point inside the cloned hierarchy to the clones, as the
 // engine's serialization does. A script's serialized fields are its public ones and those marked
 // [SerializeField] (arrays, lists and [Serializable] classes are copied deeply); the engine's own
-// components copy all their fields but those marked [NonSerialized].
+// components copy all their fields but those marked [NonSerialized]. NGUI's callbacks (EventDelegate)
+// are remapped as references.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -120,10 +121,9 @@ namespace UnityEngine
 		{
 			result = value;
 			if (value == null) return true;
-			Object o = value as Object;
+			Object o = value as Object, mapped;
 			if (o != null)
 			{
-				Object mapped;
 				if (map.TryGetValue(o, out mapped)) result = mapped;
 				return true;
 			}
@@ -160,6 +160,14 @@ namespace UnityEngine
 				CopyFields(value, copy, map, vt, typeof(object));
 				InitSerialized(copy, vt, 1);  // serialization holds no null array, string or class inside
 				result = copy;
+				return true;
+			}
+			// An NGUI callback is kept as its target and method: a target inside the hierarchy
+			// gives the clone's callback the clone of that target.
+			EventDelegate del = value as EventDelegate;
+			if (del != null && del.mCallback.Target is Object && map.TryGetValue((Object)del.mCallback.Target, out mapped))
+			{
+				result = new EventDelegate((EventDelegate.Callback)Delegate.CreateDelegate(typeof(EventDelegate.Callback), mapped, del.mCallback.Method));
 				return true;
 			}
 			// Anything else is not serialized: a script keeps its own initial value, an engine
