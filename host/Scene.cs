@@ -110,10 +110,11 @@ public static class Scene
 	/// <summary>A UIIntergate with the option widgets its Awake reads (popup items stand for their
 	/// values) and the difficulty popup and its confirmation wired as in the scenes. With mainMenu it
 	/// also holds the main menu panels: login, slot list (selectMenu, five slot labels) and the skin
-	/// choice, one skin per requirement kind (free, completed game, pack).</summary>
-	public static UIIntergate Intergate(bool mainMenu)
+	/// choice, one skin per requirement kind (free, completed game, pack). Under parent when given
+	/// (a prefab's part).</summary>
+	public static UIIntergate Intergate(bool mainMenu, Transform parent = null)
 	{
-		GameObject go = Object(mainMenu ? "Main Menu" : "Options");
+		GameObject go = Object(mainMenu ? "Main Menu" : "Options", parent);
 		Transform t = go.transform;
 		return Add<UIIntergate>(go, ui =>
 		{
@@ -168,9 +169,11 @@ public static class Scene
 	/// UIIntergate with its panels, and the menu buttons Continue, New Game, Load Game and Tutorial
 	/// (menuBts in that order). StartGame sits on Continue, New Game and Tutorial, all entering the
 	/// newGameScene ChangeScene (to firstLevel at entry); the new-game and continue fades end on the
-	/// New Game and Continue buttons. Continue is grey until a save exists (then New Game's colours).</summary>
+	/// New Game and Continue buttons, from a clear fade texture. Continue is grey until a save exists
+	/// (then New Game's colours). The main camera carries the image effects.</summary>
 	public static UIIntergate BuildMenu(string firstLevel, string entry)
 	{
+		MainCamera();
 		MenuLevel();
 		Texts();
 		UIIntergate ui = Intergate(true);
@@ -193,17 +196,20 @@ public static class Scene
 				if (i == 0) s.refColors = ui.menuBts[1].GetComponent<UIButtonColor>();
 			});
 		UITexture black = Child<UITexture>("Fade", ui.transform);
+		black.alpha = 0f;
 		ui.newFade = Add<UIFade>(black.gameObject, f => { f.fadeWidget = black; f.target = ui.menuBts[1].gameObject; });
 		ui.continueFade = Add<UIFade>(Object("ContinueFade", ui.transform), f => { f.fadeWidget = black; f.target = ui.menuBts[0].gameObject; });
 		Activate();
 		return ui;
 	}
 
-	/// <summary>The start of the game: PersistentData, a LevelEnemies in menu mode, and the logos
-	/// with their ChangeScene pointing at the menu scene (jobs.md §0.1).</summary>
+	/// <summary>The start of the game: PersistentData, the main camera with the image effects the
+	/// saved settings go to, a LevelEnemies in menu mode, and the logos with their ChangeScene
+	/// pointing at the menu scene (jobs.md §0.1).</summary>
 	public static void BuildFirst(string menuScene)
 	{
 		Add<PersistentData>(Object("PersistentData"), GameData.Fill);
+		MainCamera();
 		MenuLevel();
 		GameObject logos = Object("Logos");
 		ChangeScene next = Add<ChangeScene>(logos, c =>
@@ -217,9 +223,10 @@ public static class Scene
 
 	/// <summary>A level scene (jobs.md §0.2 point 3, §0.3, §0.4): PersistentData first (the living
 	/// one is kept, e.g. after StartGame), the main camera with MouseCamera, the interface (bars,
-	/// texts, level title), MusicHandler, HitManager, StepSoundManager, the "Enemy" and "Effect"
-	/// pools, a floor, the CheckPoint named entryPoint (else pData's entry point, else "Start"), and
-	/// the LevelEnemies, out of menu mode, with TextManager beside it. The two player prefabs are
+	/// texts, level title, talk portraits), MusicHandler, HitManager, StepSoundManager, the "Enemy"
+	/// and "Effect" pools, a floor, the CheckPoint named entryPoint (else pData's entry point, else
+	/// "Start"), the StartFadeCamera, and the LevelEnemies, out of menu mode, with its menu prefabs,
+	/// its ChangeScene to the menu scene (no save) and TextManager beside it. The two player prefabs are
 	/// put where PersistentData loads them from ("PrefabPlayers/bearer prefab", "ergo prefab");
 	/// players sets up each before the LevelEnemies spawns them at the CheckPoint. Objects the test
 	/// built with Object before this call wake with the level; setup sets the LevelEnemies' other
@@ -291,17 +298,25 @@ public static class Scene
 		GameObject checkPoint = Object(pd.entryPoint);
 		Add<CheckPoint>(checkPoint, c => c.spawnPoint = Object("SpawnPoint", checkPoint.transform));
 
+		Transform models = Object("Models", Object("ModelsCamera", gui).transform).transform;
+		models.parent.gameObject.AddComponent<AntialiasingAsPostEffect>();
+		ConversationModelsPool[] portraits = { Child<ConversationModelsPool>("Left", models), Child<ConversationModelsPool>("Right", models) };
+		Object("StartFade").AddComponent<StartFadeCamera>();
+
 		GameObject level = Object("LevelAttributes");
 		LevelEnemies lvl = Add<LevelEnemies>(level, l =>
 		{
 			l.isMenu = false;
-			l.pauseMenu = Prefab("pauseMenu");
-			l.inventory = Prefab("inventory");
-			l.pauseMenu.SetActive(false);
-			l.inventory.SetActive(false);
-			l.deathMenu = Prefab("deathMenu");
-			Object("Death", l.deathMenu.transform).AddComponent<UIDeathIntergate>();
-			l.cheatsMenu = Prefab("cheatsMenu");
+			l.pauseMenu = PauseMenu();
+			l.inventory = Inventory();
+			l.deathMenu = DeathMenu();
+			l.cheatsMenu = CheatsMenu();
+			l.goMainMenu = Add<ChangeScene>(Object("GoMainMenu"), c =>
+			{
+				c.nextLevel = Program.MenuScene;
+				c.save = false;
+			});
+			l.conversationModels = portraits;
 			l.screenFader = Fader();
 			l.baseCamera = gui;
 			l.playerBar = playerBar;
@@ -325,6 +340,7 @@ public static class Scene
 		Add<TextManager>(level, t =>
 		{
 			Transform talk = Object("Talk", Object("TalkPanel", gui).transform).transform;
+			talk.parent.gameObject.SetActive(false);
 			t.title = Child<UILabel>("Title", talk);
 			t.titleRight = Child<UILabel>("TitleRight", talk);
 			t.text = Child<UILabel>("Text", talk);
@@ -348,14 +364,131 @@ public static class Scene
 			t.levelUp.SetActive(false);
 			t.cutsceneFade = Child<UITexture>("CutsceneFade", Object("Fade", Object("FadePanel", gui).transform).transform);
 			t.cutsceneFade.transform.parent.parent.gameObject.SetActive(false);
-			Transform models = Object("Models", Object("ModelsCamera", gui).transform).transform;
-			models.parent.gameObject.AddComponent<AntialiasingAsPostEffect>();
-			t.leftModels = Child<ConversationModelsPool>("Left", models);
-			t.rightModels = Child<ConversationModelsPool>("Right", models);
+			t.backgroundTexture = Child<UITexture>("BackgroundTexture", gui);
+			t.inferiorCutsceneBar = CutsceneBar("inferior", gui);
+			t.superiorCutsceneBar = CutsceneBar("superior", gui);
+			t.skip = Object("Skip", gui);
+			t.skip.SetActive(false);
+			GameObject narration = Object("Narration", gui);
+			narration.SetActive(false);
+			t.memoryReader = Add<MemoryReader>(Object("MemoryReader", narration.transform), m =>
+			{
+				m.titleMemory = Child<UILabel>("Title", m.transform);
+				m.contentMemory = Child<UILabel>("Content", m.transform);
+				m.scroll = Child<UIScrollBar>("Scroll", m.transform);
+			});
+			t.optionParent = Object("Options", gui);
+			t.optionParent.SetActive(false);
+			t.optionBack = t.optionParent.AddComponent<MenuBack>();
+			t.questionLabels = Enumerable.Range(0, 6).Select(i => Widget<UILabel>("Question" + i, t.optionParent.transform)).ToArray();
+			t.decisionParent = Object("Decisions", gui);
+			t.decisionParent.SetActive(false);
+			t.decisionBack = t.decisionParent.AddComponent<MenuBack>();
+			t.decisionLabels = Enumerable.Range(0, 2).Select(i => Widget<UILabel>("Decision" + i, t.decisionParent.transform)).ToArray();
+			foreach (UILabel d in t.decisionLabels)
+				Activates(d.transform.parent.gameObject, (t.decisionParent, false));
+			t.leftModels = portraits[0];
+			t.rightModels = portraits[1];
 			t.guiCam = gui.GetComponent<Camera>();
 		});
 		Activate();
 		return lvl;
+	}
+
+	/// <summary>A widget two levels under group (group / its button / widget), as TextManager shows
+	/// and hides a widget's button.</summary>
+	static T Widget<T>(string name, Transform group) where T : Component
+	{
+		return Child<T>(name, Object(name + " button", group).transform);
+	}
+
+	/// <summary>A cinema bar: its Animation two levels under its hidden group, with the clips
+	/// "barras cutscene side" and its reverse, none chosen.</summary>
+	static Animation CutsceneBar(string side, Transform gui)
+	{
+		GameObject group = Object(side + "Bar", gui);
+		group.SetActive(false);
+		Animation bar = Widget<Animation>(side, group.transform);
+		foreach (string clip in new[] { "barras cutscene " + side, "barras cutscene " + side + " reverse" })
+			bar.AddClip(new AnimationClip(clip, 0.5f), clip);
+		bar.clip = null;
+		return bar;
+	}
+
+	/// <summary>Gives a button a UIButtonActivate per target: a click shows or hides each.</summary>
+	static GameObject Activates(GameObject button, params (GameObject target, bool state)[] targets)
+	{
+		foreach (var a in targets) Add<UIButtonActivate>(button, b => { b.target = a.target; b.state = a.state; });
+		return button;
+	}
+
+	/// <summary>The pause menu prefab, hidden until LevelEnemies opens it: the buttons Continue
+	/// (Continue), Options (shows the options host in their place) and Main Menu (GoMainMenu); the
+	/// options host, hidden, whose MenuBack (Esc) clicks its Back button, which shows the buttons
+	/// again.</summary>
+	static GameObject PauseMenu()
+	{
+		GameObject menu = Prefab("pauseMenu");
+		menu.SetActive(false);
+		GameObject buttons = Object("Buttons", menu.transform);
+		Button("Continue", buttons.transform).gameObject.AddComponent<Continue>();
+		UIIntergate options = OptionsHost(menu.transform);
+		Wire(options);
+		options.gameObject.SetActive(false);
+		GameObject back = Activates(Button("Back", options.transform).gameObject, (options.gameObject, false), (buttons, true));
+		Add<MenuBack>(options.gameObject, b => b.backButton = back);
+		Activates(Button("Options", buttons.transform).gameObject, (options.gameObject, true), (buttons, false));
+		Button("Main Menu", buttons.transform).gameObject.AddComponent<GoMainMenu>();
+		return menu;
+	}
+
+	/// <summary>The inventory prefab, hidden until opened: InventoryManager with its page tabs "0" to
+	/// "4" (2 the items, 4 the map) and a Close button (Continue).</summary>
+	static GameObject Inventory()
+	{
+		GameObject inv = Prefab("inventory");
+		inv.SetActive(false);
+		Add<InventoryManager>(inv, m => m.pages = Enumerable.Range(0, 5).Select(i => Object(i.ToString(), inv.transform)).ToArray());
+		Button("Close", inv.transform).gameObject.AddComponent<Continue>();
+		return inv;
+	}
+
+	/// <summary>The death menu prefab: UIDeathIntergate with its Continue (from the checkpoint, the
+	/// slot reloaded) and Main Menu buttons.</summary>
+	static GameObject DeathMenu()
+	{
+		GameObject menu = Prefab("deathMenu");
+		Transform death = Object("Death", menu.transform).transform;
+		GameObject cont = Button("Continue", death).gameObject, main = Button("Main Menu", death).gameObject;
+		cont.AddComponent<Continue>().reloadSlot = true;
+		main.AddComponent<GoMainMenu>();
+		Add<UIDeathIntergate>(death.gameObject, d => d.buttons = new[] { cont, main });
+		return menu;
+	}
+
+	/// <summary>The cheats menu prefab: UICheckpointCheats and its checkpoint button template, whose
+	/// label shows the checkpoint's name.</summary>
+	static GameObject CheatsMenu()
+	{
+		GameObject menu = Prefab("cheatsMenu");
+		UIButtonKeys button = Button("CheckPoint", menu.transform);
+		Add<GoToCheckPointButton>(button.gameObject, g =>
+		{
+			g.spawnName = button.GetComponent<UILabel>();
+			g.baseWnd = Add<UICheckpointCheats>(menu, w => w.baseButton = g);
+		});
+		return menu;
+	}
+
+	/// <summary>The scene's main camera with the image effects that the antialiasing and motion
+	/// blur settings drive.</summary>
+	static void MainCamera()
+	{
+		GameObject cam = Object("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.AddComponent<AntialiasingAsPostEffect>();
+		cam.AddComponent<AmplifyMotionEffect>();
 	}
 
 	/// <summary>A player prefab: the scripts the character carries (with blank hit particles), its
@@ -427,14 +560,23 @@ public static class Scene
 		return button;
 	}
 
-	/// <summary>The options' host (UIIntergate, in the main menu and the pause menu) with the
-	/// widgets it reads, a keyboard and a pad button per key binding (panels "Keys" and "PadKeys",
-	/// each with MenuBack and SetKeysWithPData) and the key defaults of GameData. Built after
-	/// PersistentData; Activate wakes it (with anything else pending), then the widgets' onChange
-	/// is wired to the handlers as the inspector wires it, after Awake has filled the widgets.</summary>
+	/// <summary>The options' host in the scene, built after PersistentData; Activate wakes it (with
+	/// anything else pending), then the widgets' onChange is wired to the handlers, after Awake has
+	/// filled the widgets.</summary>
 	public static UIIntergate Options()
 	{
-		UIIntergate ui = Intergate(false);
+		UIIntergate ui = OptionsHost(null);
+		Activate();
+		Wire(ui);
+		return ui;
+	}
+
+	/// <summary>The options' host (UIIntergate, in the main menu and the pause menu) with the
+	/// widgets it reads, a keyboard and a pad button per key binding (panels "Keys" and "PadKeys",
+	/// each with MenuBack and SetKeysWithPData) and the key defaults of GameData.</summary>
+	static UIIntergate OptionsHost(Transform parent)
+	{
+		UIIntergate ui = Intergate(false, parent);
 		Transform root = ui.transform;
 		KeyCommand[] defaults = GameData.Keys();
 		GameObject keys = Object("Keys", root), pads = Object("PadKeys", root);
@@ -454,7 +596,12 @@ public static class Scene
 			panel.AddComponent<MenuBack>();
 			panel.AddComponent<SetKeysWithPData>();
 		}
-		Activate();
+		return ui;
+	}
+
+	/// <summary>Wires the option widgets' onChange to their handlers, as the inspector does.</summary>
+	static void Wire(UIIntergate ui)
+	{
 		EventDelegate.Add(ui.musicScroll.onChange, ui.StoreMusic);
 		EventDelegate.Add(ui.sfxScroll.onChange, ui.StoreSfx);
 		EventDelegate.Add(ui.voicesScroll.onChange, ui.StoreVoices);
@@ -473,7 +620,6 @@ public static class Scene
 		EventDelegate.Add(ui.autoRotateCam.onChange, ui.AutoRotateCamera);
 		EventDelegate.Add(ui.smoothCamera.onChange, ui.SmoothCamera);
 		EventDelegate.Add(ui.showMinimap.onChange, ui.ShowMinimap);
-		return ui;
 	}
 
 	/// <summary>The scene's MusicHandler, with the audio source it plays the theme on.</summary>

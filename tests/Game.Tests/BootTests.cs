@@ -1,4 +1,5 @@
-// Jobs 1 and 2: the start-up restores the settings, and the logos hold the first run.
+// Jobs 1, 2 and 19: the start-up restores the settings, the logos hold the first run, and the start
+// ends in the menu, whose camera takes the effects chosen there.
 using UnityEngine;
 using Xunit;
 
@@ -42,6 +43,22 @@ public class BootTests : GameTest
 		Assert.Equal("Test", Application.loadedLevelName);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 2f));
 		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheStartEndsInTheMenuUnderAClearFadeWhereTheCameraTakesTheChosenEffects()
+	{
+		Assert.Equal(0, Program.Main(new string[0]));
+		UIIntergate ui = UIIntergate.GetIntergate();
+		Assert.Equal(0f, ui.newFade.fadeWidget.alpha);
+
+		ui.antialiasing.value = "Low";
+		ui.SetAntialiasing();
+		ui.blur.value = "2";
+		ui.SetBlur();
+		Assert.True(Camera.main.GetComponent<AmplifyMotionEffect>().enabled);
+		string[] config = PlayerPrefs.GetString("config").Split(';');
+		Assert.Equal(("Low", "2"), (config[0], config[config.Length - 1]));
 	}
 
 	[Fact]

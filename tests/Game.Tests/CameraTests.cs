@@ -16,12 +16,12 @@ public class CameraTests : GameTest
 
 	static float Flat(Vector3 a, Vector3 b) { return Vector3.Distance(new Vector3(a.x, 0f, a.z), new Vector3(b.x, 0f, b.z)); }
 
-	/// <summary>The level, awake and settled behind the player.</summary>
+	/// <summary>The level, after its start fade, the camera settled behind the player.</summary>
 	static LevelEnemies Level(Action<PersistentData> before = null)
 	{
 		LevelEnemies lvl = Scene.BuildLevel();
 		if (before != null) before(PersistentData.pData);
-		Engine.Run(1f);
+		FadeIn();
 		return lvl;
 	}
 

@@ -24,24 +24,6 @@ public class CheckpointTests : GameTest
 		return Scene.Add<CheckPoint>(go, c => c.spawnPoint = spawn);
 	}
 
-	/// <summary>The level scene, with the inspector parts of LevelEnemies these jobs use: the
-	/// ChangeScene to the main menu, and the death menu's Continue and main-menu buttons.</summary>
-	static LevelEnemies Level()
-	{
-		LevelEnemies lvl = Scene.BuildLevel(null, p => p.GetComponent<PlayerBehaviour>().damageParticle = Scene.Prefab("blood"));
-		lvl.goMainMenu = new GameObject("GoMainMenu").AddComponent<ChangeScene>();
-		lvl.goMainMenu.nextLevel = "Main Menu";
-		lvl.goMainMenu.save = false;
-		UIDeathIntergate death = lvl.deathMenu.GetComponentInChildren<UIDeathIntergate>();
-		GameObject cont = Scene.Object("Continue", death.transform);
-		cont.AddComponent<Continue>().reloadSlot = true;
-		GameObject menu = Scene.Object("MainMenu", death.transform);
-		menu.AddComponent<GoMainMenu>();
-		death.buttons = new[] { cont, menu };
-		Engine.Step();
-		return lvl;
-	}
-
 	[Fact]
 	public void EnteringACheckPointSavesTheSlotShowsTheIconAndWaits20s()
 	{
@@ -84,11 +66,7 @@ public class CheckpointTests : GameTest
 		pData.Slot = 1;
 		pData.SetCheckPoint("Ruinas", "CP_B", false, false, true);
 		pData.coins = 99;
-		Engine.Scenes["Ruinas"] = () =>
-		{
-			Scene.Object("LevelStart").AddComponent<StartFadeCamera>();
-			Scene.BuildLevel();
-		};
+		Engine.Scenes["Ruinas"] = () => Scene.BuildLevel();
 
 		if (byFall) lvl.PlayerGObj.transform.position = new Vector3(30f, 0f, 0f);
 		else
@@ -202,14 +180,6 @@ public class CheckpointTests : GameTest
 		LevelEnemies lvl = Level();
 		PersistentData.pData.Slot = slot;
 		PersistentData.pData.cheatsActive = cheatsActive;
-		GameObject wnd = Scene.Object("Window", lvl.cheatsMenu.transform);
-		GameObject bt = Scene.Object("Button", wnd.transform);
-		bt.AddComponent<BoxCollider>();
-		bt.AddComponent<UIButtonKeys>();
-		GoToCheckPointButton go = bt.AddComponent<GoToCheckPointButton>();
-		go.spawnName = Scene.Object("Label", bt.transform).AddComponent<UILabel>();
-		go.baseWnd = wnd.AddComponent<UICheckpointCheats>();
-		go.baseWnd.baseButton = go;
 
 		Press(KeyCode.Delete);
 		Engine.Step();

@@ -61,7 +61,7 @@ public class CutsceneTests : GameTest
 		InteractArea area = Area(TriggerMode.Use, Say("Nameless", "Bearer"), Act(ActionType.SendMessage, "TurnOff", receiver));
 		Scene.Activate();
 		Engine.Run(0.5f);
-		Assert.Equal(("InteractExamine", true), (txt.interactText.text, txt.interactText.transform.parent.parent.gameObject.activeSelf));
+		Assert.Equal(("InteractExamine", true, false), (txt.interactText.text, txt.interactText.transform.parent.parent.gameObject.activeSelf, txt.ShowingGui));
 
 		Press(KeyCode.E);
 		Engine.Run(1f);

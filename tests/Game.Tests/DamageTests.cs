@@ -376,15 +376,6 @@ public class DamageTests : GameTest
 		Assert.True(lvl.PauseAvailable);
 	}
 
-	/// <summary>The level's death menu prefab gets a button for UIDeathIntergate to show.</summary>
-	static void DeathButton(LevelEnemies lvl)
-	{
-		UIDeathIntergate death = lvl.deathMenu.GetComponentInChildren<UIDeathIntergate>();
-		GameObject button = Scene.Prefab("Continue");
-		button.transform.parent = death.transform;
-		death.buttons = new[] { button };
-	}
-
 	static GameObject[] DeathMenus()
 	{
 		return Engine.LiveObjects().Where(g => g.name == "deathMenu(Clone)").ToArray();
@@ -394,7 +385,6 @@ public class DamageTests : GameTest
 	public void AKillingHitStopsTimeTakesControlAndShowsTheDeathMenuAfterItsFade()
 	{
 		LevelEnemies lvl = Level();
-		DeathButton(lvl);
 		Attack("Player", 30000f, new Vector3(0f, 1f, 0f));
 		Engine.Step();
 
@@ -417,7 +407,6 @@ public class DamageTests : GameTest
 	public void DeathSlowShowsOneMenuAndStopsTimeOnlyForDeathsByDamage(bool byDamage, float timeScale)
 	{
 		LevelEnemies lvl = Level();
-		DeathButton(lvl);
 		PlayerAttributes player = Player(lvl);
 		if (byDamage) player.SendMessage("KillMe");
 		else

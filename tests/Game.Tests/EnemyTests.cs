@@ -210,6 +210,8 @@ public class EnemyTests : GameTest
 		Assert.Equal(PlayableCharacters.Both, ia.vulnerableToChar);
 		Assert.Equal(10f, ia.enemyAttributes.Health);
 		Assert.Equal(1, inbox.got);
+		Assert.True(Engine.RunUntil(() => LevelEnemies.Instance.GetCurrentCutscene() == null, 5f));
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -601,6 +603,7 @@ public class EnemyTests : GameTest
 		Engine.Run(0.5f);
 		Hit(ia, 100000f, DamageType.TRUE);
 		Assert.True(Engine.RunUntil(() => inbox.got > 0, 6f));
+		Assert.True(Engine.RunUntil(() => LevelEnemies.Instance.GetCurrentCutscene() == null, 5f));
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -45,12 +45,19 @@ public abstract class GameTest : IDisposable
 		return PersistentData.pData;
 	}
 
-	/// <summary>A level scene (Scene.BuildLevel) with its player at the entry, after its first frame.</summary>
+	/// <summary>A level scene (Scene.BuildLevel) with its player at the entry, after its start fade.</summary>
 	protected static LevelEnemies Level()
 	{
 		LevelEnemies lvl = Scene.BuildLevel();
-		Engine.Step();
+		FadeIn();
 		return lvl;
+	}
+
+	/// <summary>Runs the level until its start fade (StartFadeCamera) has ended: the camera is back
+	/// and pausing is allowed.</summary>
+	protected static void FadeIn()
+	{
+		Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartFadeCamera>() == null, 3f, 0.1f);
 	}
 
 	protected static void Press(KeyCode key) { Input.Tap(key); }

@@ -1,7 +1,6 @@
 // Jobs 27 and 28: the inventory and its map page, opened from LevelEnemies' key polling; what the
 // game's callers need of InventoryManager (start page, colour tags, skill lists, scroll, trigger
 // navigation); RLNavigation, OnEnableSelect and OnEnablePlay.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -16,17 +15,14 @@ public class InventoryTests : GameTest
 		void OnSelect(bool isSelected) { if (isSelected) log.Add(name); }
 	}
 
-	/// <summary>The level, its inventory instance holding an InventoryManager with five page tabs
-	/// ("0".."4"), and frames run until the page navigation's quarter second has passed.</summary>
-	static InventoryManager Inventory(Action<GameObject> players = null)
+	/// <summary>The level after its start fade, and the InventoryManager of its inventory instance,
+	/// whose page tabs log their selection.</summary>
+	static InventoryManager Inventory()
 	{
 		Tab.log.Clear();
-		Scene.BuildLevel(null, players);
-		GameObject inv = PauseTests.Instance("inventory");
-		InventoryManager mgr = inv.AddComponent<InventoryManager>();
-		mgr.pages = Enumerable.Range(0, 5).Select(i => Scene.Object(i.ToString(), inv.transform)).ToArray();
+		Level();
+		InventoryManager mgr = PauseTests.Instance("inventory").GetComponent<InventoryManager>();
 		foreach (GameObject page in mgr.pages) page.AddComponent<Tab>();
-		Engine.Run(0.3f);
 		return mgr;
 	}
 
@@ -173,8 +169,7 @@ public class InventoryTests : GameTest
 		{
 			Press(KeyCode.M);
 			Engine.Step();
-			Lvl.TurnOffMenus();
-			Lvl.Pause(false);
+			mgr.GetComponentInChildren<Continue>().DestroyWindow();
 			Engine.Step();
 			Tab.log.Clear();
 		}

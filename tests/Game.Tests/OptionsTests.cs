@@ -27,16 +27,6 @@ public class OptionsTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
-	static GameObject MainCamera()
-	{
-		GameObject cam = Scene.Object("Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		cam.AddComponent<AntialiasingAsPostEffect>();
-		cam.AddComponent<AmplifyMotionEffect>();
-		return cam;
-	}
-
 	static string Saved(KeyCommand[] keys)
 	{
 		return string.Concat(keys.Select(k => (int)k.primaryKey + "," + k.padKey + ","));
@@ -95,7 +85,7 @@ public class OptionsTests : GameTest
 	public void SensitivityIsSavedAndReachesTheCamera()
 	{
 		MouseCamera cam = null;
-		Open(() => cam = Scene.Add<MouseCamera>(MainCamera(), m => m.enabled = false));
+		Open(() => cam = Scene.Add<MouseCamera>(Camera.main.gameObject, m => m.enabled = false));
 
 		ui.mouseScroll.value = 0.75f;
 
@@ -110,7 +100,7 @@ public class OptionsTests : GameTest
 	[Fact]
 	public void GraphicsSettingsApplyAndTheNextStartReadsThemBack()
 	{
-		Open(() => MainCamera());
+		Open();
 
 		ui.resList.value = "1920x1080";
 		ui.qualityList.value = "Low";
@@ -127,7 +117,6 @@ public class OptionsTests : GameTest
 		Assert.Equal(300f, QualitySettings.shadowDistance);
 		AssertApplied();
 		NewProcess();
-		MainCamera();
 		StartGame();
 		AssertApplied();
 	}

@@ -1,5 +1,6 @@
-// Jobs 26, 29 and 30: the pause menu (keys, pad, Steam overlay; sounds, time, bars), going back to
-// the main menu, and the Esc handling of menus (ExitOnEsc, MenuBack) with the NGUI helpers.
+// Jobs 26, 29 and 30: the pause menu (keys, pad, Steam overlay; sounds, time, bars; its options),
+// going back to the main menu, and the Esc handling of menus (ExitOnEsc, MenuBack) with the NGUI
+// helpers.
 using System.Linq;
 using Steamworks;
 using UnityEngine;
@@ -41,7 +42,6 @@ public class PauseTests : GameTest
 	{
 		LevelEnemies lvl = Level();
 		GameObject menu = Instance("pauseMenu");
-		Continue cont = Scene.Child<Continue>("Continue", Scene.Object("Buttons", menu.transform).transform);
 		AudioSource music = MusicHandler.GetMusicHandler().GetComponent<AudioSource>();
 		music.clip = new AudioClip("theme", 60f);
 		music.Play();
@@ -59,7 +59,7 @@ public class PauseTests : GameTest
 		Assert.True(Cursor.visible);
 
 		Engine.Run(5f);
-		cont.DestroyWindow();
+		menu.GetComponentInChildren<Continue>().DestroyWindow();
 		Assert.False(lvl.IsPaused);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(menu.activeSelf);
@@ -154,31 +154,16 @@ public class PauseTests : GameTest
 		Assert.Equal(!pad, Cursor.visible);
 	}
 
-	/// <summary>A cinema bar of the interface: its Animation two levels under the panel it shows.</summary>
-	static Animation CutsceneBar(string side)
-	{
-		Animation bar = new GameObject("Bar").AddComponent<Animation>();
-		bar.transform.parent = new GameObject("Slide").transform;
-		bar.transform.parent.parent = new GameObject("Bar " + side).transform;
-		foreach (string clip in new[] { "barras cutscene " + side, "barras cutscene " + side + " reverse" })
-			bar.AddClip(new AnimationClip(clip, 0.5f), clip);
-		return bar;
-	}
-
 	[Fact]
 	public void RestorePlayerControlGivesBackControlBarsAndPauseAndClosesTheWindow()
 	{
 		LevelEnemies lvl = Level();
 		GameObject menu = Instance("pauseMenu");
-		Continue cont = Scene.Child<Continue>("Continue", menu.transform);
-		TextManager txt = TextManager.FindTextManager();
-		txt.inferiorCutsceneBar = CutsceneBar("inferior");
-		txt.superiorCutsceneBar = CutsceneBar("superior");
 		lvl.StopControl();
 		lvl.DisablePause();
 		lvl.OpenMenu();
 
-		cont.RestorePlayerControl();
+		menu.GetComponentInChildren<Continue>().RestorePlayerControl();
 		Engine.Step();
 		Assert.True(lvl.PlayerGObj.GetComponent<PlayerBehaviour>().CanControl);
 		Assert.True(lvl.playerBar.activeSelf);
@@ -192,76 +177,47 @@ public class PauseTests : GameTest
 	[Fact]
 	public void GoMainMenuInThePauseMenuLoadsTheMenuScene()
 	{
-		LevelEnemies lvl = Level();
-		lvl.goMainMenu = Scene.Add<ChangeScene>(new GameObject("GoMainMenu"), c => { c.nextLevel = "Main Menu"; c.save = false; });
-		GameObject bt = Scene.Object("MainMenu", Instance("pauseMenu").transform);
-		bt.AddComponent<GoMainMenu>();
+		Level();
 		Press(KeyCode.Escape);
 		Engine.Step();
 
-		UICamera.Notify(bt, "OnClick", null);
+		UICamera.Notify(Instance("pauseMenu").GetComponentInChildren<GoMainMenu>().gameObject, "OnClick", null);
 
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 10f));
+		Assert.Equal("Start", PersistentData.pData.entryPoint);
 		Assert.Empty(Engine.Errors);
 	}
 
 	// ---------------------------------------------------------------- job 30
 
-	/// <summary>A menu button whose click shows or hides objects, each by a UIButtonActivate.</summary>
-	static GameObject Button(string name, Transform parent, params (GameObject target, bool state)[] acts)
-	{
-		GameObject bt = Scene.Object(name, parent);
-		bt.AddComponent<BoxCollider>();
-		foreach (var a in acts) Scene.Add<UIButtonActivate>(bt, b => { b.target = a.target; b.state = a.state; });
-		return bt;
-	}
-
 	[Fact]
-	public void EscClosesTheOpenSubWindowFirstAndThenMenuBackGoesBack()
+	public void OptionsInThePauseMenuTakeTheButtonsPlaceAndEscGoesBack()
 	{
 		LevelEnemies lvl = Level();
 		Transform menu = Instance("pauseMenu").transform;
-		GameObject buttons = Scene.Object("Buttons", menu), options = Scene.Object("Options", menu);
-		GameObject keys = Scene.Object("Keys", options.transform);
-		GameObject optionsBt = Button("OptionsButton", buttons.transform, (options, true), (buttons, false));
-		GameObject keysBt = Button("KeysButton", options.transform);
-		Scene.Add<UIButtonActivate>(keysBt, b => b.target = keys);
-		Scene.Add<UIButtonActivate>(keysBt, b => { b.target = keysBt; b.state = false; });
-		keysBt.AddComponent<UIButtonKeys>();
-		ExitOnEsc exit = Scene.Add<ExitOnEsc>(keys, e => { e.enableOnClose = keysBt; e.sendMsgOnClose = keysBt; e.msg = "SelectNow"; });
-		exit.back = Scene.Add<MenuBack>(options, b => b.backButton = Button("Back", options.transform, (options, false), (buttons, true)));
-		options.SetActive(false);
-		keys.SetActive(false);
+		GameObject buttons = menu.Find("Buttons").gameObject;
+		Press(KeyCode.Escape);
+		Engine.Step();
+
+		UICamera.Notify(buttons.transform.Find("Options").gameObject, "OnClick", null);
+		Engine.Step();
+		UIIntergate options = menu.GetComponentInChildren<UIIntergate>();
+		Assert.Equal((true, false), (options.gameObject.activeSelf, buttons.activeSelf));
+		options.musicScroll.value = 0.2f;
+		Assert.Equal(0.2f, GameConfig.Instance.MusicVolume);
 
 		Press(KeyCode.Escape);
 		Engine.Step();
-		UICamera.Notify(optionsBt, "OnClick", null);
-		Engine.Step();
-		UICamera.Notify(keysBt, "OnClick", null);
-		Engine.Step();
-		Assert.True(keys.activeSelf);
-		Assert.False(keysBt.activeSelf);
-
-		Press(KeyCode.Escape);
-		Engine.Step();
-		Assert.False(keys.activeSelf);
-		Assert.True(keysBt.activeSelf);
-		Assert.Same(keysBt, UICamera.hoveredObject);
-		Assert.True(options.activeSelf);
-
-		Press(KeyCode.Escape);
-		Engine.Step();
-		Assert.False(options.activeSelf);
-		Assert.True(buttons.activeSelf);
-		Assert.True(lvl.IsPaused);
+		Assert.Equal((false, true, true), (options.gameObject.activeSelf, buttons.activeSelf, lvl.IsPaused));
 		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A window with a MenuBack whose back button hides it, outside any level.</summary>
 	static MenuBack Window()
 	{
-		GameObject wnd = Scene.Object("Window");
-		MenuBack back = Scene.Add<MenuBack>(wnd, b => b.backButton = Button("Back", wnd.transform, (wnd, false)));
+		GameObject wnd = Scene.Object("Window"), bt = Scene.Object("Back", wnd.transform);
+		Scene.Add<UIButtonActivate>(bt, b => { b.target = wnd; b.state = false; });
+		MenuBack back = Scene.Add<MenuBack>(wnd, b => b.backButton = bt);
 		Scene.Activate();
 		Engine.Step();
 		return back;
@@ -300,8 +256,9 @@ public class PauseTests : GameTest
 		MenuBack back = Window();
 		GameObject sub = Scene.Object("Sub");
 		GameObject shown = Scene.Object("Shown");
+		shown.AddComponent<UIButtonKeys>();
 		shown.SetActive(false);
-		Scene.Add<ExitOnEsc>(sub, e => { e.back = back; e.enableOnClose = shown; e.turnOffThisOnEsc = turnOff; });
+		Scene.Add<ExitOnEsc>(sub, e => { e.back = back; e.enableOnClose = e.sendMsgOnClose = shown; e.msg = "SelectNow"; e.turnOffThisOnEsc = turnOff; });
 		Scene.Activate();
 		Engine.Step();
 
@@ -310,6 +267,7 @@ public class PauseTests : GameTest
 		Engine.Step();
 
 		Assert.True(shown.activeSelf);
+		Assert.Same(shown, UICamera.hoveredObject);
 		Assert.Equal(!turnOff, sub.activeSelf);
 		Assert.True(back.gameObject.activeSelf);
 		Assert.Empty(Engine.Errors);

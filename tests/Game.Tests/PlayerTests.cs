@@ -68,7 +68,7 @@ public class PlayerTests : GameTest
 			p.GetComponent<PlayerAnimationController>().skillBlockedSound = new AudioClip("blocked", 0.3f);
 		});
 		pData = PersistentData.pData;
-		Engine.Step();
+		FadeIn();
 		Enter("IdleRun");
 	}
 

@@ -100,20 +100,9 @@ public class SaveTests : GameTest
 			Assert.Equal(Pref(key + "2"), Pref(key + "4"));
 	}
 
-	/// <summary>The scene's main camera with the image effects that the AA and blur settings drive.</summary>
-	static void MainCamera()
-	{
-		GameObject cam = Scene.Object("Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		cam.AddComponent<AntialiasingAsPostEffect>();
-		cam.AddComponent<AmplifyMotionEffect>();
-	}
-
 	[Fact]
 	public void ConfigIsSavedAndReadBackAtTheNextStart()
 	{
-		MainCamera();
 		PersistentData pData = StartGame();
 		pData.SetAntialiasing("Low");
 		pData.SetVSync(1);
@@ -132,7 +121,6 @@ public class SaveTests : GameTest
 		string achievements = string.Join("x", Enumerable.Range(0, 26).Select(i => i == 15 ? 3 : 0));
 		Assert.Equal("Low;1;60;0;0;0;0;1;0;1;FRE;1;0;0;2;" + achievements + ";2", PlayerPrefs.GetString("config"));
 		NewProcess();
-		MainCamera();
 		pData = StartGame();
 		Assert.Equal("Low", pData.GetAntialiasing());
 		Assert.Equal(new[] { 1, 60, 2 }, new[] { pData.GetVSync(), pData.GetFrameRate(), pData.GetBlur() });

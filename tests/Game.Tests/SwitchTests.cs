@@ -37,12 +37,10 @@ public abstract class LevelTest : GameTest
 		return l;
 	}
 
-	/// <summary>The level with its talk and cutscene interface (TextTests.TalkLevel); the players'
-	/// hit effect is a blank prefab.</summary>
+	/// <summary>The level (Scene.BuildLevel); the players' hit effect is a blank prefab.</summary>
 	protected static LevelEnemies Build()
 	{
-		TextTests.TalkLevel();
-		LevelEnemies l = LevelEnemies.Instance;
+		LevelEnemies l = Scene.BuildLevel();
 		foreach (GameObject p in new[] { l.GetBearer(), l.GetErgo() }) p.GetComponent<PlayerBehaviour>().damageParticle = Scene.Prefab("Blood");
 		return l;
 	}

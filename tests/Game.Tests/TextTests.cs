@@ -5,70 +5,11 @@ using Xunit;
 
 public class TextTests : GameTest
 {
-	/// <summary>Scene.BuildLevel's level with the text GUI parts it leaves out (cutscene bars,
-	/// skip, options and decisions, the narration reader, each widget two levels under its group as
-	/// TextManager expects), the talk panel hidden, and a left portrait pool holding leftModel.</summary>
+	/// <summary>Scene.BuildLevel's level and its TextManager, the left portrait pool holding leftModel.</summary>
 	internal static TextManager TalkLevel(GameObject leftModel = null)
 	{
-		LevelEnemies lvl = Scene.BuildLevel();
-		TextManager t = lvl.GetComponent<TextManager>();
-		Transform gui = lvl.baseCamera;
-		t.title.transform.parent.parent.gameObject.SetActive(false);
-		t.backgroundTexture = Scene.Object("backgroundTexture", gui).AddComponent<UITexture>();
-		t.inferiorCutsceneBar = Bar(gui, "inferior");
-		t.superiorCutsceneBar = Bar(gui, "superior");
-		t.skip = Group(gui, "Skip", false);
-		GameObject narration = Group(gui, "Narration", false);
-		t.memoryReader = Scene.Add<MemoryReader>(Scene.Object("MemoryReader", narration.transform), m =>
-		{
-			m.titleMemory = Scene.Object("title", m.transform).AddComponent<UILabel>();
-			m.contentMemory = Scene.Object("content", m.transform).AddComponent<UILabel>();
-			m.scroll = Scene.Object("scroll", m.transform).AddComponent<UIScrollBar>();
-		});
-		t.optionParent = Group(gui, "Options", false);
-		t.optionBack = t.optionParent.AddComponent<MenuBack>();
-		t.questionLabels = Enumerable.Range(0, 6).Select(i => W<UILabel>(gui, "Options", "q" + i)).ToArray();
-		t.decisionParent = Group(gui, "Decisions", false);
-		t.decisionBack = t.decisionParent.AddComponent<MenuBack>();
-		t.decisionLabels = Enumerable.Range(0, 2).Select(i => W<UILabel>(gui, "Decisions", "d" + i)).ToArray();
-		foreach (UILabel d in t.decisionLabels)
-			Scene.Add<UIButtonActivate>(d.transform.parent.gameObject, b => { b.target = t.decisionParent; b.state = false; });
-		GameObject left = Scene.Object("Left");
-		left.transform.parent = t.leftModels.transform.parent;
-		t.leftModels = Scene.Add<ConversationModelsPool>(left, p => p.allModels = leftModel == null ? new ConversationModel[0]
-			: new[] { new ConversationModel { model = leftModel, localScale = Vector3.one } });
-		lvl.conversationModels = new[] { t.leftModels, t.rightModels };
-		Scene.Activate();
-		return t;
-	}
-
-	/// <summary>An object under the GUI, made once by name (inactive when asked).</summary>
-	internal static GameObject Group(Transform gui, string name, bool active = true)
-	{
-		Transform g = gui.Find(name);
-		if (g == null)
-		{
-			g = Scene.Object(name, gui).transform;
-			g.gameObject.SetActive(active);
-		}
-		return g.gameObject;
-	}
-
-	/// <summary>A widget two levels under its group: group / its own button or anchor / widget.</summary>
-	internal static T W<T>(Transform gui, string group, string name) where T : Component
-	{
-		Transform anchor = Scene.Object(name + " anchor", Group(gui, group).transform).transform;
-		return Scene.Object(name, anchor).AddComponent<T>();
-	}
-
-	static Animation Bar(Transform gui, string side)
-	{
-		Animation a = W<Animation>(gui, side + "Bar", side);
-		Group(gui, side + "Bar").SetActive(false);
-		a.AddClip(new AnimationClip("barras cutscene " + side, 0.5f), "barras cutscene " + side);
-		a.AddClip(new AnimationClip("barras cutscene " + side + " reverse", 0.5f), "barras cutscene " + side + " reverse");
-		a.clip = null;
-		return a;
+		return Scene.BuildLevel(setup: l => l.conversationModels[0].allModels = leftModel == null ? new ConversationModel[0]
+			: new[] { new ConversationModel { model = leftModel, localScale = Vector3.one } }).GetComponent<TextManager>();
 	}
 
 	// ------------------------------------------------------------------ 84
@@ -162,13 +103,6 @@ public class TextTests : GameTest
 	{
 		TextsEsp.esp = Table("es:");
 		TextManager txt = TalkLevel();
-		LevelEnemies lvl = txt.GetComponent<LevelEnemies>();
-		lvl.minibarPrefab = Scene.Prefab("minibar");
-		Scene.Add<BarInfo>(lvl.minibarPrefab, b =>
-		{
-			b.hpBar = Scene.Object("hp", b.transform).AddComponent<UISprite>();
-			b.nameLabel = Scene.Object("name", b.transform).AddComponent<UILabel>();
-		});
 		GameObject go = Scene.Object("enemy");
 		go.transform.position = new Vector3(0f, 0f, 30f);
 		go.AddComponent<CharacterController>();
@@ -278,10 +212,9 @@ public class TextTests : GameTest
 	{
 		NewProcess("Hall Arcane");
 		TextsEng.eng = Table("en:");
-		LevelEnemies lvl = TalkLevel().GetComponent<LevelEnemies>();
-		lvl.levelName = "hall arcane";
+		LevelEnemies lvl = Scene.BuildLevel(setup: l => l.levelName = "hall arcane");
 
-		Assert.True(Engine.RunUntil(() => lvl.levelTitle.gameObject.activeSelf, 1f));
+		Assert.True(Engine.RunUntil(() => lvl.levelTitle.gameObject.activeSelf, 3f));
 		lvl.levelTitle.Enter("Level Name Animation", 3f);
 		Engine.Run(1f);
 		Assert.Equal(("en:hall arcane", "en:titlehall arcane", true), (lvl.titleLabel.text, lvl.subtitleLabel.text, lvl.levelTitle.gameObject.activeSelf));
@@ -296,30 +229,34 @@ public class TextTests : GameTest
 	[InlineData(3, true, false)]
 	public void TheTitleWaitsForItsSwitchAndForControl(int value, bool noControl, bool shown)
 	{
-		LevelEnemies lvl = TalkLevel().GetComponent<LevelEnemies>();
-		lvl.showTitleSwitch = E_PSwitchs.MESSENGER_NASCAL1;
-		lvl.switchStateNeeded = 2;
+		LevelEnemies lvl = Scene.BuildLevel(setup: l =>
+		{
+			l.showTitleSwitch = E_PSwitchs.MESSENGER_NASCAL1;
+			l.switchStateNeeded = 2;
+		});
 		PersistentData.pData.Switchs.SetValue(E_PSwitchs.MESSENGER_NASCAL1, value);
 		if (noControl) lvl.StopControl();
 
-		Assert.Equal(shown, Engine.RunUntil(() => lvl.levelTitle.gameObject.activeSelf, 1f));
+		Assert.Equal(shown, Engine.RunUntil(() => lvl.levelTitle.gameObject.activeSelf, 3f));
 	}
 
 	// ------------------------------------------------------------------ 91
 
+	/// <summary>The level, its StartFadeCamera holding the camera at a look point and sending
+	/// TurnOff to receiver at the end.</summary>
 	static StartFadeCamera StartFade(GameObject receiver, E_PSwitchs fadeIfActive = E_PSwitchs.PS_NULL)
 	{
 		GUI.color = Color.white;
 		Scene.Add<TurnOffReceiver>(receiver);
 		GameObject look = Scene.Object("CamLook");
 		look.transform.position = new Vector3(5f, 5f, 5f);
-		return Scene.Add<StartFadeCamera>(Scene.Object("StartFade"), f =>
-		{
-			f.refCamLook = look;
-			f.msgOnFinish = new[] { "TurnOff" };
-			f.targetMsg = new[] { receiver };
-			f.fadeIfActive = fadeIfActive;
-		});
+		Scene.BuildLevel();
+		StartFadeCamera fade = Object.FindObjectOfType<StartFadeCamera>();
+		fade.refCamLook = look;
+		fade.msgOnFinish = new[] { "TurnOff" };
+		fade.targetMsg = new[] { receiver };
+		fade.fadeIfActive = fadeIfActive;
+		return fade;
 	}
 
 	[Fact]
@@ -327,7 +264,7 @@ public class TextTests : GameTest
 	{
 		GameObject door = Scene.Object("door");
 		StartFadeCamera fade = StartFade(door);
-		LevelEnemies lvl = TalkLevel().GetComponent<LevelEnemies>();
+		LevelEnemies lvl = LevelEnemies.Instance;
 		Assert.Equal(0f, AudioListener.volume);
 
 		Engine.Run(0.5f);
@@ -348,7 +285,7 @@ public class TextTests : GameTest
 	{
 		GameObject door = Scene.Object("door");
 		StartFade(door, E_PSwitchs.MESSENGER_NASCAL1);
-		TextManager txt = TalkLevel();
+		TextManager txt = TextManager.Instance;
 		PersistentData.pData.Switchs.Active(E_PSwitchs.MESSENGER_NASCAL1, switchOn);
 		txt.isInCutscene = inCutscene;
 		GUI.color = new Color(0f, 0f, 0f, 0f);

@@ -284,7 +284,6 @@ public class ToolTests : GameTest
 	public void IdleRunJumpbearerAnimatesFromTheMoveKeysAndTurnsWithTheStick()
 	{
 		StartGame();
-		MainCamera();
 		IdleRunJumpbearer bearer = Make<IdleRunJumpbearer>(b => b.GetComponent<PlayerBehaviour>().commands = new[]
 		{
 			new ActionCommand { name = "left", condition = new[] { new CmdCondition { keyNames = new[] { "left" }, pressStyle = new PressStyle[0] } } }
@@ -548,8 +547,9 @@ public class ToolTests : GameTest
 	[Fact]
 	public void MenuHelpersSelectRegisterAndValidate()
 	{
+		Level();
 		KeysDirection key = Make<KeysDirection>(null, typeof(SelectListener));
-		InventoryManager inv = Make<InventoryManager>();
+		InventoryManager inv = PauseTests.Instance("inventory").GetComponent<InventoryManager>();
 		ScrollReader reader = Make<ScrollReader>(s => { s.invMgr = inv; s.scroll = s.gameObject.AddComponent<UIScrollBar>(); });
 		SliderMain slider = Make<SliderMain>();
 		Assert.False(slider.isValid);
@@ -562,5 +562,6 @@ public class ToolTests : GameTest
 		Assert.True(slider.isValid);
 		reader.gameObject.SetActive(false);
 		Assert.True(inv.TriggerNavigationAvailable);
+		Assert.Empty(Engine.Errors);
 	}
 }

@@ -108,7 +108,7 @@ public class TrapTests : LevelTest
 	{
 		GameObject zone = Trigger("Pit");
 		zone.AddComponent<KillToCheckpoint>();
-		Level().goMainMenu = Scene.Add<ChangeScene>(new GameObject("GoMainMenu"), c => c.save = false);
+		Level();
 		bool reloaded = false;
 		Engine.Scenes["Test"] = () => { reloaded = true; Build(); };
 
@@ -221,7 +221,7 @@ public class TrapTests : LevelTest
 		Scene.Add<KillToCheckpoint>(zone, k => k.killsOnTouch = kills);
 		thing.AddComponent<BoxCollider>();
 		thing.tag = tag;
-		Level().goMainMenu = Scene.Add<ChangeScene>(new GameObject("GoMainMenu"), c => c.save = false);
+		Level();
 		thing.transform.position = zone.transform.position;
 		Engine.Run(2f);
 		Assert.False(Application.isLoadingLevel);
