@@ -170,12 +170,14 @@ public static class Scene
 	/// (menuBts in that order). StartGame sits on Continue, New Game and Tutorial, all entering the
 	/// newGameScene ChangeScene (to firstLevel at entry); the new-game and continue fades end on the
 	/// New Game and Continue buttons, from a clear fade texture. Continue is grey until a save exists
-	/// (then New Game's colours). The main camera carries the image effects.</summary>
+	/// (then New Game's colours). The main camera carries the image effects; a StartFadeCamera brings
+	/// back the time scale and the sound that the scene change left off.</summary>
 	public static UIIntergate BuildMenu(string firstLevel, string entry)
 	{
 		MainCamera();
 		MenuLevel();
 		Texts();
+		Object("StartFade").AddComponent<StartFadeCamera>();
 		UIIntergate ui = Intergate(true);
 		ChangeScene first = Add<ChangeScene>(Object("New Game Scene"), c =>
 		{

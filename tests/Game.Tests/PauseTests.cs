@@ -177,6 +177,7 @@ public class PauseTests : GameTest
 	[Fact]
 	public void GoMainMenuInThePauseMenuLoadsTheMenuScene()
 	{
+		Engine.Scenes["Main Menu"] = () => Scene.BuildMenu("Level", "Start");
 		Level();
 		Press(KeyCode.Escape);
 		Engine.Step();
@@ -185,6 +186,8 @@ public class PauseTests : GameTest
 
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 10f));
 		Assert.Equal("Start", PersistentData.pData.entryPoint);
+		Engine.Run(2.5f);
+		Assert.Equal((1f, 1f), (Time.timeScale, AudioListener.volume));
 		Assert.Empty(Engine.Errors);
 	}
 
