@@ -193,12 +193,12 @@ public class PersistentSwitchs
 			// counts as earned.
 			if (triggerType == SwitchTriggerType.ForceValue || !AchievementEarned(logro, SwitchValue.GreaterOrEqual, newValue, maxValue))
 			{	
-				// -1 marks no change, so a real value of -1 is never stored; DecreaseUpTo writes
-				// only when the stored value is higher.
+				// -1 marks no change, so a real value of -1 is never stored; IncreaseUpTo writes
+				// only when the stored value is lower, DecreaseUpTo only when it is higher.
 				int newSafeValue = (int)(-1); //Invalide value
 				switch(triggerType)
 				{
-				    case SwitchTriggerType.IncreaseUpTo: newSafeValue = newValue; break;
+				    case SwitchTriggerType.IncreaseUpTo: if(achievements[(int)logro] < newValue) newSafeValue = newValue; break;
 				    case SwitchTriggerType.ForceValue: newSafeValue = newValue; break;
 				    case SwitchTriggerType.DecreaseUpTo: if(achievements[(int)logro] > newValue) newSafeValue = newValue; break;
 				}

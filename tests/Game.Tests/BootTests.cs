@@ -42,7 +42,6 @@ public class BootTests : GameTest
 		Engine.Run(17f);
 		Assert.Equal("Test", Application.loadedLevelName);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 2f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

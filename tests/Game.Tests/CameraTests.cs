@@ -49,7 +49,6 @@ public class CameraTests : GameTest
 		Assert.Equal(-speed * yScale * 0.1f * invertY, Pitch(cam), 0.5f);
 		Assert.Equal(Yaw(cam), Signed(Quaternion.LookRotation(player.position - cam.position).eulerAngles.y), 0.5f);
 		Assert.Equal(6f, Vector3.Distance(cam.position, player.position + Vector3.up * 2f), 0.1f);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -87,7 +86,6 @@ public class CameraTests : GameTest
 		Engine.Run(2f);
 		Assert.InRange(Yaw(cam), 80f, 85f);  // at the target, aimed a little to its left
 		Assert.True(cam.position.x < player.position.x);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -134,7 +132,6 @@ public class CameraTests : GameTest
 		Cam.DistanceCamIn(9f, 1f);
 		Engine.Run(4f);
 		Assert.InRange(Flat(cam.position, player.position), 8.2f, 9f);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -183,7 +180,6 @@ public class CameraTests : GameTest
 		bool inside = taken();
 		player.position = Vector3.zero;
 		Engine.Run(3f);
-		Assert.Empty(Engine.Errors);
 		return new[] { before, inside, taken() };
 	}
 
@@ -429,7 +425,6 @@ public class CameraTests : GameTest
 		lvl.RemoveFromList(near.gameObject);
 		Engine.Step();
 		Assert.Equal(new Vector3(0f, 0f, 4f), lvl.playerArrow.parent.Cast<Transform>().Single(t => t.name.StartsWith("EnemyMark")).position - lvl.playerArrow.position);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -454,7 +449,6 @@ public class CameraTests : GameTest
 		Engine.Run(1f);
 		Assert.True(panel.activeSelf);
 		Assert.Equal(new[] { false, true }, maps.Select(m => m.activeSelf));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -484,7 +478,6 @@ public class CameraTests : GameTest
 			Assert.Equal(visit == 0, part.activeSelf);
 			Assert.True(zone == null);
 		}
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

@@ -52,7 +52,6 @@ public class CheckpointTests : GameTest
 		player.position = new Vector3(10f, 0f, 0f);
 		Engine.Step();
 		Assert.Equal(40, PlayerPrefs.GetInt("coins1"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -86,7 +85,6 @@ public class CheckpointTests : GameTest
 			LevelEnemies.GetLevelEnemies().PlayerGObj.transform.position);
 		Engine.Step();
 		Assert.Equal(1f, Time.timeScale);
-		Assert.Empty(Engine.Errors);
 	}
 
 	static Transform Point(string name, float x)
@@ -133,7 +131,6 @@ public class CheckpointTests : GameTest
 		Assert.Equal(respawnX, player.position.x, 3);
 		Assert.Equal(health - 100f, attr.Health);
 		Assert.True(lvl.PlayerGObj.GetComponent<PlayerBehaviour>().CanControl);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -150,7 +147,6 @@ public class CheckpointTests : GameTest
 		Assert.True(Object.FindObjectOfType<UIDeathIntergate>().buttons[1].activeSelf);
 		Object.FindObjectOfType<GoMainMenu>().SendMessage("OnClick");
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 5f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -191,7 +187,6 @@ public class CheckpointTests : GameTest
 		buttons.Single(b => b.spawnName.text == "CP_B").SendMessage("OnClick");
 		Assert.Equal(new Vector3(20f, 0f, 0f), lvl.PlayerGObj.transform.position);
 		Assert.False(lvl.IsPaused);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]

@@ -71,7 +71,6 @@ public class CutsceneTests : GameTest
 		Engine.Run(1f);
 		Assert.Equal((false, false, 1, false), (txt.ShowingGui, receiver.activeSelf, PersistentData.pData.Switchs.GetValue(Done), (bool)area));
 		Assert.True(LevelEnemies.Instance.playerHasControl);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -112,7 +111,6 @@ public class CutsceneTests : GameTest
 		area.SendMessage("ActivateCutscene");
 		Engine.Run(1f);
 		Assert.False(receiver.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	static TalkCondition[] If(ConditionType type, SwitchValue op, int value)
@@ -216,7 +214,6 @@ public class CutsceneTests : GameTest
 		Assert.True(Vector3.Distance(player.forward, Vector3.forward) < 0.01f);
 		Assert.Equal((false, false), (screen.transform.parent.gameObject.activeSelf, txt.ControllingCam));
 		Assert.Equal(("barras cutscene inferior reverse", false), (txt.inferiorCutsceneBar.clip.name, txt.superiorCutsceneBar.gameObject.activeInHierarchy));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -282,7 +279,6 @@ public class CutsceneTests : GameTest
 		Application.LoadLevel("Test");
 		Engine.Run(1f);
 		Assert.Equal((false, true), ((bool)area, receiver.activeSelf));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// ------------------------------------------------------------------ 87
@@ -324,7 +320,6 @@ public class CutsceneTests : GameTest
 		menu.SetActive(false);
 		menu.SetActive(true);
 		Assert.Equal(("Ergo", "Nameless", true), (labels[0].text, labels[2].text, labels[2].transform.parent.gameObject.activeSelf));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -352,7 +347,6 @@ public class CutsceneTests : GameTest
 		Assert.Equal((false, true, 0), (receiver.activeSelf, txt.ShowingOptions, PersistentData.pData.Switchs.GetValue(Done)));
 		Choose(txt, shown, decision ? 1 : 2);
 		Assert.Equal((false, 1), (txt.ShowingOptions, PersistentData.pData.Switchs.GetValue(Done)));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// ------------------------------------------------------------------ 89
@@ -382,7 +376,6 @@ public class CutsceneTests : GameTest
 		Press(KeyCode.Escape);
 		Engine.Run(1f);
 		Assert.Equal((false, 1f, true, false), (reader.gameObject.activeSelf, Time.timeScale, lvl.playerHasControl, voice.isPlaying));
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A click on an option button: NGUI sends its OnClick and the button's message to

@@ -81,7 +81,6 @@ public class DamageTests : GameTest
 		Assert.Equal(10300f, player.Health);
 		Assert.Equal(1, Engine.LiveObjects().Count(g => g.name == "blood(Clone)"));
 		Assert.Equal(showNumbers ? "100" : null, enemy.currDmgNumber != null ? enemy.currDmgNumber.GetComponent<UILabel>().text : null);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A projectile prefab: a Kame moving forward at 10/s with an AttackInfo box for
@@ -115,7 +114,6 @@ public class DamageTests : GameTest
 
 		Assert.True(Engine.RunUntil(() => !shot, 3f));
 		Assert.Equal(900f, enemy.Health);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -138,7 +136,6 @@ public class DamageTests : GameTest
 
 		Assert.True(Engine.RunUntil(() => !volley && Engine.LiveObjects().All(g => g.name != "shot(Clone)"), 5f));
 		Assert.Equal(17000f, Player(lvl).Health);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A weak spot one unit across, four and a half units above its body's feet.</summary>
@@ -209,7 +206,6 @@ public class DamageTests : GameTest
 		Animator animator = enemy.GetComponent<Animator>();
 		Assert.Equal(reaction, new[] { "minorhurt", "block" }.SingleOrDefault(animator.GetBool));
 		Assert.Equal(rule == "critical", Engine.LiveObjects().Any(g => g.name == "Critical(Clone)"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -223,7 +219,6 @@ public class DamageTests : GameTest
 		Assert.Equal(950f, enemy.Health);
 		Engine.Run(0.2f);
 		Assert.Equal(900f, enemy.Health);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A 1000-damage enemy hit on the player: difficulty, armour buff and gear armour,
@@ -258,7 +253,6 @@ public class DamageTests : GameTest
 		Animator animator = lvl.PlayerGObj.GetComponent<Animator>();
 		Assert.Equal(reaction, new[] { "minorhurt", "hardhurt", "launcherhurt" }.SingleOrDefault(animator.GetBool));
 		Assert.Equal(reaction != null, Engine.LiveObjects().Any(g => g.name == "hit(Clone)"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -334,7 +328,6 @@ public class DamageTests : GameTest
 		Assert.Equal(2, Engine.LiveObjects().Count(g => g.name == "soul(Clone)"));
 		Assert.Equal(50f, pData.totalExp);
 		Assert.True(Engine.RunUntil(() => !prop, 5f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>How many fragments a prop releases: one hit's overflow carries on, a landing
@@ -362,7 +355,6 @@ public class DamageTests : GameTest
 
 		Assert.Equal(released, prop.trozos.Count(t => t.GetComponent<Rigidbody>() != null));
 		Assert.Equal(rule != "brokenInSave", prop.trozos[1].activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -414,7 +406,6 @@ public class DamageTests : GameTest
 		GameObject button = DeathMenus().Single().GetComponentInChildren<UIDeathIntergate>().buttons[0];
 		Assert.False(button.activeSelf);
 		Assert.True(Engine.RunUntil(() => button.activeSelf, 0.6f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>DeathSlow shows one death menu, and stops time only for a death by damage.</summary>
@@ -437,6 +428,5 @@ public class DamageTests : GameTest
 
 		Assert.Single(DeathMenus());
 		Assert.Equal(timeScale, Time.timeScale);
-		Assert.Empty(Engine.Errors);
 	}
 }

@@ -45,7 +45,6 @@ public class EndingTests : GameTest
 		string n = Environment.NewLine;
 		Assert.Equal("MessengersDestroyed" + n + "2/8" + n + n + "MemoriesCollected" + n + "1/25" + n + n + "WanderersFreed" + n + "1/8"
 			+ n + n + "Level" + n + pData.GetPlayerLevel(), e.goals.text);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -92,7 +91,6 @@ public class EndingTests : GameTest
 		Engine.Run(1f);
 		Input.SetKey(KeyCode.Space, true);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "SaveForReplay", 1.6f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -165,7 +163,6 @@ public class EndingTests : GameTest
 		Assert.False(pData.Switchs.IsActive(E_PSwitchs.MEHIRIM_DEFEATED));
 		Assert.False(pData.Switchs.IsActive(E_PSwitchs.ENDING_TRUE));
 		Assert.True(pData.Switchs.IsActive(E_PSwitchs.GAIA_ENTRY01) && pData.Switchs.IsActive(E_PSwitchs.GAIA_ENTRY04));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -232,7 +229,6 @@ public class EndingTests : GameTest
 		Engine.Step();
 		door.ForceEnter();
 		Assert.Equal(cheats ? player.FullHealth : 5000f, player.Health);
-		Assert.Empty(Engine.Errors);
 	}
 
 	static UILabel Label(string name, Transform parent) { return Scene.Object(name, parent).AddComponent<UILabel>(); }
@@ -290,6 +286,5 @@ public class EndingTests : GameTest
 
 		UIButtonKeys row = shop.GetComponentsInChildren<UIButtonKeys>().Single(b => b.name == "Row(Clone)");
 		Assert.Equal(cheats ? TextManager.Translate("gear7") : "None", row.transform.Find("Name").GetComponent<UILabel>().text);
-		Assert.Empty(Engine.Errors);
 	}
 }

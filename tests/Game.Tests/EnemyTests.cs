@@ -127,7 +127,6 @@ public class EnemyTests : GameTest
 		Assert.Equal(300f, pData.totalExp - exp);
 		Assert.Equal(3, Engine.LiveObjects().Count(g => g.name == "orb(Clone)"));
 		Assert.Equal(0, LevelEnemies.Instance.CountEnemies());
-		Assert.Empty(Engine.Errors);
 	}
 
 	static float Period(Animator anim, string condition)
@@ -211,7 +210,6 @@ public class EnemyTests : GameTest
 		Assert.Equal(10f, ia.enemyAttributes.Health);
 		Assert.Equal(1, inbox.got);
 		Assert.True(Engine.RunUntil(() => LevelEnemies.Instance.GetCurrentCutscene() == null, 5f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -227,7 +225,6 @@ public class EnemyTests : GameTest
 		ia.transform.position = new Vector3(0f, -20f, 0f);
 		Assert.True(Engine.RunUntil(() => ia == null, 6f));
 		Assert.Equal(0, LevelEnemies.Instance.CountEnemies());
-		Assert.Empty(Engine.Errors);
 	}
 
 	static T Part<T>(GameObject e, string name) where T : Component
@@ -329,7 +326,6 @@ public class EnemyTests : GameTest
 	{
 		Animator anim = Spawn(ai, Node(Near, action)).GetComponent<Animator>();
 		bool ok = Engine.RunUntil(() => anim.GetBool(condition), 3f);
-		Assert.Empty(Engine.Errors);
 		Assert.True(ok);
 	}
 
@@ -349,7 +345,6 @@ public class EnemyTests : GameTest
 		Engine.Run(0.5f);
 		Hit(ia, 100000f, DamageType.TRUE);
 		Assert.True(Engine.RunUntil(() => PersistentData.pData.Switchs.IsActive(sw), 5f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -372,7 +367,6 @@ public class EnemyTests : GameTest
 		Assert.True(Engine.RunUntil(() => inbox.got > 0, 6f));
 		Engine.Run(1f);
 		Assert.Equal(1, inbox.got);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -422,7 +416,6 @@ public class EnemyTests : GameTest
 		Assert.False(Active(E_PSwitchs.NAMELESS_DEFEATED));
 		Hit(ergo, 100000f, DamageType.TRUE);
 		Assert.True(Engine.RunUntil(() => Active(E_PSwitchs.NAMELESS_DEFEATED), 3f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -451,7 +444,6 @@ public class EnemyTests : GameTest
 		Assert.Equal(10f, k.enemyAttributes.Health);
 		Hit(k, 1f, DamageType.TRUE);
 		Assert.True(Engine.RunUntil(() => Active(E_PSwitchs.JONATHAN_DEFEATED), 1f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -480,7 +472,6 @@ public class EnemyTests : GameTest
 		Engine.Run(2f);
 		Assert.Equal(inside, chain.activeSelf);
 		if (inside) Assert.Equal(WavePos.z, chain.transform.position.z);
-		Assert.Empty(Engine.Errors);
 	}
 
 	static T Trigger<T>(string name, Vector3 at) where T : Component
@@ -524,7 +515,6 @@ public class EnemyTests : GameTest
 		foreach (string animationEvent in new[] { "RemovePlayerControl", "DeathScreen" }) malekith.SendMessage(animationEvent);
 		Engine.Step();
 		Assert.Single(Engine.LiveObjects().Where(g => g.name == "deathMenu(Clone)"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -552,7 +542,6 @@ public class EnemyTests : GameTest
 
 		Hit(head, 100000f, DamageType.TRUE);
 		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<DragonWormIA>().Length == 0, 6f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -582,7 +571,6 @@ public class EnemyTests : GameTest
 		Assert.False(platform.activeSelf);
 		Assert.Equal(4, pData.Switchs.GetValue(E_PSwitchs.FOLKLORE_ROCK));
 		Assert.Equal(300f, pData.totalExp - exp);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -604,7 +592,6 @@ public class EnemyTests : GameTest
 		Hit(ia, 100000f, DamageType.TRUE);
 		Assert.True(Engine.RunUntil(() => inbox.got > 0, 6f));
 		Assert.True(Engine.RunUntil(() => LevelEnemies.Instance.GetCurrentCutscene() == null, 5f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -666,6 +653,5 @@ public class EnemyTests : GameTest
 		Engine.Run(4f);
 		Assert.False(gate.passBlock.enabled);
 		Assert.False(gate.gameObject.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 }

@@ -1,5 +1,6 @@
 // Each test starts a fresh world: a new PlayerPrefs file and cloud folder, the engine stand-in
-// reset (as a new process), and the game's statics back at their first values.
+// reset (as a new process), and the game's statics back at their first values. A test fails when
+// its world logged script errors, unless it expects them and says which.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +14,9 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	static Dictionary<FieldInfo, object> statics;
+	static readonly List<Exception> errors = new List<Exception>();
+	/// <summary>The kinds of script error this test expects its world to log.</summary>
+	protected readonly List<Type> expectedErrors = new List<Type>();
 	protected readonly string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
 	protected GameTest()
@@ -20,6 +24,7 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(dir);
 		Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", dir);
 		Environment.SetEnvironmentVariable("STEAM_CLOUD_DIR", Path.Combine(dir, "cloud"));
+		errors.Clear();
 		NewProcess();
 	}
 
@@ -27,6 +32,7 @@ public abstract class GameTest : IDisposable
 	/// what was saved (PlayerPrefs, the cloud folder) stays.</summary>
 	protected static void NewProcess(string level = "Test")
 	{
+		errors.AddRange(Engine.Errors);
 		Engine.Reset(level);
 		Steamworks.SteamAPI.Reset();
 		UICamera.ResetState();
@@ -64,7 +70,9 @@ public abstract class GameTest : IDisposable
 
 	public void Dispose()
 	{
+		errors.AddRange(Engine.Errors);
 		Engine.Reset();
 		try { Directory.Delete(dir, true); } catch (IOException) { }
+		Assert.Empty(errors.Where(e => !expectedErrors.Contains(e.GetType())));
 	}
 }

@@ -50,7 +50,6 @@ public class InventoryTests : GameTest
 		Assert.Equal(0, Lvl.startMenuIn);
 		Engine.Step();
 		Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialInventory>());
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -86,7 +85,6 @@ public class InventoryTests : GameTest
 		Assert.Equal("airbeam", pc.FindListItem("Bajada").assignedSkills[0].condition);
 		Assert.Equal("", pc.FindListItem("Bajada").assignedSkills[1].condition);
 		Assert.Equal("", pData.getSkill(9, true));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -145,7 +143,6 @@ public class InventoryTests : GameTest
 		Assert.Equal(0f, fondo.alpha);
 		Assert.True(legend.activeSelf);
 		Assert.True(legend.GetComponent<ActiveAnimation>().isPlaying);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]

@@ -36,7 +36,6 @@ public class MenuTests : GameTest
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == level, 3f));
 		Engine.Run(1f);
 		Assert.NotNull(LevelEnemies.Instance.PlayerGObj);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Past the tester gate: what its success shows (LoginSuccesful), never a login.
@@ -148,7 +147,6 @@ public class MenuTests : GameTest
 		Engine.Run(0.5f);
 
 		Assert.Equal("TUTORIAL EN ELLO", Application.loadedLevelName);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

@@ -24,7 +24,6 @@ public class OptionsTests : GameTest
 		Scene.Texts();
 		ui = Scene.Options();
 		Engine.Step();
-		Assert.Empty(Engine.Errors);
 	}
 
 	static string Saved(KeyCommand[] keys)
@@ -46,7 +45,6 @@ public class OptionsTests : GameTest
 	void CaptureEnds()
 	{
 		Assert.True(Engine.RunUntil(() => ui.blackBarText.text == "", 1f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 17
@@ -77,7 +75,6 @@ public class OptionsTests : GameTest
 		Assert.False(File.Exists(cloud));
 		Engine.Run(0.3f);
 		Assert.True(File.Exists(cloud));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 18

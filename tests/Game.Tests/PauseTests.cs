@@ -68,7 +68,6 @@ public class PauseTests : GameTest
 		Engine.Run(2.2f);
 		Assert.False(fire.isPlaying);
 		Assert.Single(fire.m_Played);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -132,7 +131,6 @@ public class PauseTests : GameTest
 		Engine.Step();
 		lvl.Pause(false);
 		Assert.False(playing.isPlaying);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -169,7 +167,6 @@ public class PauseTests : GameTest
 		Assert.True(lvl.playerBar.activeSelf);
 		Assert.False(menu.activeSelf);
 		Assert.True(lvl.PauseAvailable);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// ---------------------------------------------------------------- job 29
@@ -188,7 +185,6 @@ public class PauseTests : GameTest
 		Assert.Equal("Start", PersistentData.pData.entryPoint);
 		Engine.Run(2.5f);
 		Assert.Equal((1f, 1f), (Time.timeScale, AudioListener.volume));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// ---------------------------------------------------------------- job 30
@@ -212,7 +208,6 @@ public class PauseTests : GameTest
 		Press(KeyCode.Escape);
 		Engine.Step();
 		Assert.Equal((false, true, true), (options.gameObject.activeSelf, buttons.activeSelf, lvl.IsPaused));
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A window with a MenuBack whose back button hides it, outside any level.</summary>
@@ -273,7 +268,6 @@ public class PauseTests : GameTest
 		Assert.Same(shown, UICamera.hoveredObject);
 		Assert.Equal(!turnOff, sub.activeSelf);
 		Assert.True(back.gameObject.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]

@@ -69,7 +69,6 @@ public class PickupTests : GameTest
 		Assert.Equal(12, pData.coins);
 		Engine.Run(1.1f);
 		Assert.True(orb == null);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -111,7 +110,6 @@ public class PickupTests : GameTest
 		Engine.Step();
 		Assert.True(again == null);
 		Assert.Equal(50, pData.coins);
-		Assert.Empty(Engine.Errors);
 	}
 
 	static DropPickup Drop(int item, E_PSwitchs sw, GameObject tutorial = null)
@@ -145,7 +143,6 @@ public class PickupTests : GameTest
 		Assert.True(Steamworks.SteamUserStats.TryGetStat("ALL_ITEMS_FOUNDSTAT", out found));
 		Assert.Equal(1, found);
 		Assert.True(Engine.RunUntil(() => drop == null, 3.1f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -237,7 +234,6 @@ public class PickupTests : GameTest
 		Assert.Equal("searchorb3", TextManager.FindTextManager().tutorialText.text);
 		Assert.DoesNotContain(107, pData.CheckInventory());
 		Assert.True(Engine.RunUntil(() => found == null, 2f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -251,7 +247,6 @@ public class PickupTests : GameTest
 		UseSearchOrb();
 		Assert.Equal(hint, TextManager.FindTextManager().tutorialText.text);
 		Assert.Contains(107, pData.CheckInventory());
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

@@ -66,7 +66,6 @@ public class PlayerTests : GameTest
 		Assert.Equal(direction, Anim.GetFloat("Direction"));
 		Assert.True(Vector3.Dot(Player.transform.forward, way) > 0.99f);
 		Assert.True(Vector3.Dot(Player.transform.position, way) > 10f && Player.transform.position.magnitude < 20f);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// ---------------------------------------------------------------- 32. Jump
@@ -112,7 +111,6 @@ public class PlayerTests : GameTest
 		Enter("land");
 		Assert.False(Anim.GetBool("doubleJDone"));
 		Assert.Equal(0f, Player.transform.position.y, 3);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -151,7 +149,6 @@ public class PlayerTests : GameTest
 		Assert.Equal(from != "IdleRun", PoolManager.Pools["Effect"].transform.Find("recuperation(Clone)") != null);
 		Engine.Run(0.5f);
 		Assert.False(Attr.IsDodging);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -213,7 +210,6 @@ public class PlayerTests : GameTest
 		Assert.InRange(Attr.Zeon, zeon - 300f, zeon - 299f);
 		Assert.False(Player.transform.Find("AttackCone").gameObject.activeSelf);
 		Assert.False(Played("skillBlockedSound"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -298,7 +294,6 @@ public class PlayerTests : GameTest
 		Input.SetKey(KeyCode.Alpha2, false);
 		Engine.Step();
 		Assert.True(Anim.GetBool("endbeam"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -312,7 +307,6 @@ public class PlayerTests : GameTest
 		Enter("assaultbegin");
 		Assert.True(Ctrl.isInState("assaultend"));
 		Assert.False(Ctrl.IsCharging());
-		Assert.Empty(Engine.Errors);
 	}
 
 	// ---------------------------------------------------------------- 36. Transformation
@@ -337,7 +331,6 @@ public class PlayerTests : GameTest
 		Assert.True(bearer.activeSelf && bearer.CompareTag("Player"));
 		Assert.False(ergo.activeSelf || ergo.CompareTag("Player"));
 		Assert.True(pData.usingBearer);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -405,7 +398,6 @@ public class PlayerTests : GameTest
 		near.position = new Vector3(0f, 0f, 51f);
 		Engine.Step();
 		Assert.Null(lvl.GetTarget());
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -458,7 +450,6 @@ public class PlayerTests : GameTest
 		Assert.Equal(0f, BarManager.Instance.consumableFiller[0].fillAmount);
 		Assert.True(Played("itemUsedSound"));
 		Assert.StartsWith("+500 ", TextManager.Instance.exp.text);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -538,7 +529,6 @@ public class PlayerTests : GameTest
 		Assert.Equal(new Vector3(0f, 0.5f, 11f), block.transform.position);
 		Assert.Equal(gap, block.transform.position.z - Player.transform.position.z, 3);
 		Assert.Equal(1, pData.Switchs.GetValue(E_PSwitchs.UPCUBE_INFIERNO));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -586,7 +576,6 @@ public class PlayerTests : GameTest
 			Engine.Step();
 		}
 		Assert.Equal(new Vector3(3f, 0.2f, 0f), Player.transform.position);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -651,7 +640,6 @@ public class PlayerTests : GameTest
 		Engine.Run(4f);
 		Assert.True(Player.transform.position.x >= minX);
 		Assert.Equal(z, Player.transform.position.z);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]

@@ -51,7 +51,6 @@ public class ProgressTests : GameTest
 		Assert.Equal(3, stat);
 		Engine.Run(3f);
 		Assert.False(texts.levelUp.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -161,7 +160,6 @@ public class ProgressTests : GameTest
 		Assert.Empty(pData.GetUnlockedSkills(true));
 		Assert.All(Enumerable.Range(0, 12), i => Assert.Equal("", pData.getSkill(i, true) + pData.getSkill(i, false)));
 		Assert.DoesNotContain(21, pData.CheckInventory());
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -222,7 +220,6 @@ public class ProgressTests : GameTest
 		Gear sword = new Gear { id = 32, physicDamage = 1.5f, description = "[Damage]" };
 		pData.allGear[32] = sword;
 		Assert.Contains("10.5[00FF00]+50[-]\t[00FF00]+30[-]\n", TextManager.FindTextManager().GetGearInfo(sword));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -243,6 +240,5 @@ public class ProgressTests : GameTest
 		Assert.Equal(10, pData.coins);
 		Assert.Equal(0, pData.allGear[22].amount);
 		Assert.Equal(1, pData.allGear[20].amount);
-		Assert.Empty(Engine.Errors);
 	}
 }

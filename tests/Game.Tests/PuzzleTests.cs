@@ -37,7 +37,6 @@ public class PuzzleTests : LevelTest
 		go.SendMessage("Symbol1");
 		Assert.False(open.activeSelf);
 		Assert.Equal("close", audio.m_Played.Last().name);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>The letter-wheel lock under its talk: one wheel per correct value, ten letters each.</summary>
@@ -100,7 +99,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(shown.activeSelf);
 		Assert.False(rueca.gameObject.activeSelf);
 		Assert.Equal(-36f, rueca.puzzleCreator[1].rueca.localEulerAngles.z - 360f, 1);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 69
@@ -134,7 +132,6 @@ public class PuzzleTests : LevelTest
 		Assert.False(lvl.playerHasControl);
 		Engine.Run(1.2f);
 		Assert.True(lvl.playerHasControl);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>n plain scene objects named name0, name1...</summary>
@@ -172,7 +169,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(Switchs.IsActive(A));
 		Assert.True(memory.activeSelf);
 		Assert.True(shown.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>The coloured columns: each seal with its turning rune, under the ruins manager.</summary>
@@ -228,7 +224,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(door == null);
 		Assert.True(shown.activeSelf);
 		Assert.False(Player.GetComponent<Animator>().GetBool("activate"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	static PreBossRoomManager Columns(InteractArea rises)
@@ -273,7 +268,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(room.columnAnimations[2].isPlaying);
 		Assert.All(room.columnAnimations, a => Assert.True(a.GetComponent<PlaySound>().enabled));
 		Assert.All(room.columnInteracts, t => Assert.False(t.GetComponent<Collider>().enabled));
-		Assert.Empty(Engine.Errors);
 	}
 
 	const E_PSwitchs Statues = E_PSwitchs.FOLKLORE_ENTRANCESTATUES;
@@ -303,7 +297,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(wave.activeSelf);
 		Assert.True(Switchs.IsActive(E_PSwitchs.FOLKLORE_SEALDOOR));
 		Assert.False(manager.gameObject.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 69
@@ -329,7 +322,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(shown.activeSelf);
 		entrance.SendMessage("CutsceneOpenDoor");
 		Assert.False(door.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 69
@@ -350,7 +342,6 @@ public class PuzzleTests : LevelTest
 		Assert.Equal("Test", Application.loadedLevelName);
 		manager.SendMessage("ActivateSeal");
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Final", 5f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 69
@@ -391,7 +382,6 @@ public class PuzzleTests : LevelTest
 		Hit(kame.gameObject, "Kame", "missile");
 		Assert.False(beam.blockWall.enabled || beam.fireWall.enableEmission);
 		Assert.False(beam.shotItTalk.canPlayCutscene);
-		Assert.Empty(Engine.Errors);
 	}
 
 	static Timer Clock(GameObject start, GameObject finish, params GameObject[] seals)
@@ -433,7 +423,6 @@ public class PuzzleTests : LevelTest
 		timer.StartTiming();
 		Engine.Step();
 		Assert.False(timer.clock.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A wave under its own parent, far from the player.</summary>
@@ -494,7 +483,6 @@ public class PuzzleTests : LevelTest
 		Assert.False(forest.wallCollider.enabled || forest.wallParticle.enableEmission);
 		Assert.True(forest.selloFade == null);
 		Assert.True(forest.sealTexts[2].cutscene.actions[0].target.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 69
@@ -539,7 +527,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(gate.defenderGate.bStarted && !gate.defenderGate.triggerAllowed);
 		Assert.False(gate.sealFastText.canPlayCutscene || seal.GetComponent<Collider>().enabled);
 		Assert.Equal(2, door.GetComponent<AudioSource>().m_Played.Count);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -668,7 +655,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(lvl.playerHasControl);
 		gate.GetComponent<GateOfCatedral>().ActivateEvent();
 		Assert.True(gateDoor == null);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -705,7 +691,6 @@ public class PuzzleTests : LevelTest
 		Assert.Equal(1, Switchs.GetValue(E_PSwitchs.PS_BOSQUENOCHE_WATCHSEAL));
 		Assert.True(forest.selloFade.enabled && forest.particles[0].emit);
 		Assert.True(forest.redLadyCheckpoint.GetComponent<Collider>().enabled && forest.runawaySequence.GetComponent<Collider>().enabled);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A magic platform: the platform with its two clips (appear 1.5 s, vanish 1 s) and
@@ -756,7 +741,6 @@ public class PuzzleTests : LevelTest
 		Engine.Run(1.5f);
 		Assert.False(plat.platform.activeSelf || plat.isActive);
 		Assert.True(anim.IsPlaying("final"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 70
@@ -790,7 +774,6 @@ public class PuzzleTests : LevelTest
 		Assert.Equal(2, dual.GetComponent<AudioSource>().m_Played.Count);
 		next.SendMessage("CheckSwitchs");
 		Assert.True(nextAnim.IsPlaying("pos2"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -935,7 +918,6 @@ public class PuzzleTests : LevelTest
 
 		m.SendMessage("ChangeLevel");
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Next", 5f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 71
@@ -970,7 +952,6 @@ public class PuzzleTests : LevelTest
 		Assert.False(talk.activeSelf);
 		Engine.Run(0.2f);
 		Assert.True(talk.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 71
@@ -996,7 +977,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(Switchs.IsActive(E_PSwitchs.PRISONERBIRD));
 		Assert.False(mansion.wanderers[0].GetComponent<Collider>().enabled);
 		Assert.True(shown.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 71
@@ -1007,7 +987,6 @@ public class PuzzleTests : LevelTest
 		Level();
 		hall.SendMessage("NamelessDefeated");
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "enddemo", 1f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A boss standing hidden in the scene, made from an enemy prefab (Scene.Enemy) that
@@ -1061,7 +1040,6 @@ public class PuzzleTests : LevelTest
 		Assert.Equal(main, Playing());
 		Assert.True(light.intensity < 0.5f);
 		Assert.Equal(6f, Camera.main.GetComponent<MouseCamera>().GetBaseDistance());
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -1118,7 +1096,6 @@ public class PuzzleTests : LevelTest
 		lvl.ForceBearer();
 		Engine.Run(10.5f);
 		Assert.Equal(shows == "Tutorial", m.tutorialFirstBattle.gameObject.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

@@ -186,11 +186,10 @@ public class SaveTests : GameTest
 		StartGame();
 
 		Assert.Equal(coins, PlayerPrefs.GetInt("coins1"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
-	public void SetAchievementRecordsProgressThenUnlocks()
+	public void SetAchievementRecordsProgressNeverLowersItThenUnlocks()
 	{
 		PersistentData pData = StartGame();
 		PersistentSwitchs sw = pData.Switchs;
@@ -198,6 +197,10 @@ public class SaveTests : GameTest
 		sw.SetAchievement(Achievements.ALL_MEMORIES, SwitchTriggerType.IncreaseUpTo, 3, 25);
 		Assert.Equal(3, SteamUserStats.StatsSnapshot(true)["ALL_MEMORIESSTAT"]);
 		Assert.False(SteamUserStats.IsAchieved("ALL_MEMORIES"));
+		sw.SetAchievement(Achievements.ALL_MEMORIES, SwitchTriggerType.IncreaseUpTo, 2, 25);
+		pData.SaveGameConfig();
+		Assert.Equal("3", PlayerPrefs.GetString("config").Split(';')[15].Split('x')[(int)Achievements.ALL_MEMORIES]);
+		Assert.Equal(3, SteamUserStats.StatsSnapshot()["ALL_MEMORIESSTAT"]);
 		sw.SetAchievement(Achievements.ALL_MEMORIES, SwitchTriggerType.IncreaseUpTo, 25, 25);
 		Assert.True(SteamUserStats.AchievementsSnapshot(true)["ALL_MEMORIES"]);
 		sw.SetAchievement(Achievements.ALL_MEMORIES, SwitchTriggerType.IncreaseUpTo, 4, 25);
@@ -230,7 +233,6 @@ public class SaveTests : GameTest
 		Assert.Equal(2, SteamUserStats.StatsSnapshot(true)["MAX_LEVELSTAT"]);
 		Assert.Equal(1, SteamUserStats.StatsSnapshot(true)["ALL_MEMORIESSTAT"]);
 		Assert.Equal(1, SteamUserStats.StatsSnapshot(true)["ALL_ITEMS_FOUNDSTAT"]);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -316,7 +318,6 @@ public class SaveTests : GameTest
 		Assert.StartsWith("ruinas;", PlayerPrefs.GetString("currentPlace2"));
 		Assert.False(menu.btColliders[1].enabled);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Next", 3f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

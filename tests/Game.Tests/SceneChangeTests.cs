@@ -57,7 +57,6 @@ public class SceneChangeTests : GameTest
 		Assert.Equal(1, pData.LogoState);
 		Assert.Equal(0f, AudioListener.volume);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 2f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -94,7 +93,6 @@ public class SceneChangeTests : GameTest
 		Assert.Equal("Loading", Application.loadedLevelName);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 0.2f));
 		Assert.Equal(1f, AudioListener.volume);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -108,7 +106,6 @@ public class SceneChangeTests : GameTest
 		Engine.Run(9.9f);
 		Assert.False(Application.isLoadingLevel);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Next", 1f));
-		Assert.Empty(Engine.Errors);
 	}
 
 	const E_PSwitchs Fight = E_PSwitchs.NAMELESS_FINALFIGHT;
@@ -171,7 +168,6 @@ public class SceneChangeTests : GameTest
 		int screens = 0;
 		Assert.True(Engine.RunUntil(() => (screens = Math.Max(screens, Count("night(Clone)"))) > 0 && Application.loadedLevelName == "Level B", 2f));
 		Assert.Equal(1, screens);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]

@@ -127,7 +127,6 @@ public class ShopTests : GameTest
 		Assert.False(Choose(32));
 		Assert.Contains(noMoney, shop.GetComponent<AudioSource>().m_Played);
 		Assert.Equal(900, pData.coins);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -198,6 +197,5 @@ public class ShopTests : GameTest
 		Assert.Equal("[00FF00]+50[FFFFFF]", shop.equipedGear1[2].text);
 		Assert.True(shop.ergoSprite.gameObject.activeSelf);
 		Assert.False(shop.bearerSprite.gameObject.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 }

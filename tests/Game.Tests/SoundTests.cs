@@ -160,7 +160,6 @@ public class SoundTests : GameTest
 		Assert.True(sounds("water"));
 		player.position = Vector3.zero;
 		Assert.True(sounds("ground"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -191,6 +190,5 @@ public class SoundTests : GameTest
 		Assert.Equal(0.5f, music.volume);
 		Assert.Equal(1f, GameConfig.Instance.SfxMusicVolumes);
 		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.clip == tale && s.isPlaying);
-		Assert.Empty(Engine.Errors);
 	}
 }

@@ -63,7 +63,6 @@ public class StatusTests : GameTest
 		Assert.Equal(effect == "hpPoison" ? 19900f - 60 * 50f : 19900f, player.Health);
 		Assert.Empty(ShownIcons());
 		Assert.False(player.InAlteredState());
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -160,7 +159,6 @@ public class StatusTests : GameTest
 		Engine.Step();
 		Assert.False(player.InDizzy());
 		Assert.False(animator.GetBool("dizzy"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>The buff PersistentData holds behind icon.</summary>
@@ -207,7 +205,6 @@ public class StatusTests : GameTest
 		Engine.Run(0.2f);
 		Assert.Equal(neutral, Buff(pData, icon));
 		Assert.Empty(ShownIcons());
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -246,7 +243,6 @@ public class StatusTests : GameTest
 		Engine.Run(0.3f);
 		Assert.Equal(0f, pData.GetLifeStealBuff);
 		Assert.False(Shown(Icon.LifeSteal));
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>One second of LevelEnemies.Update with the player (the bearer, or the ergo) at
@@ -293,6 +289,5 @@ public class StatusTests : GameTest
 		Assert.Equal(5000f + ki, player.KiPower, 0);
 		Assert.Equal(5020f, player.Zeon, 0);
 		Assert.Equal(10000f + inactiveHp, inactive.Health, 0);
-		Assert.Empty(Engine.Errors);
 	}
 }

@@ -162,7 +162,6 @@ public class SwitchTests : LevelTest
 		Assert.Equal(2, Switchs.GetValue(A));
 		Assert.False(door.activeSelf);
 		Assert.True(zone == null);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 66
@@ -223,7 +222,6 @@ public class SwitchTests : LevelTest
 		Assert.Equal(2, Switchs.GetValue(A));
 		Assert.True(door == null);
 		Assert.True(hitSwitch == null);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 66
@@ -242,7 +240,6 @@ public class SwitchTests : LevelTest
 		Hit(kame.gameObject, "Kame", "missile");
 		Assert.False(Switchs.IsActive(A));
 		Assert.False(kame.animator.GetBool("on"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -471,7 +468,6 @@ public class SwitchTests : LevelTest
 		Assert.False(item.activeSelf);
 		Assert.True(light.intensity < 0.01f);
 		Assert.False(blade.pinchos[0].activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 67
@@ -494,7 +490,6 @@ public class SwitchTests : LevelTest
 		Assert.True(other.activeSelf);
 		panel.SetActive(false);
 		Assert.False(other.activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	/// <summary>A zone with an Activator over two items (the first with a child), set up by setup.</summary>

@@ -117,7 +117,6 @@ public class TextTests : GameTest
 		PersistentData.language = "ESP";
 		txt.ChangeLanguage();
 		Assert.Equal(("es:Red Lady", "es:Nameless"), (enemy.minibarRef.nameLabel.text, BarManager.Instance.bossNameLabel.text));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -178,7 +177,6 @@ public class TextTests : GameTest
 		Assert.True(model.activeSelf);
 		Assert.True(model.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Talk"));
 		Assert.True(model.GetComponentInChildren<Renderer>().material.GetFloat("_Fader") >= 1f);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -202,7 +200,6 @@ public class TextTests : GameTest
 		Assert.NotNull(txt.leftModels.allModels[0].model);
 		LevelEnemies.Instance.DeleteTalkModels(true, new string[0]);
 		Assert.Null(txt.leftModels.allModels[0].model);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// ------------------------------------------------------------------ 90
@@ -275,7 +272,6 @@ public class TextTests : GameTest
 		Assert.InRange(GUI.color.a, 0.45f, 0.55f);
 		Engine.Run(0.6f);
 		Assert.Equal((1f, true, false, false), (AudioListener.volume, lvl.PauseAvailable, door.activeSelf, (bool)fade));
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]

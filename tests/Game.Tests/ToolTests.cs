@@ -42,7 +42,6 @@ public class ToolTests : GameTest
 		Engine.Run(2.2f);
 
 		Assert.Equal(0f, wheel.fAngularSpeed);
-		Assert.Empty(Engine.Errors);
 	}
 
 	static GameObject[] Named(string name) { return UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name).ToArray(); }
@@ -60,7 +59,6 @@ public class ToolTests : GameTest
 
 		GameObject cube = Named("Cube(Clone)").Single();
 		Assert.Equal(lvl.PlayerGObj.transform.position, cube.transform.position);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -297,7 +295,6 @@ public class ToolTests : GameTest
 		Engine.Run(1f);
 		Assert.Equal(1f, anim.GetFloat("Speed"));
 		Assert.True(bearer.transform.forward.x > 0.3f);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -541,7 +538,6 @@ public class ToolTests : GameTest
 		lvl.PlayerGObj.transform.position = Vector3.zero;
 		Engine.Step();
 		Assert.NotEqual(point, enemy.currentTarget);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -562,6 +558,5 @@ public class ToolTests : GameTest
 		Assert.True(slider.isValid);
 		reader.gameObject.SetActive(false);
 		Assert.True(inv.TriggerNavigationAvailable);
-		Assert.Empty(Engine.Errors);
 	}
 }

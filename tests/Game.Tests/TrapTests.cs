@@ -28,7 +28,6 @@ public class TrapTests : LevelTest
 		Engine.Run(1.2f);
 		Assert.False(anim.isPlaying);
 		Assert.False(blade.pinchos[0].activeSelf);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 68
@@ -57,7 +56,6 @@ public class TrapTests : LevelTest
 		launcher.Deactivate();
 		Engine.Run(4f);
 		Assert.Equal(3, Count("Arrow(Clone)"));
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 68
@@ -74,7 +72,6 @@ public class TrapTests : LevelTest
 		Walk(spikes);
 		Engine.Step();
 		Assert.True(player.Health < health);
-		Assert.Empty(Engine.Errors);
 	}
 
 	static BaldosasTrap[] Tiles(int total, params int[] nums)
@@ -99,7 +96,6 @@ public class TrapTests : LevelTest
 		Assert.True(Engine.RunUntil(() => player.CanControl, 5f));
 		Assert.Equal(Vector3.zero, player.transform.position);
 		Assert.Null(BaldosasTrap.currStep);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 68
@@ -117,7 +113,6 @@ public class TrapTests : LevelTest
 		Assert.True(Engine.RunUntil(() => reloaded, 5f));
 		Engine.Step();
 		Assert.Equal(Vector3.zero, Player.transform.position);
-		Assert.Empty(Engine.Errors);
 	}
 
 	// Job 68

@@ -38,7 +38,6 @@ public class TutorialTests : GameTest
 			Engine.Run(6.1f);
 			Assert.False(Showing);
 		}
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Theory]
@@ -63,7 +62,6 @@ public class TutorialTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(PersistentData.pData.Switchs.EqualValue(E_PSwitchs.DODGE_ALERT, seen));
 		Assert.Null(lvl.GetComponent<DodgeAlerter>());
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -107,7 +105,6 @@ public class TutorialTests : GameTest
 		Engine.Run(0.1f);
 		Assert.True(lvl.playerHasControl);
 		Assert.False(Showing);
-		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -129,6 +126,5 @@ public class TutorialTests : GameTest
 
 		Assert.True(Showing);
 		Assert.Equal("TUTORIAL9", Texts.tutorialText.text);
-		Assert.Empty(Engine.Errors);
 	}
 }

@@ -69,7 +69,6 @@ public class WaveTests : GameTest
 		Assert.Equal(1, inbox.got);
 		Assert.Equal(1, PersistentData.pData.Switchs.GetValue(Switch));
 		Assert.Equal(0, lvl.CountEnemies());
-		Assert.Empty(Engine.Errors);
 
 		PersistentData.pData.Switchs.SetValue(Switch, 0);
 		Engine.Scenes["Level"] = () => Level();
