@@ -1,6 +1,6 @@
 // Jobs 42, 46 and 47: hits from AttackInfo, Kame and MultipleBeam through CommandController and
 // CharacterAttributes, breakable props, and the time-scale effects (bullet time, hit-stop, death),
-// in a level built by Scene.BuildLevel with a minimal enemy.
+// in a level built by Scene.BuildLevel with the enemy prefab of Scene.Enemy.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -13,31 +13,18 @@ public class DamageTests : GameTest
 		return lvl.PlayerGObj.GetComponent<PlayerAttributes>();
 	}
 
-	/// <summary>The enemy the hits need: a GenericIA with EnemyAttributes (1000 HP, no life bar)
-	/// and EnemyAnimationController, tagged "Enemy", standing at x with its hit and parry effects.</summary>
+	/// <summary>The enemy the hits need (Scene.Enemy: a GenericIA standing idle) with 1000 HP, set up
+	/// by setup, standing at x.</summary>
 	internal static EnemyAttributes Enemy(float x, Action<GenericIA> setup = null)
 	{
-		GameObject go = Scene.Object("Enemy");
-		go.tag = "Enemy";
-		go.transform.position = new Vector3(x, 0f, 0f);
-		go.AddComponent<CharacterController>().center = Vector3.up;
-		go.AddComponent<Animator>();
-		go.AddComponent<AudioSource>();
-		EnemyAttributes ea = Scene.Add<EnemyAttributes>(go, e =>
+		GameObject prefab = Scene.Enemy<GenericIA>("Enemy", "#-1\n-1\n&\n", e =>
 		{
-			e.iHealth = 1000f;
-			e.hasSelfBar = false;
+			e.GetComponent<EnemyAttributes>().iHealth = 1000f;
+			if (setup != null) setup(e.GetComponent<GenericIA>());
 		});
-		go.AddComponent<EnemyAnimationController>();
-		Scene.Add<GenericIA>(go, g =>
-		{
-			g.damageParticle = Scene.Prefab("blood");
-			g.parryParticle = Scene.Prefab("parry");
-			if (setup != null) setup(g);
-		});
-		Scene.Activate();
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, new Vector3(x, 0f, 0f), Quaternion.identity);
 		Engine.Step();
-		return ea;
+		return go.GetComponent<EnemyAttributes>();
 	}
 
 	/// <summary>An attack box (AttackInfo on a trigger) for targets tagged tag, at pos; it hits
@@ -79,7 +66,7 @@ public class DamageTests : GameTest
 		Assert.Equal("1", BarManager.Instance.comboLabel.text);
 		Assert.True(BarManager.Instance.comboBar.activeSelf);
 		Assert.Equal(10300f, player.Health);
-		Assert.Equal(1, Engine.LiveObjects().Count(g => g.name == "blood(Clone)"));
+		Assert.Equal(1, Engine.LiveObjects().Count(g => g.name == "hit(Clone)"));
 		Assert.Equal(showNumbers ? "100" : null, enemy.currDmgNumber != null ? enemy.currDmgNumber.GetComponent<UILabel>().text : null);
 	}
 
@@ -155,21 +142,21 @@ public class DamageTests : GameTest
 	/// enemy: the health left, the effect spawned (hit, parry or none) and the reaction set.</summary>
 	[Theory]
 	[InlineData("invulnerable", 1000f, null, null)]
-	[InlineData("always", 900f, "blood", "minorhurt")]
+	[InlineData("always", 900f, "hit", "minorhurt")]
 	[InlineData("bodyOfWeakSpots", 1000f, "parry", null)]
-	[InlineData("weakSpot", 900f, "blood", "minorhurt")]
+	[InlineData("weakSpot", 900f, "hit", "minorhurt")]
 	[InlineData("blockedWeakSpot", 1000f, "parry", null)]
 	[InlineData("blocking", 1000f, "parry", "block")]
-	[InlineData("breakerOnBlocking", 900f, "blood", "minorhurt")]
+	[InlineData("breakerOnBlocking", 900f, "hit", "minorhurt")]
 	[InlineData("parrying", 1000f, "parry", null)]
 	[InlineData("magicOnMagicProof", 1000f, "parry", null)]
 	[InlineData("onlyErgo", 1000f, "parry", null)]
-	[InlineData("armour", 925f, "blood", "minorhurt")]
-	[InlineData("reducedToEnemies", 999f, "blood", "minorhurt")]
-	[InlineData("damageBuff", 875f, "blood", "minorhurt")]
-	[InlineData("critical", 850f, "blood", "minorhurt")]
-	[InlineData("trueDamageNeverCrits", 900f, "blood", "minorhurt")]
-	[InlineData("easy", 650f, "blood", "minorhurt")]
+	[InlineData("armour", 925f, "hit", "minorhurt")]
+	[InlineData("reducedToEnemies", 999f, "hit", "minorhurt")]
+	[InlineData("damageBuff", 875f, "hit", "minorhurt")]
+	[InlineData("critical", 850f, "hit", "minorhurt")]
+	[InlineData("trueDamageNeverCrits", 900f, "hit", "minorhurt")]
+	[InlineData("easy", 650f, "hit", "minorhurt")]
 	public void HitRulesOnAnEnemy(string rule, float health, string effect, string reaction)
 	{
 		LevelEnemies lvl = Level();
@@ -184,13 +171,14 @@ public class DamageTests : GameTest
 		EnemyAttributes enemy = Enemy(3f, g =>
 		{
 			if (rule.Contains("eakSpot")) WeakSpotOn(g, rule == "blockedWeakSpot");
-			if (rule.Contains("locking")) { g.blockChance = 1f; g.SetBlock(true); }
-			if (rule == "parrying") g.SetParry(true);
+			if (rule.Contains("locking")) g.blockChance = 1f;
 			if (rule == "magicOnMagicProof") g.vulnerableToMagic = false;
 			if (rule == "onlyErgo") g.vulnerableToChar = PlayableCharacters.Ergo;
 			if (rule == "armour") g.GetComponent<EnemyAttributes>().fArmor = 0.25f;
 		});
 		if (rule == "invulnerable" || rule == "always") enemy.bIsInvulnerable = true;
+		enemy.GetComponent<GenericIA>().SetBlock(rule.Contains("locking"));
+		enemy.GetComponent<GenericIA>().SetParry(rule == "parrying");
 
 		AttackInfo attack = Attack("Enemy", 100f, rule == "weakSpot" || rule == "blockedWeakSpot" ? new Vector3(3f, 4.5f, 0f) : EnemyBody, a =>
 		{
@@ -202,7 +190,7 @@ public class DamageTests : GameTest
 		Engine.Step();
 
 		Assert.Equal(health, enemy.Health);
-		Assert.Equal(effect, new[] { "blood", "parry" }.SingleOrDefault(n => Engine.LiveObjects().Any(g => g.name == n + "(Clone)")));
+		Assert.Equal(effect, new[] { "hit", "parry" }.SingleOrDefault(n => Engine.LiveObjects().Any(g => g.name == n + "(Clone)")));
 		Animator animator = enemy.GetComponent<Animator>();
 		Assert.Equal(reaction, new[] { "minorhurt", "block" }.SingleOrDefault(animator.GetBool));
 		Assert.Equal(rule == "critical", Engine.LiveObjects().Any(g => g.name == "Critical(Clone)"));
