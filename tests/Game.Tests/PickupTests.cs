@@ -223,9 +223,6 @@ public class PickupTests : GameTest
 	public void TheSearchOrbFoundAtThePlayerPlaysItsCutsceneAndLeavesTheInventory()
 	{
 		Level();
-		TextManager texts = TextManager.FindTextManager();
-		texts.optionParent = new GameObject("Options");
-		texts.backgroundTexture = texts.gameObject.AddComponent<UITexture>();
 		InteractArea found = Placed<InteractArea>(new Vector3(0f, -5f, 0f), a => a.triggerMode = TriggerMode.Message);
 		found.cutscene = Scene.Add<CutscenePlayer>(found.gameObject, c => { c.usesPriority = false; c.canSkipSequence = false; c.destroyAfter = true; c.actions = new CutsceneAction[0]; });
 		Placed<SearchOrb>(AtPlayer, o => { o.distances = new[] { 20f, 10f }; o.orbFoundCut = found; });

@@ -754,6 +754,7 @@ public class PuzzleTests : LevelTest
 		Scene.Add<DualAnimPlatformTrigger>(dual, d => { d.trigger = A; d.camPos = camPos; d.movementSound = d.finishSound = new AudioClip("move", 1f); });
 		Scene.Add<NextAnimPlatformTrigger>(next, n => { n.trigger = B; n.animNames = new[] { "pos1", "pos2" }; });
 		GameObject hit = Scene.Object("HitSwitch");
+		hit.tag = "Enemy";
 		hit.AddComponent<BoxCollider>();
 		Scene.Add<ActivateSwitchOnHit>(hit, h =>
 		{
@@ -764,7 +765,7 @@ public class PuzzleTests : LevelTest
 		LevelEnemies lvl = Level();
 		Engine.Run(1.1f);
 
-		Hit(hit);
+		Attack(hit);
 		Assert.True(dualAnim.IsPlaying("UpAnim") && nextAnim.IsPlaying("pos1"));
 		Assert.Equal(camPos.transform.position, Camera.main.transform.position);
 		Assert.False(lvl.playerHasControl);

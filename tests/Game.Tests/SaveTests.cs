@@ -216,9 +216,6 @@ public class SaveTests : GameTest
 		Scene.BuildLevel();
 		PersistentData pData = PersistentData.pData;
 		Assert.True(pData.SteamInitialized());
-		GameObject reader = new GameObject("Reader");
-		reader.transform.parent = new GameObject("Narration").transform;
-		TextManager.FindTextManager().memoryReader = reader.AddComponent<MemoryReader>();
 		DropPickup pickup = Scene.Add<DropPickup>(Scene.Object("Memory"), d =>
 		{
 			d.itemSwitch = E_PSwitchs.ITEM000;

@@ -167,15 +167,9 @@ public class SoundTests : GameTest
 	{
 		AudioClip tale = new AudioClip("tale", 30f);
 		Resources.Put("Sounds/MessengerTales/tale", tale);
-		GameObject page = Scene.Object("MemoryReader");
-		MemoryReader reader = Scene.Add<MemoryReader>(page, m =>
-		{
-			m.titleMemory = Scene.Child<UILabel>("Title", page.transform);
-			m.contentMemory = Scene.Child<UILabel>("Content", page.transform);
-			m.scroll = Scene.Child<UIScrollBar>("Scroll", page.transform);
-		});
 		LevelEnemies lvl = Scene.BuildLevel();
 		Engine.Step();
+		MemoryReader reader = TextManager.FindTextManager().memoryReader;
 		AudioSource music = MusicHandler.GetMusicHandler().GetComponent<AudioSource>();
 		Assert.Equal(0.5f, music.volume);
 

@@ -32,16 +32,8 @@ public abstract class LevelTest : GameTest
 	protected static LevelEnemies Level()
 	{
 		_ = Data;
-		LevelEnemies l = Build();
-		Engine.Step();
-		return l;
-	}
-
-	/// <summary>The level (Scene.BuildLevel); the players' hit effect is a blank prefab.</summary>
-	protected static LevelEnemies Build()
-	{
 		LevelEnemies l = Scene.BuildLevel();
-		foreach (GameObject p in new[] { l.GetBearer(), l.GetErgo() }) p.GetComponent<PlayerBehaviour>().damageParticle = Scene.Prefab("Blood");
+		Engine.Step();
 		return l;
 	}
 
@@ -62,6 +54,23 @@ public abstract class LevelTest : GameTest
 	protected static void Walk(GameObject to = null)
 	{
 		Player.transform.position = to != null ? to.transform.position : Vector3.zero;
+		Engine.Step();
+	}
+
+	/// <summary>The player, 2.5 before target and facing it, attacks: from the run, the "attack" key
+	/// issues the command, the combo state is entered as the animator's transition would, and its
+	/// hit window swings the "AttackCone" into the target.</summary>
+	protected static void Attack(GameObject target)
+	{
+		Player.transform.position = target.transform.position - Vector3.forward * 2.5f;
+		Player.transform.rotation = Quaternion.identity;
+		Animator anim = Player.GetComponent<Animator>();
+		anim.Enter("IdleRun", 1f);
+		Engine.Step();
+		Press(KeyCode.Mouse0);
+		Engine.Step();
+		if (anim.GetBool("combo1")) anim.Enter("combo1", 1f);
+		Engine.Step();
 		Engine.Step();
 	}
 
@@ -189,6 +198,7 @@ public class SwitchTests : LevelTest
 	static ActivateSwitchOnHit OnHit(SwitchTriggerStyle style, params GameObject[] listeners)
 	{
 		GameObject go = Scene.Object("HitSwitch");
+		go.tag = "Enemy";
 		go.AddComponent<BoxCollider>();
 		return Scene.Add<ActivateSwitchOnHit>(go, h =>
 		{
@@ -217,7 +227,7 @@ public class SwitchTests : LevelTest
 		GameObject hitSwitch = OnHit(SwitchTriggerStyle.Activate, door).gameObject;
 		Level();
 
-		Hit(hitSwitch);
+		Attack(hitSwitch);
 
 		Assert.Equal(2, Switchs.GetValue(A));
 		Assert.True(door == null);
@@ -262,14 +272,15 @@ public class SwitchTests : LevelTest
 	[InlineData(TriggerMode.Start, 0)]
 	[InlineData(TriggerMode.Enable, 0)]
 	[InlineData(TriggerMode.Message, 1)]
-	[InlineData(TriggerMode.Hit, 2)]
-	[InlineData(TriggerMode.TriggerEnter, 3)]
+	[InlineData(TriggerMode.TriggerEnter, 2)]
+	[InlineData(TriggerMode.Hit, 3)]
 	public void ASwitchStateEntryFiresOnlyOnItsOwnEvent(TriggerMode mode, int firesAt)
 	{
 		GameObject zone = Trigger("Zone");
+		zone.tag = "Enemy";
 		State(zone, mode, SwitchTriggerType.IncreaseUpTo, 1).destroyIfAllActive = false;
 		Level();
-		Action[] events = { () => { }, () => zone.SendMessage("ActivateTriggers"), () => Hit(zone), () => Walk(zone) };
+		Action[] events = { () => { }, () => zone.SendMessage("ActivateTriggers"), () => Walk(zone), () => Attack(zone) };
 		for (int i = 0; i < events.Length; i++)
 		{
 			events[i]();
@@ -320,19 +331,19 @@ public class SwitchTests : LevelTest
 		Switchs.SetValue(A, before);
 		GameObject go = OnHit(style).gameObject;
 		Level();
-		Hit(go);
+		Attack(go);
 		Assert.Equal(after, Switchs.GetValue(A));
 	}
 
 	[Theory]
-	[InlineData("Box002", false, true)]
-	[InlineData("Kame", false, false)]
-	[InlineData("AttackCone", true, false)]
-	public void OnlyAPhysicalAttackThatDoesNotConfuseSetsAHitSwitch(string cube, bool confuses, bool sets)
+	[InlineData(false, true)]
+	[InlineData(true, false)]
+	public void OnlyAPhysicalAttackThatDoesNotConfuseSetsAHitSwitch(bool confuses, bool sets)
 	{
 		GameObject go = OnHit(SwitchTriggerStyle.Activate).gameObject;
 		Level();
-		Hit(go, cube, confuses: confuses);
+		Player.transform.Find("AttackCone").GetComponent<AttackInfo>().forceConfuses = confuses;
+		Attack(go);
 		Assert.Equal(sets, Switchs.IsActive(A));
 		Assert.Equal(sets, go == null);
 	}

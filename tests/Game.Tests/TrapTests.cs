@@ -106,7 +106,7 @@ public class TrapTests : LevelTest
 		zone.AddComponent<KillToCheckpoint>();
 		Level();
 		bool reloaded = false;
-		Engine.Scenes["Test"] = () => { reloaded = true; Build(); };
+		Engine.Scenes["Test"] = () => { reloaded = true; Scene.BuildLevel(); };
 
 		Walk(zone);
 		Engine.Step();
