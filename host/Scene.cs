@@ -109,10 +109,11 @@ public static class Scene
 
 	/// <summary>A UIIntergate with the option widgets its Awake reads (popup items stand for their
 	/// values) and the difficulty popup and its confirmation wired as in the scenes. With mainMenu it
-	/// also holds the main menu panels: login, slot list (selectMenu, five slot labels) and the skin
-	/// choice, one skin per requirement kind (free, completed game, pack), named by its text code,
-	/// each a player prefab. Under parent when given (a prefab's part).</summary>
-	public static UIIntergate Intergate(bool mainMenu, Transform parent = null)
+	/// also holds the main menu panels: login (with blank clips for a failed and a good login), slot
+	/// list (selectMenu, five slot labels) and the skin choice, one skin per requirement kind (free,
+	/// completed game, pack), named by its text code, each a player prefab. Under parent when given
+	/// (a prefab's part).</summary>
+	static UIIntergate Intergate(bool mainMenu, Transform parent = null)
 	{
 		GameObject go = Object(mainMenu ? "Main Menu" : "Options", parent);
 		Transform t = go.transform;
@@ -149,6 +150,8 @@ public static class Scene
 			ui.login = Object("Login", t);
 			ui.login.SetActive(false);
 			ui.username = ui.login.AddComponent<UIInput>();
+			ui.failLogin = new AudioClip("failLogin", 0.5f);
+			ui.successLogin = new AudioClip("successLogin", 0.5f);
 			ui.selectMenu = Object("Slots", t);
 			ui.selectMenu.SetActive(false);
 			ui.slotText = Enumerable.Range(1, 5).Select(i => Child<UILabel>("Slot" + i, ui.selectMenu.transform)).ToArray();
@@ -165,18 +168,20 @@ public static class Scene
 		});
 	}
 
-	/// <summary>The main menu scene (jobs.md §0.2): a LevelEnemies in menu mode, a TextManager, the
-	/// UIIntergate with its panels, and the menu buttons Continue, New Game, Load Game and Tutorial
-	/// (menuBts in that order). StartGame sits on Continue, New Game and Tutorial, all entering the
-	/// newGameScene ChangeScene (to firstLevel at entry); the new-game and continue fades end on the
-	/// New Game and Continue buttons, from a clear fade texture. Continue is grey until a save exists
-	/// (then New Game's colours). The main camera carries the image effects; a StartFadeCamera brings
-	/// back the time scale and the sound that the scene change left off.</summary>
+	/// <summary>The main menu scene (jobs.md §0.2): a LevelEnemies in menu mode, a TextManager, a
+	/// MusicHandler, the UIIntergate with its panels and its option widgets (wired once its Awake has
+	/// filled them), and the menu buttons Continue, New Game, Load Game and Tutorial (menuBts in that
+	/// order). StartGame sits on Continue, New Game and Tutorial, all entering the newGameScene
+	/// ChangeScene (to firstLevel at entry); the new-game and continue fades end on the New Game and
+	/// Continue buttons, from a clear fade texture. Continue is grey until a save exists (then New
+	/// Game's colours). The main camera carries the image effects; a StartFadeCamera brings back the
+	/// time scale and the sound that the scene change left off.</summary>
 	public static UIIntergate BuildMenu(string firstLevel, string entry)
 	{
 		MainCamera();
 		MenuLevel();
 		Texts();
+		Music();
 		Object("StartFade").AddComponent<StartFadeCamera>();
 		UIIntergate ui = Intergate(true);
 		ChangeScene first = Add<ChangeScene>(Object("New Game Scene"), c =>
@@ -202,6 +207,7 @@ public static class Scene
 		ui.newFade = Add<UIFade>(black.gameObject, f => { f.fadeWidget = black; f.target = ui.menuBts[1].gameObject; });
 		ui.continueFade = Add<UIFade>(Object("ContinueFade", ui.transform), f => { f.fadeWidget = black; f.target = ui.menuBts[0].gameObject; });
 		Activate();
+		Wire(ui);
 		return ui;
 	}
 
@@ -224,9 +230,11 @@ public static class Scene
 	}
 
 	/// <summary>A level scene (jobs.md §0.2 point 3, §0.3, §0.4): PersistentData first (the living
-	/// one is kept, e.g. after StartGame), the main camera with MouseCamera, the interface (bars,
-	/// texts, level title, talk portraits), MusicHandler, HitManager, StepSoundManager, the "Enemy"
-	/// and "Effect" pools, a floor, the CheckPoint named entryPoint (else pData's entry point, else
+	/// one is kept, e.g. after StartGame), the main camera with MouseCamera and the image effects, the
+	/// interface (bars, texts, level title, talk portraits, the minimap: its map under the panel it
+	/// hides with, the player's arrow turned against the minimap's root three levels up, the enemy
+	/// mark beside it), MusicHandler, HitManager, StepSoundManager, the "Enemy" and "Effect" pools, a
+	/// floor, the CheckPoint named entryPoint (else pData's entry point, else
 	/// "Start"), the StartFadeCamera, and the LevelEnemies, out of menu mode, with its menu prefabs,
 	/// its ChangeScene to the menu scene (no save) and TextManager beside it. The two player prefabs are
 	/// put where PersistentData loads them from ("PrefabPlayers/bearer prefab", "ergo prefab");
@@ -240,10 +248,8 @@ public static class Scene
 		Resources.Put("PrefabPlayers/bearer prefab", Player("bearer prefab", true, players));
 		Resources.Put("PrefabPlayers/ergo prefab", Player("ergo prefab", false, players));
 
-		GameObject main = Object("Main Camera");
-		main.tag = "MainCamera";
+		GameObject main = MainCamera();
 		main.transform.position = new Vector3(0f, 2f, -6f);
-		main.AddComponent<Camera>();
 		Add<MouseCamera>(main, m =>
 		{
 			m.normalDirection = new Vector3(-1f, 0f, 0f);
@@ -288,6 +294,7 @@ public static class Scene
 		title.gameObject.SetActive(false);
 		GameObject saving = Object("Saving", gui);
 		saving.SetActive(false);
+		Transform minimap = Object("Minimap", gui).transform;
 
 		Music();
 		Add<HitManager>(Object("HitManager"));
@@ -327,6 +334,9 @@ public static class Scene
 			l.titleLabel = Child<UILabel>("Title", title.transform);
 			l.subtitleLabel = Child<UILabel>("Subtitle", title.transform);
 			l.savingImage = saving;
+			l.mapTexture = Child<UITexture>("Map", Object("MapPanel", minimap).transform).transform;
+			l.playerArrow = Child<UISprite>("Arrow", Object("Marks", Object("Frame", minimap).transform).transform).transform;
+			l.enemyMark = Prefab("EnemyMark");
 			l.lockonPrefab = Prefab("lockon");
 			l.lockonPrefab.AddComponent<MeshRenderer>();
 			l.minibarPrefab = Prefab("minibar");
@@ -426,33 +436,60 @@ public static class Scene
 	}
 
 	/// <summary>The pause menu prefab, hidden until LevelEnemies opens it: the buttons Continue
-	/// (Continue), Options (shows the options host in their place) and Main Menu (GoMainMenu); the
-	/// options host, hidden, whose MenuBack (Esc) clicks its Back button, which shows the buttons
-	/// again.</summary>
+	/// (Continue), Options (shows the options host in their place) and Main Menu (GoMainMenu), whose
+	/// ExitOnEsc (Esc, pad cancel) closes the menu by Continue's DestroyWindow; the options host,
+	/// hidden, whose MenuBack (Esc, pad cancel) clicks its Back button, which shows the buttons again.
+	/// The buttons' ExitOnEsc turns that MenuBack off while they show and back on when they hide.</summary>
 	static GameObject PauseMenu()
 	{
 		GameObject menu = Prefab("pauseMenu");
 		menu.SetActive(false);
 		GameObject buttons = Object("Buttons", menu.transform);
-		Button("Continue", buttons.transform).gameObject.AddComponent<Continue>();
+		GameObject cont = Button("Continue", buttons.transform).gameObject;
+		cont.AddComponent<Continue>();
 		UIIntergate options = OptionsHost(menu.transform);
 		Wire(options);
 		options.gameObject.SetActive(false);
 		GameObject back = Activates(Button("Back", options.transform).gameObject, (options.gameObject, false), (buttons, true));
-		Add<MenuBack>(options.gameObject, b => b.backButton = back);
+		MenuBack optionsBack = Add<MenuBack>(options.gameObject, b => b.backButton = back);
+		Add<ExitOnEsc>(buttons, e =>
+		{
+			e.back = optionsBack;
+			e.turnOffThisOnEsc = false;
+			e.restoreEscOnDisable = true;
+			e.sendMsgOnClose = cont;
+			e.msg = "DestroyWindow";
+		});
 		Activates(Button("Options", buttons.transform).gameObject, (options.gameObject, true), (buttons, false));
 		Button("Main Menu", buttons.transform).gameObject.AddComponent<GoMainMenu>();
 		return menu;
 	}
 
 	/// <summary>The inventory prefab, hidden until opened: InventoryManager with its page tabs "0" to
-	/// "4" (2 the items, 4 the map) and a Close button (Continue).</summary>
+	/// "4" (2 the items, 4 the map; buttons, whose colour shows the selected one), RLNavigation over
+	/// the tabs (the triggers and left/right, held back while the manager has a list to scroll), a
+	/// Close button (Continue) and ExitOnEsc, whose Esc or pad cancel closes the inventory by Close's
+	/// DestroyWindow (its MenuBack, which would click Close, is off while it is open).</summary>
 	static GameObject Inventory()
 	{
 		GameObject inv = Prefab("inventory");
 		inv.SetActive(false);
-		Add<InventoryManager>(inv, m => m.pages = Enumerable.Range(0, 5).Select(i => Object(i.ToString(), inv.transform)).ToArray());
-		Button("Close", inv.transform).gameObject.AddComponent<Continue>();
+		GameObject[] tabs = Enumerable.Range(0, 5).Select(i => Button(i.ToString(), inv.transform).gameObject).ToArray();
+		InventoryManager manager = Add<InventoryManager>(inv, m => m.pages = tabs);
+		Add<RLNavigation>(inv, n =>
+		{
+			n.navigationElements = tabs;
+			n.usingTriggers = n.alsoLeftRight = n.alterMainButton = true;
+			n.inventoryMgr = manager;
+		});
+		GameObject close = Button("Close", inv.transform).gameObject;
+		close.AddComponent<Continue>();
+		Add<ExitOnEsc>(inv, e =>
+		{
+			e.back = Add<MenuBack>(inv, b => b.backButton = close);
+			e.sendMsgOnClose = close;
+			e.msg = "DestroyWindow";
+		});
 		return inv;
 	}
 
@@ -485,13 +522,14 @@ public static class Scene
 
 	/// <summary>The scene's main camera with the image effects that the antialiasing and motion
 	/// blur settings drive.</summary>
-	static void MainCamera()
+	static GameObject MainCamera()
 	{
 		GameObject cam = Object("Main Camera");
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
 		cam.AddComponent<AntialiasingAsPostEffect>();
 		cam.AddComponent<AmplifyMotionEffect>();
+		return cam;
 	}
 
 	/// <summary>A player prefab: the scripts the character carries (with blank hit particles), its
@@ -646,26 +684,14 @@ public static class Scene
 		return button;
 	}
 
-	/// <summary>The options' host in the scene, built after PersistentData; Activate wakes it (with
-	/// anything else pending), then the widgets' onChange is wired to the handlers, after Awake has
-	/// filled the widgets.</summary>
-	public static UIIntergate Options()
-	{
-		UIIntergate ui = OptionsHost(null);
-		Activate();
-		Wire(ui);
-		return ui;
-	}
-
-	/// <summary>The options' host (UIIntergate, in the main menu and the pause menu) with the
-	/// widgets it reads, a keyboard and a pad button per key binding (panels "Keys" and "PadKeys",
-	/// each with MenuBack and SetKeysWithPData) and the key defaults of GameData.</summary>
+	/// <summary>The pause menu's options host (UIIntergate) with the widgets it reads, a keyboard and
+	/// a pad button per key binding, right under it so that the MenuBack a key capture turns off is
+	/// the options' own (which takes Esc), SetKeysWithPData and the key defaults of GameData.</summary>
 	static UIIntergate OptionsHost(Transform parent)
 	{
 		UIIntergate ui = Intergate(false, parent);
 		Transform root = ui.transform;
 		KeyCommand[] defaults = GameData.Keys();
-		GameObject keys = Object("Keys", root), pads = Object("PadKeys", root);
 		ui.showEnemyDmg = Child<UIToggle>("EnemyDamage", root);
 		ui.showPlayerDmg = Child<UIToggle>("PlayerDamage", root);
 		ui.showEnemyLifebars = Child<UIToggle>("EnemyLifebars", root);
@@ -675,17 +701,14 @@ public static class Scene
 		ui.keyNames = defaults.Select(k => k.name).ToArray();
 		ui.origKeys = defaults.Select(k => k.primaryKey).ToArray();
 		ui.padWin = defaults.Select(k => k.padKey).ToArray();
-		ui.keys = defaults.Select(k => KeyButton(k.name, false, keys.transform)).ToArray();
-		ui.padKeys = defaults.Select(k => KeyButton(k.name, true, pads.transform)).ToArray();
-		foreach (GameObject panel in new[] { keys, pads })
-		{
-			panel.AddComponent<MenuBack>();
-			panel.AddComponent<SetKeysWithPData>();
-		}
+		ui.keys = defaults.Select(k => KeyButton(k.name, false, root)).ToArray();
+		ui.padKeys = defaults.Select(k => KeyButton(k.name, true, root)).ToArray();
+		root.gameObject.AddComponent<SetKeysWithPData>();
 		return ui;
 	}
 
-	/// <summary>Wires the option widgets' onChange to their handlers, as the inspector does.</summary>
+	/// <summary>Wires the option widgets' onChange to their handlers, as the inspector does (the
+	/// gameplay toggles where the options hold them).</summary>
 	static void Wire(UIIntergate ui)
 	{
 		EventDelegate.Add(ui.musicScroll.onChange, ui.StoreMusic);
@@ -700,6 +723,7 @@ public static class Scene
 		EventDelegate.Add(ui.antialiasing.onChange, ui.SetAntialiasing);
 		EventDelegate.Add(ui.language.onChange, ui.SetLanguage);
 		EventDelegate.Add(ui.invertY.onChange, ui.StorePadUse);
+		if (ui.showEnemyDmg == null) return;
 		EventDelegate.Add(ui.showEnemyDmg.onChange, ui.ShowEnemyDamage);
 		EventDelegate.Add(ui.showPlayerDmg.onChange, ui.ShowPlayerDamage);
 		EventDelegate.Add(ui.showEnemyLifebars.onChange, ui.ShowEnemyLifebars);

@@ -60,13 +60,14 @@ public class InventoryManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Opens on the page startMenuIn asks for (the first when 0) and clears it, as the map key
-	/// waits for it to be 0 again.
+	/// Opens on the page startMenuIn asks for (the first when 0) and clears it, and ends a
+	/// tutorial that sent the player here, as the map key waits for both to be 0 again.
 	/// </summary>
 	void OnEnable() {
 		LevelEnemies lvlEnemies = LevelEnemies.GetLevelEnemies();
 		pages[lvlEnemies.startMenuIn].SendMessage("OnSelect", true);
 		lvlEnemies.startMenuIn = 0;
+		lvlEnemies.tutorial = 0;
 	}
 
 	/// <summary>

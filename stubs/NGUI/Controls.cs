@@ -4,8 +4,8 @@
 // What it does: each control holds its value; setting a different value runs the control's
 // onChange delegates with the static `current` set to that control (restored afterwards).
 // Progress values and scroll-bar sizes are kept in 0..1. A toggle flips on the OnClick message.
-// UIButtonColor tracks hover/press from the OnHover/OnPress messages and writes the colour of its
-// state onto the widget of its object.
+// UIButtonColor tracks hover/press from the OnHover/OnPress messages (a selection, OnSelect, shows
+// as hover) and writes the colour of its state onto the widget of its object.
 // What it doesn't do: no dragging, no popup window (isOpen stays false unless a test sets it), no
 // typing into UIInput, no colour animation, no toggle groups.
 using System.Collections.Generic;
@@ -204,6 +204,8 @@ public class UIButtonColor : UIWidgetContainer
 		mPressed = isPressed;
 		UpdateColor(false);
 	}
+
+	protected void OnSelect(bool isSelected) { OnHover(isSelected); }
 }
 
 /// <summary>A text field; holds its text (never null).</summary>

@@ -52,9 +52,7 @@ public class BootTests : GameTest
 		Assert.Equal(0f, ui.newFade.fadeWidget.alpha);
 
 		ui.antialiasing.value = "Low";
-		ui.SetAntialiasing();
 		ui.blur.value = "2";
-		ui.SetBlur();
 		Assert.True(Camera.main.GetComponent<AmplifyMotionEffect>().enabled);
 		string[] config = PlayerPrefs.GetString("config").Split(';');
 		Assert.Equal(("Low", "2"), (config[0], config[config.Length - 1]));

@@ -369,27 +369,16 @@ public class CameraTests : GameTest
 
 	// ---------------------------------------------------------------- job 95
 
-	/// <summary>The minimap of the level's interface: the map texture under the panel it hides with,
-	/// the player's arrow (turned against the minimap's root, three levels up), the enemy mark,
-	/// and one floor zone with the maps of the ground and of that floor.</summary>
+	/// <summary>A level with one floor zone, and the maps of the ground and of that floor on its
+	/// minimap's panel.</summary>
 	static LevelEnemies MinimapLevel(Vector3 floorAt)
 	{
-		Transform root = Scene.Object("Minimap").transform;
-		Transform panel = Scene.Object("MapPanel", root).transform;
-		Transform map = Scene.Object("MapTexture", panel).transform;
-		map.localPosition = new Vector3(1f, 0f, 2f);
-		Transform arrow = Scene.Object("Arrow", Scene.Object("Items", Scene.Object("Frame", root).transform).transform).transform;
-		GameObject mark = Scene.Prefab("EnemyMark");
-		GameObject[] floors = { Scene.Object("GroundMap", panel), Scene.Object("FloorMap", panel) };
-		foreach (GameObject f in floors) f.SetActive(false);
 		PlayerInsider floor = Scene.Add<PlayerInsider>(Zone("Floor1", floorAt));
 		return Scene.BuildLevel(null, null, l =>
 		{
-			l.mapTexture = map;
-			l.playerArrow = arrow;
-			l.enemyMark = mark;
 			l.floorColliders = new[] { floor };
-			l.floorMinimaps = floors;
+			l.floorMinimaps = new[] { "GroundMap", "FloorMap" }.Select(n => Scene.Object(n, l.mapTexture.parent)).ToArray();
+			foreach (GameObject f in l.floorMinimaps) f.SetActive(false);
 		});
 	}
 
@@ -416,7 +405,7 @@ public class CameraTests : GameTest
 		player.rotation = Quaternion.Euler(0f, 90f, 0f);
 		Engine.Step();
 
-		Assert.Equal(new Vector3(-9f, 0f, -3f), lvl.mapTexture.position);
+		Assert.Equal(new Vector3(-10f, 0f, -5f), lvl.mapTexture.position - lvl.mapTexture.parent.position);
 		Assert.Equal(270f, lvl.playerArrow.localEulerAngles.z, 0.01f);
 		Transform[] marks = lvl.playerArrow.parent.Cast<Transform>().Where(t => t.name.StartsWith("EnemyMark")).ToArray();
 		Assert.Equal(new[] { new Vector3(3f, 0f, 0f), new Vector3(0f, 0f, 4f) }, marks.Select(m => m.position - lvl.playerArrow.position));
@@ -432,20 +421,25 @@ public class CameraTests : GameTest
 	{
 		Vector3 floor = new Vector3(50f, 0f, 0f);
 		LevelEnemies lvl = MinimapLevel(floor);
-		UIIntergate ui = Scene.Options();
 		GameObject panel = lvl.mapTexture.parent.gameObject;
 		GameObject[] maps = lvl.floorMinimaps;
-		Engine.Run(1f);
+		FadeIn();
 		Assert.Equal(new[] { true, false }, maps.Select(m => m.activeSelf));
 
 		lvl.PlayerGObj.transform.position = floor;
 		Engine.Step();
+		UIIntergate ui = PauseTests.Options();
 		ui.showMinimap.value = false;
 		Engine.Step();
 		Assert.False(panel.activeSelf);
 		Assert.Equal(new[] { false, false }, maps.Select(m => m.activeSelf));
 
 		ui.showMinimap.value = true;
+		foreach (int back in new[] { 0, 1 })
+		{
+			Press(KeyCode.Escape);
+			Engine.Step();
+		}
 		Engine.Run(1f);
 		Assert.True(panel.activeSelf);
 		Assert.Equal(new[] { false, true }, maps.Select(m => m.activeSelf));

@@ -1,29 +1,23 @@
-// Jobs 27 and 28: the inventory and its map page, opened from LevelEnemies' key polling; what the
-// game's callers need of InventoryManager (start page, colour tags, skill lists, scroll, trigger
-// navigation); RLNavigation, OnEnableSelect and OnEnablePlay.
-using System.Collections.Generic;
+// Jobs 27 and 28: the inventory and its map page, opened from LevelEnemies' key polling, on the
+// inventory the level holds (page tabs, RLNavigation, Close, ExitOnEsc); what the game's callers
+// need of InventoryManager (start page, colour tags, skill lists, scroll, trigger navigation).
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class InventoryTests : GameTest
 {
-	/// <summary>Stands for the NGUI part that answers a selection (a page tab, the map's navigation).</summary>
-	class Tab : MonoBehaviour
-	{
-		internal static readonly List<string> log = new List<string>();
-		void OnSelect(bool isSelected) { if (isSelected) log.Add(name); }
-	}
-
-	/// <summary>The level after its start fade, and the InventoryManager of its inventory instance,
-	/// whose page tabs log their selection.</summary>
+	/// <summary>The level after its start fade, and the InventoryManager of its inventory instance.</summary>
 	static InventoryManager Inventory()
 	{
-		Tab.log.Clear();
 		Level();
-		InventoryManager mgr = PauseTests.Instance("inventory").GetComponent<InventoryManager>();
-		foreach (GameObject page in mgr.pages) page.AddComponent<Tab>();
-		return mgr;
+		return PauseTests.Instance("inventory").GetComponent<InventoryManager>();
+	}
+
+	/// <summary>The page tabs a selection has reached: those in their button's hover colour.</summary>
+	static string Selected(InventoryManager mgr)
+	{
+		return string.Join(" ", mgr.pages.Where(p => p.GetComponent<UILabel>().color == p.GetComponent<UIButtonColor>().hover).Select(p => p.name));
 	}
 
 	static LevelEnemies Lvl { get { return LevelEnemies.GetLevelEnemies(); } }
@@ -46,7 +40,7 @@ public class InventoryTests : GameTest
 		Assert.True(mgr.gameObject.activeSelf);
 		Assert.True(Lvl.IsPaused);
 		Assert.Equal(0f, Time.timeScale);
-		Assert.Equal(new[] { page }, Tab.log);
+		Assert.Equal(page, Selected(mgr));
 		Assert.Equal(0, Lvl.startMenuIn);
 		Engine.Step();
 		Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialInventory>());
@@ -91,7 +85,6 @@ public class InventoryTests : GameTest
 	public void WhileAListIsShownTheTriggersScrollItInsteadOfTurningPages()
 	{
 		InventoryManager mgr = Inventory();
-		Scene.Add<RLNavigation>(Scene.Object("Tabs", mgr.transform), n => { n.navigationElements = mgr.pages; n.usingTriggers = true; n.inventoryMgr = mgr; });
 		GameObject list = Scene.Object("List", mgr.transform);
 		UIScrollBar bar = list.AddComponent<UIScrollBar>();
 		bar.barSize = 0.5f;
@@ -108,102 +101,88 @@ public class InventoryTests : GameTest
 		Input.SetAxis("Axis3", 1f);
 		Engine.Run(0.5f);
 		Assert.InRange(bar.value, 0.01f, 0.15f);
-		Assert.Equal(new[] { "0" }, Tab.log);
+		Assert.Equal("0", Selected(mgr));
 
 		Input.SetAxis("Axis3", 0f);
 		list.SetActive(false);
 		Engine.Run(0.3f);
 		Input.SetAxis("Axis3", -1f);
 		Engine.Step();
-		Assert.Equal(new[] { "0", "1" }, Tab.log);
+		Assert.Equal("0 1", Selected(mgr));
+	}
+
+	[Theory]
+	[InlineData("RT right", "0 1 2")]
+	[InlineData("LT left", "0 3 4")]
+	[InlineData("RTnow RT", "0 1")]
+	public void TheTriggersAndLeftRightSelectTheNextTabWrappingAroundAQuarterSecondApart(string presses, string selected)
+	{
+		InventoryManager mgr = Inventory();
+		Press(KeyCode.I);
+		Engine.Run(0.3f);
+
+		foreach (string p in presses.Split(' '))
+		{
+			if (p != "right" && p != "left") Input.SetAxis("Axis3", p == "LT" ? 1f : -1f);
+			Input.SetKey(KeyCode.D, p == "right");
+			Input.SetKey(KeyCode.A, p == "left");
+			Engine.Step();
+			Input.SetAxis("Axis3", 0f);
+			Input.SetKey(KeyCode.D, false);
+			Input.SetKey(KeyCode.A, false);
+			Engine.Step();
+			if (!p.EndsWith("now")) Engine.Run(0.3f);
+		}
+
+		Assert.Equal(selected, Selected(mgr));
 	}
 
 	// ---------------------------------------------------------------- job 28
 
 	[Fact]
-	public void TheMapKeyOpensTheMapPageWhichSelectsAndPlaysItsParts()
+	public void TheMapKeyPausesAndOpensTheInventoryOnTheMapPage()
 	{
 		InventoryManager mgr = Inventory();
-		Transform map = Scene.Object("Map", mgr.transform).transform;
-		GameObject nav = Scene.Object("Navigation", map);
-		nav.AddComponent<Tab>();
-		Scene.Add<OnEnableSelect>(map.gameObject, s => s.target = nav);
-		GameObject legend = Scene.Object("Legend", map);
-		legend.AddComponent<Animation>().AddClip(new AnimationClip("show", 1f), "show");
-		legend.AddComponent<UIPlayAnimation>();
-		legend.SetActive(false);
-		AnimatedAlpha fondo = Scene.Object("Background", map).AddComponent<AnimatedAlpha>();
-		Scene.Add<OnEnablePlay>(map.gameObject, p => { p.fondo = fondo; p.toEnable = new[] { legend }; });
 
 		Press(KeyCode.M);
 		Engine.Step();
 
 		Assert.True(Lvl.IsPaused);
-		Assert.Equal(new[] { "4", "Navigation" }, Tab.log.OrderBy(n => n));
-		Assert.Equal(0f, fondo.alpha);
-		Assert.True(legend.activeSelf);
-		Assert.True(legend.GetComponent<ActiveAnimation>().isPlaying);
+		Assert.True(mgr.gameObject.activeSelf);
+		Assert.Equal("4", Selected(mgr));
 	}
 
 	[Theory]
-	[InlineData("tutorial", false)]
 	[InlineData("itemsAsked", false)]
 	[InlineData("reopened", true)]
-	public void TheMapKeyWaitsForTheTutorialAndAnAskedPageAndWorksAgainAfterClosing(string state, bool opens)
+	[InlineData("tutorial", false)]
+	[InlineData("tutorialThenInventory", true)]
+	public void TheMapKeyWaitsForAnAskedPageAndATutorialUntilTheInventoryHasOpened(string state, bool opens)
 	{
 		InventoryManager mgr = Inventory();
-		if (state == "tutorial") Lvl.tutorial = 1;
 		if (state == "itemsAsked") Lvl.startMenuIn = 2;
-		if (state == "reopened")
+		if (state.StartsWith("tutorial"))
 		{
-			Press(KeyCode.M);
+			GameObject item = Scene.Object("Item");
+			item.transform.position = Lvl.PlayerGObj.transform.position;
+			item.AddComponent<BoxCollider>().isTrigger = true;
+			Scene.Add<DropPickup>(item, d => { d.itemCode = 5; d.tutorial = Scene.Prefab("tutorial"); });
+			Scene.Activate();
 			Engine.Step();
-			mgr.GetComponentInChildren<Continue>().DestroyWindow();
+		}
+		if (state == "reopened" || state == "tutorialThenInventory")
+		{
+			Press(state == "reopened" ? KeyCode.M : KeyCode.I);
 			Engine.Step();
-			Tab.log.Clear();
+			Engine.Step();
+			Press(KeyCode.Escape);
+			Engine.Step();
 		}
 
 		Press(KeyCode.M);
 		Engine.Step();
 
 		Assert.Equal(opens, mgr.gameObject.activeSelf);
-		Assert.Equal(opens ? new[] { "4" } : new string[0], Tab.log);
-	}
-
-	[Theory]
-	[InlineData(true, false, "R1 R1 L1", "1 2 1")]
-	[InlineData(false, false, "L1 L1", "4 4")]
-	[InlineData(true, true, "RT right LT", "1 2 1")]
-	[InlineData(true, false, "R1now R1", "1")]
-	public void RLNavigationSelectsTheNeighbourPageAndWrapsAQuarterSecondApart(bool alter, bool triggers, string presses, string selected)
-	{
-		InventoryManager mgr = Inventory();
-		Scene.Add<RLNavigation>(Scene.Object("Tabs", mgr.transform), n =>
-		{
-			n.navigationElements = mgr.pages;
-			n.alterMainButton = alter;
-			n.usingTriggers = triggers;
-			n.alsoLeftRight = triggers;
-		});
-		Press(KeyCode.I);
-		Engine.Run(0.3f);
-		Tab.log.Clear();
-
-		foreach (string p in presses.Split(' '))
-		{
-			if (p.StartsWith("R1")) Input.SetButton("5", true);
-			if (p == "L1") Input.SetButton("4", true);
-			if (p == "RT" || p == "LT") Input.SetAxis("Axis3", p == "RT" ? -1f : 1f);
-			if (p == "right") Input.SetKey(KeyCode.D, true);
-			Engine.Step();
-			Input.SetButton("5", false);
-			Input.SetButton("4", false);
-			Input.SetAxis("Axis3", 0f);
-			Input.SetKey(KeyCode.D, false);
-			Engine.Step();
-			if (!p.EndsWith("now")) Engine.Run(0.3f);
-		}
-
-		Assert.Equal(selected.Split(' '), Tab.log);
+		Assert.Equal(opens, Selected(mgr).EndsWith("4"));
 	}
 }

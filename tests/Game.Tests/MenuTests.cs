@@ -8,7 +8,8 @@ public class MenuTests : GameTest
 {
 	const string First = "First Level";
 
-	static UIIntergate Menu()
+	/// <summary>The main menu scene (Scene.BuildMenu) as the logos load it, run a frame.</summary>
+	internal static UIIntergate Menu()
 	{
 		Engine.Scenes["Main Menu"] = () => Scene.BuildMenu(First, "Start");
 		Engine.Scenes[First] = Engine.Scenes["Level B"] = () => Scene.BuildLevel();
@@ -153,7 +154,6 @@ public class MenuTests : GameTest
 	public void TheTesterGateRefusesUnknownNamesAndQuitsAfterTen()
 	{
 		UIIntergate ui = Menu();
-		ui.failLogin = new AudioClip("fail", 1f);
 		ui.SendMessage("NewGameLogin");
 
 		for (int i = 1; i <= 10; i++)
@@ -168,19 +168,12 @@ public class MenuTests : GameTest
 		Assert.Equal(10, Object.FindObjectsOfType<AudioSource>().Sum(a => a.m_Played.Count(c => c == ui.failLogin)));
 	}
 
-	/// <summary>The options of a pause menu: a UIIntergate without the main menu's panels.</summary>
-	static UIIntergate Options()
-	{
-		UIIntergate ui = Scene.Intergate(false);
-		Scene.Activate();
-		return ui;
-	}
-
 	[Fact]
 	public void ChoosingEasyAsksThenLocksItAndTheSlotSavesIt()
 	{
-		PersistentData pData = StartGame();
-		UIIntergate ui = Options();
+		Level();
+		PersistentData pData = PersistentData.pData;
+		UIIntergate ui = PauseTests.Options();
 
 		ui.dificulty.value = "EASY";
 		Assert.True(ui.confirmationDificulty.activeSelf);
@@ -199,8 +192,9 @@ public class MenuTests : GameTest
 	[Fact]
 	public void CancellingEasyKeepsMediumAndTheMainMenuPopupIsLocked()
 	{
-		PersistentData pData = StartGame();
-		UIIntergate ui = Options();
+		Level();
+		PersistentData pData = PersistentData.pData;
+		UIIntergate ui = PauseTests.Options();
 		ui.dificulty.value = "EASY";
 		ui.SendMessage("DifCancel");
 		Assert.Equal("MEDIUM", ui.dificulty.value);
@@ -208,6 +202,7 @@ public class MenuTests : GameTest
 		Assert.Equal(E_DLevel.MEDIUM, pData.getDificultyLevel());
 		Assert.True(ui.dificulty.enabled);
 
+		NewProcess();
 		Assert.False(Menu().dificulty.GetComponent<Collider>().enabled);
 	}
 

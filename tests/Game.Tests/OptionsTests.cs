@@ -1,6 +1,6 @@
-// Jobs 17-25: the options (UIIntergate, in the main menu and the pause menu), their saving and
-// read-back on the next start, key and pad rebinding, and the control-scheme hints.
-using System;
+// Jobs 17-25: the options (UIIntergate, in the main menu and the pause menu, as the scenes hold
+// them), their saving and read-back on the next start, key and pad rebinding, and the
+// control-scheme hints.
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -15,15 +15,19 @@ public class OptionsTests : GameTest
 	PersistentData pData;
 	UIIntergate ui;
 
-	/// <summary>The first scene, then the options with the scene's MusicHandler and TextManager.</summary>
-	void Open(Action scene = null)
+	/// <summary>A level, and the options of its pause menu, opened as a player does.</summary>
+	void Open()
 	{
-		pData = StartGame();
-		if (scene != null) scene();
-		Scene.Music();
-		Scene.Texts();
-		ui = Scene.Options();
-		Engine.Step();
+		Level();
+		pData = PersistentData.pData;
+		ui = PauseTests.Options();
+	}
+
+	/// <summary>The main menu scene as the logos load it, and its options.</summary>
+	void OpenMenu()
+	{
+		ui = MenuTests.Menu();
+		pData = PersistentData.pData;
 	}
 
 	static string Saved(KeyCommand[] keys)
@@ -51,13 +55,13 @@ public class OptionsTests : GameTest
 	[Fact]
 	public void VolumesReachConfigLabelsAndSoundsAndAreSavedASecondAfterTheLastChange()
 	{
-		Open();
+		OpenMenu();
 		AudioSource sfx = Scene.Add<PlaySound>(new GameObject("Hit"), p => p.playAudio = new AudioClip("hit", 9f)).GetComponent<AudioSource>();
 		Engine.Run(1f);
 		string cloud = Path.Combine(dir, "cloud", "gomsave.dat");
 		File.Delete(cloud);
 
-		ui.SetMusic(0.25f);
+		ui.musicScroll.value = 0.25f;
 		ui.sfxScroll.value = 0.75f;
 		ui.SendMessage("IncreaseVoices");
 
@@ -70,7 +74,7 @@ public class OptionsTests : GameTest
 		Assert.Equal(0.25f, MusicHandler.GetMusicHandler().GetComponent<AudioSource>().volume);
 
 		Engine.Run(0.6f);
-		ui.SetVoices(0.4f);
+		ui.voicesScroll.value = 0.4f;
 		Engine.Run(0.8f);
 		Assert.False(File.Exists(cloud));
 		Engine.Run(0.3f);
@@ -81,8 +85,8 @@ public class OptionsTests : GameTest
 	[Fact]
 	public void SensitivityIsSavedAndReachesTheCamera()
 	{
-		MouseCamera cam = null;
-		Open(() => cam = Scene.Add<MouseCamera>(Camera.main.gameObject, m => m.enabled = false));
+		Open();
+		MouseCamera cam = Camera.main.GetComponent<MouseCamera>();
 
 		ui.mouseScroll.value = 0.75f;
 
@@ -147,14 +151,12 @@ public class OptionsTests : GameTest
 	[Fact]
 	public void LanguageRetranslatesEveryLabelAndIsKeptInConfigField10()
 	{
+		OpenMenu();
 		UIFont korean = new GameObject("KoreanFont").AddComponent<UIFont>();
-		UILabel label = null;
-		Open(() =>
-		{
-			GameObject go = Scene.Object("ContinueLabel");
-			label = go.AddComponent<UILabel>();
-			Scene.Add<UITranslate>(go, t => { t.key = "Continue"; t.koreanFont = korean; });
-		});
+		GameObject go = Scene.Object("ContinueLabel");
+		UILabel label = go.AddComponent<UILabel>();
+		Scene.Add<UITranslate>(go, t => { t.key = "Continue"; t.koreanFont = korean; });
+		Scene.Activate();
 		label.text = "";
 
 		ui.language.value = "KOR";
@@ -203,7 +205,7 @@ public class OptionsTests : GameTest
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void EscOrThePadStartCancelsACapture(bool pad)
+	public void EscOrThePadStartCancelsACaptureInTheOptionsWhichStayOpen(bool pad)
 	{
 		Open();
 		GameObject button = (pad ? ui.padKeys : ui.keys)[4];
@@ -215,6 +217,9 @@ public class OptionsTests : GameTest
 
 		Assert.Equal(before, Shown(button));
 		Assert.Equal(DefaultKeys, PlayerPrefs.GetString("Keys"));
+		Assert.True(ui.gameObject.activeSelf);
+		Assert.True(Engine.RunUntil(() => UISetKey.started >= 0f, 1f));
+		Assert.False(UICamera.blockControl);
 	}
 
 	[Fact]
@@ -267,7 +272,7 @@ public class OptionsTests : GameTest
 		if (!testPadKeys) Assert.Equal(bound, pData.GetKeyInfo("attack").padKey);
 	}
 
-	/// <summary>A pad button with TestPadKeys, on the pad panel.</summary>
+	/// <summary>A pad button with TestPadKeys, beside the pad buttons.</summary>
 	GameObject TestPad()
 	{
 		GameObject button = new GameObject("TestPad");
@@ -315,13 +320,11 @@ public class OptionsTests : GameTest
 		Assert.Equal("pad_xbutton", Shown(ui.padKeys[4]));
 	}
 
+	/// <summary>Back to the pause buttons and Options again, as clicks would.</summary>
 	void Reshow()
 	{
-		foreach (GameObject panel in new[] { ui.keys[0].transform.parent.gameObject, ui.padKeys[0].transform.parent.gameObject })
-		{
-			panel.SetActive(false);
-			panel.SetActive(true);
-		}
+		UICamera.Notify(ui.transform.Find("Back").gameObject, "OnClick", null);
+		UICamera.Notify(ui.transform.parent.Find("Buttons/Options").gameObject, "OnClick", null);
 	}
 
 	[Fact]

@@ -14,6 +14,16 @@ public class PauseTests : GameTest
 		return Engine.FindObjects(typeof(GameObject), true).Cast<GameObject>().Single(g => g.name == prefab + "(Clone)");
 	}
 
+	/// <summary>The level's pause menu opened by Esc and its Options clicked: the options it shows.</summary>
+	internal static UIIntergate Options()
+	{
+		Press(KeyCode.Escape);
+		Engine.Step();
+		UICamera.Notify(Instance("pauseMenu").transform.Find("Buttons/Options").gameObject, "OnClick", null);
+		Engine.Step();
+		return Instance("pauseMenu").GetComponentInChildren<UIIntergate>();
+	}
+
 	static AudioSource Sound(string name, bool loop = true)
 	{
 		AudioSource s = new GameObject(name).AddComponent<AudioSource>();
@@ -190,24 +200,48 @@ public class PauseTests : GameTest
 	// ---------------------------------------------------------------- job 30
 
 	[Fact]
-	public void OptionsInThePauseMenuTakeTheButtonsPlaceAndEscGoesBack()
+	public void OptionsInThePauseMenuTakeTheButtonsPlaceEscGoesBackAndThenClosesTheMenu()
 	{
 		LevelEnemies lvl = Level();
-		Transform menu = Instance("pauseMenu").transform;
-		GameObject buttons = menu.Find("Buttons").gameObject;
-		Press(KeyCode.Escape);
-		Engine.Step();
+		GameObject menu = Instance("pauseMenu");
+		GameObject buttons = menu.transform.Find("Buttons").gameObject;
 
-		UICamera.Notify(buttons.transform.Find("Options").gameObject, "OnClick", null);
-		Engine.Step();
-		UIIntergate options = menu.GetComponentInChildren<UIIntergate>();
+		UIIntergate options = Options();
 		Assert.Equal((true, false), (options.gameObject.activeSelf, buttons.activeSelf));
 		options.musicScroll.value = 0.2f;
 		Assert.Equal(0.2f, GameConfig.Instance.MusicVolume);
 
 		Press(KeyCode.Escape);
 		Engine.Step();
+		Engine.Step();
 		Assert.Equal((false, true, true), (options.gameObject.activeSelf, buttons.activeSelf, lvl.IsPaused));
+		Press(KeyCode.Escape);
+		Engine.Step();
+		Assert.Equal((false, false, 1f), (menu.activeSelf, lvl.IsPaused, Time.timeScale));
+	}
+
+	[Theory]
+	[InlineData("pauseMenu", "esc")]
+	[InlineData("pauseMenu", "pad")]
+	[InlineData("inventory", "esc")]
+	[InlineData("inventory", "pad")]
+	public void EscOrPadCancelInThePauseMenuOrTheInventoryResumesTheGame(string window, string how)
+	{
+		LevelEnemies lvl = Level();
+		GameObject menu = Instance(window);
+		Press(window == "pauseMenu" ? KeyCode.Escape : KeyCode.I);
+		Engine.Step();
+		Engine.Step();
+		Assert.True(menu.activeSelf && lvl.IsPaused);
+
+		if (how == "esc") Press(KeyCode.Escape);
+		else Input.SetButton("1", true);
+		Engine.Step();
+		Input.SetButton("1", false);
+
+		Assert.Equal((false, false, 1f), (menu.activeSelf, lvl.IsPaused, Time.timeScale));
+		Engine.Step();
+		Assert.False(menu.activeSelf);
 	}
 
 	/// <summary>A window with a MenuBack whose back button hides it, outside any level.</summary>

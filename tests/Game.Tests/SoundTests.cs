@@ -55,17 +55,17 @@ public class SoundTests : GameTest
 	[Fact]
 	public void TheMusicAndMusicSoundsFollowTheMusicOptionAndTheLevelFadesOutInRealTime()
 	{
-		AudioSource source = Music();
+		Level();
+		AudioSource source = MusicHandler.GetMusicHandler().GetComponent<AudioSource>();
 		AudioSource song = Sound(s => { s.isSfx = false; s.isMusic = true; });
-		UIIntergate ui = Scene.Options();
-		Engine.Step();
+		UIIntergate ui = PauseTests.Options();
 
 		ui.musicScroll.value = 0.2f;
 		Engine.Step();
 		Assert.Equal(0.2f, source.volume);
 		Assert.Equal(0.1f, song.volume, 4);
 
-		Time.timeScale = 0f;
+		Assert.Equal(0f, Time.timeScale);
 		MusicHandler.GetMusicHandler().FadeOutLevel();
 		Engine.Run(0.25f);
 		Assert.Equal(0.5f, AudioListener.volume, 1);
