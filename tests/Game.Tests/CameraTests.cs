@@ -435,11 +435,10 @@ public class CameraTests : GameTest
 		Assert.Equal(new[] { false, false }, maps.Select(m => m.activeSelf));
 
 		ui.showMinimap.value = true;
-		foreach (int back in new[] { 0, 1 })
-		{
-			Press(KeyCode.Escape);
-			Engine.Step();
-		}
+		Press(KeyCode.Escape);
+		Engine.Step();
+		Press(KeyCode.Escape);
+		Engine.Step();
 		Engine.Run(1f);
 		Assert.True(panel.activeSelf);
 		Assert.Equal(new[] { false, true }, maps.Select(m => m.activeSelf));

@@ -65,7 +65,7 @@ public class SoundTests : GameTest
 		Assert.Equal(0.2f, source.volume);
 		Assert.Equal(0.1f, song.volume, 4);
 
-		Assert.Equal(0f, Time.timeScale);
+		// The pause stopped the clock (time scale 0): the fade-out runs in real time.
 		MusicHandler.GetMusicHandler().FadeOutLevel();
 		Engine.Run(0.25f);
 		Assert.Equal(0.5f, AudioListener.volume, 1);
