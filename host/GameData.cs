@@ -22,7 +22,7 @@ public static class GameData
 	};
 	static readonly string[] pads =
 	{
-		"-Axis7", "+Axis7", "-Axis6", "+Axis6", "2", "0", "1", "3", "9", "8", "6", "14", "4", "5", "+Axis3", "-Axis3", "10", "11", "12", "13"
+		"+Axis7", "-Axis7", "-Axis6", "+Axis6", "2", "0", "1", "3", "9", "8", "6", "14", "4", "5", "+Axis3", "-Axis3", "10", "11", "12", "13"
 	};
 
 	/// <summary>The skills the preset spheres unlock (PresetSkills), those the player prefabs'

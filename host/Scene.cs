@@ -291,7 +291,7 @@ public static class Scene
 
 		Music();
 		Add<HitManager>(Object("HitManager"));
-		Add<StepSoundManager>(Object("StepSoundManager"));
+		Add<StepSoundManager>(Object("StepSoundManager"), s => s.defaultClip = new AudioClip("step", 0.2f));
 		foreach (string pool in new[] { "Enemy", "Effect" })
 			Add<SpawnPool>(Object("Pool_" + pool), p => p.poolName = pool);
 		BoxCollider floor = Object("Floor").AddComponent<BoxCollider>();
@@ -562,28 +562,43 @@ public static class Scene
 		};
 	}
 
-	/// <summary>A state's skill windows, open over the whole clip.</summary>
+	/// <summary>A state's skill windows, open over the whole clip, each naming the state it enters
+	/// (named as its condition), whose cost it checks.</summary>
 	static SkillWindow[] Skills(params string[] conditions)
 	{
-		return conditions.Select(k => new SkillWindow { condition = k, frameRange = new FrameRange(0f, 99f) }).ToArray();
+		return conditions.Select(k => new SkillWindow { condition = k, nextAnim = k, frameRange = new FrameRange(0f, 99f) }).ToArray();
 	}
 
-	/// <summary>The states both characters go through: IdleRun (root motion, turning, cancels into
-	/// the jump, dodge and combo, the transformation back into IdleRun, the neutral skills), the
-	/// jump ("Subida", MakeJump, cancelled into the double jump, the air skill), doublejump, the fall
-	/// "Bajada" and "land" (ResetDoubleJump), the air states steered by the stick; dodge (StartDodge,
-	/// FinishDodge at 0.4 s), fly (ConsumeKiFly), combo1 (500 ki, cancelled into combo2, the combo
-	/// skill, its hit window switching on the cone and its effect "slash" from the "Effect" pool)
-	/// and combo2 (300 zeon), the charge "assaultbegin" (StartCharge) and the charged beam "beam3"
-	/// (CheckBeam), pushloop, and minorhurt and hardhurt, both cancelled into the dodge.</summary>
+	/// <summary>A step sound window at the clip's start, with the level's default step clip (the
+	/// StepSoundManager swaps it by the floor's tag).</summary>
+	static SoundAnimWindow[] Steps()
+	{
+		return new[] { new SoundAnimWindow(new AudioClip("step", 0.2f)) };
+	}
+
+	/// <summary>The states both characters go through: IdleRun and run (root motion, turning, cancels
+	/// into the jump, dodge and combo, the transformation back into IdleRun; IdleRun the neutral
+	/// skills, run a step sound), the jump ("Subida", MakeJump, cancelled into the double jump, the
+	/// air skill), doublejump, the fall "Bajada" and "land" (ResetDoubleJump, a step sound), the air
+	/// states steered by the stick; dodge (StartDodge, FinishDodge at 0.4 s), fly (ConsumeKiFly),
+	/// combo1 (500 ki, cancelled into combo2, the combo skill, its hit window switching on the cone
+	/// and its effect "slash" from the "Effect" pool) and combo2 (300 zeon), the charge
+	/// "assaultbegin" (500 ki, moved by its clip's root motion, StartCharge, StopCharge when it is
+	/// left) and the charged beam "beam3" (300 zeon, CheckBeam, its projectile spawned when it ends
+	/// unless hurt), pushloop, and minorhurt and hardhurt, both cancelled into the dodge.</summary>
 	static AnimInfo[] Moves(GameObject cone)
 	{
-		AnimInfo idle = State("IdleRun", true, null, "jump", "jump", "Subida", "dodge", "dodge", "dodge", "attack", "combo1", "combo1");
-		idle.bRootMotion = true;
-		idle.allowsRotation = new[] { new FrameRange(0f, 99f) };
-		idle.rotationSpeed = new[] { 1f };
-		idle.transformWindow = new TransformWindow { frameRange = new FrameRange(0f, 99f), forcedState = "IdleRun" };
+		string[] cancels = { "jump", "jump", "Subida", "dodge", "dodge", "dodge", "attack", "combo1", "combo1" };
+		AnimInfo idle = State("IdleRun", true, null, cancels), run = State("run", true, null, cancels);
+		foreach (AnimInfo ground in new[] { idle, run })
+		{
+			ground.bRootMotion = true;
+			ground.allowsRotation = new[] { new FrameRange(0f, 99f) };
+			ground.rotationSpeed = new[] { 1f };
+			ground.transformWindow = new TransformWindow { frameRange = new FrameRange(0f, 99f), forcedState = "IdleRun" };
+		}
 		idle.allowedSkills = Skills("launcher", "beam3", "assaultbegin");
+		run.arrSoundWnds = Steps();
 		AnimInfo rise = State("Subida", false, "MakeJump", "jump", "doublejump", "doublejump");
 		rise.allowedSkills = Skills("airbeam");
 		AnimInfo dodge = State("dodge", false, "StartDodge");
@@ -595,11 +610,45 @@ public static class Scene
 		combo1.arrEffWnds = new[] { new EffectWindow(0, Prefab("slash"), null, Vector3.forward, Quaternion.identity, MsgStyle.Timed) };
 		AnimInfo combo2 = State("combo2", false, null);
 		combo2.zeon = 300;
+		AnimInfo charge = State("assaultbegin", false, "StartCharge");
+		charge.ki = 500;
+		charge.bRootMotion = true;
+		charge.arrMsgWnds = charge.arrMsgWnds.Append(new MessageAnimWindow(99, "StopCharge", MsgStyle.ForceAlways)).ToArray();
+		AnimInfo beam = State("beam3", true, "CheckBeam");
+		beam.zeon = 300;
+		beam.arrEffWnds = new[] { new EffectWindow(99, Missile(), null, new Vector3(0f, 1f, 1f), Quaternion.identity, MsgStyle.ForceIfNoHurt) };
+		AnimInfo land = State("land", false, "ResetDoubleJump");
+		land.arrSoundWnds = Steps();
 		AnimInfo[] air = { rise, State("doublejump", false, "MakeJump"), State("Bajada", true, null) };
 		foreach (AnimInfo a in air) a.allowsInputMovement = true;
-		return new[] { idle, dodge, combo1, combo2, State("assaultbegin", true, "StartCharge"), State("land", false, "ResetDoubleJump"),
-			State("fly", true, "ConsumeKiFly"), State("beam3", true, "CheckBeam"), State("pushloop", true, null),
+		return new[] { idle, run, dodge, combo1, combo2, charge, land, State("fly", true, "ConsumeKiFly"), beam, State("pushloop", true, null),
 			State("minorhurt", false, null, "dodge", "dodge", "dodge"), State("hardhurt", false, null, "dodge", "dodge", "dodge") }.Concat(air).ToArray();
+	}
+
+	/// <summary>The charged beam's projectile: a Kame tagged "missile" flying ahead at 10/s, its hit
+	/// box "Box001" (a trigger with the AttackInfo for enemies, 100 magical damage) going with its
+	/// first hit.</summary>
+	static GameObject Missile()
+	{
+		GameObject kame = Prefab("kame");
+		kame.tag = "missile";
+		Add<Kame>(kame, k =>
+		{
+			k.translationSpeedY = 0f;
+			k.translationSpeedZ = 10f;
+		});
+		GameObject box = Object("Box001", kame.transform);
+		box.AddComponent<BoxCollider>().isTrigger = true;
+		Add<AttackInfo>(box, a =>
+		{
+			a.Tag = "Enemy";
+			a.Damage = 100f;
+			a.damageType = DamageType.MAGICAL;
+			a.removeAfterDamage = true;
+			a.removesAlsoParent = 0f;
+			a.manualParent = kame;
+		});
+		return kame;
 	}
 
 	/// <summary>An enemy prefab run by the AI T, whose behaviour tree is the text tree (IANode

@@ -68,6 +68,20 @@ public class PlayerTests : GameTest
 		Assert.True(Vector3.Dot(Player.transform.position, way) > 10f && Player.transform.position.magnitude < 20f);
 	}
 
+	/// <summary>The pad's up and down add to the keys of those names: pushed with the key held, the
+	/// stick runs the player that way.</summary>
+	[Theory]
+	[InlineData(1f, KeyCode.W)]
+	[InlineData(-1f, KeyCode.S)]
+	public void ThePadsUpAndDownRunForwardAndBackWithTheKeysOfTheirNames(float pad, KeyCode key)
+	{
+		Running();
+		Input.SetAxis("Axis7", pad);
+		Hold(key, 2f);
+		Input.SetAxis("Axis7", 0f);
+		Assert.True(Player.transform.position.z * pad > 8f);
+	}
+
 	// ---------------------------------------------------------------- 32. Jump
 
 	/// <summary>The height at which the rise at jump speed ends (the arc then tops out under
@@ -296,17 +310,49 @@ public class PlayerTests : GameTest
 		Assert.True(Anim.GetBool("endbeam"));
 	}
 
-	[Fact]
-	public void AChargeStopsAtAnEnemyAhead()
+	/// <summary>The charge, as skill key 3 starts it, its clip moving the root 20 ahead a second:
+	/// with an enemy 12 ahead it stops 4 short of it in "assaultend"; with none its clip runs out
+	/// and the animator goes back to the run, which ends it (an enemy then ahead no longer stops it).</summary>
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AChargeRunsOnItsClipAndStopsAtAnEnemyAhead(bool enemy)
 	{
 		Running();
-		Foe(3f);
+		if (enemy) Foe(12f);
 		Press(KeyCode.Alpha3);
 		Engine.Step();
 		Assert.True(Anim.GetBool("assaultbegin"));
-		Enter("assaultbegin");
-		Assert.True(Ctrl.isInState("assaultend"));
+		Anim.Enter("assaultbegin", 0.5f, Vector3.forward * 20f, null);
+		Engine.Run(0.45f);
+		Assert.Equal(enemy, Ctrl.isInState("assaultend"));
+		Assert.InRange(Player.transform.position.z, enemy ? 7f : 8.5f, enemy ? 8f : 9.5f);
+		Assert.Equal(!enemy, Ctrl.IsCharging());
+
+		Enter("IdleRun");
 		Assert.False(Ctrl.IsCharging());
+		Foe(Player.transform.position.z + 3f);
+		Engine.Step();
+		Assert.True(Ctrl.isInState("IdleRun"));
+	}
+
+	[Theory]
+	[InlineData(KeyCode.Alpha3, "assaultbegin", false)]
+	[InlineData(KeyCode.Alpha3, "assaultbegin", true)]
+	[InlineData(KeyCode.Alpha2, "beam3", false)]
+	public void ASkillShortOfItsCostOrSealedIsRefusedWithTheBlockedSound(KeyCode key, string skill, bool sealedOnly)
+	{
+		Running();
+		if (sealedOnly) Attr.Sealed = true;
+		else
+		{
+			Attr.zeroKi();
+			Attr.zeroZeon();
+		}
+		Press(key);
+		Engine.Step();
+		Assert.False(Anim.GetBool(skill));
+		Assert.True(Played("skillBlockedSound"));
 	}
 
 	// ---------------------------------------------------------------- 36. Transformation
