@@ -354,6 +354,8 @@ public class PuzzleTests : LevelTest
 		go.AddComponent<BoxCollider>().enabled = false;
 		ActivateSwitchOnKame kame = Scene.Add<ActivateSwitchOnKame>(Scene.Object("BeamTarget"), k =>
 		{
+			k.tag = "Enemy";
+			k.transform.position = new Vector3(0f, 1f, 6f);
 			k.gameObject.AddComponent<BoxCollider>();
 			k.animator = k.gameObject.AddComponent<Animator>();
 			k.onDestroyTrigger = new[] { new Switch { switchCode = A } };
@@ -369,17 +371,17 @@ public class PuzzleTests : LevelTest
 		});
 		beam.fireWall.enableEmission = false;
 		Level();
-		Hit(kame.gameObject, "Kame", "missile");
+		Beam();
 		Assert.False(beam.blockWall.enabled);
 
 		beam.EnableKames();
 		Assert.True(Switchs.IsActive(E_PSwitchs.KAME_SWITCHER));
 		Assert.True(beam.shotItTalk.canPlayCutscene);
-		Hit(kame.gameObject, "Kame", "missile");
+		Beam();
 		Assert.True(beam.blockWall.enabled && beam.fireWall.enableEmission);
 		kame.animator.Play("on");
 		Engine.Run(1.1f);
-		Hit(kame.gameObject, "Kame", "missile");
+		Beam();
 		Assert.False(beam.blockWall.enabled || beam.fireWall.enableEmission);
 		Assert.False(beam.shotItTalk.canPlayCutscene);
 	}
@@ -712,10 +714,12 @@ public class PuzzleTests : LevelTest
 
 	// Job 70
 	[Fact]
-	public void AHitOnTheActivatorRunsItsPlatformsCycleAndASecondStopsThem()
+	public void TheBeamOnTheActivatorRunsItsPlatformsCycleAndASecondStopsThem()
 	{
 		MagicPlatform plat = Platform(false);
 		GameObject go = Scene.Object("Activator");
+		go.tag = "Enemy";
+		go.transform.position = new Vector3(0f, 1f, 6f);
 		go.AddComponent<BoxCollider>();
 		Animation anim = Clips(go, "inicio", "loop", "final");
 		Scene.Add<MagicPlatformActivator>(go, a => a.activablePlatforms = new[] { plat });
@@ -723,7 +727,7 @@ public class PuzzleTests : LevelTest
 		Engine.Run(2f);
 		Assert.False(plat.platform.activeSelf);
 
-		Hit(go);
+		Beam();
 		Assert.True(anim.IsPlaying("loop"));
 		Engine.Run(1.05f);
 		Assert.True(plat.platform.activeSelf && plat.platform.GetComponent<Animation>().IsPlaying("plataforma aparece"));
@@ -737,7 +741,7 @@ public class PuzzleTests : LevelTest
 		Engine.Run(1f);
 		Assert.True(plat.platform.activeSelf);
 
-		Hit(go);
+		Beam();
 		Engine.Run(1.5f);
 		Assert.False(plat.platform.activeSelf || plat.isActive);
 		Assert.True(anim.IsPlaying("final"));

@@ -134,32 +134,28 @@ public class SoundTests : GameTest
 		Assert.Equal(0.1f, source.volume, 4);
 	}
 
-	static AnimInfo Anim(string name, AudioClip step)
-	{
-		return new AnimInfo(name) { isLoop = true, arrSoundWnds = new[] { new SoundAnimWindow(step) { iFrame = 0.1f } } };
-	}
-
 	[Fact]
 	public void RunningStepsSoundAsTheGroundsTagAndTheDefaultElsewhere()
 	{
-		AudioClip step = new AudioClip("step", 0.2f);
-		LevelEnemies lvl = Scene.BuildLevel(null, p => p.GetComponent<PlayerAnimationController>().arrAnimInfo = new[] { Anim("run", step), Anim("land", step) });
+		LevelEnemies lvl = Scene.BuildLevel();
 		StepSoundManager steps = Object.FindObjectOfType<StepSoundManager>();
-		steps.defaultClip = new AudioClip("ground", 0.2f);
 		steps.soundTags = new[] { "Water" };
 		steps.soundClips = new[] { new AudioClip("water", 0.2f) };
 		BoxCollider lake = new GameObject("Lake") { tag = "Water" }.AddComponent<BoxCollider>();
 		lake.center = new Vector3(150f, -0.5f, 0f);
 		lake.size = new Vector3(20f, 1f, 20f);
 		Transform player = lvl.PlayerGObj.transform;
-		player.GetComponent<Animator>().Enter("run", 0.5f);
+		Animator anim = player.GetComponent<Animator>();
+		anim.Enter("land", 0.3f);
 
 		System.Func<string, bool> sounds = clip => Engine.RunUntil(() => player.Cast<Transform>().Any(t => t.name == "Snd:" + clip), 1f);
 		Assert.True(sounds("step"));
+		anim.Enter("run", 0.5f);
 		player.position = new Vector3(150f, 0f, 0f);
 		Assert.True(sounds("water"));
 		player.position = Vector3.zero;
-		Assert.True(sounds("ground"));
+		Engine.Run(0.5f);
+		Assert.True(sounds("step"));
 	}
 
 	[Fact]

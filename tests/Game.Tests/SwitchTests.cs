@@ -81,6 +81,24 @@ public abstract class LevelTest : GameTest
 		Engine.Step();
 	}
 
+	/// <summary>The player, in its run facing +z, fires the charged beam as skill key 2 does: held
+	/// while the beam charges, then let go, the animator going back to the run. Its projectile flies
+	/// ahead until it hits.</summary>
+	protected static void Beam()
+	{
+		Animator anim = Player.GetComponent<Animator>();
+		anim.Enter("IdleRun", 1f);
+		Input.SetKey(KeyCode.Alpha2, true);
+		Engine.Step();
+		anim.Enter("beam3", 0.2f);
+		Engine.Run(0.3f);
+		Input.SetKey(KeyCode.Alpha2, false);
+		Engine.Step();
+		anim.Enter("IdleRun", 1f);
+		Engine.Step();
+		Engine.RunUntil(() => Engine.LiveObjects().All(g => g.name != "kame(Clone)"), 2f);
+	}
+
 	/// <summary>A blade trap (CuchillaTrap) with its short swing and one spike.</summary>
 	protected static CuchillaTrap Blade()
 	{
@@ -197,9 +215,12 @@ public class SwitchTests : LevelTest
 		});
 	}
 
+	/// <summary>A beam switch (ActivateSwitchOnKame) on the enemies' tag, 6 ahead of the player.</summary>
 	static ActivateSwitchOnKame OnKame()
 	{
 		GameObject go = Scene.Object("KameSwitch");
+		go.tag = "Enemy";
+		go.transform.position = new Vector3(0f, 1f, 6f);
 		go.AddComponent<BoxCollider>();
 		return Scene.Add<ActivateSwitchOnKame>(go, k =>
 		{
@@ -231,13 +252,13 @@ public class SwitchTests : LevelTest
 		ActivateSwitchOnKame kame = OnKame();
 		Level();
 
-		Hit(kame.gameObject, "Kame", "missile");
+		Beam();
 		Assert.True(Switchs.IsActive(A));
 		Assert.True(kame.animator.GetBool("on"));
 
 		kame.animator.Play("on");
 		Engine.Run(1.1f);
-		Hit(kame.gameObject, "Kame", "missile");
+		Beam();
 		Assert.False(Switchs.IsActive(A));
 		Assert.False(kame.animator.GetBool("on"));
 	}
@@ -352,18 +373,19 @@ public class SwitchTests : LevelTest
 	}
 
 	[Theory]
-	[InlineData(-1, false, "missile", true)]
-	[InlineData(0, true, "missile", true)]
-	[InlineData(0, false, "missile", false)]
-	[InlineData(-1, false, "Untagged", false)]
-	public void TheKameSwitchTakesOnlyABeamOnceBeamsAreEnabled(int slot, bool kameSwitcher, string tag, bool sets)
+	[InlineData(-1, false, true, true)]
+	[InlineData(0, true, true, true)]
+	[InlineData(0, false, true, false)]
+	[InlineData(-1, false, false, false)]
+	public void TheKameSwitchTakesOnlyABeamOnceBeamsAreEnabled(int slot, bool kameSwitcher, bool beam, bool sets)
 	{
 		Switchs.Active(E_PSwitchs.KAME_SWITCHER, kameSwitcher);
 		Data.Slot = slot;
 		ActivateSwitchOnKame kame = OnKame();
 		kame.invalidHitEffect = Scene.Prefab("Invalid");
 		Level();
-		Hit(kame.gameObject, "Kame", tag);
+		if (beam) Beam();
+		else Hit(kame.gameObject);
 		Assert.Equal(sets, Switchs.IsActive(A));
 		Assert.Equal(sets ? 0 : 1, Engine.LiveObjects().Count(g => g.name == "Invalid(Clone)"));
 	}
@@ -375,10 +397,10 @@ public class SwitchTests : LevelTest
 		kame.deactivateWithMessageOnly = true;
 		kame.invalidHitEffect = Scene.Prefab("Invalid");
 		Level();
-		Hit(kame.gameObject, "Kame", "missile");
+		Beam();
 		kame.animator.Play("on");
 		Engine.Run(1.1f);
-		Hit(kame.gameObject, "Kame", "missile");
+		Beam();
 		Assert.True(Switchs.IsActive(A) && kame.animator.GetBool("on"));
 		Assert.Equal(1, Engine.LiveObjects().Count(g => g.name == "Invalid(Clone)"));
 	}
