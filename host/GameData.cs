@@ -1,6 +1,7 @@
 // The inspector data of PersistentData (jobs.md §0.1), which lived in the game's scenes and is not
 // in the project: key bindings under the names the code reads, one gear entry per id and one
-// sphere per skill. Plainest working form: names, default keys and ids, no tuning.
+// sphere per skill. Plainest working form: names, default keys and ids; the gear's values are
+// chosen, not the original tuning.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,9 +39,63 @@ public static class GameData
 		return keyNames.Select((n, i) => new KeyCommand { name = n, primaryKey = keys[i], padKey = pads[i] }).ToArray();
 	}
 
+	/// <summary>What the consumables 40-45 give, and the artifacts' specials in Gear's order.</summary>
+	static readonly Action<Gear>[] gives =
+	{
+		g => g.onConsumeHP = 5000f, g => g.onConsumeKi = 5000f, g => g.onConsumeZeon = 5000f, g => g.onConsumeExp = 1000f,
+		g => g.onConsumeSouls = 1000, g => g.resetSkills = true
+	};
+	static readonly Action<Gear>[] specials =
+	{
+		g => g.soulUp = true, g => g.healthRegen = true, g => g.kiRegen = true, g => g.zeonRegen = true,
+		g => g.resFisica = true, g => g.resMagica = true, g => g.resUp = true, g => g.expUp = true
+	};
+
+	/// <summary>The gear table, one entry per id (values chosen, not the original tuning): weapons
+	/// 0-19 and artifacts 20-39 in five tiers of four, 1000 coins a tier, a weapon adding 0.1 a tier
+	/// to both damages (from 1.1) and 10 % critical chance, an artifact 0.05 a tier to both armours
+	/// (from 0.05) and one special; consumables 40-55 (5000 health, ki or zeon, 1000 exp or souls,
+	/// the skill reset, then the 30 s buff of each type); key items from 56, neither bought nor sold
+	/// (64 the wanderers' key, 65 the memory, 98 the shop's tier), and the search orb at 107, a
+	/// consumable with special 0 that stays until the orb is found.</summary>
 	public static Gear[] AllGear()
 	{
-		return Enumerable.Range(0, GearCount).Select(i => new Gear { id = i, name = "gear" + i, gearType = GearType.Other, buffs = new Buffs[0] }).ToArray();
+		return Enumerable.Range(0, GearCount).Select(id =>
+		{
+			Gear g = new Gear { id = id, name = "gear" + id, buffs = new Buffs[0], tier = id < 40 ? id % 20 / 4 : 0 };
+			g.coste = 1000 * (g.tier + 1);
+			if (id < 20)
+			{
+				g.gearType = GearType.Weapon;
+				g.physicDamage = g.magicDamage = 1.1f + 0.1f * g.tier;
+				g.critical = 1.1f;
+			}
+			else if (id < 40)
+			{
+				g.gearType = GearType.Artifact;
+				g.pArmor = g.mArmor = 0.05f * (g.tier + 1);
+				specials[(id - 20) % 8](g);
+			}
+			else if (id < 56 || id == 107)
+			{
+				g.gearType = GearType.Consumable;
+				if (id < 46) gives[id - 40](g);
+				else if (id < 56) g.buffs = new[] { new Buffs { buffType = (BuffType)(id - 45) } };
+				else
+				{
+					g.consumeSpecial = 0;
+					g.destroyedOnConsume = false;
+				}
+			}
+			else
+			{
+				g.gearType = GearType.Other;
+				g.keyItem = true;
+				g.maxBuyableItems = 0;
+				g.canBeSold = false;
+			}
+			return g;
+		}).ToArray();
 	}
 
 	public static LvlImprove[] Spheres()

@@ -238,11 +238,7 @@ public class DamageTests : GameTest
 		PlayerAttributes player = Player(lvl);
 		if (rule == "easy") pData.setDificultyLevel(E_DLevel.EASY);
 		if (rule == "armourBuff") player.SendMessage("PowerUpArmor");
-		if (rule == "gearArmour")
-		{
-			pData.allGear[5].pArmor = 0.25f;
-			pData.setGear(5, 0, true);
-		}
+		if (rule == "gearArmour") pData.setGear(39, 2, true);
 
 		Attack("Player", 1000f, new Vector3(0f, 1f, 0f), a => a.AttackType =
 			rule == "hard" ? AttackType.HARD : rule == "launcher" ? AttackType.LAUNCHER : rule == "none" ? AttackType.NONE : AttackType.SOFT);

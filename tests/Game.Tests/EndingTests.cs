@@ -139,8 +139,7 @@ public class EndingTests : GameTest
 	public void NewGamePlusResetsTheRunAndSavesItIntoTheChosenSlot()
 	{
 		PersistentData pData = StartGame();
-		pData.allGear[5].keyItem = true;
-		pData.AddToInventory(5);
+		pData.AddToInventory(64);
 		pData.AddToInventory(6);
 		pData.Switchs.Active(E_PSwitchs.MEHIRIM_DEFEATED);
 		pData.Switchs.Active(E_PSwitchs.ENDING_TRUE);
@@ -158,7 +157,7 @@ public class EndingTests : GameTest
 		Assert.Equal(E_DLevel.NEWGAMEPLUS, pData.getDificultyLevel());
 		Assert.Equal("ciudad inicial prueba", pData.currLevel);
 		Assert.Equal("INICIO", pData.entryPoint);
-		Assert.Equal(0, pData.getGear(5).amount);
+		Assert.Equal(0, pData.getGear(64).amount);
 		Assert.Equal(1, pData.getGear(6).amount);
 		Assert.False(pData.Switchs.IsActive(E_PSwitchs.MEHIRIM_DEFEATED));
 		Assert.False(pData.Switchs.IsActive(E_PSwitchs.ENDING_TRUE));
@@ -277,14 +276,14 @@ public class EndingTests : GameTest
 	{
 		Level(cheats);
 		foreach (Gear g in PersistentData.pData.allGear) g.tier = 5;
-		PersistentData.pData.allGear[7].tier = 4;
+		PersistentData.pData.allGear[40].tier = 4;
 		ShopManager shop = Shop();
 		Engine.Step();
 
 		shop.gameObject.SetActive(true);
-		shop.BuySpecial();
+		shop.BuyItems();
 
 		UIButtonKeys row = shop.GetComponentsInChildren<UIButtonKeys>().Single(b => b.name == "Row(Clone)");
-		Assert.Equal(cheats ? TextManager.Translate("gear7") : "None", row.transform.Find("Name").GetComponent<UILabel>().text);
+		Assert.Equal(cheats ? TextManager.Translate("gear40") : "None", row.transform.Find("Name").GetComponent<UILabel>().text);
 	}
 }

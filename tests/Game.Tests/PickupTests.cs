@@ -48,10 +48,8 @@ public class PickupTests : GameTest
 	{
 		PlayerAttributes p = Level();
 		PersistentData.dificultyLevel = E_DLevel.EASY;
-		pData.allGear[3].soulUp = true;
-		pData.allGear[4].expUp = true;
-		pData.setGear(3, 2, true);
-		pData.setGear(4, 3, true);
+		pData.setGear(20, 2, true);
+		pData.setGear(27, 3, true);
 		p.AddKi(-5000f);
 		float ki = p.KiPower;
 		SoulScript orb = Orb(new Vector3(3f, 1f, 0f), o =>
@@ -150,8 +148,7 @@ public class PickupTests : GameTest
 	{
 		Level();
 		GameObject tutorial = Scene.Prefab("tutorial");
-		pData.allGear[7].gearType = GearType.Consumable;
-		foreach (int item in new[] { 5, 6, 7, 8 })
+		foreach (int item in new[] { 5, 6, 40, 41 })
 		{
 			Drop(item, E_PSwitchs.ITEM000 + item, tutorial);
 			Engine.Step();
@@ -164,13 +161,13 @@ public class PickupTests : GameTest
 	public void ADuplicateBeyondTheCapIsPaidAsCoins()
 	{
 		Level();
-		pData.allGear[5].maxAmount = 1;
 		Drop(5, E_PSwitchs.ITEM004);
 		Engine.Step();
+		pData.allGear[5].amount = pData.allGear[5].maxAmount;
 		Drop(5, E_PSwitchs.ITEM005);
 		Engine.Step();
-		Assert.Equal(1, pData.allGear[5].amount);
-		Assert.Equal(pData.allGear[5].coste, pData.coins);
+		Assert.Equal(99, pData.allGear[5].amount);
+		Assert.Equal(2000, pData.coins);
 		Assert.Single(pData.CheckInventory());
 	}
 
@@ -208,10 +205,6 @@ public class PickupTests : GameTest
 	/// key until the slot's filler is full, as PlayerAnimationController does.</summary>
 	static void UseSearchOrb()
 	{
-		Gear orb = pData.allGear[107];
-		orb.gearType = GearType.Consumable;
-		orb.consumeSpecial = 0;
-		orb.destroyedOnConsume = false;
 		pData.AddToInventory(107);
 		pData.assignedConsumable[0] = 107;
 		Input.SetKey(KeyCode.Z, true);

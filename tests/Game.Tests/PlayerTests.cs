@@ -466,24 +466,21 @@ public class PlayerTests : GameTest
 
 	// ---------------------------------------------------------------- 38. Consumables
 
-	/// <summary>Gear 60 as a consumable in quick slot 1, two in the inventory.</summary>
-	Gear Consumable(float exp, float ki)
+	/// <summary>The host's consumable id (43 gives 1000 exp, 41 5000 ki) in quick slot 1, two in
+	/// the inventory.</summary>
+	Gear Consumable(int id)
 	{
 		Running();
-		Gear item = pData.getGear(60);
-		item.gearType = GearType.Consumable;
-		item.onConsumeExp = exp;
-		item.onConsumeKi = ki;
-		pData.AddToInventory(60);
-		item.amount = 2;
-		pData.assignedConsumable[0] = 60;
-		return item;
+		pData.AddToInventory(id);
+		pData.AddToInventory(id);
+		pData.assignedConsumable[0] = id;
+		return pData.getGear(id);
 	}
 
 	[Fact]
 	public void HoldingAQuickSlotFillsItThenUsesTheItem()
 	{
-		Gear item = Consumable(500f, 0f);
+		Gear item = Consumable(43);
 		pData.totalExp = 12000f;
 		Input.SetKey(KeyCode.Z, true);
 		Engine.Run(0.5f);
@@ -491,11 +488,11 @@ public class PlayerTests : GameTest
 		Assert.Equal(12000f, pData.totalExp);
 
 		Engine.Run(0.55f);
-		Assert.Equal(12500f, pData.totalExp);
+		Assert.Equal(13000f, pData.totalExp);
 		Assert.Equal(1, item.amount);
 		Assert.Equal(0f, BarManager.Instance.consumableFiller[0].fillAmount);
 		Assert.True(Played("itemUsedSound"));
-		Assert.StartsWith("+500 ", TextManager.Instance.exp.text);
+		Assert.StartsWith("+1000 ", TextManager.Instance.exp.text);
 	}
 
 	[Theory]
@@ -503,7 +500,7 @@ public class PlayerTests : GameTest
 	[InlineData(2f, 0, true)]
 	public void ALetGoOrEmptySlotUsesNothing(float hold, int amount, bool offSound)
 	{
-		Gear item = Consumable(500f, 0f);
+		Gear item = Consumable(43);
 		item.amount = amount;
 		Input.SetKey(KeyCode.Z, true);
 		Engine.Step();
@@ -518,12 +515,12 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void AKiItemReleasesItsKiOverNineSeconds()
 	{
-		Consumable(0f, 900f);
+		Consumable(41);
 		Attr.zeroKi();
 		Hold(KeyCode.Z, 1.1f);
 		float start = Attr.KiPower;
 		Engine.Run(4.5f);
-		Assert.InRange(Attr.KiPower - start, 450f + 80f, 450f + 100f);
+		Assert.InRange(Attr.KiPower - start, 2500f + 80f, 2500f + 100f);
 	}
 
 	// ---------------------------------------------------------------- 39. Push blocks

@@ -1,6 +1,5 @@
 // Jobs 59-64: experience and levels, the sphere table and its reset, the scripted level 3, gear
 // and the quick consumable slots, in a level built by Scene.BuildLevel.
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -25,30 +24,22 @@ public class ProgressTests : GameTest
 		Input.SetKey(key, false);
 	}
 
-	static Gear Consumable(int id)
-	{
-		Gear g = pData.allGear[id];
-		g.gearType = GearType.Consumable;
-		return g;
-	}
-
 	[Fact]
 	public void AnExpItemAfterEnteringTheArcaneLevelsUpAndGivesSpherePoints()
 	{
 		LevelEnemies lvl = Level();
 		pData.Slot = 1;
 		pData.Switchs.Active(E_PSwitchs.ENTER_THE_ARCANE);
-		Consumable(20).onConsumeExp = 2250f;
-		UseFromSlot(20);
+		UseFromSlot(43);
 
-		Assert.Equal(3, pData.GetPlayerLevel());
-		Assert.Equal(new[] { 4, 4 }, new[] { pData.spherePoints, pData.spherePointsErgo });
+		Assert.Equal(2, pData.GetPlayerLevel());
+		Assert.Equal(new[] { 2, 2 }, new[] { pData.spherePoints, pData.spherePointsErgo });
 		TextManager texts = TextManager.FindTextManager();
 		Assert.True(texts.levelUp.activeSelf && texts.unasignedPoints.activeSelf);
-		Assert.StartsWith("+2250 ", texts.exp.text);
+		Assert.StartsWith("+1000 ", texts.exp.text);
 		int stat;
 		Assert.True(Steamworks.SteamUserStats.TryGetStat("MAX_LEVELSTAT", out stat));
-		Assert.Equal(3, stat);
+		Assert.Equal(2, stat);
 		Engine.Run(3f);
 		Assert.False(texts.levelUp.activeSelf);
 	}
@@ -151,15 +142,14 @@ public class ProgressTests : GameTest
 		pData.Exp(2250f);
 		Spend(s[0]);
 		Spend(s[1]);
-		Consumable(21).resetSkills = true;
-		UseFromSlot(21);
+		UseFromSlot(45);
 
 		Assert.Equal(new[] { 6, 6 }, new[] { pData.spherePoints, pData.spherePointsErgo });
 		Assert.Equal(new[] { 0, 0 }, s.Select(x => x.nivel));
 		Assert.Equal(20000f, pData.GetHealth(true));
 		Assert.Empty(pData.GetUnlockedSkills(true));
 		Assert.All(Enumerable.Range(0, 12), i => Assert.Equal("", pData.getSkill(i, true) + pData.getSkill(i, false)));
-		Assert.DoesNotContain(21, pData.CheckInventory());
+		Assert.DoesNotContain(45, pData.CheckInventory());
 	}
 
 	[Theory]
@@ -187,58 +177,47 @@ public class ProgressTests : GameTest
 		Assert.Equal(plus ? "airbeam" : "", pData.getSkill(8, true));
 	}
 
-	static Gear Equip(int id, GearType type, int slot, Action<Gear> stats)
-	{
-		Gear g = pData.allGear[id];
-		g.gearType = type;
-		stats(g);
-		pData.setGear(id, slot, true);
-		return g;
-	}
-
+	/// <summary>The bearer's four slots hold the host's weapons 0 (tier 0) and 4 (tier 1) and
+	/// artifacts 24 (tier 1, physical resistance) and 21 (tier 0, health regeneration).</summary>
 	[Fact]
 	public void GearInTheFourSlotsReachesDamageArmourCritsAndRegenerationAndIsCompared()
 	{
 		LevelEnemies lvl = Level();
 		PlayerAttributes bearer = lvl.PlayerGObj.GetComponent<PlayerAttributes>();
-		Equip(30, GearType.Weapon, 0, g => { g.physicDamage = 1.2f; g.critical = 1.1f; });
-		Equip(31, GearType.Weapon, 1, g => { g.magicDamage = 1.3f; g.critical = 1.1f; });
-		Equip(40, GearType.Artifact, 2, g => { g.resFisica = true; g.pArmor = 0.1f; });
-		Equip(41, GearType.Artifact, 3, g => g.healthRegen = true);
+		int[] gear = { 0, 4, 24, 21 };
+		for (int slot = 0; slot < 4; slot++) pData.setGear(gear[slot], slot, true);
 		EnemyAttributes enemy = new GameObject("Enemy").AddComponent<EnemyAttributes>();
 		enemy.hasSelfBar = false;
 
-		Assert.Equal(1.2f, enemy.DamageMultiplier(DamageType.PHYSICAL, 0f), 4);
+		Assert.Equal(1.3f, enemy.DamageMultiplier(DamageType.PHYSICAL, 0f), 4);
 		Assert.Equal(1.3f, enemy.DamageMultiplier(DamageType.MAGICAL, 0f), 4);
-		Assert.Equal(0.75f, bearer.ArmorReduction(DamageType.PHYSICAL), 4);
+		Assert.Equal(0.7f, bearer.ArmorReduction(DamageType.PHYSICAL), 4);
 		Assert.Equal(0.2f, pData.CriticalChance(true), 4);
 		Assert.Equal(new[] { 1f, 0f }, new[] { pData.PDamage(false), pData.FArmor(false) });
 		bearer.Health = 1000f;
 		Engine.Run(1f);
 		Assert.Equal(1004f, bearer.Health, 0);
 
-		Gear sword = new Gear { id = 32, physicDamage = 1.5f, description = "[Damage]" };
-		pData.allGear[32] = sword;
-		Assert.Contains("10.5[00FF00]+50[-]\t[00FF00]+30[-]\n", TextManager.FindTextManager().GetGearInfo(sword));
+		Gear sword = pData.getGear(8);
+		sword.description = "[Damage]";  // the description's words are not in the project
+		Assert.Contains("10.3[00FF00]+10[-]\t[00FF00]+20[-]\n", TextManager.FindTextManager().GetGearInfo(sword));
 	}
 
 	[Fact]
 	public void TheThreeQuickSlotsAreSavedAndTheLoadedSlotUsesItsItem()
 	{
 		Level();
-		Consumable(22).onConsumeSouls = 10;
-		foreach (int id in new[] { 20, 21, 22 }) pData.AddToInventory(id);
-		pData.assignedConsumable = new[] { 20, 21, 22 };
+		foreach (int id in new[] { 40, 41, 44 }) pData.AddToInventory(id);
+		pData.assignedConsumable = new[] { 40, 41, 44 };
 		pData.SaveGame(1);
 
 		NewProcess();
 		Level();
 		pData.LoadGame(1, false);
-		Assert.Equal(new[] { 20, 21, 22 }, pData.assignedConsumable);
-		Consumable(22).onConsumeSouls = 10;
+		Assert.Equal(new[] { 40, 41, 44 }, pData.assignedConsumable);
 		Hold(2);
-		Assert.Equal(10, pData.coins);
-		Assert.Equal(0, pData.allGear[22].amount);
-		Assert.Equal(1, pData.allGear[20].amount);
+		Assert.Equal(1000, pData.coins);
+		Assert.Equal(0, pData.allGear[44].amount);
+		Assert.Equal(1, pData.allGear[40].amount);
 	}
 }

@@ -18,8 +18,8 @@ public class ShopTests : GameTest
 		return Enumerable.Range(0, n).Select(i => Scene.Child<UILabel>(table + i, t)).ToArray();
 	}
 
-	/// <summary>A level with the shop built inside it, closed. Weapons: 30 (tier 0, 100 coins,
-	/// physical 1.5), 31 (tier 1, 200) and 32 (tier 0, 5000); the player has 1000 coins.</summary>
+	/// <summary>A level with the shop built inside it, closed; the player has 1500 coins. The host's
+	/// weapons 0-3 are of tier 0 (1000 coins, damage 1.1), 4-7 of tier 1 (2000, 1.2) and so on.</summary>
 	public ShopTests()
 	{
 		Scene.BuildLevel();
@@ -66,19 +66,7 @@ public class ShopTests : GameTest
 		});
 		Scene.Activate();
 		Engine.Step();
-		Weapon(30, 0, 100).physicDamage = 1.5f;
-		Weapon(31, 1, 200);
-		Weapon(32, 0, 5000);
-		pData.coins = 1000;
-	}
-
-	static Gear Weapon(int id, int tier, int cost)
-	{
-		Gear g = pData.allGear[id];
-		g.gearType = GearType.Weapon;
-		g.tier = tier;
-		g.coste = cost;
-		return g;
+		pData.coins = 1500;
 	}
 
 	/// <summary>The shown rows (clones of the base row) by their name labels' gear ids.</summary>
@@ -115,31 +103,30 @@ public class ShopTests : GameTest
 	public void BuyingAWeaponWithinTierAndCoinsAddsItAndTakesTheCoins()
 	{
 		Open("BuyWeapons");
-		Assert.Equal(new[] { 30, 32 }, RowIds());
-		Assert.True(Choose(30));
+		Assert.Equal(new[] { 0, 1, 2, 3 }, RowIds());
+		Assert.True(Choose(0));
 
-		Assert.Contains(30, pData.CheckInventory());
-		Assert.Equal(900, pData.coins);
-		Assert.Equal("900", shop.currentSouls.text);
+		Assert.Contains(0, pData.CheckInventory());
+		Assert.Equal(500, pData.coins);
+		Assert.Equal("500", shop.currentSouls.text);
 		Assert.False(shop.confirmation.activeSelf);
 		Assert.Contains(buySound, shop.GetComponent<AudioSource>().m_Played);
 
-		Assert.False(Choose(32));
+		Assert.False(Choose(1));
 		Assert.Contains(noMoney, shop.GetComponent<AudioSource>().m_Played);
-		Assert.Equal(900, pData.coins);
+		Assert.Equal(500, pData.coins);
 	}
 
 	[Theory]
-	[InlineData(0, false, new[] { 30, 32 })]
-	[InlineData(1, false, new[] { 30, 31, 32 })]
-	[InlineData(0, true, new[] { 30, 31, 32 })]
-	public void TheTierHeldInGear98OrCheatsDecidesWhatIsSold(int tier, bool cheats, int[] rows)
+	[InlineData(0, false, 4)]
+	[InlineData(1, false, 8)]
+	[InlineData(0, true, 20)]
+	public void TheTierHeldInGear98OrCheatsDecidesWhatIsSold(int tier, bool cheats, int rows)
 	{
 		for (int i = 0; i < tier; i++) pData.AddToInventory(98);
 		pData.cheatsActive = cheats;
-		Weapon(33, 5, 10);
 		Open("BuyWeapons");
-		Assert.Equal(rows, RowIds());
+		Assert.Equal(Enumerable.Range(0, rows), RowIds());
 	}
 
 	[Theory]
@@ -147,54 +134,60 @@ public class ShopTests : GameTest
 	[InlineData(false)]
 	public void AnItemAtItsBuyingLimitOrItsCapLeavesTheList(bool bySwitch)
 	{
-		Gear g = pData.allGear[30];
+		Gear g = pData.allGear[0];
 		if (bySwitch) { g.limitedAmountBySwitch = E_PSwitchs.ITEM030; g.maxBuyableItems = 1; }
-		else g.maxAmount = 1;
+		else g.amount = g.maxAmount - 1;
 		Open("BuyWeapons");
-		Assert.True(Choose(30));
-		Assert.Equal(new[] { 32 }, RowIds());
+		Assert.True(Choose(0));
+		Assert.Equal(new[] { 1, 2, 3 }, RowIds());
 		Assert.Equal(bySwitch ? 1 : 0, pData.Switchs.GetValue(E_PSwitchs.ITEM030));
 		shop.SendMessage("BuyWeapons");
 		Engine.Step();
-		Assert.Equal(new[] { 32 }, RowIds());
-		Assert.Equal(900, pData.coins);
+		Assert.Equal(new[] { 1, 2, 3 }, RowIds());
+		Assert.Equal(500, pData.coins);
+	}
+
+	[Fact]
+	public void TheItemsTabSellsTheConsumablesAndNoKeyItem()
+	{
+		Open("BuyItems");
+		Assert.Equal(Enumerable.Range(40, 16).Append(107), RowIds());
 	}
 
 	[Fact]
 	public void SellingGivesAQuarterOfTheCostForCopiesNotEquipped()
 	{
-		pData.AddToInventory(30);
-		pData.AddToInventory(30);
-		pData.AddToInventory(31);
-		pData.setGear(31, 0, false);
+		pData.AddToInventory(0);
+		pData.AddToInventory(0);
+		pData.AddToInventory(4);
+		pData.setGear(4, 0, false);
 		Open("Sell");
-		Assert.Equal(new[] { 30 }, RowIds());
-		Assert.Equal("25", Rows()[0].transform.Find("Cost").GetComponent<UILabel>().text);
-		Assert.True(Choose(30));
-		Assert.Equal(1025, pData.coins);
-		Assert.Equal(1, pData.allGear[30].amount);
-		Assert.True(Choose(30));
-		Assert.Equal(1050, pData.coins);
+		Assert.Equal(new[] { 0 }, RowIds());
+		Assert.Equal("250", Rows()[0].transform.Find("Cost").GetComponent<UILabel>().text);
+		Assert.True(Choose(0));
+		Assert.Equal(1750, pData.coins);
+		Assert.Equal(1, pData.allGear[0].amount);
+		Assert.True(Choose(0));
+		Assert.Equal(2000, pData.coins);
 		Assert.Empty(RowIds());
 	}
 
 	[Fact]
 	public void HoveringARowComparesItAndTheTransformationKeySwitchesTheCharacterCompared()
 	{
-		Weapon(33, 5, 100).physicDamage = 1.2f;
-		pData.setGear(33, 0, true);
+		pData.setGear(4, 0, true);
 		Open("BuyWeapons");
 		GameObject[] rows = Rows();
 		UICamera.hoveredObject = rows[1];
 		UICamera.hoveredObject = rows[0];
-		Assert.Equal(new[] { true, false }, rows.Select(r => r.transform.Find("Buy").gameObject.activeSelf));
-		Assert.Equal("50", shop.shopGear[2].text);
-		Assert.Equal("[00FF00]+30[FFFFFF]", shop.equipedGear1[2].text);
+		Assert.Equal(new[] { true, false, false, false }, rows.Select(r => r.transform.Find("Buy").gameObject.activeSelf));
+		Assert.Equal("10", shop.shopGear[2].text);
+		Assert.Equal("[FF0000]-10[FFFFFF]", shop.equipedGear1[2].text);
 
 		Engine.Run(0.5f);
 		Input.Tap(KeyCode.E);
 		Engine.Step();
-		Assert.Equal("[00FF00]+50[FFFFFF]", shop.equipedGear1[2].text);
+		Assert.Equal("[00FF00]+10[FFFFFF]", shop.equipedGear1[2].text);
 		Assert.True(shop.ergoSprite.gameObject.activeSelf);
 		Assert.False(shop.bearerSprite.gameObject.activeSelf);
 	}

@@ -225,20 +225,18 @@ public class StatusTests : GameTest
 	{
 		LevelEnemies lvl = DamageTests.Level();
 		PersistentData pData = PersistentData.pData;
-		Gear item = pData.allGear[7];
-		item.gearType = GearType.Consumable;
-		item.buffs = new[] { new Buffs { buffType = BuffType.LifeSteal, multValue = 0.5f, duration = 10f } };
-		pData.AddToInventory(7);
-		pData.assignedConsumable[0] = 7;
+		Gear item = pData.allGear[55];
+		pData.AddToInventory(55);
+		pData.assignedConsumable[0] = 55;
 
 		Input.SetKey(KeyCode.Z, true);
 		Engine.Run(0.9f);
 		Assert.Equal(0f, pData.GetLifeStealBuff);
 		Engine.Run(0.2f);
 		Input.SetKey(KeyCode.Z, false);
-		Assert.Equal(0.5f, pData.GetLifeStealBuff);
+		Assert.Equal(1.5f, pData.GetLifeStealBuff);
 		Assert.Equal(0, item.amount);
-		Engine.Run(9.8f);
+		Engine.Run(29.8f);
 		Assert.True(Shown(Icon.LifeSteal));
 		Engine.Run(0.3f);
 		Assert.Equal(0f, pData.GetLifeStealBuff);
@@ -271,8 +269,7 @@ public class StatusTests : GameTest
 		switch (rule)
 		{
 			case "healthRegenGear":
-				pData.allGear[3].healthRegen = true;
-				pData.setGear(3, 0, true);
+				pData.setGear(21, 2, true);
 				break;
 			case "lifeRegenBuff": player.SendMessage("PowerUpLife"); break;
 			case "kiRegenBuff": player.SendMessage("PowerUpKi"); break;
