@@ -626,8 +626,8 @@ public static class Scene
 	}
 
 	/// <summary>The charged beam's projectile: a Kame tagged "missile" flying ahead at 10/s, its hit
-	/// box "Box001" (a trigger with the AttackInfo for enemies, 100 magical damage) going with its
-	/// first hit.</summary>
+	/// box "Box001" (a name the hit switches and platform activators take; a trigger with the
+	/// AttackInfo for enemies, 100 magical damage) going with its first hit.</summary>
 	static GameObject Missile()
 	{
 		GameObject kame = Prefab("kame");
