@@ -68,6 +68,20 @@ public class PlayerTests : GameTest
 		Assert.True(Vector3.Dot(Player.transform.position, way) > 10f && Player.transform.position.magnitude < 20f);
 	}
 
+	/// <summary>The pad's up and down add to the keys of those names: pushed with the key held, the
+	/// stick runs the player that way.</summary>
+	[Theory]
+	[InlineData(1f, KeyCode.W)]
+	[InlineData(-1f, KeyCode.S)]
+	public void ThePadsUpAndDownRunForwardAndBackWithTheKeysOfTheirNames(float pad, KeyCode key)
+	{
+		Running();
+		Input.SetAxis("Axis7", pad);
+		Hold(key, 2f);
+		Input.SetAxis("Axis7", 0f);
+		Assert.True(Player.transform.position.z * pad > 8f);
+	}
+
 	// ---------------------------------------------------------------- 32. Jump
 
 	/// <summary>The height at which the rise at jump speed ends (the arc then tops out under
@@ -296,17 +310,49 @@ public class PlayerTests : GameTest
 		Assert.True(Anim.GetBool("endbeam"));
 	}
 
-	[Fact]
-	public void AChargeStopsAtAnEnemyAhead()
+	/// <summary>The charge, as skill key 3 starts it, its clip moving the root 20 ahead a second:
+	/// with an enemy 12 ahead it stops 4 short of it in "assaultend"; with none its clip runs out
+	/// and the animator goes back to the run, which ends it (an enemy then ahead no longer stops it).</summary>
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AChargeRunsOnItsClipAndStopsAtAnEnemyAhead(bool enemy)
 	{
 		Running();
-		Foe(3f);
+		if (enemy) Foe(12f);
 		Press(KeyCode.Alpha3);
 		Engine.Step();
 		Assert.True(Anim.GetBool("assaultbegin"));
-		Enter("assaultbegin");
-		Assert.True(Ctrl.isInState("assaultend"));
+		Anim.Enter("assaultbegin", 0.5f, Vector3.forward * 20f, null);
+		Engine.Run(0.45f);
+		Assert.Equal(enemy, Ctrl.isInState("assaultend"));
+		Assert.InRange(Player.transform.position.z, enemy ? 7f : 8.5f, enemy ? 8f : 9.5f);
+		Assert.Equal(!enemy, Ctrl.IsCharging());
+
+		Enter("IdleRun");
 		Assert.False(Ctrl.IsCharging());
+		Foe(Player.transform.position.z + 3f);
+		Engine.Step();
+		Assert.True(Ctrl.isInState("IdleRun"));
+	}
+
+	[Theory]
+	[InlineData(KeyCode.Alpha3, "assaultbegin", false)]
+	[InlineData(KeyCode.Alpha3, "assaultbegin", true)]
+	[InlineData(KeyCode.Alpha2, "beam3", false)]
+	public void ASkillShortOfItsCostOrSealedIsRefusedWithTheBlockedSound(KeyCode key, string skill, bool sealedOnly)
+	{
+		Running();
+		if (sealedOnly) Attr.Sealed = true;
+		else
+		{
+			Attr.zeroKi();
+			Attr.zeroZeon();
+		}
+		Press(key);
+		Engine.Step();
+		Assert.False(Anim.GetBool(skill));
+		Assert.True(Played("skillBlockedSound"));
 	}
 
 	// ---------------------------------------------------------------- 36. Transformation
@@ -420,24 +466,21 @@ public class PlayerTests : GameTest
 
 	// ---------------------------------------------------------------- 38. Consumables
 
-	/// <summary>Gear 60 as a consumable in quick slot 1, two in the inventory.</summary>
-	Gear Consumable(float exp, float ki)
+	/// <summary>The host's consumable id (43 gives 1000 exp, 41 5000 ki) in quick slot 1, two in
+	/// the inventory.</summary>
+	Gear Consumable(int id)
 	{
 		Running();
-		Gear item = pData.getGear(60);
-		item.gearType = GearType.Consumable;
-		item.onConsumeExp = exp;
-		item.onConsumeKi = ki;
-		pData.AddToInventory(60);
-		item.amount = 2;
-		pData.assignedConsumable[0] = 60;
-		return item;
+		pData.AddToInventory(id);
+		pData.AddToInventory(id);
+		pData.assignedConsumable[0] = id;
+		return pData.getGear(id);
 	}
 
 	[Fact]
 	public void HoldingAQuickSlotFillsItThenUsesTheItem()
 	{
-		Gear item = Consumable(500f, 0f);
+		Gear item = Consumable(43);
 		pData.totalExp = 12000f;
 		Input.SetKey(KeyCode.Z, true);
 		Engine.Run(0.5f);
@@ -445,11 +488,11 @@ public class PlayerTests : GameTest
 		Assert.Equal(12000f, pData.totalExp);
 
 		Engine.Run(0.55f);
-		Assert.Equal(12500f, pData.totalExp);
+		Assert.Equal(13000f, pData.totalExp);
 		Assert.Equal(1, item.amount);
 		Assert.Equal(0f, BarManager.Instance.consumableFiller[0].fillAmount);
 		Assert.True(Played("itemUsedSound"));
-		Assert.StartsWith("+500 ", TextManager.Instance.exp.text);
+		Assert.StartsWith("+1000 ", TextManager.Instance.exp.text);
 	}
 
 	[Theory]
@@ -457,7 +500,7 @@ public class PlayerTests : GameTest
 	[InlineData(2f, 0, true)]
 	public void ALetGoOrEmptySlotUsesNothing(float hold, int amount, bool offSound)
 	{
-		Gear item = Consumable(500f, 0f);
+		Gear item = Consumable(43);
 		item.amount = amount;
 		Input.SetKey(KeyCode.Z, true);
 		Engine.Step();
@@ -472,12 +515,12 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void AKiItemReleasesItsKiOverNineSeconds()
 	{
-		Consumable(0f, 900f);
+		Consumable(41);
 		Attr.zeroKi();
 		Hold(KeyCode.Z, 1.1f);
 		float start = Attr.KiPower;
 		Engine.Run(4.5f);
-		Assert.InRange(Attr.KiPower - start, 450f + 80f, 450f + 100f);
+		Assert.InRange(Attr.KiPower - start, 2500f + 80f, 2500f + 100f);
 	}
 
 	// ---------------------------------------------------------------- 39. Push blocks
