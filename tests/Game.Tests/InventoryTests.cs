@@ -47,16 +47,16 @@ public class InventoryTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(1.5f, "[00FF00]+50[-]")]
-	[InlineData(0.5f, "[FF0000]-50[-]")]
-	[InlineData(1f, "[-]0[-]")]
-	public void GearComparisonsAreColouredByBetterOrWorse(float damage, string shown)
+	[InlineData(16, "[00FF00]+20[-]")]
+	[InlineData(0, "[FF0000]-20[-]")]
+	[InlineData(8, "[-]0[-]")]
+	public void GearComparisonsAreColouredByBetterOrWorse(int id, string shown)
 	{
 		Inventory();
 		PersistentData pData = PersistentData.pData;
-		pData.allGear[0].physicDamage = 1f;
-		Gear gear = pData.allGear[7];
-		gear.physicDamage = damage;
+		pData.setGear(8, 0, true);
+		pData.setGear(8, 1, true);
+		Gear gear = pData.allGear[id];
 		gear.description = "[Damage]";
 
 		Assert.Contains(shown + "\t" + shown + "\n", TextManager.FindTextManager().GetGearInfo(gear));
