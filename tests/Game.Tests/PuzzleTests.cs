@@ -352,16 +352,8 @@ public class PuzzleTests : LevelTest
 		GameObject shown = Hidden("Shown");
 		GameObject go = Scene.Object("FireWall");
 		go.AddComponent<BoxCollider>().enabled = false;
-		ActivateSwitchOnKame kame = Scene.Add<ActivateSwitchOnKame>(Scene.Object("BeamTarget"), k =>
-		{
-			k.tag = "Enemy";
-			k.transform.position = new Vector3(0f, 1f, 6f);
-			k.gameObject.AddComponent<BoxCollider>();
-			k.animator = k.gameObject.AddComponent<Animator>();
-			k.onDestroyTrigger = new[] { new Switch { switchCode = A } };
-			k.destroyOnTrigger = false;
-			k.sendTriggerInfoOnChange = new[] { go };
-		});
+		ActivateSwitchOnKame kame = OnKame();
+		kame.sendTriggerInfoOnChange = new[] { go };
 		CatedralBeamSwitch beam = Scene.Add<CatedralBeamSwitch>(go, b =>
 		{
 			b.fireWall = go.AddComponent<ParticleSystem>();

@@ -74,6 +74,21 @@ public abstract class LevelTest : GameTest
 		Engine.Step();
 	}
 
+	/// <summary>A beam switch (ActivateSwitchOnKame) on the enemies' tag, 6 ahead of the player.</summary>
+	protected static ActivateSwitchOnKame OnKame()
+	{
+		GameObject go = Scene.Object("KameSwitch");
+		go.tag = "Enemy";
+		go.transform.position = new Vector3(0f, 1f, 6f);
+		go.AddComponent<BoxCollider>();
+		return Scene.Add<ActivateSwitchOnKame>(go, k =>
+		{
+			k.onDestroyTrigger = new[] { new Switch { switchCode = A } };
+			k.animator = go.AddComponent<Animator>();
+			k.destroyOnTrigger = false;
+		});
+	}
+
 	/// <summary>The player, in its run facing +z, fires the charged beam as skill key 2 does: held
 	/// while the beam charges, then let go, the animator going back to the run. Its projectile flies
 	/// ahead until it hits.</summary>
@@ -206,21 +221,6 @@ public class SwitchTests : LevelTest
 		{
 			h.onDestroyTrigger = new[] { new Switch { switchCode = A, triggerStyle = style, triggerValue = 2 } };
 			h.sendTriggerInfoOnChange = listeners;
-		});
-	}
-
-	/// <summary>A beam switch (ActivateSwitchOnKame) on the enemies' tag, 6 ahead of the player.</summary>
-	static ActivateSwitchOnKame OnKame()
-	{
-		GameObject go = Scene.Object("KameSwitch");
-		go.tag = "Enemy";
-		go.transform.position = new Vector3(0f, 1f, 6f);
-		go.AddComponent<BoxCollider>();
-		return Scene.Add<ActivateSwitchOnKame>(go, k =>
-		{
-			k.onDestroyTrigger = new[] { new Switch { switchCode = A } };
-			k.animator = go.AddComponent<Animator>();
-			k.destroyOnTrigger = false;
 		});
 	}
 
