@@ -231,8 +231,8 @@ public static class Scene
 
 	/// <summary>A level scene (jobs.md §0.2 point 3, §0.3, §0.4): PersistentData first (the living
 	/// one is kept, e.g. after StartGame), the main camera with MouseCamera and the image effects, the
-	/// interface (bars, texts, level title, talk portraits, the minimap: its map under the panel it
-	/// hides with, the player's arrow turned against the minimap's root three levels up, the enemy
+	/// interface (bars, texts, level title, talk portraits, the minimap: its map, arrow and marks under
+	/// the panel they hide with, the player's arrow turned against the panel three levels up, the enemy
 	/// mark beside it), MusicHandler, HitManager, StepSoundManager, the "Enemy" and "Effect" pools, a
 	/// floor, the CheckPoint named entryPoint (else pData's entry point, else
 	/// "Start"), the StartFadeCamera, and the LevelEnemies, out of menu mode, with its menu prefabs,
@@ -335,7 +335,7 @@ public static class Scene
 			l.subtitleLabel = Child<UILabel>("Subtitle", title.transform);
 			l.savingImage = saving;
 			l.mapTexture = Child<UITexture>("Map", Object("MapPanel", minimap).transform).transform;
-			l.playerArrow = Child<UISprite>("Arrow", Object("Marks", Object("Frame", minimap).transform).transform).transform;
+			l.playerArrow = Child<UISprite>("Arrow", Object("Marks", Object("Frame", l.mapTexture.parent).transform).transform).transform;
 			l.enemyMark = Prefab("EnemyMark");
 			l.lockonPrefab = Prefab("lockon");
 			l.lockonPrefab.AddComponent<MeshRenderer>();

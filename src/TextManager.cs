@@ -78,6 +78,7 @@ public class TextManager : MonoBehaviour {
 
     private PersistentData pData;
     private LevelEnemies lvlEnemies;
+    private Dictionary<ConversationModel, GameObject> deletedModels = new Dictionary<ConversationModel, GameObject>();
     private BarManager barMgr;
 
     protected GameObject interactingGob = null;
@@ -773,12 +774,18 @@ public class TextManager : MonoBehaviour {
         for (int i = 0; i < pool.allModels.Length; i++)
         {
             if (!NameInList(pool.allModels[i].model.name, excluded))
+            {
+                deletedModels[pool.allModels[i]] = pool.allModels[i].model;
                 pool.allModels[i].model = null;
+            }
         }
     }
 
     public void RestorePrefabModels()
     {
+        foreach (KeyValuePair<ConversationModel, GameObject> deleted in deletedModels)
+            deleted.Key.model = deleted.Value;
+        deletedModels.Clear();
     }
 
     private bool NameInList(string name, string[] excluded)

@@ -427,11 +427,13 @@ public class CameraTests : GameTest
 		Assert.Equal(new[] { true, false }, maps.Select(m => m.activeSelf));
 
 		lvl.PlayerGObj.transform.position = floor;
+		Enemy(floor + Vector3.forward);
 		Engine.Step();
 		UIIntergate ui = PauseTests.Options();
 		ui.showMinimap.value = false;
 		Engine.Step();
 		Assert.False(panel.activeSelf);
+		Assert.All(lvl.playerArrow.parent.Cast<Transform>(), t => Assert.False(t.gameObject.activeInHierarchy));  // the arrow and the mark
 		Assert.Equal(new[] { false, false }, maps.Select(m => m.activeSelf));
 
 		ui.showMinimap.value = true;

@@ -81,6 +81,18 @@ public class OptionsTests : GameTest
 		Assert.True(File.Exists(cloud));
 	}
 
+	// Job 17
+	[Fact]
+	public void TheNextStartPlaysNGUISoundsAtTheSavedSfxVolume()
+	{
+		OpenMenu();
+		ui.sfxScroll.value = 0.62f;
+		Engine.Run(1.1f);
+		NewProcess();
+		OpenMenu();
+		Assert.Equal(0.62f, NGUITools.soundVolume);
+	}
+
 	// Job 18
 	[Fact]
 	public void SensitivityIsSavedAndReachesTheCamera()

@@ -196,10 +196,21 @@ public class TextTests : GameTest
 		Assert.Equal((true, aaOn, mode), (model.activeSelf, fx.enabled, fx.mode));
 		txt.DisableAllModels();
 		Assert.Equal((false, false), (model.activeSelf, fx.enabled));
+	}
+
+	[Fact]
+	public void DeletedPortraitsSpareTheExcludedAndComeBackOnBothSides()
+	{
+		TextManager txt = TalkLevel(Portrait());
+		txt.rightModels.allModels = new[] { new ConversationModel { model = Scene.Prefab("Other") } };
+		ConversationModelsPool[] pools = { txt.leftModels, txt.rightModels };
+		GameObject[] prefabs = pools.Select(p => p.allModels[0].model).ToArray();
 		LevelEnemies.Instance.DeleteTalkModels(true, new[] { "Portrait" });
-		Assert.NotNull(txt.leftModels.allModels[0].model);
+		LevelEnemies.Instance.DeleteTalkModels(false, new[] { "Portrait" });
+		Assert.Equal(new[] { prefabs[0], null }, pools.Select(p => p.allModels[0].model));
 		LevelEnemies.Instance.DeleteTalkModels(true, new string[0]);
-		Assert.Null(txt.leftModels.allModels[0].model);
+		LevelEnemies.Instance.LoadPrefabModels();
+		Assert.Equal(prefabs, pools.Select(p => p.allModels[0].model));
 	}
 
 	// ------------------------------------------------------------------ 90
