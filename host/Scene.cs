@@ -571,7 +571,7 @@ public static class Scene
 		Add<PlayerAnimationController>(p, c =>
 		{
 			c.groundLayer = 1;
-			c.arrAnimInfo = Moves(cone);
+			c.arrAnimInfo = Moves(cone, bearer);
 			c.chargedConditions = new[] { "beam3" };
 			c.skillBlockedSound = new AudioClip("skillBlockedSound", 0.3f);
 			c.recuperationEffect = Prefab("recuperation");
@@ -607,6 +607,13 @@ public static class Scene
 		return conditions.Select(k => new SkillWindow { condition = k, nextAnim = k, frameRange = new FrameRange(0f, 99f) }).ToArray();
 	}
 
+	/// <summary>A hit window over the clip's first 0.5 s switching on the cone, 100 damage of the
+	/// given types.</summary>
+	static HitWindow[] Hit(GameObject cone, AttackType attack, DamageType damage)
+	{
+		return new[] { new HitWindow(cone, new DamageInfo(100f, attack, damage)) { frameRange = new[] { new FrameRange(0f, 0.5f) } } };
+	}
+
 	/// <summary>A step sound window at the clip's start, with the level's default step clip (the
 	/// StepSoundManager swaps it by the floor's tag).</summary>
 	static SoundAnimWindow[] Steps()
@@ -620,11 +627,14 @@ public static class Scene
 	/// air skill), doublejump, the fall "Bajada" and "land" (ResetDoubleJump, a step sound), the air
 	/// states steered by the stick; dodge (StartDodge, FinishDodge at 0.4 s), fly (ConsumeKiFly),
 	/// combo1 (500 ki, cancelled into combo2, the combo skill, its hit window switching on the cone
-	/// and its effect "slash" from the "Effect" pool) and combo2 (300 zeon), the charge
-	/// "assaultbegin" (500 ki, moved by its clip's root motion, StartCharge, StopCharge when it is
-	/// left) and the charged beam "beam3" (300 zeon, CheckBeam, its projectile spawned when it ends
-	/// unless hurt), pushloop, and minorhurt and hardhurt, both cancelled into the dodge.</summary>
-	static AnimInfo[] Moves(GameObject cone)
+	/// and its effect "slash" from the "Effect" pool) and combo2 (300 zeon), the skills "launcher"
+	/// and "strongattack" (500 ki) and "airbeam" (300 zeon), each with a hit window on the cone, the
+	/// charge "assaultbegin" (500 ki, moved by its clip's root motion, StartCharge, StopCharge when
+	/// it is left), the charged beam's start "beam3begin" (300 zeon, which the skill "beam3" checks)
+	/// and its free loop "beam3" (CheckBeam, its projectile spawned when it ends unless hurt),
+	/// pushloop, minorhurt and hardhurt, both cancelled into the dodge, and the bearer's "dizzy" or
+	/// the other's "dizzyloop" (ShowDizzy, HideDizzy when it is left).</summary>
+	static AnimInfo[] Moves(GameObject cone, bool bearer)
 	{
 		string[] cancels = { "jump", "jump", "Subida", "dodge", "dodge", "dodge", "attack", "combo1", "combo1" };
 		AnimInfo idle = State("IdleRun", true, null, cancels), run = State("run", true, null, cancels);
@@ -636,6 +646,7 @@ public static class Scene
 			ground.transformWindow = new TransformWindow { frameRange = new FrameRange(0f, 99f), forcedState = "IdleRun" };
 		}
 		idle.allowedSkills = Skills("launcher", "beam3", "assaultbegin");
+		idle.allowedSkills[1].nextAnim = "beam3begin";
 		run.arrSoundWnds = Steps();
 		AnimInfo rise = State("Subida", false, "MakeJump", "jump", "doublejump", "doublejump");
 		rise.allowedSkills = Skills("airbeam");
@@ -644,7 +655,7 @@ public static class Scene
 		AnimInfo combo1 = State("combo1", false, null, "attack", "combo2", "combo2");
 		combo1.ki = 500;
 		combo1.allowedSkills = Skills("strongattack");
-		combo1.arrHitWnds = new[] { new HitWindow(cone, new DamageInfo(100f, AttackType.SOFT, DamageType.PHYSICAL)) { frameRange = new[] { new FrameRange(0f, 0.5f) } } };
+		combo1.arrHitWnds = Hit(cone, AttackType.SOFT, DamageType.PHYSICAL);
 		combo1.arrEffWnds = new[] { new EffectWindow(0, Prefab("slash"), null, Vector3.forward, Quaternion.identity, MsgStyle.Timed) };
 		AnimInfo combo2 = State("combo2", false, null);
 		combo2.zeon = 300;
@@ -652,15 +663,25 @@ public static class Scene
 		charge.ki = 500;
 		charge.bRootMotion = true;
 		charge.arrMsgWnds = charge.arrMsgWnds.Append(new MessageAnimWindow(99, "StopCharge", MsgStyle.ForceAlways)).ToArray();
+		AnimInfo launcher = State("launcher", false, null), strong = State("strongattack", false, null), airbeam = State("airbeam", false, null);
+		launcher.ki = strong.ki = 500;
+		airbeam.zeon = 300;
+		launcher.arrHitWnds = Hit(cone, AttackType.LAUNCHER, DamageType.PHYSICAL);
+		strong.arrHitWnds = Hit(cone, AttackType.HARD, DamageType.PHYSICAL);
+		airbeam.arrHitWnds = Hit(cone, AttackType.SOFT, DamageType.MAGICAL);
+		AnimInfo beamStart = State("beam3begin", false, null);
+		beamStart.zeon = 300;
 		AnimInfo beam = State("beam3", true, "CheckBeam");
-		beam.zeon = 300;
 		beam.arrEffWnds = new[] { new EffectWindow(99, Missile(), null, new Vector3(0f, 1f, 1f), Quaternion.identity, MsgStyle.ForceIfNoHurt) };
+		AnimInfo dizzy = State(bearer ? "dizzy" : "dizzyloop", true, "ShowDizzy");
+		dizzy.arrMsgWnds = dizzy.arrMsgWnds.Append(new MessageAnimWindow(99, "HideDizzy", MsgStyle.ForceAlways)).ToArray();
 		AnimInfo land = State("land", false, "ResetDoubleJump");
 		land.arrSoundWnds = Steps();
 		AnimInfo[] air = { rise, State("doublejump", false, "MakeJump"), State("Bajada", true, null) };
 		foreach (AnimInfo a in air) a.allowsInputMovement = true;
-		return new[] { idle, run, dodge, combo1, combo2, charge, land, State("fly", true, "ConsumeKiFly"), beam, State("pushloop", true, null),
-			State("minorhurt", false, null, "dodge", "dodge", "dodge"), State("hardhurt", false, null, "dodge", "dodge", "dodge") }.Concat(air).ToArray();
+		return new[] { idle, run, dodge, combo1, combo2, launcher, strong, airbeam, charge, land, State("fly", true, "ConsumeKiFly"), beamStart, beam,
+			State("pushloop", true, null), State("minorhurt", false, null, "dodge", "dodge", "dodge"), State("hardhurt", false, null, "dodge", "dodge", "dodge"),
+			dizzy }.Concat(air).ToArray();
 	}
 
 	/// <summary>The charged beam's projectile: a Kame tagged "missile" flying ahead at 10/s, its hit

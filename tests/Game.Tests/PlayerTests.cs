@@ -293,21 +293,30 @@ public class PlayerTests : GameTest
 		Assert.Equal("", pData.getSkill(3, true));
 	}
 
+	/// <summary>Skill key 2's beam: its start pays the zeon once, its loop grows while the key is
+	/// held, and once let go it ends, its projectile hurting an enemy ahead.</summary>
 	[Fact]
-	public void AChargedBeamGrowsWhileItsKeyIsHeldAndEndsOnRelease()
+	public void AChargedBeamPaysOnceGrowsWhileItsKeyIsHeldAndHurtsAnEnemyAheadOnRelease()
 	{
 		Running();
+		EnemyAttributes foe = Foe(6f);
+		float zeon = Attr.Zeon;
 		Input.SetKey(KeyCode.Alpha2, true);
 		Engine.Step();
 		Assert.True(Anim.GetBool("beam3"));
+		Enter("beam3begin");
 		Enter("beam3", 0.2f);
 		Engine.Run(0.5f);
 		Assert.Equal(3, Anim.GetInteger("beampower"));
+		Assert.InRange(Attr.Zeon, zeon - 300f, zeon - 280f);
 		Assert.False(Anim.GetBool("endbeam"));
 
 		Input.SetKey(KeyCode.Alpha2, false);
 		Engine.Step();
 		Assert.True(Anim.GetBool("endbeam"));
+		Enter("IdleRun");
+		Engine.Run(1f);
+		Assert.True(foe.iHealth < 100f);
 	}
 
 	/// <summary>The charge, as skill key 3 starts it, its clip moving the root 20 ahead a second:
@@ -337,12 +346,16 @@ public class PlayerTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(KeyCode.Alpha3, "assaultbegin", false)]
-	[InlineData(KeyCode.Alpha3, "assaultbegin", true)]
-	[InlineData(KeyCode.Alpha2, "beam3", false)]
-	public void ASkillShortOfItsCostOrSealedIsRefusedWithTheBlockedSound(KeyCode key, string skill, bool sealedOnly)
+	[InlineData("IdleRun", KeyCode.Alpha3, "assaultbegin", false)]
+	[InlineData("IdleRun", KeyCode.Alpha3, "assaultbegin", true)]
+	[InlineData("IdleRun", KeyCode.Alpha2, "beam3", false)]
+	[InlineData("IdleRun", KeyCode.Alpha1, "launcher", false)]
+	[InlineData("combo1", KeyCode.Alpha4, "strongattack", true)]
+	[InlineData("Subida", KeyCode.Alpha2, "airbeam", false)]
+	public void ASkillShortOfItsCostOrSealedIsRefusedWithTheBlockedSound(string state, KeyCode key, string skill, bool sealedOnly)
 	{
 		Running();
+		Enter(state);
 		if (sealedOnly) Attr.Sealed = true;
 		else
 		{

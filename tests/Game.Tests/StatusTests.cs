@@ -137,8 +137,10 @@ public class StatusTests : GameTest
 		Assert.False(player.IsDead);
 	}
 
+	/// <summary>The dizzy condition's state (the bearer's "dizzy", as a transition enters it) shows
+	/// the dizzy icon, and leaving it hides the icon.</summary>
 	[Fact]
-	public void ADizzyHitMakesThePlayerDizzyForItsSecondsAndAPlainHitEndsIt()
+	public void ADizzyHitMakesThePlayerDizzyForItsSecondsShowingItsIconAndAPlainHitEndsIt()
 	{
 		LevelEnemies lvl = DamageTests.Level();
 		PlayerAttributes player = DamageTests.Player(lvl);
@@ -147,11 +149,16 @@ public class StatusTests : GameTest
 		Engine.Step();
 		Assert.True(player.InDizzy());
 		Assert.True(animator.GetBool("dizzy"));
+		animator.Enter("dizzy", 1f);
 		Engine.Run(1.9f);
 		Assert.True(animator.GetBool("dizzy"));
+		Assert.True(BarManager.Instance.dizzyIcon.activeSelf);
 		Engine.Run(0.2f);
 		Assert.False(player.InDizzy());
 		Assert.False(animator.GetBool("dizzy"));
+		animator.Enter("IdleRun", 1f);
+		Engine.Step();
+		Assert.False(BarManager.Instance.dizzyIcon.activeSelf);
 
 		HitAgain(dizzy);
 		Assert.True(player.InDizzy());

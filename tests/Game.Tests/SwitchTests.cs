@@ -90,13 +90,15 @@ public abstract class LevelTest : GameTest
 	}
 
 	/// <summary>The player, in its run facing +z, fires the charged beam as skill key 2 does: held
-	/// while the beam charges, then let go, the animator going back to the run. Its projectile flies
-	/// ahead until it hits.</summary>
+	/// through the beam's start and while its loop charges, then let go, the animator going back to
+	/// the run. Its projectile flies ahead until it hits.</summary>
 	protected static void Beam()
 	{
 		Animator anim = Player.GetComponent<Animator>();
 		anim.Enter("IdleRun", 1f);
 		Input.SetKey(KeyCode.Alpha2, true);
+		Engine.Step();
+		anim.Enter("beam3begin", 1f);
 		Engine.Step();
 		anim.Enter("beam3", 0.2f);
 		Engine.Run(0.3f);
