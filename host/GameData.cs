@@ -53,11 +53,11 @@ public static class GameData
 
 	/// <summary>The gear table, one entry per id (values chosen, not the original tuning): weapons
 	/// 0-19 and artifacts 20-39 in five tiers of four, 1000 coins a tier, a weapon adding 0.1 a tier
-	/// to both damages (from 1.1) and 10 % critical chance, an artifact 0.05 a tier to both armours
-	/// (from 0.05) and one special; consumables 40-55 (5000 health, ki or zeon, 1000 exp or souls,
-	/// the skill reset, then the 30 s buff of each type); key items from 56, neither bought nor sold
-	/// (64 the wanderers' key, 65 the memory, 98 the shop's tier), and the search orb at 107, a
-	/// consumable with special 0 that stays until the orb is found.</summary>
+	/// to both damages (from 1.1), 10 % critical chance and 50 % critical damage, an artifact 0.05 a
+	/// tier to both armours (from 0.05) and one special; consumables 40-55 (5000 health, ki or zeon,
+	/// 1000 exp or souls, the skill reset, then the 30 s buff of each type); key items from 56,
+	/// neither bought nor sold (64 the wanderers' key, 65 the memory, 98 the shop's tier), and the
+	/// search orb at 107, a consumable with special 0 that stays until the orb is found.</summary>
 	public static Gear[] AllGear()
 	{
 		return Enumerable.Range(0, GearCount).Select(id =>
@@ -69,6 +69,7 @@ public static class GameData
 				g.gearType = GearType.Weapon;
 				g.physicDamage = g.magicDamage = 1.1f + 0.1f * g.tier;
 				g.critical = 1.1f;
+				g.criticalDmg = 1.5f;
 			}
 			else if (id < 40)
 			{

@@ -65,7 +65,7 @@ public class InventoryManager : MonoBehaviour {
 	/// </summary>
 	void OnEnable() {
 		LevelEnemies lvlEnemies = LevelEnemies.GetLevelEnemies();
-		pages[lvlEnemies.startMenuIn].SendMessage("OnSelect", true);
+		UICamera.selectedObject = pages[lvlEnemies.startMenuIn];
 		lvlEnemies.startMenuIn = 0;
 		lvlEnemies.tutorial = 0;
 	}

@@ -94,7 +94,7 @@ public class RLNavigation : MonoBehaviour {
                         if( alterMainButton )
                             mainButtonSelected = nextItemIndex;
 
-                        navigationElements[nextItemIndex].SendMessage("OnSelect", true);
+                        UICamera.selectedObject = navigationElements[nextItemIndex];
                         // Records the press so the quarter second delay applies to the next one.
                         UICamera.lastInputAt = Time.realtimeSinceStartup;
                     }
@@ -108,7 +108,7 @@ public class RLNavigation : MonoBehaviour {
                         if( alterMainButton )
                             mainButtonSelected = previousItemIndex;
 
-                        navigationElements[previousItemIndex].SendMessage("OnSelect", true);
+                        UICamera.selectedObject = navigationElements[previousItemIndex];
                         UICamera.lastInputAt = Time.realtimeSinceStartup;
                     }
                 }

@@ -5,7 +5,8 @@
 // onChange delegates with the static `current` set to that control (restored afterwards).
 // Progress values and scroll-bar sizes are kept in 0..1. A toggle flips on the OnClick message.
 // UIButtonColor tracks hover/press from the OnHover/OnPress messages (a selection, OnSelect, shows
-// as hover) and writes the colour of its state onto the widget of its object.
+// as hover; disabling it goes back to normal) and writes the colour of its state onto the widget
+// of its object.
 // What it doesn't do: no dragging, no popup window (isOpen stays false unless a test sets it), no
 // typing into UIInput, no colour animation, no toggle groups.
 using System.Collections.Generic;
@@ -206,6 +207,13 @@ public class UIButtonColor : UIWidgetContainer
 	}
 
 	protected void OnSelect(bool isSelected) { OnHover(isSelected); }
+
+	// A disabled button goes back to its normal state.
+	protected void OnDisable()
+	{
+		mHovered = mPressed = false;
+		UpdateColor(true);
+	}
 }
 
 /// <summary>A text field; holds its text (never null).</summary>

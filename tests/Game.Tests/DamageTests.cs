@@ -155,6 +155,7 @@ public class DamageTests : GameTest
 	[InlineData("reducedToEnemies", 999f, "hit", "minorhurt")]
 	[InlineData("damageBuff", 875f, "hit", "minorhurt")]
 	[InlineData("critical", 850f, "hit", "minorhurt")]
+	[InlineData("weaponCritical", 841f, "hit", "minorhurt")]
 	[InlineData("trueDamageNeverCrits", 900f, "hit", "minorhurt")]
 	[InlineData("easy", 650f, "hit", "minorhurt")]
 	public void HitRulesOnAnEnemy(string rule, float health, string effect, string reaction)
@@ -163,11 +164,9 @@ public class DamageTests : GameTest
 		PersistentData pData = PersistentData.pData;
 		if (rule == "easy") pData.setDificultyLevel(E_DLevel.EASY);
 		if (rule == "damageBuff") lvl.PlayerGObj.SendMessage("PowerUpAttack");
-		if (rule == "critical" || rule == "trueDamageNeverCrits")
-		{
-			pData.CriticalChanceBuff(1f, 30f, false);
-			pData.CriticalDamageBuff(0.5f, 30f, false);
-		}
+		if (rule.Contains("rit")) pData.CriticalChanceBuff(1f, 30f, false);
+		if (rule == "critical" || rule == "trueDamageNeverCrits") pData.CriticalDamageBuff(0.5f, 30f, false);
+		if (rule == "weaponCritical") pData.setGear(0, 0, true);
 		EnemyAttributes enemy = Enemy(3f, g =>
 		{
 			if (rule.Contains("eakSpot")) WeakSpotOn(g, rule == "blockedWeakSpot");
@@ -193,7 +192,7 @@ public class DamageTests : GameTest
 		Assert.Equal(effect, new[] { "hit", "parry" }.SingleOrDefault(n => Engine.LiveObjects().Any(g => g.name == n + "(Clone)")));
 		Animator animator = enemy.GetComponent<Animator>();
 		Assert.Equal(reaction, new[] { "minorhurt", "block" }.SingleOrDefault(animator.GetBool));
-		Assert.Equal(rule == "critical", Engine.LiveObjects().Any(g => g.name == "Critical(Clone)"));
+		Assert.Equal(rule.Contains("ritical"), Engine.LiveObjects().Any(g => g.name == "Critical(Clone)"));
 	}
 
 	[Fact]

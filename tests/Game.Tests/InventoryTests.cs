@@ -108,13 +108,13 @@ public class InventoryTests : GameTest
 		Engine.Run(0.3f);
 		Input.SetAxis("Axis3", -1f);
 		Engine.Step();
-		Assert.Equal("0 1", Selected(mgr));
+		Assert.Equal("1", Selected(mgr));
 	}
 
 	[Theory]
-	[InlineData("RT right", "0 1 2")]
-	[InlineData("LT left", "0 3 4")]
-	[InlineData("RTnow RT", "0 1")]
+	[InlineData("RT right", "2")]
+	[InlineData("LT left", "3")]
+	[InlineData("RTnow RT", "1")]
 	public void TheTriggersAndLeftRightSelectTheNextTabWrappingAroundAQuarterSecondApart(string presses, string selected)
 	{
 		InventoryManager mgr = Inventory();
@@ -183,6 +183,6 @@ public class InventoryTests : GameTest
 		Engine.Step();
 
 		Assert.Equal(opens, mgr.gameObject.activeSelf);
-		Assert.Equal(opens, Selected(mgr).EndsWith("4"));
+		Assert.Equal(opens ? "4" : "", Selected(mgr));
 	}
 }

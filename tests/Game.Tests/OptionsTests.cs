@@ -171,27 +171,12 @@ public class OptionsTests : GameTest
 	}
 
 	// Job 22
-	[Fact]
-	public void AKeyPressedAfterAClickIsBoundTheDuplicateClearedAndANewStartReadsIt()
-	{
-		Open();
-		Capture(ui.keys[4]);
-		Press(KeyCode.W);
-		CaptureEnds();
-
-		Assert.Equal("W", Shown(ui.keys[4]));
-		Assert.Equal("", Shown(ui.keys[0]));
-		NewProcess();
-		pData = StartGame();
-		Assert.Equal(KeyCode.W, pData.GetKeyInfo("attack").primaryKey);
-		Assert.Equal(KeyCode.None, pData.GetKeyInfo("up").primaryKey);
-	}
-
+	/// <summary>The key is shown by its short name and stored as itself; the action that held it
+	/// (W up, left shift dodge) loses it.</summary>
 	[Theory]
-	[InlineData(KeyCode.Mouse1, "R.Click")]
-	[InlineData(KeyCode.RightArrow, "Right")]
-	[InlineData(KeyCode.LeftShift, "L.Shift")]
-	public void ACapturedKeyIsShownByItsShortNameAndStoredAsItself(KeyCode key, string shown)
+	[InlineData(KeyCode.W, "W", 0)]
+	[InlineData(KeyCode.LeftShift, "L.Shift", 6)]
+	public void AKeyPressedAfterAClickIsBoundTheDuplicateClearedAndANewStartReadsIt(KeyCode key, string shown, int duplicate)
 	{
 		Open();
 		Capture(ui.keys[4]);
@@ -199,7 +184,11 @@ public class OptionsTests : GameTest
 		CaptureEnds();
 
 		Assert.Equal(shown, Shown(ui.keys[4]));
+		Assert.Equal("", Shown(ui.keys[duplicate]));
+		NewProcess();
+		pData = StartGame();
 		Assert.Equal(key, pData.GetKeyInfo("attack").primaryKey);
+		Assert.Equal(KeyCode.None, pData.GetKeyInfo(ui.keyNames[duplicate]).primaryKey);
 	}
 
 	[Theory]

@@ -68,16 +68,16 @@ public class PlayerTests : GameTest
 		Assert.True(Vector3.Dot(Player.transform.position, way) > 10f && Player.transform.position.magnitude < 20f);
 	}
 
-	/// <summary>The pad's up and down add to the keys of those names: pushed with the key held, the
-	/// stick runs the player that way.</summary>
+	/// <summary>The pad's up and down are bound to the keys of those names: pushed alone, the stick
+	/// runs the player that way.</summary>
 	[Theory]
-	[InlineData(1f, KeyCode.W)]
-	[InlineData(-1f, KeyCode.S)]
-	public void ThePadsUpAndDownRunForwardAndBackWithTheKeysOfTheirNames(float pad, KeyCode key)
+	[InlineData(1f)]
+	[InlineData(-1f)]
+	public void ThePadsUpAndDownRunForwardAndBackWithTheKeysOfTheirNames(float pad)
 	{
 		Running();
 		Input.SetAxis("Axis7", pad);
-		Hold(key, 2f);
+		Engine.Run(2f);
 		Input.SetAxis("Axis7", 0f);
 		Assert.True(Player.transform.position.z * pad > 8f);
 	}

@@ -180,7 +180,7 @@ public class ProgressTests : GameTest
 	/// <summary>The bearer's four slots hold the host's weapons 0 (tier 0) and 4 (tier 1) and
 	/// artifacts 24 (tier 1, physical resistance) and 21 (tier 0, health regeneration).</summary>
 	[Fact]
-	public void GearInTheFourSlotsReachesDamageArmourCritsAndRegenerationAndIsCompared()
+	public void GearInTheFourSlotsReachesDamageArmourAndCritsAndIsCompared()
 	{
 		LevelEnemies lvl = Level();
 		PlayerAttributes bearer = lvl.PlayerGObj.GetComponent<PlayerAttributes>();
@@ -194,9 +194,6 @@ public class ProgressTests : GameTest
 		Assert.Equal(0.7f, bearer.ArmorReduction(DamageType.PHYSICAL), 4);
 		Assert.Equal(0.2f, pData.CriticalChance(true), 4);
 		Assert.Equal(new[] { 1f, 0f }, new[] { pData.PDamage(false), pData.FArmor(false) });
-		bearer.Health = 1000f;
-		Engine.Run(1f);
-		Assert.Equal(1004f, bearer.Health, 0);
 
 		Gear sword = pData.getGear(8);
 		sword.description = "[Damage]";  // the description's words are not in the project

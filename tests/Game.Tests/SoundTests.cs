@@ -148,14 +148,15 @@ public class SoundTests : GameTest
 		Animator anim = player.GetComponent<Animator>();
 		anim.Enter("land", 0.3f);
 
-		System.Func<string, bool> sounds = clip => Engine.RunUntil(() => player.Cast<Transform>().Any(t => t.name == "Snd:" + clip), 1f);
-		Assert.True(sounds("step"));
+		AudioClip own = player.GetComponent<PlayerAnimationController>().FindListItem("land").arrSoundWnds[0].acSound;
+		System.Func<AudioClip, bool> sounds = clip => Engine.RunUntil(() => player.GetComponentsInChildren<PlaySound>().Any(p => p.playAudio == clip), 1f);
+		Assert.True(sounds(own));
 		anim.Enter("run", 0.5f);
 		player.position = new Vector3(150f, 0f, 0f);
-		Assert.True(sounds("water"));
+		Assert.True(sounds(steps.soundClips[0]));
 		player.position = Vector3.zero;
 		Engine.Run(0.5f);
-		Assert.True(sounds("step"));
+		Assert.True(sounds(steps.defaultClip));
 	}
 
 	[Fact]

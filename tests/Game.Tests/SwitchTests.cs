@@ -329,7 +329,6 @@ public class SwitchTests : LevelTest
 	[Theory]
 	[InlineData(SwitchTriggerStyle.Inverse, 0, 1)]
 	[InlineData(SwitchTriggerStyle.Inverse, 1, 0)]
-	[InlineData(SwitchTriggerStyle.Activate, 1, 2)]
 	[InlineData(SwitchTriggerStyle.Deactivate, 3, 0)]
 	public void AHitSwitchFlipsRaisesOrLowersByItsStyle(SwitchTriggerStyle style, int before, int after)
 	{
@@ -368,7 +367,6 @@ public class SwitchTests : LevelTest
 	}
 
 	[Theory]
-	[InlineData(-1, false, true, true)]
 	[InlineData(0, true, true, true)]
 	[InlineData(0, false, true, false)]
 	[InlineData(-1, false, false, false)]

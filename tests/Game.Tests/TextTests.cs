@@ -19,31 +19,23 @@ public class TextTests : GameTest
 		return AllTexts.stringCode.Select(k => tag + k).ToArray();
 	}
 
-	[Fact]
-	public void TranslateReadsTheCurrentLanguageAndDetranslateGoesBack()
-	{
-		TextsEsp.esp = Table("es:");
-		TextManager txt = TalkLevel();
-		PersistentData.language = "ESP";
-
-		Assert.Equal("es:Red Lady", TextManager.Translate("Red Lady"));
-		Assert.Equal("Red Lady", txt.Detranslate("es:Red Lady"));
-	}
-
 	[Theory]
+	[InlineData("ESP", "es:")]
 	[InlineData("ENG", "en:")]
 	[InlineData("FRE", "fr:")]
 	[InlineData("KOR", "en:")]
 	[InlineData("CHI", "en:")]
-	public void OtherLanguagesReadTheirTableOrEnglish(string lang, string tag)
+	public void EachLanguageReadsItsTableOrEnglishAndDetranslateGoesBack(string lang, string tag)
 	{
 		TextsEng.eng = Table("en:");
 		TextsFre.fre = Table("fr:");
 		TextsEsp.esp = Table("es:");
+		TextManager txt = TalkLevel();
 		PersistentData.language = lang;
 
 		Assert.Equal(tag + "Ergo", TextManager.Translate("Ergo"));
 		Assert.Equal(tag + "Nameless", TextManager.Translate("Nameless"));
+		Assert.Equal("Ergo", txt.Detranslate(tag + "Ergo"));
 	}
 
 	[Fact]
