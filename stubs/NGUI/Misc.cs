@@ -3,9 +3,9 @@
 // TweenColor, UIPlayAnimation and ActiveAnimation.
 // Own code written from its callers in src/ and not recalled from the maker's.
 // What it does: NGUITools adds children, finds components up the hierarchy, (de)activates objects
-// and plays one-shot sounds at soundVolume (kept between starts in PlayerPrefs "Sound", read on
-// first use); BetterList is a growable array with a stable sort; UIGrid lays its active children out
-// in a row or column when repositionNow is set;
+// and plays one-shot sounds at soundVolume (kept between starts in PlayerPrefs "Sound"); BetterList
+// is a growable array with a stable sort; UIGrid lays its active children out in a row or column
+// when repositionNow is set;
 // SpringPanel eases a panel's local position toward a target on real time; UICenterOnChild springs
 // its panel so a child comes to the panel's origin; TweenColor blends a widget from `from` to `to`
 // over its duration; UIPlayAnimation plays its Animation through ActiveAnimation.
@@ -16,21 +16,13 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	static float sVolume = -1f;
 	static GameObject sSoundObject;
 
 	public static float soundVolume
 	{
-		get
-		{
-			if (sVolume < 0f) sVolume = PlayerPrefs.GetFloat("Sound", 1f);
-			return sVolume;
-		}
-		set { sVolume = value; PlayerPrefs.SetFloat("Sound", value); }
+		get { return PlayerPrefs.GetFloat("Sound", 1f); }
+		set { PlayerPrefs.SetFloat("Sound", value); }
 	}
-
-	/// <summary>Forgets the volume read, as a new start does (for tests).</summary>
-	internal static void ResetState() { sVolume = -1f; }
 
 	/// <summary>Plays clip once at soundVolume through a kept AudioSource; null when nothing plays.</summary>
 	public static AudioSource PlaySound(AudioClip clip)

@@ -36,7 +36,6 @@ public abstract class GameTest : IDisposable
 		Engine.Reset(level);
 		Steamworks.SteamAPI.Reset();
 		UICamera.ResetState();
-		NGUITools.ResetState();
 		if (statics == null)
 			statics = typeof(PersistentData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
 				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
