@@ -876,6 +876,8 @@ public class DamageInfo
 		attackType = copia.attackType;
 		damageType = copia.damageType;
 		bApplyAlways = copia.bApplyAlways;
+		onlyGrounded = copia.onlyGrounded;
+		ignoresDodging = copia.ignoresDodging;
 		alternativeHitEffect = copia.alternativeHitEffect;
 		invulnerableHitEffect = copia.invulnerableHitEffect;
 		hpPoison = copia.hpPoison;
