@@ -429,6 +429,7 @@ public class BaalHumanIA : IA {
         {
             StopCoroutine("dieKaiser");
             Destroy(currKaiser);
+            currKaiser = null;
             destroyingKaiser = false;
         }
 
@@ -444,6 +445,7 @@ public class BaalHumanIA : IA {
         {
             StopCoroutine("dieKaiser");
             Destroy(currKaiser);
+            currKaiser = null;
             destroyingKaiser = false;
         }
 
