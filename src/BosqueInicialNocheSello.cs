@@ -272,7 +272,7 @@ public class BosqueInicialNocheSello : MonoBehaviour
 			selloFade.material.SetColor("_TintColor", toFade);
 			yield return 0;
 		}
-		while (!(Time.time >= startTime + camDuration) && totalActive > 0 && sealTexts[totalActive - 1].UsingItem);
+		while (!(Time.time >= startTime + camDuration) || (totalActive > 0 && sealTexts[totalActive - 1].UsingItem));
 		if (totalActive == particles.Length)
 		{
 			UnityEngine.Object.Destroy(selloFade.gameObject);
