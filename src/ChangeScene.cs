@@ -53,7 +53,9 @@ public class ChangeScene : MonoBehaviour
 		if (!loadingLevel) {
 			loadingLevel = true;
 			
-			lvlEnemies.DisablePause();
+			if (lvlEnemies != null) {
+				lvlEnemies.DisablePause();
+			}
 			if (switchTriggered != null) {
 				switchTriggered.ActivateTriggers();
 			}
@@ -61,7 +63,7 @@ public class ChangeScene : MonoBehaviour
 				achievementTriggered.Unlock();
 			}
 			
-			if (pData.cheatsActive)
+			if (pData.cheatsActive && lvlEnemies != null && !lvlEnemies.isMenu)
 				lvlEnemies.Rest();
 			
 			if (save) {
