@@ -152,7 +152,7 @@ public abstract class CharacterAttributes : MonoBehaviour
 
 	public int CalculateTotalDamage(DamageInfo stDamageInfo)
 	{
-		return CalculateTotalDamage(stDamageInfo, 1);
+		return CalculateTotalDamage(stDamageInfo, 0);
 	}
 	
 	public int CalculateTotalDamage(DamageInfo stDamageInfo, float criticalMult)

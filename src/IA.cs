@@ -521,7 +521,7 @@ public abstract class IA : CommandController
         if (dmInfo.damageType == DamageType.MAGICAL && currentMShield > 0.0f){
 			float critMult = enemyAttributes.GetCritMult(true);
 			int totalDamage = enemyAttributes.CalculateTotalDamage(dmInfo, critMult);
-			if (critMult > 1f)
+			if (critMult > 0)
 				enemyAttributes.CritAction(dmInfo, totalDamage, true);
             currentMShield -= totalDamage;
 			if (showMShieldDmg)
