@@ -251,6 +251,7 @@ public class DroneIA : IA
         if (!enemyAttributes.IsDead)
         {
             bInAction = false;
+            SetInvulnerable(false);
             CollideWithEnemies = true;
         }
     }
