@@ -46,8 +46,7 @@ public class DropPickup : MonoBehaviour
         }
         if (itemCode >= 0)
         {
-            // Decided only here; setDrop changes itemCode alone, so a later code does not change
-            // which tutorial is chosen.
+            // Decided here and again in setDrop, so a later code also sets which tutorial is chosen.
             consumableTutorial = pData.getGear(itemCode).gearType == GearType.Consumable;
         }
     }
@@ -55,6 +54,7 @@ public class DropPickup : MonoBehaviour
     public void setDrop(int newItemCode)
     {
         itemCode = newItemCode;
+        consumableTutorial = itemCode >= 0 && PersistentData.FindPersistenData().getGear(itemCode).gearType == GearType.Consumable;
     }
 
     void OnTriggerEnter(Collider other)
