@@ -205,6 +205,7 @@ public class ElienaiIA : IA
         if (!enemyAttributes.IsDead)
         {
             bInAction = false;
+            SetInvulnerable(false);
             CollideWithEnemies = true;
         }
     }
