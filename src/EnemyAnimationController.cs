@@ -114,7 +114,7 @@ public class EnemyAnimationController : AnimationController {
 		if (isAggresive) {
 			// Aggressive enemies re-read the player every frame, so a player swap is picked up
 			// without re-targeting.
-			target = lvlEnemies.PlayerGObj.transform;
+			target = lvlEnemies.PlayerGObj != null ? lvlEnemies.PlayerGObj.transform : null;
 		}
 		base.Update();
 		if (target != null && currAnimInfo != null && allowsRotation) {//Determina la nueva rotación
