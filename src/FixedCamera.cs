@@ -50,11 +50,11 @@ public class FixedCamera : MonoBehaviour {
             }
 
 
-            float xLerp = Mathf.Lerp(transform.position.x - camZone.x / 2 + camPos.x, transform.position.x + camZone.x / 2 + camPos.x, (lvlEnemies.PlayerGObj.transform.position.x - transform.position.x - focusZone.x / 2) / focusZone.x);
+            float xLerp = Mathf.Lerp(transform.position.x - camZone.x / 2 + camPos.x, transform.position.x + camZone.x / 2 + camPos.x, (lvlEnemies.PlayerGObj.transform.position.x - transform.position.x + focusZone.x / 2) / focusZone.x);
             // Each axis is worked out on its own, and the focusZone components divide here, so
             // none may be zero.
-            float yLerp = Mathf.Lerp(transform.position.y - camZone.y / 2 + camPos.y, transform.position.y + camZone.y / 2 + camPos.y, (lvlEnemies.PlayerGObj.transform.position.y - transform.position.y - focusZone.y / 2) / focusZone.y);
-            float zLerp = Mathf.Lerp(transform.position.z - camZone.z / 2 + camPos.z, transform.position.z + camZone.z / 2 + camPos.z, (lvlEnemies.PlayerGObj.transform.position.z - transform.position.z - focusZone.z / 2) / focusZone.z);
+            float yLerp = Mathf.Lerp(transform.position.y - camZone.y / 2 + camPos.y, transform.position.y + camZone.y / 2 + camPos.y, (lvlEnemies.PlayerGObj.transform.position.y - transform.position.y + focusZone.y / 2) / focusZone.y);
+            float zLerp = Mathf.Lerp(transform.position.z - camZone.z / 2 + camPos.z, transform.position.z + camZone.z / 2 + camPos.z, (lvlEnemies.PlayerGObj.transform.position.z - transform.position.z + focusZone.z / 2) / focusZone.z);
             
             if (hasTransition && !transitionCompleted) {
                 
@@ -76,6 +76,10 @@ public class FixedCamera : MonoBehaviour {
         }
         else
         {
+            if (hasTransition && !transitionCompleted && Time.time - transitionStartedAt >= transitionTime)
+            {
+                transitionCompleted = true;
+            }
             // The follow camera is handed back only once any transition has finished.
             if (movedCamera && transitionCompleted)
             {
