@@ -89,7 +89,7 @@ public class FollowCamera : MonoBehaviour {
 	private void CameraRestore() {
 		StopAllCoroutines();
 		// An exit within one frame of entry skips the lerp-out and hands control back at once.
-		if (lerpSpeed > 0 && Time.time > triggeredAt + Time.deltaTime) {
+		if (salidaSpeed > 0 && Time.time > triggeredAt + Time.deltaTime) {
 			StartCoroutine("LerpCam", false);
 		} else {
 			ExitCamera();
@@ -104,7 +104,7 @@ public class FollowCamera : MonoBehaviour {
 	/// <summary>
 	/// Lerps the camera in (towards this zone's pose) or out (back towards the MouseCamera's own
 	/// desiredPos) over a duration set by distance / speed. For example, 12 units at speed 4 take 3
-	/// seconds. A speed of zero makes duration infinite, so the loop never ends.
+	/// seconds. A speed of zero would make duration infinite, so it is started only above zero.
 	/// </summary>
 	private IEnumerator LerpCam(bool lerpIn){
         float usedSpeed = lerpIn ? lerpSpeed : salidaSpeed;
