@@ -80,6 +80,7 @@ public class Gear
         coste = refGear.coste;
         maxAmount = refGear.maxAmount;
         maxBuyableItems = refGear.maxBuyableItems;
+        canBeSold = refGear.canBeSold;
         limitedAmountBySwitch = refGear.limitedAmountBySwitch;
         tier = refGear.tier;
         keyItem = refGear.keyItem;
