@@ -470,6 +470,8 @@ public class IANode
 				if (!childs[iChild].node.CompareTo(other.childs[iChild].node))
 					return false;
 		}
+		else if (other.childs != null)
+			return false;
 
 		return true;
 	}
