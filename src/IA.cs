@@ -301,16 +301,16 @@ public abstract class IA : CommandController
 			// long as hpPercentToTalk.
 			for (int i = 0; i < hpPercentToTalk.Length; i++)
 			{
-				// Compares element i with every earlier slot and swaps when smaller, e.g. {0.5,
-				// 0.2} becomes {0.2, 0.5}.
+				// Moves element i down through the earlier slots, swapping neighbours while the
+				// later one is smaller, e.g. {0.5, 0.2} becomes {0.2, 0.5}.
 				for (int j = (i-1); j >= 0; j--)
 				{
-					if (hpPercentToTalk[i] < hpPercentToTalk[j])
+					if (hpPercentToTalk[j+1] < hpPercentToTalk[j])
 					{
-						float f = hpPercentToTalk[i];
-						InteractArea ia = combatTalk[i];
-						hpPercentToTalk[i] = hpPercentToTalk[j];
-						combatTalk[i] = combatTalk[j];
+						float f = hpPercentToTalk[j+1];
+						InteractArea ia = combatTalk[j+1];
+						hpPercentToTalk[j+1] = hpPercentToTalk[j];
+						combatTalk[j+1] = combatTalk[j];
 						hpPercentToTalk[j] = f;
 						combatTalk[j] = ia;
 					}
@@ -327,12 +327,12 @@ public abstract class IA : CommandController
 			{
 				for (int j = (i-1); j >= 0; j--)
 				{
-					if (hpPercentToAction[i] < hpPercentToAction[j])
+					if (hpPercentToAction[j+1] < hpPercentToAction[j])
 					{
-						float f = hpPercentToAction[i];
-						string s = hpPercentAction[i];
-						hpPercentToAction[i] = hpPercentToAction[j];
-						hpPercentAction[i] = hpPercentAction[j];
+						float f = hpPercentToAction[j+1];
+						string s = hpPercentAction[j+1];
+						hpPercentToAction[j+1] = hpPercentToAction[j];
+						hpPercentAction[j+1] = hpPercentAction[j];
 						hpPercentToAction[j] = f;
 						hpPercentAction[j] = s;
 					}
