@@ -200,9 +200,14 @@ public class Kame : MonoBehaviour {
 					transform.LookAt(secondaryTargetPos);
 			}
 			if (stickSeekMode) {
-				// Stick mode needs a target with a Collider; with neither, this line throws.
-				transform.position =  target.GetComponent<Collider>().bounds.center;
-				lvlEnemies.SetSticky(this, true);
+				// Stick mode needs a target with a Collider; a target without one makes this line
+				// throw, and with no target the projectile is unregistered as sticky.
+				if (target != null) {
+					transform.position =  target.GetComponent<Collider>().bounds.center;
+					lvlEnemies.SetSticky(this, true);
+				}
+				else
+					lvlEnemies.SetSticky(this, false);
 			}
 			else {
 				lvlEnemies.SetSticky(this, false);
