@@ -392,10 +392,10 @@ public class KappelIA : IA
       {
         for (int j = i - 1; j >= 0; j--)
         {
-          if (hpPercentToSpherize[i] < hpPercentToSpherize[j])
+          if (hpPercentToSpherize[j + 1] < hpPercentToSpherize[j])
           {
-            float tmp = hpPercentToSpherize[i];
-            hpPercentToSpherize[i] = hpPercentToSpherize[j];
+            float tmp = hpPercentToSpherize[j + 1];
+            hpPercentToSpherize[j + 1] = hpPercentToSpherize[j];
             hpPercentToSpherize[j] = tmp;
           }
         }
@@ -408,10 +408,10 @@ public class KappelIA : IA
       {
         for (int j = i - 1; j >= 0; j--)
         {
-          if (hpPercentToSummon[i] < hpPercentToSummon[j])
+          if (hpPercentToSummon[j + 1] < hpPercentToSummon[j])
           {
-            float tmp = hpPercentToSummon[i];
-            hpPercentToSummon[i] = hpPercentToSummon[j];
+            float tmp = hpPercentToSummon[j + 1];
+            hpPercentToSummon[j + 1] = hpPercentToSummon[j];
             hpPercentToSummon[j] = tmp;
           }
         }
