@@ -15,6 +15,8 @@ public class KeyCommand
     public float initialLinux;
 
     private float lastTrigger;
+    private float previousTrigger;
+    private int lastReadFrame = -1;
 
     public bool GetKey()
     {
@@ -137,13 +139,15 @@ public class KeyCommand
         if (type == 1 || type == 0)
         {
             // Down fires only on the crossing from below to above the threshold. lastTrigger holds
-            // the previous reading, so one KeyCommand should read its axis once per frame.
+            // the previous frame's reading, shared by the down and up checks within a frame.
+            BeginTriggerRead();
             bool lastValue = lastTrigger < initialNumber(type == 0) + 0.2f;
             lastTrigger = GetPadAxis();
             return lastTrigger > initialNumber(type == 0) + 0.2f && lastValue;
         }
         else if (type == 2)
         {
+            BeginTriggerRead();
             bool lastValue = lastTrigger > initialNumber(false) - 0.2f;
             lastTrigger = GetPadAxis();
             return lastTrigger < initialNumber(false) - 0.2f && lastValue;
@@ -160,18 +164,31 @@ public class KeyCommand
         int type = AxisType(keyName[0]);
         if (type == 1 || type == 0)
         {
+            BeginTriggerRead();
             bool lastValue = lastTrigger > initialNumber(type == 0) + 0.2f;
             lastTrigger = GetPadAxis();
             return lastTrigger < initialNumber(type == 0) + 0.2f && lastValue;
         }
         else if (type == 2)
         {
+            BeginTriggerRead();
             bool lastValue = lastTrigger < initialNumber(false) - 0.2f;
             lastTrigger = GetPadAxis();
             return lastTrigger > initialNumber(false) - 0.2f && lastValue;
         }
         else
             return Input.GetButtonUp(keyName);
+    }
+
+    private void BeginTriggerRead()
+    {
+        if (lastReadFrame == Time.frameCount)
+            lastTrigger = previousTrigger;
+        else
+        {
+            lastReadFrame = Time.frameCount;
+            previousTrigger = lastTrigger;
+        }
     }
 
     /// <summary>
