@@ -387,12 +387,14 @@ public class LevelEnemies : MonoBehaviour {
             TeleportPoint[] tpPoints = wave.GetComponentsInChildren<TeleportPoint>();
             if (tpPoints != null) {
                 int idx = 0;
-                // The loop keeps drawing until it finds a point with the required value. It never
-                // ends if no point has that value, and it throws on an empty array.
+                // The loop keeps drawing until it finds a point with the required value. It only
+                // runs when at least one point has that value.
+                if (tpPoints.Length > 0 && (requiredValue == -1 || System.Array.Exists(tpPoints, p => p.specialValue == requiredValue))) {
                 do {
                     idx = Random.Range(0, tpPoints.Length);
                 } while (requiredValue != -1 && tpPoints[idx].specialValue != requiredValue);
                 tpPoint = tpPoints[idx];
+                }
             }
         }
         return getRandomTpPos(tpPoint);
@@ -428,10 +430,9 @@ public class LevelEnemies : MonoBehaviour {
         }
         if (wave != null) {
             TeleportPoint[] newTpPoints = wave.GetComponentsInChildren<TeleportPoint>();
-            if (newTpPoints.Length > 1) {
-                // With more than one point, the loop retries until it finds an index different
-                // from the last one that also matches the required value. It never ends if no
-                // other point matches.
+            if (newTpPoints.Length > 1 && System.Array.Exists(newTpPoints, p => System.Array.IndexOf(newTpPoints, p) != lastTpPoint && (requiredValue == -1 || p.specialValue == requiredValue))) {
+                // With another point that matches, the loop retries until it finds an index
+                // different from the last one that also matches the required value.
                 while (newPos == lastTpPoint || requiredValue != -1 && newTpPoints[newPos].specialValue != requiredValue) {
                     newPos = Random.Range(0, newTpPoints.Length);
                 }
@@ -535,8 +536,8 @@ public class LevelEnemies : MonoBehaviour {
 
     public bool AliveEnemies(EnemiesWave wave) {
         foreach (EnemyAttributes enemy in lstCommon) {
-            // This throws if an alive enemy has no SubWave.
-            if (enemy != null && !enemy.IsDead && enemy.SubWave.GetWave == wave) {
+            // Alive enemies with no SubWave are skipped.
+            if (enemy != null && !enemy.IsDead && enemy.SubWave != null && enemy.SubWave.GetWave == wave) {
                 return true;
             }
         }
@@ -695,7 +696,7 @@ public class LevelEnemies : MonoBehaviour {
             // time is used because timeScale is changing.
             while (lerpScale != timeScale) {
                 lerpScale = Mathf.Lerp(1, timeScale, (Time.realtimeSinceStartup - startedAt) / startLerp);
-                SetTimeScale(lerpScale);
+                SetRampTimeScale(lerpScale);
 
                 yield return 0;
             }
@@ -712,7 +713,7 @@ public class LevelEnemies : MonoBehaviour {
         if (endLerp > 0) {
             while (lerpScale != 1) {
                 lerpScale = Mathf.Lerp(timeScale, 1, (Time.realtimeSinceStartup - startedAt) / endLerp);
-                SetTimeScale(lerpScale);
+                SetRampTimeScale(lerpScale);
 
                 yield return 0;
             }
@@ -731,6 +732,15 @@ public class LevelEnemies : MonoBehaviour {
 
     public float GetTimeScale() {
         return currTimeScale;
+    }
+
+    private void SetRampTimeScale(float newScale) {
+        if (bPaused && Time.timeScale == 0) {
+            currTimeScale = newScale;
+        }
+        else {
+            SetTimeScale(newScale);
+        }
     }
 
     public System.Collections.IEnumerator Fade(float duration, float previousWait, Color fadeColor) {
