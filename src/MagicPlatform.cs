@@ -60,6 +60,7 @@ public class MagicPlatform : MonoBehaviour
 			this.firstTimeDelay = this.reaparitionTime;
 		}
 		if (this.startTriggered) {
+			this.playingCoro = true;
 			base.StartCoroutine ("AppearNDisappear");
 		}
 	}
@@ -210,7 +211,7 @@ public class MagicPlatform : MonoBehaviour
 	}
 
 	/// <summary>
-	/// True from Activate until the loop or TurnOff ends.
+	/// True from Activate (or a triggered Start) until the loop or TurnOff ends.
 	/// </summary>
 	public bool isActive
 	{
