@@ -360,7 +360,7 @@ public class MalachiIA : IA
 			else
 			{
 				wasActive = false;
-				Fade( 100f, true, false, true );
+				Fade( -100f, true, false, true );
 				otherForm.InstantFadeOut();
 			}
 
