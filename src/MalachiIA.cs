@@ -45,6 +45,7 @@ public class MalachiIA : IA
 	public Vector3 regenEffectOffset = new Vector3( 0f, 4f, 0.7f );
 	
 	private bool inRegenMode;
+	private bool deathEffectStarted;
 	private GameObject currRegenEffect;
 	public int tpPos = -1;
 	
@@ -178,8 +179,9 @@ public class MalachiIA : IA
 	{
 		// Runs after every damage application, so whichever form takes the final hit starts the
 		// shared death; the other form is marked suicided so it dies without a kill of its own.
-		if (enemyAttributes.IsDead && otherForm.IsDead())
+		if (enemyAttributes.IsDead && otherForm.IsDead() && !deathEffectStarted)
 		{
+			deathEffectStarted = true;
 			yield return new WaitForSeconds(this.deathEffectWait);
 			this.UseDeathEffect();
 			otherForm.enemyAttributes.suicided = true;
@@ -311,8 +313,9 @@ public class MalachiIA : IA
 		{
 			// A form that falls while the other still stands enters regen mode instead of dying;
 			// only when both are dead does the death sequence start.
-			if( otherForm.IsDead() )
+			if( otherForm.IsDead() && !deathEffectStarted )
 			{
+				deathEffectStarted = true;
 				yield return new WaitForSeconds(this.deathEffectWait);
 				this.UseDeathEffect();
 				otherForm.droppingSouls = true;

@@ -227,8 +227,9 @@ public class MalekithIA : IA
 
   IEnumerator CheckDeath()
   {
-    if (enemyAttributes.IsDead)
+    if (enemyAttributes.IsDead && !deathEffectStarted)
     {
+      deathEffectStarted = true;
       yield return new WaitForSeconds(deathEffectWait);
       UseDeathEffect();
       StartCoroutine(DropSoulsNDie());
@@ -337,8 +338,9 @@ public class MalekithIA : IA
       yield return 0;
     while (!animController.isInState("Base Layer.hardhurt"));
 
-    if (enemyAttributes.IsDead)
+    if (enemyAttributes.IsDead && !deathEffectStarted)
     {
+      deathEffectStarted = true;
       yield return new WaitForSeconds(deathEffectWait);
       UseDeathEffect();
       StartCoroutine(DropSoulsNDie());
@@ -985,6 +987,7 @@ public class MalekithIA : IA
   bool inTornado;
   bool finishedTornado;
   bool alreadyStarted;
+  bool deathEffectStarted;
 
   float airAtkCd;
 }

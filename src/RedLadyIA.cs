@@ -78,6 +78,7 @@ public class RedLadyIA : IA
 	private float origRangedDistance = 50f;
 	
 	private bool disappearOnTp;
+	private bool deathEffectStarted;
 	
 	private int currPlayerZone = -1;
 	
@@ -339,7 +340,8 @@ public class RedLadyIA : IA
 	
 	private IEnumerator CheckDeath() 
 	{
-		if (enemyAttributes.IsDead){
+		if (enemyAttributes.IsDead && !deathEffectStarted){
+			deathEffectStarted = true;
 			yield return new WaitForSeconds(deathEffectWait);
 			UseDeathEffect();
 			StartCoroutine(DropSoulsNDie());
@@ -461,7 +463,8 @@ public class RedLadyIA : IA
 		do {
 			yield return 0 ;
 		} while (!animController.isInState("Base Layer.hardhurt") && !enemyAttributes.suicided);
-		if (enemyAttributes.IsDead){
+		if (enemyAttributes.IsDead && !deathEffectStarted){
+			deathEffectStarted = true;
 			yield return new WaitForSeconds(deathEffectWait);
 			UseDeathEffect();
 			StartCoroutine(DropSoulsNDie());

@@ -21,6 +21,7 @@ public class RomeoIA : IA
 	public float airIdleDuration=10;
 	public GameObject airIdleEffect;
 	private bool forceRecoverSwords;
+	private bool deathEffectStarted;
 	/// <summary>
 	/// Ascending upper health bounds per beam phase; the first entry that health is at or below
 	/// picks the phase. Example: health 0.4 skips 0.25, matches 0.5, so phase 1 effects are used.
@@ -256,8 +257,9 @@ public class RomeoIA : IA
 	
 	protected IEnumerator CheckDeath()
 	{
-		if(enemyAttributes.IsDead)
+		if(enemyAttributes.IsDead && !deathEffectStarted)
 		{		
+			deathEffectStarted = true;
 			yield return new WaitForSeconds(deathEffectWait);			
 			UseDeathEffect();
 			StartCoroutine(DropSoulsNDie());
@@ -336,6 +338,9 @@ public class RomeoIA : IA
 		}while(!animController.isInState("Base Layer.death"));				
 		
 		animController.SetConditionState("death",false);		
+		if(deathEffectStarted)
+			yield break;
+		deathEffectStarted = true;
 		yield return new WaitForSeconds(deathEffectWait);
 		
 		UseDeathEffect();
