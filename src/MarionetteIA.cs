@@ -545,6 +545,7 @@ public class MarionetteIA : IA
         {
             StopCoroutine("dieKaiser");
             Destroy(currKaiser);
+            currKaiser = null;
             destroyingKaiser = false;
         }
 
@@ -561,6 +562,7 @@ public class MarionetteIA : IA
         {
             StopCoroutine("dieKaiser");
             Destroy(currKaiser);
+            currKaiser = null;
             destroyingKaiser = false;
         }
 
