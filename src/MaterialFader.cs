@@ -144,7 +144,7 @@ public class MaterialFader : MonoBehaviour {
 	{		
 		Material[] mats = null;
 		// A negative index takes all materials of the first renderer. Otherwise it takes slot
-		// matNum from each renderer, and that entry is null where a renderer has fewer slots.
+		// matNum from each renderer that has that slot.
 		if( matNum < 0 )
 			mats = GetMaterials();
 		else
@@ -152,8 +152,10 @@ public class MaterialFader : MonoBehaviour {
 			mats = new Material[0];
 			foreach( Renderer mR in meshRenderers )
 			{
+				Material m = GetMaterial( matNum, GetMaterials(mR) );
+				if( m == null ) continue;
 				Array.Resize(ref mats, mats.Length + 1);
-				mats[mats.Length-1] = GetMaterial( matNum, GetMaterials(mR) );
+				mats[mats.Length-1] = m;
 			}
 		}
 		return mats;
@@ -293,11 +295,16 @@ public class MaterialFader : MonoBehaviour {
 				}
 			}
 
-			SetMaterial( currFadeMats );	// <--- Joga os materiais, no renderer
-
 			// Caso nada seja passado por parâmetro (nulo), entra o diferença
 			if( currFadeMats.Length == 0 )
+			{
 				currFadeMats = GetAllMaterials();
+				colorTmp = new Color[currFadeMats.Length];
+				for(int i = 0; i < currFadeMats.Length; i++)
+					colorTmp[i] = currFadeMats[i].GetColor(faderColor);
+			}
+			else
+				SetMaterial( currFadeMats );	// <--- Joga os materiais, no renderer
 
 			while(true)
 			{
@@ -305,10 +312,10 @@ public class MaterialFader : MonoBehaviour {
 				// 2 the fade lasts about 0.5 s.
 				alphaColor += Time.deltaTime * fBlendSpeed;				
 
-				for(int i = 0; i < matBlend.Length; i++) // Sempre todos! Veja o if lá em cima :)
+				for(int i = 0; i < currFadeMats.Length; i++) // Sempre todos! Veja o if lá em cima :)
 				{					
 					colorTmp[i].a = alphaColor;
-					currFadeMats[i].SetColor(faderColor, colorTmp[i] );
+					if( currFadeMats[i] != null ) currFadeMats[i].SetColor(faderColor, colorTmp[i] );
 				}
 
 				yield return 0;	// Permite "aparecer/sumir" de pouco em pouco
@@ -361,18 +368,18 @@ public class MaterialFader : MonoBehaviour {
 		for( int i = 0; i < totalMaterials; i++ )
 			if( currDisolveMats[i] != null ) currDisolveMats[i].SetFloat(dissolveProperty, dissolveState);
 
-		SetMaterial( currDisolveMats );	// <--- Joga os materiais, no renderer
-
 		// Caso nada seja passado por parâmetro (nulo), entra o diferença
 		if( currDisolveMats.Length == 0 )
 			currDisolveMats = GetAllMaterials();
+		else
+			SetMaterial( currDisolveMats );	// <--- Joga os materiais, no renderer
 
 		while(true)
 		{
 			dissolveState += Time.deltaTime * fDissolveSpeed;				
 
-			for( int i = 0; i < totalMaterials; i++ ) // Sempre todos! Veja o if lá em cima :)
-				currDisolveMats[i].SetFloat(dissolveProperty, dissolveState);
+			for( int i = 0; i < currDisolveMats.Length; i++ ) // Sempre todos! Veja o if lá em cima :)
+				if( currDisolveMats[i] != null ) currDisolveMats[i].SetFloat(dissolveProperty, dissolveState);
 
 			yield return 0;	// Segue a rotina no próximo frame
 
@@ -484,6 +491,7 @@ public class MaterialFader : MonoBehaviour {
 	private void StopAll()
 	{
 		StopAllCoroutines();
+		currDisolveMats = null;
 
 		// An interrupted fade-in snaps to the originals. An interrupted fade-out forces alpha to 0
 		// so the object stays hidden.
