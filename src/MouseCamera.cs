@@ -726,7 +726,7 @@ public class MouseCamera : MonoBehaviour
 			if (hardLock) {
 				// eulerAngles.x is 0..360 and is stored signed, so 350 becomes -10.
 				y = Quaternion.LookRotation(secondaryTarget.position - soldier.position).eulerAngles.x;
-				forcedYBackAngle = y <= 180 ? y : y - 360;				
+				forcedYBackAngle = y = y <= 180 ? y : y - 360;				
 			} else {
 				y -= Mathf.Clamp(mouseY * auxSpeed.y, -maxSpeed.y * sensibility, maxSpeed.y * sensibility) * deltaTime * pData.InvertY;
 				y = ClampAngle(y, yLockedMin, yLockedMax);
