@@ -29,7 +29,7 @@ public class MoveChar : MonoBehaviour {
 		// Script movement stops while root motion drives the character.
 		if (speed > 0.01f && !magic && !combo && !usingAnimationsWithRootMotion()) { 
 			// Input is taken relative to the camera, so up moves where the camera looks.
-			Vector3 forward = cam.transform.TransformDirection(new Vector3(horizontal, 0, vertical)) ;
+			Vector3 forward = Quaternion.Euler(0, cam.transform.eulerAngles.y, 0) * new Vector3(horizontal, 0, vertical);
 
 			// Each frame moves a fixed fraction of the input vector, so speed depends on frame
 			// rate.
