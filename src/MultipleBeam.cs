@@ -32,7 +32,7 @@ public class MultipleBeam : MonoBehaviour {
 			int prefabIndex = -1;
 			// Beams beyond the number of targets are skipped only when eliminarSobrantes is set;
 			// skipped beams still wait their delay.
-			if (i < targets.Length || !eliminarSobrantes) {
+			if ((targets != null && i < targets.Length) || !eliminarSobrantes) {
 				prefabIndex = GetIndex(i, prefabInstanceStyle, shotPrefabs.Length);
 				if (prefabIndex >= 0) {
 					// Player-aimed shots are plain instances; other shots go through the player's
@@ -77,6 +77,8 @@ public class MultipleBeam : MonoBehaviour {
 	}
 
 	private Vector3 GetPosition (int index, int prefabIndex) {
+		if (shotsPos.Length == 0)
+			return Vector3.zero;
 		switch (posicionInicial) {
 		case ShotType.PorRayo:
 			// PorRayo reuses the prefab index, so shotsPos must be at least as long as
@@ -114,13 +116,14 @@ public class MultipleBeam : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ordered styles wrap the index, e.g. beam 7 of 5 slots gives 2; any other style returns -1
-	/// and that beam is not fired.
+	/// Ordered styles wrap the index, e.g. beam 7 of 5 slots gives 2, and give -1 for no slots;
+	/// any other style returns -1 and that beam is not fired.
 	/// </summary>
 	private int GetIndex (int index, ShotType type, int max) {
 		switch (type) {
 		case ShotType.EnOrden:
 		case ShotType.PorRayo:
+			if (max <= 0) return -1;
 			while (index >= max) index -= max;
 			return index;
 		case ShotType.Aleatorio:
