@@ -46,7 +46,9 @@ public class MusicHandler : MonoBehaviour {
 	}
 	
 	void Start () {
-		soundsList = new List<PlaySound>();
+		if(soundsList == null){
+			soundsList = new List<PlaySound>();
+		}
 		GetComponent<AudioSource>().bypassReverbZones = true;
 		GetComponent<AudioSource>().clip = mainTheme; // set the main theme
 		themeSelected = AllThemes.Main; // we are asuming we are in the main theme
