@@ -84,6 +84,7 @@ public class NamelessIA : IA {
 	protected bool upperTeleport;
 	protected bool forceTheOne;
 	protected float origRangedDist = 80;
+	private bool deathEffectStarted;
 
 	/// <summary>
 	/// Starts an action only from idle, walk, lateral-move or run states and never while bInAction;
@@ -265,7 +266,8 @@ public class NamelessIA : IA {
 	}
 
 	private IEnumerator CheckDeath() {
-		if(enemyAttributes.IsDead) {
+		if(enemyAttributes.IsDead && !deathEffectStarted) {
+			deathEffectStarted = true;
 			yield return new WaitForSeconds(deathEffectWait);
 			UseDeathEffect();
 			StartCoroutine(DropSoulsNDie());
@@ -396,7 +398,8 @@ public class NamelessIA : IA {
 		}while (!animController.isInState ("Base Layer.hardhurt"));
 		// Death is checked once the hardhurt state is entered, so the death effect plays during
 		// the hurt animation.
-		if(enemyAttributes.IsDead) {
+		if(enemyAttributes.IsDead && !deathEffectStarted) {
+			deathEffectStarted = true;
 			yield return new WaitForSeconds(deathEffectWait);
 			UseDeathEffect();
 			StartCoroutine(DropSoulsNDie());
