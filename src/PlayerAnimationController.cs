@@ -963,7 +963,7 @@ public class PlayerAnimationController : AnimationController
 			{
 				float tempY = movement.y;
 				Vector3 intendedNewPos = transform.position + movement;
-				movement = intendedNewPos - hit.point + transform.position;
+				movement = intendedNewPos - hitCollisionPoint.point + transform.position;
 				movement.x = (transform.position.x >= intendedNewPos.x)? Mathf.Max(intendedNewPos.x, Mathf.Min(transform.position.x, movement.x)) : Mathf.Min(intendedNewPos.x, Mathf.Max(transform.position.x, movement.x));
 				movement.x -= transform.position.x;
 				movement.z = (transform.position.z >= intendedNewPos.z)? Mathf.Max(intendedNewPos.z, Mathf.Min(transform.position.z, movement.z)) : Mathf.Min(intendedNewPos.z, Mathf.Max(transform.position.z, movement.z));
