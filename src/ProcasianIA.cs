@@ -176,6 +176,7 @@ public class ProcasianIA : IA
         do
         {
             ActivateAnimCondition("spawntype1");
+            yield return 0;
         }
         while(animController.isInState("Base Layer.idle")); // nos aseguramos de que entra en el estado correcto
         
