@@ -36,7 +36,7 @@ public class PushMap : MonoBehaviour {
 					float segmentLengthX = maxSegX - minSegX;
 					// radiusX and radiusZ give the position as 0..1 fractions along each axis; on
 					// the segment they are roughly equal.
-					float radiusX = (pos.x - minSegX) / segmentLengthX;
+					float radiusX = (pos.x - path.fromPosition.x) / (path.toPosition.x - path.fromPosition.x);
 
 					// lineZ
 					float minSegZ = Mathf.Min (path.fromPosition.z, path.toPosition.z);
@@ -44,12 +44,12 @@ public class PushMap : MonoBehaviour {
 					float segmentLengthZ = maxSegZ - minSegZ;
 
 					if (segmentLengthZ>0.0f) {
-						float radiusZ = (pos.z - minSegZ) / segmentLengthZ;
+						float radiusZ = (pos.z - path.fromPosition.z) / (path.toPosition.z - path.fromPosition.z);
 
 						
-						float dist = Mathf.Abs (radiusX - radiusZ) ;
-						// Any difference under 1 passes, e.g. 0.2 and 0.9 gives 0.7 and counts as
-						// on the path.
+						float dist = Mathf.Abs (radiusX - radiusZ) * segmentLengthX * segmentLengthZ / Mathf.Sqrt (segmentLengthX * segmentLengthX + segmentLengthZ * segmentLengthZ);
+						// dist is the distance in world units from the diagonal line; under 1
+						// counts as on the path.
 						result = dist < 1.0f;
 					}else{
 						result = true;

@@ -280,6 +280,7 @@ namespace UnityEngine
 		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);
