@@ -166,10 +166,15 @@ public class PuzleRueca : MonoBehaviour
 
 	private void NextRueca ()
 	{
-		this.currentRueca++;
-		// The cursor wraps over every wheel, including those hidden for the current language.
-		if (this.currentRueca >= this.puzzleCreator.Length) {
-			this.currentRueca = 0;
+		// The cursor wraps and skips the wheels hidden for the current language.
+		for (int n = 0; n < this.puzzleCreator.Length; n++) {
+			this.currentRueca++;
+			if (this.currentRueca >= this.puzzleCreator.Length) {
+				this.currentRueca = 0;
+			}
+			if (RuecaByLanguage (this.currentRueca)) {
+				break;
+			}
 		}
 		this.UpdateFlechas ();
 		if (!this.blocked) {
@@ -179,9 +184,14 @@ public class PuzleRueca : MonoBehaviour
 
 	private void PreviousRueca ()
 	{
-		this.currentRueca--;
-		if (this.currentRueca < 0) {
-			this.currentRueca = this.puzzleCreator.Length - 1;
+		for (int n = 0; n < this.puzzleCreator.Length; n++) {
+			this.currentRueca--;
+			if (this.currentRueca < 0) {
+				this.currentRueca = this.puzzleCreator.Length - 1;
+			}
+			if (RuecaByLanguage (this.currentRueca)) {
+				break;
+			}
 		}
 		this.UpdateFlechas ();
 		if (!this.blocked) {
