@@ -264,9 +264,9 @@ public class RedLadyIA : IA
 	private bool AvailablePoints(Transform[] allPoints) 
 	{
 		foreach (Transform p in allPoints) {
-			// Returns true when at least one point is within minDistancePlayerFromTpPoint of the
+			// Returns true when at least one point is at least minDistancePlayerFromTpPoint from the
 			// player.
-			if (Vector3.Distance(p.position, target.transform.position) < minDistancePlayerFromTpPoint) {
+			if (Vector3.Distance(p.position, target.transform.position) >= minDistancePlayerFromTpPoint) {
 				return true;
 			}
 		}
