@@ -32,7 +32,7 @@ public class SaveGameMenu : MonoBehaviour {
     }
     parentObj.SetActive(true);
 
-    if (saveTalk != null) {
+    if (saveTalk != null && lvlEnemies != null) {
       lvlEnemies.ShowCursor(true);
       lvlEnemies.SetTimeScale(0);
     }
@@ -112,10 +112,12 @@ public class SaveGameMenu : MonoBehaviour {
   /// </summary>
   void OnDisable() {
     if (saveTalk != null) {
-      lvlEnemies.ShowCursor(false);
+      if (lvlEnemies != null)
+        lvlEnemies.ShowCursor(false);
       // Activar la escena
       saveTalk.ActivateCutscene();
-      lvlEnemies.SetTimeScale(1);
+      if (lvlEnemies != null)
+        lvlEnemies.SetTimeScale(1);
     }
   }
 
@@ -124,7 +126,7 @@ public class SaveGameMenu : MonoBehaviour {
   }
 
   void Update () {
-    if (saveTalk != null) {
+    if (saveTalk != null && lvlEnemies != null) {
       lvlEnemies.DisablePause();
     }
   }
