@@ -57,7 +57,7 @@ public class SpawnPointSubWave {
 		bool IsNewGamePlus = PersistentData.FindPersistenData ().IsNewGamePlus;
 
         //Eeeste sera el metodo de spawn de cada enemigo:
-        for (int i=0; i< iTotalEnemies; i++) {
+        for (int i=0; i< arrIndexEnemies.Length; i++) {
             // Speed spawn cuts the delay short once the wave has no alive enemies, so the next
             // enemy appears at once.
             if(arrIndexSpeedSpawn!=null && arrIndexSpeedSpawn.Length>i && arrIndexSpeedSpawn[i]) {
