@@ -119,7 +119,7 @@ public class SpecialTransformation : MonoBehaviour {
         sobelEdge.enabled = !bearerScene;
         vignette.enabled = !bearerScene;
 
-        lvlEnemies.MalachiArtisticFade(0.0001f, bearerScene);
+        StartCoroutine(lvlEnemies.MalachiArtisticFade(0.0001f, bearerScene));
     }
 
     private IEnumerator RestoreMalachi(){
