@@ -37,7 +37,7 @@ public class SpringGates : MonoBehaviour {
 	void Door (int doorNum){
 		if(!switchs.GreaterThan(puzzleCompleted, switchValue)) {
 			nextDoor++;
-			bool isDoorCorrect = doorNum == correctDoors[nextDoor];
+			bool isDoorCorrect = nextDoor < correctDoors.Length && doorNum == correctDoors[nextDoor];
 			if(nextDoor >= correctDoors.Length || !isDoorCorrect || !correctPattern) {
 				nextDoor = 0;
 				isDoorCorrect = doorNum == correctDoors[nextDoor];
