@@ -102,9 +102,12 @@ public class TransparentFader : MonoBehaviour {
 				}	
 			}
 			// After a fade-out the whole rig is switched off, starting at the nearest ancestor (or
-			// self) that has an Animator.
+			// self) that has an Animator, or only this object when none has one.
 			if( disableAfterOut && fBlendSpeed < 0 )
-				FindParent(transform).gameObject.SetActive(false);
+			{
+				Transform rigRoot = FindParent(transform);
+				(rigRoot != null ? rigRoot : transform).gameObject.SetActive(false);
+			}
 			isFading = false;	// Reseta
 		}
 		else
