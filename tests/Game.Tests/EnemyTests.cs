@@ -213,6 +213,14 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void AProcasianToldToAppearPlaysItsSpawn()
+	{
+		ProcasianIA ia = Procasian(Node(-1, -1));
+		ia.SendMessage("Aparece");
+		Assert.True(Engine.RunUntil(() => ia.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("spawntype1"), 1f));
+	}
+
+	[Fact]
 	public void AnEnemyFallingIntoAFallTriggerDies()
 	{
 		GameObject fall = Scene.Object("Fall");
