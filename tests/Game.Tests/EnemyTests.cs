@@ -378,6 +378,19 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void ADroneCanBeHurtAgainOnceItsHardHurtEnds()
+	{
+		IA ia = Spawn(typeof(DroneIA), Node(-1, -1));
+		Engine.Run(1f);
+		foreach (float health in new[] { 90f, 80f })
+		{
+			DamageTests.Attack("Enemy", 10f, ia.transform.position + Vector3.up, a => a.AttackType = AttackType.HARD);
+			Engine.Run(2f);
+			Assert.Equal(health, ia.enemyAttributes.Health);
+		}
+	}
+
+	[Fact]
 	public void ADarkSoulsDeathRunsOnce()
 	{
 		Inbox trail = null;
