@@ -390,6 +390,17 @@ public class EnemyTests : GameTest
 		}
 	}
 
+	[Theory]
+	[InlineData(typeof(BaalHumanIA))]
+	[InlineData(typeof(MarionetteIA))]
+	public void ABeamStartedWhileTheLastOneFadesIsCast(Type ai)
+	{
+		IA ia = Spawn(ai, Node(-1, -1), e => ai.GetField("kaiserPrefab").SetValue(e.GetComponent(ai), Scene.Prefab("beam")));
+		foreach (string animationEvent in new[] { "StartKaiser", "DestroyKaiser", "StartKaiser" }) ia.SendMessage(animationEvent);
+		Engine.Run(0.1f);
+		Assert.Single(Engine.LiveObjects(), g => g.name == "beam(Clone)");
+	}
+
 	[Fact]
 	public void ADarkSoulsDeathRunsOnce()
 	{
