@@ -94,6 +94,22 @@ public class WaveTests : GameTest
 		Assert.Equal(0, PersistentData.pData.Switchs.GetValue(Switch));
 	}
 
+	[Fact]
+	public void ASpeedSpawnWaitsForTheWavesEnemiesBesideAnEnemyOfNoWave()
+	{
+		LevelEnemies lvl = Level();
+		SpawnPointSubWave sub = UnityEngine.Object.FindObjectOfType<SpawnPointEnemy>().arrSubWaves[0];
+		sub.arrIndexEnemies = new[] { 0, 0 };
+		sub.arrTimeEnemies = new[] { 0f, 1f };
+		sub.arrIndexSpeedSpawn = new[] { false, true };
+		DamageTests.Enemy(-20f, g => g.addToEnemiesOnStart = true);
+		EnemyTests.Enter(lvl);
+		Engine.Run(0.5f);
+		Assert.Equal(2, lvl.CountEnemies());
+		Engine.Run(1f);
+		Assert.Equal(3, lvl.CountEnemies());
+	}
+
 	[Theory]
 	[InlineData(false, 2f, 0.73f)]
 	[InlineData(true, 2f, 1.73f)]
