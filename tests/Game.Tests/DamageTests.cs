@@ -125,6 +125,27 @@ public class DamageTests : GameTest
 		Assert.Equal(17000f, Player(lvl).Health);
 	}
 
+	[Fact]
+	public void AMultipleBeamVolleyOfNoTargetFiresStraightAhead()
+	{
+		Level();
+		EnemyAttributes enemy = Enemy(3f);
+		GameObject volley = Scene.Object("Volley");
+		volley.transform.position = Vector3.up;
+		volley.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		Scene.Add<MultipleBeam>(volley, m =>
+		{
+			m.totalBeams = 2;
+			m.shotPrefabs = new[] { Shot("Enemy", 100f, k => { }) };
+			m.shotsPos = new[] { Vector3.zero };
+			m.shotsRot = new Vector3[0];
+			m.delayBetweenShots = new[] { 0.3f };
+		});
+		Scene.Activate();
+
+		Assert.True(Engine.RunUntil(() => !volley && enemy.Health == 800f, 3f));
+	}
+
 	/// <summary>A weak spot one unit across, four and a half units above its body's feet.</summary>
 	static void WeakSpotOn(GenericIA body, bool blocked)
 	{
