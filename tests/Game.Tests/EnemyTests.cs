@@ -221,6 +221,23 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void HpThresholdsGivenOutOfOrderEachSendTheirActionWhenCrossed()
+	{
+		ProcasianIA ia = Procasian(Node(-1, -1), e =>
+		{
+			e.AddComponent<Inbox>();
+			e.GetComponent<ProcasianIA>().hpPercentToAction = new[] { 0.3f, 0.5f, 0.1f };
+			e.GetComponent<ProcasianIA>().hpPercentAction = new[] { "Done", "Done", "Done" };
+		});
+		foreach (float damage in new[] { 60f, 20f, 15f })
+		{
+			Hit(ia, damage, DamageType.TRUE);
+			Engine.Step();
+		}
+		Assert.Equal(3, ia.GetComponent<Inbox>().got);
+	}
+
+	[Fact]
 	public void AnEnemyFallingIntoAFallTriggerDies()
 	{
 		GameObject fall = Scene.Object("Fall");
