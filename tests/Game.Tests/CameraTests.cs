@@ -215,6 +215,17 @@ public class CameraTests : GameTest
 	}
 
 	[Fact]
+	public void AFollowZoneWithNoExitSpeedGivesTheCameraBackAtOnce()
+	{
+		Vector3 at = new Vector3(20f, 0f, 0f);
+		GameObject zone = Zone("Follow", at);
+		Scene.Add<CameraZoneSon>(Zone("Entry", at, zone.transform));
+		Scene.Add<FollowCamera>(zone, f => { f.lerpSpeed = 1f; f.salidaSpeed = 0f; f.pathLines = new[] { zone }; f.camPos = new[] { Point("Shot", new Vector3(20f, 8f, -5f)).gameObject }; });
+		LevelEnemies lvl = Level();
+		Assert.Equal(new[] { false, true, false }, Walk(lvl, at, () => Cam.otherMovingCamera));
+	}
+
+	[Fact]
 	public void InAHighCameraZoneThePitchFloorRisesToTheWaterLimit()
 	{
 		Vector3 at = new Vector3(20f, 0f, 0f);
