@@ -300,6 +300,26 @@ public class CameraTests : GameTest
 	}
 
 	[Fact]
+	public void LeavingAFixedCameraZoneMidTransitionGivesTheCameraBackOnceTheTransitionEnds()
+	{
+		GameObject zone = Scene.Object("Zone");
+		zone.transform.position = new Vector3(60f, 0f, 0f);
+		Scene.Add<FixedCamera>(zone, f => { f.focusZone = new Vector3(6f, 4f, 6f); f.camZone = Vector3.one; f.cameraPrefab = Scene.Prefab("ZoneCam"); f.hasTransition = true; });
+		LevelEnemies lvl = Scene.BuildLevel();
+		GameObject main = Camera.main.gameObject;
+		Cam.enabled = false;
+		main.AddComponent<AutoCamera>().target = lvl.PlayerGObj;
+		Engine.Step();
+
+		lvl.PlayerGObj.transform.position = zone.transform.position;
+		Engine.Run(0.5f);
+		Assert.False(main.activeSelf);
+		lvl.PlayerGObj.transform.position = Vector3.zero;
+		Engine.Run(1f);
+		Assert.True(main.activeSelf);
+	}
+
+	[Fact]
 	public void LookAtCameraTurnsAsTheCameraAndPositionInterpolatorKeepsNineTenthsTowardThePlayer()
 	{
 		Transform origin = Point("Origin", new Vector3(10f, 0f, 0f));
