@@ -104,6 +104,20 @@ public class DamageTests : GameTest
 	}
 
 	[Fact]
+	public void AStickyKameLetsGoOfThePlayerWhileHeIsHardHurt()
+	{
+		LevelEnemies lvl = Level();
+		Kame kame = Scene.Add<Kame>(Scene.Object("Sticky"), k => k.seeksForPlayer = k.stickSeekMode = k.stopsFollowOnHardHurt = true);
+		Scene.Activate();
+		Engine.Step();
+		Assert.Same(kame, lvl.GetSticky());
+
+		lvl.PlayerGObj.GetComponent<Animator>().Enter("hardhurt", 1f);
+		Engine.Step();
+		Assert.Null(lvl.GetSticky());
+	}
+
+	[Fact]
 	public void AMultipleBeamVolleySendsEachBeamAtThePlayer()
 	{
 		LevelEnemies lvl = Level();
