@@ -89,6 +89,17 @@ public class CameraTests : GameTest
 	}
 
 	[Fact]
+	public void AfterAHardLockOnATargetAboveTheLockedCameraKeepsLookingUp()
+	{
+		Level().SetTarget(Point("High", new Vector3(0f, 10f, 10f)));
+		Cam.HardLock(true);
+		Engine.Run(1f);
+		Cam.HardLock(false);
+		Engine.Run(1f);
+		Assert.Equal(-30f, Pitch(Camera.main.transform), 1f);  // yLockedMin
+	}
+
+	[Fact]
 	public void StartShakeShakesThePivotAndStopsAfterItsTurns()
 	{
 		Level();
