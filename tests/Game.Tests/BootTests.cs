@@ -59,6 +59,14 @@ public class BootTests : GameTest
 	}
 
 	[Fact]
+	public void WithTheCheatsFlagTheLogosStillLoadTheMenu()
+	{
+		Scene.BuildFirst("Main Menu");
+		PersistentData.pData.cheatsActive = true;
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Main Menu", 20f));
+	}
+
+	[Fact]
 	public void ASavedLogoStateLoadsTheMenuAtOnce()
 	{
 		PlayerPrefs.SetString("config", "None;1;-1;1;1;0;1;0;1;0;ENG;0;0;0;1");
