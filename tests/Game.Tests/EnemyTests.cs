@@ -483,6 +483,9 @@ public class EnemyTests : GameTest
 			a.ultimaFaseHP = 60;
 		});
 		Engine.Run(0.5f);
+		Hit(k, 30f, DamageType.TRUE);
+		Engine.Run(1f);
+		Assert.Equal(70f, k.enemyAttributes.Health);
 		Hit(k, 100000f, DamageType.TRUE);
 		Engine.Run(4.5f);
 		Assert.Equal(60f, k.enemyAttributes.Health);
