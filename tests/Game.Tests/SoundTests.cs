@@ -73,6 +73,17 @@ public class SoundTests : GameTest
 		Assert.Equal(0f, AudioListener.volume);
 	}
 
+	[Fact]
+	public void AMusicSoundPlayedAsTheSceneWakesAlsoFollowsTheMusicOption()
+	{
+		StartGame();
+		Scene.Music();
+		AudioSource song = Sound(s => { s.isSfx = false; s.isMusic = true; s.triggerMode = TriggerMode.Enable; });
+		GameConfig.Instance.MusicVolume = 0.2f;
+		MusicHandler.GetMusicHandler().UpdateVolume();
+		Assert.Equal(0.1f, song.volume, 4);
+	}
+
 	// ---------------------------------------------------------------- job 98
 
 	/// <summary>A PlaySound on a new object, set up before it wakes, playing a 4 s clip.</summary>
