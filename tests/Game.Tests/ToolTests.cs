@@ -217,6 +217,21 @@ public class ToolTests : GameTest
 	}
 
 	[Fact]
+	public void MaterialFaderPassesOverMissingMaterialsAndRimsAgainOnceAFadeCutsADissolve()
+	{
+		MaterialFader fader = Make<MaterialFader>(f => { f.matBlend = new Material[1]; f.matDissolve = new[] { new Material(), null }; }, typeof(MeshRenderer));
+		fader.Dissolve(1f);
+		Engine.Run(0.25f);
+		fader.Fade(100f);
+		Engine.Run(0.1f);
+
+		fader.Rim(10f, 1);
+		fader.Rim(10f, 0);
+		Engine.Run(0.05f);
+		Assert.True(fader.GetComponent<Renderer>().material.GetColor("_RimColor").r > 0f);
+	}
+
+	[Fact]
 	public void TransparentFaderSwitchesTheRigOffAfterAFadeOutAndReplaysAFadeAskedWhileOff()
 	{
 		GameObject rig = Scene.Object("Rig");
@@ -466,6 +481,7 @@ public class ToolTests : GameTest
 		});
 		Scene.Activate();
 		Engine.Step();
+		Material mat = piece.GetComponent<Renderer>().material;
 
 		m.Explode();
 		Engine.Run(1.25f);
@@ -477,6 +493,7 @@ public class ToolTests : GameTest
 		Assert.True(piece.GetComponent<MeshCollider>().enabled);
 		Assert.Equal(24, piece.layer);
 		Assert.Equal(0.5f, m.light.intensity, 1);
+		Assert.InRange(mat.GetColor("_MainColor").a, 0.2f, 0.3f);
 		Engine.Run(1.3f);
 		Assert.True(bomb == null);
 	}
