@@ -741,6 +741,23 @@ public class PuzzleTests : LevelTest
 
 	// Job 70
 	[Fact]
+	public void TheBeamOnTheActivatorStopsPlatformsRunningSinceLoad()
+	{
+		MagicPlatform plat = Platform(true);
+		GameObject go = Scene.Object("Activator");
+		go.tag = "Enemy";
+		go.transform.position = new Vector3(0f, 1f, 6f);
+		go.AddComponent<BoxCollider>();
+		Scene.Add<MagicPlatformActivator>(go, a => a.activablePlatforms = new[] { plat });
+		Level();
+
+		Beam();
+		Engine.Run(5f);
+		Assert.False(plat.platform.activeSelf || plat.isActive);
+	}
+
+	// Job 70
+	[Fact]
 	public void AHitSwitchMovesTheDualAndTheNextAnimationPlatforms()
 	{
 		GameObject dual = Scene.Object("Dual"), next = Scene.Object("Next"), camPos = Scene.Object("CamPos");
