@@ -469,6 +469,7 @@ public class PuzzleTests : LevelTest
 			Assert.True(forest.wallCollider.enabled);
 			forest.SendMessage(m);
 			Engine.Run(3.5f);
+			if (forest.selloFade) Assert.True(forest.selloFade.material.GetColor("_TintColor").a < 0.7f);
 		}
 		Assert.Equal(3, Switchs.Count(forest.sealTriggers));
 		Assert.Equal("RedLadyCheckpoint", Data.entryPoint);
