@@ -552,6 +552,18 @@ public class PuzzleTests : LevelTest
 	}
 
 	[Fact]
+	public void TheWheelCursorWrapsPastTheWheelsHiddenForTheLanguage()
+	{
+		PuzleRueca rueca = Rueca(null, null, 5, 1, 1, 5);
+		rueca.amountRuecasKor = 2;
+		Level();
+		PersistentData.language = "KOR";
+		Open(rueca);
+		Turn(rueca, "PreviousRueca");
+		Assert.True(rueca.puzzleCreator[2].flechas.activeSelf);
+	}
+
+	[Fact]
 	public void LeavingTheWheelsUnsolvedShowsNoCutsceneAndASolvedLockStaysShut()
 	{
 		GameObject shown = Hidden("Shown");
