@@ -1,4 +1,4 @@
-// The inspector data of PersistentData (jobs.md §0.1), which lived in the game's scenes and is not
+// The inspector data of PersistentData, which lived in the game's scenes and is not
 // in the project: key bindings under the names the code reads, one gear entry per id and one
 // sphere per skill. Plainest working form: names, default keys and ids; the gear's values are
 // chosen, not the original tuning.

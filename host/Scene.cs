@@ -168,7 +168,7 @@ public static class Scene
 		});
 	}
 
-	/// <summary>The main menu scene (jobs.md §0.2): a LevelEnemies in menu mode, a TextManager, a
+	/// <summary>The main menu scene: a LevelEnemies in menu mode, a TextManager, a
 	/// MusicHandler, the UIIntergate with its panels and its option widgets (wired once its Awake has
 	/// filled them), and the menu buttons Continue, New Game, Load Game and Tutorial (menuBts in that
 	/// order). StartGame sits on Continue, New Game and Tutorial, all entering the newGameScene
@@ -213,7 +213,7 @@ public static class Scene
 
 	/// <summary>The start of the game: PersistentData, the main camera with the image effects the
 	/// saved settings go to, a LevelEnemies in menu mode, and the logos with their ChangeScene
-	/// pointing at the menu scene (jobs.md §0.1).</summary>
+	/// pointing at the menu scene.</summary>
 	public static void BuildFirst(string menuScene)
 	{
 		Add<PersistentData>(Object("PersistentData"), GameData.Fill);
@@ -229,7 +229,7 @@ public static class Scene
 		Activate();
 	}
 
-	/// <summary>A level scene (jobs.md §0.2 point 3, §0.3, §0.4): PersistentData first (the living
+	/// <summary>A level scene: PersistentData first (the living
 	/// one is kept, e.g. after StartGame), the main camera with MouseCamera and the image effects, the
 	/// interface (bars, texts, level title, talk portraits, the minimap: its map, arrow and marks under
 	/// the panel they hide with, the player's arrow turned against the panel three levels up, the enemy

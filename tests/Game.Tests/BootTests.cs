@@ -1,4 +1,4 @@
-// Jobs 1, 2 and 19: the start-up restores the settings, the logos hold the first run, and the start
+// The start-up restores the settings, the logos hold the first run, and the start
 // ends in the menu, whose camera takes the effects chosen there.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 92-95: the player's orbit camera, the scripted camera zones, the standalone camera rigs and the minimap.
+// The player's orbit camera, the scripted camera zones, the standalone camera rigs and the minimap.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -32,8 +32,6 @@ public class CameraTests : GameTest
 		Input.SetAxis(axis, 0f);
 		Engine.Run(1f);
 	}
-
-	// ---------------------------------------------------------------- job 92
 
 	[Theory]
 	[InlineData("Axis4", "Axis5", 0.7f, 0.5f, 1f, 226.125f)]
@@ -158,8 +156,6 @@ public class CameraTests : GameTest
 		Engine.Run(1f);
 		Assert.Equal(1f, Camera.main.transform.up.y, 0.01f);
 	}
-
-	// ---------------------------------------------------------------- job 93
 
 	/// <summary>A trigger box at a point, built before the level wakes.</summary>
 	static GameObject Zone(string name, Vector3 at, Transform parent = null)
@@ -346,8 +342,6 @@ public class CameraTests : GameTest
 		Assert.Equal(new Vector3(1f, 0f, 4.5f), between.transform.position);
 	}
 
-	// ---------------------------------------------------------------- job 94
-
 	[Theory]
 	[InlineData(KeyCode.E, 35f)]
 	[InlineData(KeyCode.Q, -35f)]
@@ -408,8 +402,6 @@ public class CameraTests : GameTest
 		Assert.Equal(new Vector3(0f, 3.5f, 5f), cam.transform.position);
 		Assert.Equal(0f, Angle(cam.transform.forward, Vector3.forward), 1);
 	}
-
-	// ---------------------------------------------------------------- job 95
 
 	/// <summary>A level with one floor zone, and the maps of the ground and of that floor on its
 	/// minimap's panel.</summary>

@@ -1,4 +1,4 @@
-// Jobs 72, 74-76: checkpoint saves, death and continue, falls and death zones, cheat teleports.
+// Checkpoint saves, death and continue, falls and death zones, cheat teleports.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 86, 87, 89: the cutscene player (InteractArea), the question menu, the narration reader.
+// The cutscene player (InteractArea), the question menu, the narration reader.
 using System.Linq;
 using UnityEngine;
 using Xunit;

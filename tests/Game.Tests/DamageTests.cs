@@ -1,4 +1,4 @@
-// Jobs 42, 46 and 47: hits from AttackInfo, Kame and MultipleBeam through CommandController and
+// Hits from AttackInfo, Kame and MultipleBeam through CommandController and
 // CharacterAttributes, breakable props, and the time-scale effects (bullet time, hit-stop, death),
 // in a level built by Scene.BuildLevel with the enemy prefab of Scene.Enemy.
 using System;

@@ -1,4 +1,4 @@
-// Jobs 99-102: the ending screen, the credits, New Game+ and the cheats.
+// The ending screen, the credits, New Game+ and the cheats.
 using System;
 using System.Linq;
 using Steamworks;

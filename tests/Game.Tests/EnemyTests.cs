@@ -1,4 +1,4 @@
-// Jobs 49-50: the enemy AI loop (IA, its text behaviour tree, EnemyAttributes, EnemyAnimationController,
+// The enemy AI loop (IA, its text behaviour tree, EnemyAttributes, EnemyAnimationController,
 // LevelEnemies) and each AI class through it, in a level built by Scene.BuildLevel with the enemy
 // spawned by a wave from the "Enemy" pool (or placed in the level, as bosses are).
 using System;

@@ -1,4 +1,4 @@
-// Jobs 27 and 28: the inventory and its map page, opened from LevelEnemies' key polling, on the
+// The inventory and its map page, opened from LevelEnemies' key polling, on the
 // inventory the level holds (page tabs, RLNavigation, Close, ExitOnEsc); what the game's callers
 // need of InventoryManager (start page, colour tags, skill lists, scroll, trigger navigation).
 using System.Linq;
@@ -21,8 +21,6 @@ public class InventoryTests : GameTest
 	}
 
 	static LevelEnemies Lvl { get { return LevelEnemies.GetLevelEnemies(); } }
-
-	// ---------------------------------------------------------------- job 27
 
 	[Theory]
 	[InlineData(false, "0")]
@@ -136,8 +134,6 @@ public class InventoryTests : GameTest
 
 		Assert.Equal(selected, Selected(mgr));
 	}
-
-	// ---------------------------------------------------------------- job 28
 
 	[Fact]
 	public void TheMapKeyPausesAndOpensTheInventoryOnTheMapPage()

@@ -1,4 +1,4 @@
-// Jobs 7-16: the main menu (UIIntergate, StartGame, UIFade, the newGameScene ChangeScene), driven by
+// The main menu (UIIntergate, StartGame, UIFade, the newGameScene ChangeScene), driven by
 // the messages NGUI would send, from the menu scene as the logos load it, into the level it loads;
 // the difficulty popup, open only outside the main menu, in a level's pause menu.
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 17-25: the options (UIIntergate, in the main menu and the pause menu, as the scenes hold
+// The options (UIIntergate, in the main menu and the pause menu, as the scenes hold
 // them), their saving and read-back on the next start, key and pad rebinding, and the
 // control-scheme hints.
 using System.IO;
@@ -51,7 +51,6 @@ public class OptionsTests : GameTest
 		Assert.True(Engine.RunUntil(() => ui.blackBarText.text == "", 1f));
 	}
 
-	// Job 17
 	[Fact]
 	public void VolumesReachConfigLabelsAndSoundsAndAreSavedASecondAfterTheLastChange()
 	{
@@ -81,7 +80,6 @@ public class OptionsTests : GameTest
 		Assert.True(File.Exists(cloud));
 	}
 
-	// Job 17
 	[Fact]
 	public void TheNextStartPlaysNGUISoundsAtTheSavedSfxVolume()
 	{
@@ -93,7 +91,6 @@ public class OptionsTests : GameTest
 		Assert.Equal(0.62f, NGUITools.soundVolume);
 	}
 
-	// Job 18
 	[Fact]
 	public void SensitivityIsSavedAndReachesTheCamera()
 	{
@@ -109,7 +106,6 @@ public class OptionsTests : GameTest
 		Assert.Equal(0.75f, StartGame().GetSensibility());
 	}
 
-	// Job 19
 	[Fact]
 	public void GraphicsSettingsApplyAndTheNextStartReadsThemBack()
 	{
@@ -143,7 +139,6 @@ public class OptionsTests : GameTest
 		Assert.True(blur.enabled && blur.QualitySteps == 3);
 	}
 
-	// Job 20
 	[Fact]
 	public void GameplayTogglesAreSavedInTheirConfigFieldsAndReadBack()
 	{
@@ -159,7 +154,6 @@ public class OptionsTests : GameTest
 		Assert.Equal(-1f, pData.InvertY);
 	}
 
-	// Job 21
 	[Fact]
 	public void LanguageRetranslatesEveryLabelAndIsKeptInConfigField10()
 	{
@@ -182,7 +176,6 @@ public class OptionsTests : GameTest
 		Assert.Equal("KOR", PersistentData.language);
 	}
 
-	// Job 22
 	/// <summary>The key is shown by its short name and stored as itself; the action that held it
 	/// (W up, left shift dodge) loses it.</summary>
 	[Theory]
@@ -237,7 +230,6 @@ public class OptionsTests : GameTest
 		Assert.Equal(-invertY, pData.InvertY);
 	}
 
-	// Job 23
 	[Fact]
 	public void APadButtonPressedAfterAClickIsBoundAndTheDuplicateSwapped()
 	{
@@ -297,7 +289,6 @@ public class OptionsTests : GameTest
 		Assert.Equal("", pData.GetKeyInfo("skill1").padKey);
 	}
 
-	// Job 24
 	[Fact]
 	public void AFirstStartSetsTheDefaultKeysWhichResetKeysRestoresAndTheLabelsShow()
 	{
@@ -342,7 +333,6 @@ public class OptionsTests : GameTest
 		Assert.Equal(KeyCode.K, pData.GetKeyInfo("jump").primaryKey);
 	}
 
-	// Job 25
 	[Fact]
 	public void AControlSchemeHintShowsItsTargetForItsSchemesOnly()
 	{

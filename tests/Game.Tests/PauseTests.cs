@@ -1,4 +1,4 @@
-// Jobs 26, 29 and 30: the pause menu (keys, pad, Steam overlay; sounds, time, bars; its options),
+// The pause menu (keys, pad, Steam overlay; sounds, time, bars; its options),
 // going back to the main menu, and the Esc handling of menus (ExitOnEsc, MenuBack) with the NGUI
 // helpers.
 using System.Linq;
@@ -41,8 +41,6 @@ public class PauseTests : GameTest
 		Engine.Step();
 		Input.SetButton("7", false);
 	}
-
-	// ---------------------------------------------------------------- job 26
 
 	[Theory]
 	[InlineData("esc")]
@@ -179,8 +177,6 @@ public class PauseTests : GameTest
 		Assert.True(lvl.PauseAvailable);
 	}
 
-	// ---------------------------------------------------------------- job 29
-
 	[Fact]
 	public void GoMainMenuInThePauseMenuLoadsTheMenuScene()
 	{
@@ -196,8 +192,6 @@ public class PauseTests : GameTest
 		Engine.Run(2.5f);
 		Assert.Equal((1f, 1f), (Time.timeScale, AudioListener.volume));
 	}
-
-	// ---------------------------------------------------------------- job 30
 
 	[Fact]
 	public void OptionsInThePauseMenuTakeTheButtonsPlaceEscGoesBackAndThenClosesTheMenu()

@@ -1,4 +1,4 @@
-// Jobs 52-58: soul orbs, gold, item and flame pickups, the legacy potion, the search orb and the
+// Soul orbs, gold, item and flame pickups, the legacy potion, the search orb and the
 // item remover, in a level built by Scene.BuildLevel with the player standing at the entry.
 using System;
 using System.Linq;

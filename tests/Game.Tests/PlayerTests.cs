@@ -1,4 +1,4 @@
-// Jobs 31-41: the player as the game joins it on each character (PlayerAnimationController,
+// The player as the game joins it on each character (PlayerAnimationController,
 // AnimationController, CommandController, InputManager, PlayerAttributes, PlayerBehaviour), in a
 // level from Scene.BuildLevel with the host's player prefabs (their states and commands), driven
 // from Update by keys and axes. What the animator's assets do (a transition entering a state, the

@@ -1,4 +1,4 @@
-// Jobs 59-64: experience and levels, the sphere table and its reset, the scripted level 3, gear
+// Experience and levels, the sphere table and its reset, the scripted level 3, gear
 // and the quick consumable slots, in a level built by Scene.BuildLevel.
 using System.Linq;
 using UnityEngine;

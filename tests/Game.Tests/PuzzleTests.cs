@@ -1,4 +1,4 @@
-// Jobs 69-71: the puzzles, the platforms and the area managers, each in a level built as the scene
+// The puzzles, the platforms and the area managers, each in a level built as the scene
 // holds it (LevelTest, in SwitchTests.cs). Messages that cutscenes, talks and switches send are
 // sent as they would send them.
 using System;
@@ -8,7 +8,6 @@ using Xunit;
 
 public class PuzzleTests : LevelTest
 {
-	// Job 69
 	[Fact]
 	public void TheCathedralDoorOpensOnItsSymbolSequenceAndClosesOnAWrongOne()
 	{
@@ -81,7 +80,6 @@ public class PuzzleTests : LevelTest
 		}
 	}
 
-	// Job 69
 	[Fact]
 	public void TheLetterWheelsSetTheLockSwitchOpenTheDoorAndPlayTheCutscene()
 	{
@@ -101,7 +99,6 @@ public class PuzzleTests : LevelTest
 		Assert.Equal(-36f, rueca.puzzleCreator[1].rueca.localEulerAngles.z - 360f, 1);
 	}
 
-	// Job 69
 	[Fact]
 	public void PushingThePillarsOntoTheirMarksOpensTheDungeonDoorBeforeTheCamera()
 	{
@@ -154,7 +151,6 @@ public class PuzzleTests : LevelTest
 		});
 	}
 
-	// Job 69
 	[Fact]
 	public void TheSpringGatesInTheRightOrderReleaseTheMemoryAndCamera()
 	{
@@ -205,7 +201,6 @@ public class PuzzleTests : LevelTest
 		Engine.Run(2f);
 	}
 
-	// Job 69
 	[Fact]
 	public void ChargingEveryColumnByItsCharacterSolvesTheRuins()
 	{
@@ -249,7 +244,6 @@ public class PuzzleTests : LevelTest
 		});
 	}
 
-	// Job 69
 	[Fact]
 	public void ThreeMemoriesRaiseTheColumnsAndTheBuilding()
 	{
@@ -272,7 +266,6 @@ public class PuzzleTests : LevelTest
 
 	const E_PSwitchs Statues = E_PSwitchs.FOLKLORE_ENTRANCESTATUES;
 
-	// Job 69
 	[Fact]
 	public void TheSecondStatueDestroyedShowsTheDoorThenWakesTheWavesAndIsMarkedSeen()
 	{
@@ -299,7 +292,6 @@ public class PuzzleTests : LevelTest
 		Assert.False(manager.gameObject.activeSelf);
 	}
 
-	// Job 69
 	[Fact]
 	public void BothBossEntranceStatuesSaveTheirCheckpointsAndOpenTheDoor()
 	{
@@ -324,7 +316,6 @@ public class PuzzleTests : LevelTest
 		Assert.False(door.activeSelf);
 	}
 
-	// Job 69
 	[Fact]
 	public void AsManySealsAsDeadMessengersOpenTheFinalFight()
 	{
@@ -344,7 +335,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Final", 5f));
 	}
 
-	// Job 69
 	[Fact]
 	public void TheBeamSwitchOnceEnabledTogglesTheCathedralFireWall()
 	{
@@ -395,7 +385,6 @@ public class PuzzleTests : LevelTest
 		});
 	}
 
-	// Job 69
 	[Fact]
 	public void TheObjectiveMetInTimeFadesTheSealsWithoutTheTimeOverMessage()
 	{
@@ -455,7 +444,6 @@ public class PuzzleTests : LevelTest
 		});
 	}
 
-	// Job 69
 	[Fact]
 	public void BreakingTheThreeForestSealsRemovesTheirWavesAndOpensTheWall()
 	{
@@ -480,7 +468,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(forest.sealTexts[2].cutscene.actions[0].target.activeSelf);
 	}
 
-	// Job 69
 	[Fact]
 	public void TheCathedralGateOpensForItsThirtySecondsThenCloses()
 	{
@@ -717,7 +704,6 @@ public class PuzzleTests : LevelTest
 		});
 	}
 
-	// Job 70
 	[Fact]
 	public void TheBeamOnTheActivatorRunsItsPlatformsCycleAndASecondStopsThem()
 	{
@@ -752,7 +738,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(anim.IsPlaying("final"));
 	}
 
-	// Job 70
 	[Fact]
 	public void TheBeamOnTheActivatorStopsPlatformsRunningSinceLoad()
 	{
@@ -769,7 +754,6 @@ public class PuzzleTests : LevelTest
 		Assert.False(plat.platform.activeSelf || plat.isActive);
 	}
 
-	// Job 70
 	[Fact]
 	public void AHitSwitchMovesTheDualAndTheNextAnimationPlatforms()
 	{
@@ -921,7 +905,6 @@ public class PuzzleTests : LevelTest
 		});
 	}
 
-	// Job 71
 	[Fact]
 	public void SurvivingTheNamelessEndsTheFightAtLevelThreeAndTheManagerChangesLevel()
 	{
@@ -947,7 +930,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "Next", 5f));
 	}
 
-	// Job 71
 	[Fact]
 	public void TheRedLadyTalkStartsTheTutorialWaveAndItsTextsThenThePostCombatTalk()
 	{
@@ -981,7 +963,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(talk.activeSelf);
 	}
 
-	// Job 71
 	[Fact]
 	public void FreeingAPrisonerSpendsAKeySetsItsSwitchAndPlaysTheCutscene()
 	{
@@ -1006,7 +987,6 @@ public class PuzzleTests : LevelTest
 		Assert.True(shown.activeSelf);
 	}
 
-	// Job 71
 	[Fact]
 	public void DefeatingTheNamelessInHallFiveLoadsTheDemoEnd()
 	{
@@ -1025,7 +1005,6 @@ public class PuzzleTests : LevelTest
 		return ((GameObject)UnityEngine.Object.Instantiate(prefab)).GetComponent<T>();
 	}
 
-	// Job 71
 	[Fact]
 	public void TheTwoBossStageBringsInTheLadyAndRomeoAndEndsOnRomeosDefeat()
 	{

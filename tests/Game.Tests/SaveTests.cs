@@ -1,4 +1,4 @@
-// Jobs 73 and 77-83: save slots, config, wiping, cloud copy, achievements, enemy teleport points.
+// Save slots, config, wiping, cloud copy, achievements, enemy teleport points.
 using System.IO;
 using System.Linq;
 using System.Text;

@@ -1,4 +1,4 @@
-// Jobs 3-6: the intro, the pool pre-warm "Loading" scene, the timed scene change and ChangeScene,
+// The intro, the pool pre-warm "Loading" scene, the timed scene change and ChangeScene,
 // each in the scene the logos load, with the LevelEnemies (menu mode) that ChangeScene needs.
 using System;
 using System.Linq;

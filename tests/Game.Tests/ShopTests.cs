@@ -1,4 +1,4 @@
-// Job 65: the wanderer's shop in a level, opened by enabling it as its talk does. The item rows
+// The wanderer's shop in a level, opened by enabling it as its talk does. The item rows
 // are clones of the base row, which forwards NGUI's select and hover to the shop.
 using System;
 using System.Linq;

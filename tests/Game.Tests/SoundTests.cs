@@ -1,4 +1,4 @@
-// Jobs 97 and 98: the music themes and their fades, the sound players and their volumes, the steps
+// The music themes and their fades, the sound players and their volumes, the steps
 // by the ground's tag, and the ambient sound dropping while a memory is narrated.
 using System.Linq;
 using UnityEngine;
@@ -20,8 +20,6 @@ public class SoundTests : GameTest
 		Engine.Step();
 		return music.GetComponent<AudioSource>();
 	}
-
-	// ---------------------------------------------------------------- job 97
 
 	[Fact]
 	public void TheMusicFadesOutAndInBetweenMainBattleAndCustomThemes()
@@ -83,8 +81,6 @@ public class SoundTests : GameTest
 		MusicHandler.GetMusicHandler().UpdateVolume();
 		Assert.Equal(0.1f, song.volume, 4);
 	}
-
-	// ---------------------------------------------------------------- job 98
 
 	/// <summary>A PlaySound on a new object, set up before it wakes, playing a 4 s clip.</summary>
 	static AudioSource Sound(System.Action<PlaySound> setup)

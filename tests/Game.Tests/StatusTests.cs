@@ -1,4 +1,4 @@
-// Jobs 43-45: status effects on the player (from hits, IA messages and LevelEnemies' messages),
+// Status effects on the player (from hits, IA messages and LevelEnemies' messages),
 // buffs (animation messages and consumables) and their expiry, and regeneration in
 // LevelEnemies.Update; in a level built by Scene.BuildLevel, with DamageTests' builders.
 using System;
@@ -106,7 +106,7 @@ public class StatusTests : GameTest
 		Assert.False(player.Confused);
 	}
 
-	/// <summary>slips.md 2: LevelEnemies' HP poison (HpPoisonOn/Off messages) shows and clears the
+	/// <summary>LevelEnemies' HP poison (HpPoisonOn/Off messages) shows and clears the
 	/// Poison icon, and leaves a running Ki poison's icon alone.</summary>
 	[Fact]
 	public void TheLevelsHpPoisonShowsAndClearsThePoisonIconNotTheKiPoisonOne()

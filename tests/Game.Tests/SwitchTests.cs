@@ -1,4 +1,4 @@
-// Jobs 66-67: the story switches (PersistentSwitchs) and the objects that set and read them, and
+// The story switches (PersistentSwitchs) and the objects that set and read them, and
 // the trigger activators, each in a level built as the scene holds it, the player standing at
 // the origin. LevelTest is shared by TrapTests and PuzzleTests.
 using System;
@@ -175,7 +175,6 @@ public class SwitchTests : LevelTest
 		});
 	}
 
-	// Job 66
 	[Fact]
 	public void EnteringASwitchStateRaisesItsSwitchMessagesItsTargetAndRemovesIt()
 	{
@@ -192,7 +191,6 @@ public class SwitchTests : LevelTest
 		Assert.True(zone == null);
 	}
 
-	// Job 66
 	[Fact]
 	public void TheSwitchReadersRemoveOrDisableTheirObjectsAtStart()
 	{
@@ -226,7 +224,6 @@ public class SwitchTests : LevelTest
 		});
 	}
 
-	// Job 66
 	[Fact]
 	public void ThePlayersAttackRaisesTheHitSwitchOpensItsDoorAndRemovesIt()
 	{
@@ -241,7 +238,6 @@ public class SwitchTests : LevelTest
 		Assert.True(hitSwitch == null);
 	}
 
-	// Job 66
 	[Fact]
 	public void ThePlayersBeamTurnsTheKameSwitchOnAndOff()
 	{
@@ -456,7 +452,6 @@ public class SwitchTests : LevelTest
 		Assert.Equal(gone, !go.activeSelf);
 	}
 
-	// Job 67
 	[Fact]
 	public void EnteringAZoneTurnsOnItsItemsLightsAndTrapsAndMessagesLeavingTurnsThemOff()
 	{
@@ -487,7 +482,6 @@ public class SwitchTests : LevelTest
 		Assert.False(blade.pinchos[0].activeSelf);
 	}
 
-	// Job 67
 	[Fact]
 	public void EnablingAnObjectMessagesItsTargetAndDisablingItsOtherTarget()
 	{

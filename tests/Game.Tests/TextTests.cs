@@ -1,4 +1,4 @@
-// Jobs 84, 85, 88, 90, 91: translation, localised labels, talk portraits, the level title, the start-of-level fade.
+// Translation, localised labels, talk portraits, the level title, the start-of-level fade.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 103 and 104: the developer tools and effect scripts, the prototype controllers, and the small
+// The developer tools and effect scripts, the prototype controllers, and the small
 // scripts that no other job's test covers, each doing its one part on its object.
 using System;
 using System.IO;
@@ -26,8 +26,6 @@ public class ToolTests : GameTest
 		public bool selected;
 		void OnSelect(bool isSelected) { selected = isSelected; }
 	}
-
-	// ---------------------------------------------------------------- job 103
 
 	[Fact]
 	public void MessageSenderSendsItsMessageOnQ()
@@ -283,8 +281,6 @@ public class ToolTests : GameTest
 		Engine.Run(2.5f);
 		Assert.Equal(0f, backMat.GetFloat("_Amount"));
 	}
-
-	// ---------------------------------------------------------------- job 104
 
 	static Camera MainCamera()
 	{

@@ -1,4 +1,4 @@
-// Job 68: the traps, in a level built as the scene holds it (LevelTest, in SwitchTests.cs).
+// The traps, in a level built as the scene holds it (LevelTest, in SwitchTests.cs).
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,7 +7,6 @@ public class TrapTests : LevelTest
 {
 	static int Count(string name) { return Engine.LiveObjects().Count(g => g.name == name); }
 
-	// Job 68
 	[Fact]
 	public void TheBladeTrapSwingsWhileStartedAndPutsItsSpikesAwayWhenStopped()
 	{
@@ -30,7 +29,6 @@ public class TrapTests : LevelTest
 		Assert.False(blade.pinchos[0].activeSelf);
 	}
 
-	// Job 68
 	[Fact]
 	public void TheLauncherSpawnsItsPrefabOnEachPeriodUntilDeactivated()
 	{
@@ -58,7 +56,6 @@ public class TrapTests : LevelTest
 		Assert.Equal(3, Count("Arrow(Clone)"));
 	}
 
-	// Job 68
 	[Fact]
 	public void TheTrapTriggerHurtsThePlayerWhoEntersIt()
 	{
@@ -79,7 +76,6 @@ public class TrapTests : LevelTest
 		return nums.Select((n, i) => Scene.Add<BaldosasTrap>(Trigger("Tile" + n, 10f + 3f * i), b => { b.pressNum = n; b.totalSequence = total; })).ToArray();
 	}
 
-	// Job 68
 	[Fact]
 	public void AWrongTileBurstsThePlayerIntoPagesAndSendsItToTheCheckpoint()
 	{
@@ -98,7 +94,6 @@ public class TrapTests : LevelTest
 		Assert.Null(BaldosasTrap.currStep);
 	}
 
-	// Job 68
 	[Fact]
 	public void TouchingTheKillZoneReloadsTheLevelAtItsCheckpoint()
 	{
@@ -115,7 +110,6 @@ public class TrapTests : LevelTest
 		Assert.Equal(Vector3.zero, Player.transform.position);
 	}
 
-	// Job 68
 	[Fact]
 	public void TheKillZoneStopsAndRestartsItsAnimations()
 	{

@@ -1,4 +1,4 @@
-// Job 96: the tutorial texts and the tutorials that hold the game until their key is pressed.
+// The tutorial texts and the tutorials that hold the game until their key is pressed.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job 48: a wave spawns its enemies from the "Enemy" pool when the player walks in, closes its zone
+// A wave spawns its enemies from the "Enemy" pool when the player walks in, closes its zone
 // and plays the battle theme; when they are dead it opens the zone and is remembered. Its zone and
 // light rules. The level is built by Scene.BuildLevel, the wave by EnemyTests.Level.
 using System;
