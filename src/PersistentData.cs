@@ -361,9 +361,9 @@ public class PersistentData : MonoBehaviour
 	{
 		// Only the first instance survives across scene loads. Later copies destroy themselves
 		// before touching Steam or the static pData.
-		UnityEngine.Object[] array = UnityEngine.Object.FindSceneObjectsOfType(typeof(PersistentData));
-		Debug.Log("Hemos encontrado " + array.Length + " persistentData");
-		if (array.Length > 1)
+		UnityEngine.Object[] instances = UnityEngine.Object.FindSceneObjectsOfType(typeof(PersistentData));
+		Debug.Log("Hemos encontrado " + instances.Length + " persistentData");
+		if (instances.Length > 1)
 		{
 			UnityEngine.Object.DestroyObject(base.gameObject);
 			return;
@@ -619,74 +619,74 @@ public class PersistentData : MonoBehaviour
 		// The default string used when no config exists has 15 fields, so logo state is 0 and
 		// achievements and blur keep their current values.
 		string config = PlayerPrefs.GetString("config", DefaultAntialiasing + ";" + ((console <= 0) ? "0" : "1") + ";" + Application.targetFrameRate + ";" + ((!GameConfig.Instance.showEnemyDamages) ? "0" : "1") + ";" + ((!GameConfig.Instance.showPlayerDamages) ? "0" : "1") + ";" + ((!GameConfig.Instance.autoRotateCam) ? "0" : "1") + ";" + ((!GameConfig.Instance.showMinimap) ? "0" : "1") + ";" + ((console <= 0) ? "0" : "1") + ";" + ((!GameConfig.Instance.showEnemyLifebars) ? "0" : "1") + ";" + ((!GameConfig.Instance.smoothCamMov) ? "0" : "1") + ";" + language + ";0;0;0;0");
-		string[] array = config.Split(';');
-		if (array.Length > 0)
+		string[] values = config.Split(';');
+		if (values.Length > 0)
 		{
-			SetAntialiasing(array[0]);
+			SetAntialiasing(values[0]);
 		}
-		if (array.Length > 1)
+		if (values.Length > 1)
 		{
-			SetVSync(int.Parse(array[1]));
+			SetVSync(int.Parse(values[1]));
 		}
-		if (array.Length > 2)
+		if (values.Length > 2)
 		{
-			SetFrameRate(int.Parse(array[2]));
+			SetFrameRate(int.Parse(values[2]));
 		}
-		if (array.Length > 3)
+		if (values.Length > 3)
 		{
-			GameConfig.Instance.showEnemyDamages = array[3] == "1";
+			GameConfig.Instance.showEnemyDamages = values[3] == "1";
 		}
-		if (array.Length > 4)
+		if (values.Length > 4)
 		{
-			GameConfig.Instance.showPlayerDamages = array[4] == "1";
+			GameConfig.Instance.showPlayerDamages = values[4] == "1";
 		}
-		if (array.Length > 5)
+		if (values.Length > 5)
 		{
-			GameConfig.Instance.autoRotateCam = array[5] == "1";
+			GameConfig.Instance.autoRotateCam = values[5] == "1";
 		}
-		if (array.Length > 6)
+		if (values.Length > 6)
 		{
-			GameConfig.Instance.showMinimap = array[6] == "1";
+			GameConfig.Instance.showMinimap = values[6] == "1";
 		}
-		if (array.Length > 7)
+		if (values.Length > 7)
 		{
-			InvertY = ((!(array[7] == "1")) ? 1f : (-1f));
+			InvertY = ((!(values[7] == "1")) ? 1f : (-1f));
 		}
-		if (array.Length > 8)
+		if (values.Length > 8)
 		{
-			GameConfig.Instance.showEnemyLifebars = array[8] == "1";
+			GameConfig.Instance.showEnemyLifebars = values[8] == "1";
 		}
-		if (array.Length > 9)
+		if (values.Length > 9)
 		{
-			GameConfig.Instance.smoothCamMov = array[9] == "1";
+			GameConfig.Instance.smoothCamMov = values[9] == "1";
 		}
-		if (array.Length > 10)
+		if (values.Length > 10)
 		{
-			language = array[10];
+			language = values[10];
 		}
-		if (array.Length > 11)
+		if (values.Length > 11)
 		{
-			gameCompleted = Mathf.Max(gameCompleted, int.Parse(array[11]));
+			gameCompleted = Mathf.Max(gameCompleted, int.Parse(values[11]));
 		}
-		if (array.Length > 12 && UIIntergate.GetIntergate() != null)
+		if (values.Length > 12 && UIIntergate.GetIntergate() != null)
 		{
-			UIIntergate.GetIntergate().SetSkin(true, int.Parse(array[12]));
+			UIIntergate.GetIntergate().SetSkin(true, int.Parse(values[12]));
 		}
-		if (array.Length > 13 && UIIntergate.GetIntergate() != null)
+		if (values.Length > 13 && UIIntergate.GetIntergate() != null)
 		{
-			UIIntergate.GetIntergate().SetSkin(false, int.Parse(array[13]));
+			UIIntergate.GetIntergate().SetSkin(false, int.Parse(values[13]));
 		}
-		if (array.Length > 14)
+		if (values.Length > 14)
 		{
-			logoState = int.Parse(array[14]);
+			logoState = int.Parse(values[14]);
 		}
-		if (array.Length > 15)
+		if (values.Length > 15)
 		{
-			Switchs.SetAchievements(array[15]);
+			Switchs.SetAchievements(values[15]);
 		}
-		if (array.Length > 16)
+		if (values.Length > 16)
 		{
-			SetMotionBlur(int.Parse(array[16]));
+			SetMotionBlur(int.Parse(values[16]));
 		}
 		// The antialiasing value is applied again, presumably because the main camera or its
 		// effect may not have been found at the first call; SetAntialiasing stores the value only
@@ -702,10 +702,9 @@ public class PersistentData : MonoBehaviour
 
 	public bool AnySave()
 	{
-		bool[] array = anySave;
-		foreach (bool flag in array)
+		foreach (bool saved in anySave)
 		{
-			if (flag)
+			if (saved)
 			{
 				return true;
 			}
@@ -757,9 +756,9 @@ public class PersistentData : MonoBehaviour
 	{
 		// Achievements survive a switch reset; only the story switches are cleared. Switches
 		// 400..403 always start active.
-		string text = ((Switchs != null) ? Switchs.AchievementsForSave() : string.Empty);
+		string achievements = ((Switchs != null) ? Switchs.AchievementsForSave() : string.Empty);
 		Switchs = new PersistentSwitchs();
-		Switchs.SetAchievements(text);
+		Switchs.SetAchievements(achievements);
 		for (int i = 400; i <= 403; i++)
 		{
 			Switchs.Active((E_PSwitchs)i);
@@ -790,10 +789,9 @@ public class PersistentData : MonoBehaviour
 
 	public bool StartsCleared(string waveCode)
 	{
-		string[] array = completedWaves;
-		foreach (string text in array)
+		foreach (string wave in completedWaves)
 		{
-			if (text == waveCode)
+			if (wave == waveCode)
 			{
 				return true;
 			}
@@ -809,15 +807,13 @@ public class PersistentData : MonoBehaviour
 
 	private void DebugWaves()
 	{
-		string[] array = completedWaves;
-		foreach (string text in array)
+		foreach (string wave in completedWaves)
 		{
-			Debug.Log("Completed Wave: " + text);
+			Debug.Log("Completed Wave: " + wave);
 		}
-		string[] array2 = savedCompletedWaves;
-		foreach (string text2 in array2)
+		foreach (string wave in savedCompletedWaves)
 		{
-			Debug.Log("Saved CompletedWave: " + text2);
+			Debug.Log("Saved CompletedWave: " + wave);
 		}
 	}
 
@@ -2510,10 +2506,9 @@ public class PersistentData : MonoBehaviour
 
 	private bool NameInList(string[] allStrings, string str)
 	{
-		string[] array = allStrings;
-		foreach (string text in array)
+		foreach (string entry in allStrings)
 		{
-			if (text == str)
+			if (entry == str)
 			{
 				return true;
 			}
