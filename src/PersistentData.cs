@@ -830,17 +830,17 @@ public class PersistentData : MonoBehaviour
 			return false;
 		}
 		totalExp += exp;
-		int num = checkLvl();
-		if (num > playerLvl)
+		int newLevel = checkLvl();
+		if (newLevel > playerLvl)
 		{
 			// Each level gained gives two sphere points to each character; two levels at once give
 			// four each.
-			spherePoints += (num - playerLvl) * 2;
-			spherePointsErgo += (num - playerLvl) * 2;
-			playerLvl = num;
-			if (Switchs.AchievementEarned(Achievements.MAX_LEVEL, SwitchValue.LesserOrEqual, num, maxLevel))
+			spherePoints += (newLevel - playerLvl) * 2;
+			spherePointsErgo += (newLevel - playerLvl) * 2;
+			playerLvl = newLevel;
+			if (Switchs.AchievementEarned(Achievements.MAX_LEVEL, SwitchValue.LesserOrEqual, newLevel, maxLevel))
 			{
-				Switchs.SetAchievement(Achievements.MAX_LEVEL, SwitchTriggerType.IncreaseUpTo, num, maxLevel);
+				Switchs.SetAchievement(Achievements.MAX_LEVEL, SwitchTriggerType.IncreaseUpTo, newLevel, maxLevel);
 			}
 			return true;
 		}
@@ -868,25 +868,25 @@ public class PersistentData : MonoBehaviour
 	/// </summary>
 	public int checkLvl(float currExp)
 	{
-		int num = 1;
-		float num2 = ThisLevelExpReq(num);
-		while (currExp >= num2)
+		int level = 1;
+		float nextLevelExp = ThisLevelExpReq(level);
+		while (currExp >= nextLevelExp)
 		{
-			if (num == maxLevel)
+			if (level == maxLevel)
 			{
 				break;
 			}
-			num++;
-			num2 += ThisLevelExpReq(num);
+			level++;
+			nextLevelExp += ThisLevelExpReq(level);
 		}
-		return num;
+		return level;
 	}
 
 	public float ThisLevelExpReq(int level)
 	{
-		int num = 1000;
-		int num2 = 250;
-		return num + num2 * (level - 1);
+		int baseExp = 1000;
+		int expPerLevel = 250;
+		return baseExp + expPerLevel * (level - 1);
 	}
 
 	/// <summary>
@@ -894,12 +894,12 @@ public class PersistentData : MonoBehaviour
 	/// </summary>
 	public float TotalLevelExpReq(int level)
 	{
-		float num = 0f;
+		float total = 0f;
 		for (int i = 1; i < level; i++)
 		{
-			num += ThisLevelExpReq(i);
+			total += ThisLevelExpReq(i);
 		}
-		return num;
+		return total;
 	}
 
 	public int getCurrentGear(int slot)
@@ -913,8 +913,7 @@ public class PersistentData : MonoBehaviour
 
 	public Gear getGear(int id)
 	{
-		Gear[] array = allGear;
-		foreach (Gear gear in array)
+		foreach (Gear gear in allGear)
 		{
 			if (gear.id == id)
 			{
@@ -931,17 +930,17 @@ public class PersistentData : MonoBehaviour
 
 	public float getMult(MultType type, int[] gearsUsed)
 	{
-		float num = 1f;
+		float mult = 1f;
 		for (int i = 0; i < gearsUsed.Length; i++)
 		{
 			if (gearsUsed[i] != -1)
 			{
 				// Gear multipliers are added as offsets from 1: two items of 1.1 give 1.2, not
 				// 1.21. The stored ids index allGear directly.
-				num += allGear[gearsUsed[i]].getMult(type) - 1f;
+				mult += allGear[gearsUsed[i]].getMult(type) - 1f;
 			}
 		}
-		return num;
+		return mult;
 	}
 
 	public float GetHealth(bool isTheBearer)
@@ -1032,12 +1031,11 @@ public class PersistentData : MonoBehaviour
 	/// </summary>
 	public bool AddToInventory(int itemCode)
 	{
-		int[] array = inventory;
-		foreach (int num in array)
+		foreach (int ownedItem in inventory)
 		{
-			if (num == itemCode)
+			if (ownedItem == itemCode)
 			{
-				Gear gear = allGear[num];
+				Gear gear = allGear[ownedItem];
 				if (gear.CanHaveMore())
 				{
 					gear.amount++;
@@ -1064,17 +1062,17 @@ public class PersistentData : MonoBehaviour
 	{
 		// Potions release their total evenly over potDuration and never more than what remains.
 		// With a total of 900 and a duration of 9 s, a 0.1 s frame gives 10.
-		float num = Mathf.Min(remainingHpPot, totalHpPot * (deltaTime / potDuration));
-		remainingHpPot -= num;
-		float num2 = Mathf.Min(remainingKiPot, totalKiPot * (deltaTime / potDuration));
-		remainingKiPot -= num2;
-		float num3 = Mathf.Min(remainingZeonPot, totalZeonPot * (deltaTime / potDuration));
-		remainingZeonPot -= num3;
+		float hp = Mathf.Min(remainingHpPot, totalHpPot * (deltaTime / potDuration));
+		remainingHpPot -= hp;
+		float ki = Mathf.Min(remainingKiPot, totalKiPot * (deltaTime / potDuration));
+		remainingKiPot -= ki;
+		float zeon = Mathf.Min(remainingZeonPot, totalZeonPot * (deltaTime / potDuration));
+		remainingZeonPot -= zeon;
 		if (remainingHpPot == 0f && remainingKiPot == 0f && remainingZeonPot == 0f)
 		{
 			BarManager.FindBarManager().ShowIcon(BarManager.IconTypes.Potion, false, false);
 		}
-		return new Vector3(num, num2, num3);
+		return new Vector3(hp, ki, zeon);
 	}
 
 	private float GetAlchemistMult
@@ -1135,10 +1133,9 @@ public class PersistentData : MonoBehaviour
 				TextManager.FindTextManager().PickUpSouls();
 				coins += consumable.onConsumeSouls;
 			}
-			Buffs[] buffs = consumable.buffs;
-			foreach (Buffs buffs2 in buffs)
+			foreach (Buffs buff in consumable.buffs)
 			{
-				UseBuff(buffs2, alchemistMult);
+				UseBuff(buff, alchemistMult);
 			}
 			if (consumable.resetSkills)
 			{
@@ -1170,26 +1167,26 @@ public class PersistentData : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Decrements the first matching entry. Only when its amount reaches 0 does num drop to -1, and
-	/// from then on each later entry is shifted left and the array shrinks by one.
+	/// Decrements the first matching entry. Only when its amount reaches 0 does matchState drop to
+	/// -1, and from then on each later entry is shifted left and the array shrinks by one.
 	/// </summary>
 	public void DecreaseFromInventory(int itemCode)
 	{
-		Gear gear = getGear(itemCode);
-		int num = 1;
+		Gear item = getGear(itemCode);
+		int matchState = 1;
 		for (int i = 0; i < inventory.Length; i++)
 		{
-			Gear gear2 = allGear[inventory[i]];
-			if (num == 1 && gear2.CompareTo(gear))
+			Gear entry = allGear[inventory[i]];
+			if (matchState == 1 && entry.CompareTo(item))
 			{
-				gear2.amount--;
-				num--;
-				if (gear2.amount <= 0)
+				entry.amount--;
+				matchState--;
+				if (entry.amount <= 0)
 				{
-					num--;
+					matchState--;
 				}
 			}
-			if (num < 0)
+			if (matchState < 0)
 			{
 				if (i + 1 < inventory.Length)
 				{
@@ -1222,15 +1219,15 @@ public class PersistentData : MonoBehaviour
 
 	public float CalculatePDamage(int[] gearsUsed)
 	{
-		float num = 1f;
+		float mult = 1f;
 		for (int i = 0; i < gearsUsed.Length; i++)
 		{
 			if (gearsUsed[i] != -1)
 			{
-				num += allGear[gearsUsed[i]].getMult(MultType.PhysicalDamage) - 1f;
+				mult += allGear[gearsUsed[i]].getMult(MultType.PhysicalDamage) - 1f;
 			}
 		}
-		return num;
+		return mult;
 	}
 
 	public float MDamage(bool isTheBearer)
@@ -1245,15 +1242,15 @@ public class PersistentData : MonoBehaviour
 
 	public float CalculateMDamage(int[] gearsUsed)
 	{
-		float num = 1f;
+		float mult = 1f;
 		for (int i = 0; i < gearsUsed.Length; i++)
 		{
 			if (gearsUsed[i] != -1)
 			{
-				num += allGear[gearsUsed[i]].getMult(MultType.MagicalDamage) - 1f;
+				mult += allGear[gearsUsed[i]].getMult(MultType.MagicalDamage) - 1f;
 			}
 		}
-		return num;
+		return mult;
 	}
 
 	public float CriticalChance(bool isTheBearer)
@@ -1278,30 +1275,30 @@ public class PersistentData : MonoBehaviour
 
 	public float FArmor(bool isTheBearer)
 	{
-		float num = 0f;
-		int[] array = GetGear(isTheBearer);
-		for (int i = 0; i < array.Length; i++)
+		float armor = 0f;
+		int[] gearUsed = GetGear(isTheBearer);
+		for (int i = 0; i < gearUsed.Length; i++)
 		{
-			if (array[i] != -1)
+			if (gearUsed[i] != -1)
 			{
-				num += allGear[array[i]].getMult(MultType.PhysicalArmor) - 1f;
+				armor += allGear[gearUsed[i]].getMult(MultType.PhysicalArmor) - 1f;
 			}
 		}
-		return num;
+		return armor;
 	}
 
 	public float MArmor(bool isTheBearer)
 	{
-		float num = 0f;
-		int[] array = GetGear(isTheBearer);
-		for (int i = 0; i < array.Length; i++)
+		float armor = 0f;
+		int[] gearUsed = GetGear(isTheBearer);
+		for (int i = 0; i < gearUsed.Length; i++)
 		{
-			if (array[i] != -1)
+			if (gearUsed[i] != -1)
 			{
-				num += allGear[array[i]].getMult(MultType.MagicalArmor) - 1f;
+				armor += allGear[gearUsed[i]].getMult(MultType.MagicalArmor) - 1f;
 			}
 		}
-		return num;
+		return armor;
 	}
 
 	public void UseBuff(Buffs buff, float alchemistMult)
@@ -1507,8 +1504,7 @@ public class PersistentData : MonoBehaviour
 		totalExp = 0f;
 		inventory = new int[0];
 		coins = 0;
-		Gear[] array = allGear;
-		foreach (Gear gear in array)
+		foreach (Gear gear in allGear)
 		{
 			gear.amount = 0;
 		}
@@ -1591,9 +1587,9 @@ public class PersistentData : MonoBehaviour
 			}
 		}
 		Array.Resize(ref ias, ias.Length + 1);
-		int num = ias.Length - 1;
-		ias[num] = bTree;
-		return num;
+		int index = ias.Length - 1;
+		ias[index] = bTree;
+		return index;
 	}
 
 	public static void setInitialGameTime()
@@ -1631,10 +1627,9 @@ public class PersistentData : MonoBehaviour
 		ergoExtraMagDmg = 0;
 		bearerCrit = 0;
 		ergoCrit = 0;
-		LvlImprove[] sphereTable = SphereTable;
-		foreach (LvlImprove lvlImprove in sphereTable)
+		foreach (LvlImprove sphere in SphereTable)
 		{
-			lvlImprove.Reset();
+			sphere.Reset();
 		}
 	}
 
@@ -1731,14 +1726,14 @@ public class PersistentData : MonoBehaviour
 			{
 				// The inactive partner's health is saved too, which is why both healths are
 				// rewritten.
-				PlayerAttributes playerAttributes2 = ((!playerAttributes.isTheBearer) ? levelEnemies.GetBearer().GetComponent<PlayerAttributes>() : levelEnemies.GetErgo().GetComponent<PlayerAttributes>());
-				if (playerAttributes2.isTheBearer)
+				PlayerAttributes partnerAttributes = ((!playerAttributes.isTheBearer) ? levelEnemies.GetBearer().GetComponent<PlayerAttributes>() : levelEnemies.GetErgo().GetComponent<PlayerAttributes>());
+				if (partnerAttributes.isTheBearer)
 				{
-					bearerHealth = ((!saveFullValues) ? playerAttributes2.Health : playerAttributes2.FullHealth);
+					bearerHealth = ((!saveFullValues) ? partnerAttributes.Health : partnerAttributes.FullHealth);
 				}
 				else
 				{
-					ergoHealth = ((!saveFullValues) ? playerAttributes2.Health : playerAttributes2.FullHealth);
+					ergoHealth = ((!saveFullValues) ? partnerAttributes.Health : partnerAttributes.FullHealth);
 				}
 			}
 		}
