@@ -1741,12 +1741,12 @@ public class PersistentData : MonoBehaviour
 
 	public void SaveKeySettings()
 	{
-		string text = string.Empty;
+		string keys = string.Empty;
 		for (int i = 0; i < keysInfo.Length; i++)
 		{
-			text = text + string.Empty + (int)keysInfo[i].primaryKey + "," + keysInfo[i].padKey + ",";
+			keys = keys + string.Empty + (int)keysInfo[i].primaryKey + "," + keysInfo[i].padKey + ",";
 		}
-		PlayerPrefs.SetString("Keys", text);
+		PlayerPrefs.SetString("Keys", keys);
 		PlayerPrefs.Save();
 		SteamSave();
 		savedKeys = true;
@@ -1754,20 +1754,20 @@ public class PersistentData : MonoBehaviour
 
 	public void LoadKeySettings()
 	{
-		string text = PlayerPrefs.GetString("Keys", null);
+		string keys = PlayerPrefs.GetString("Keys", null);
 		UIIntergate intergate = UIIntergate.GetIntergate();
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(keys))
 		{
 			savedKeys = true;
-			string[] array = text.Split(',');
+			string[] keyFields = keys.Split(',');
 			for (int i = 0; i < keysInfo.Length; i++)
 			{
-				if (array.Length > i * 2 + 1)
+				if (keyFields.Length > i * 2 + 1)
 				{
 					// Keys are stored as "keyCode,padKey," pairs. A missing pair restores that
 					// key's default and marks the bindings as unsaved.
-					keysInfo[i].primaryKey = (KeyCode)int.Parse(array[i * 2]);
-					keysInfo[i].padKey = array[i * 2 + 1];
+					keysInfo[i].primaryKey = (KeyCode)int.Parse(keyFields[i * 2]);
+					keysInfo[i].padKey = keyFields[i * 2 + 1];
 				}
 				else if (intergate != null)
 				{
@@ -1797,12 +1797,12 @@ public class PersistentData : MonoBehaviour
 	{
 		// The local config string is embedded as is; it uses ";" so it does not clash with the "+"
 		// and "$" separators.
-		string text = PlayerPrefs.GetInt("lastSlot", 0) + "+" + PlayerPrefs.GetFloat("version", currentVersion) + "+" + PlayerPrefs.GetString("config");
+		string saveText = PlayerPrefs.GetInt("lastSlot", 0) + "+" + PlayerPrefs.GetFloat("version", currentVersion) + "+" + PlayerPrefs.GetString("config");
 		for (int i = 1; i <= 5; i++)
 		{
-			text = text + "$" + PlayerPrefs.GetInt("dificultyLevel" + i, 2) + "+" + PlayerPrefs.GetString("dateString" + i, string.Empty) + "+" + PlayerPrefs.GetString("gear" + i, string.Empty) + "+" + PlayerPrefs.GetString("skills" + i, string.Empty) + "+" + PlayerPrefs.GetString("playerAttr" + i, string.Empty) + "+" + PlayerPrefs.GetInt("coins" + i, 0) + "+" + PlayerPrefs.GetString("currentPlace" + i, string.Empty) + "+" + PlayerPrefs.GetString("level" + i, string.Empty) + "+" + PlayerPrefs.GetString("sphereTable" + i, string.Empty) + "+" + PlayerPrefs.GetString("inventory" + i, string.Empty) + "+" + PlayerPrefs.GetString("switchs" + i, string.Empty);
+			saveText = saveText + "$" + PlayerPrefs.GetInt("dificultyLevel" + i, 2) + "+" + PlayerPrefs.GetString("dateString" + i, string.Empty) + "+" + PlayerPrefs.GetString("gear" + i, string.Empty) + "+" + PlayerPrefs.GetString("skills" + i, string.Empty) + "+" + PlayerPrefs.GetString("playerAttr" + i, string.Empty) + "+" + PlayerPrefs.GetInt("coins" + i, 0) + "+" + PlayerPrefs.GetString("currentPlace" + i, string.Empty) + "+" + PlayerPrefs.GetString("level" + i, string.Empty) + "+" + PlayerPrefs.GetString("sphereTable" + i, string.Empty) + "+" + PlayerPrefs.GetString("inventory" + i, string.Empty) + "+" + PlayerPrefs.GetString("switchs" + i, string.Empty);
 		}
-		return StringToByte(text);
+		return StringToByte(saveText);
 	}
 
 	private void SteamSave()
@@ -1828,58 +1828,58 @@ public class PersistentData : MonoBehaviour
 			return;
 		}
 		// Reads the whole cloud file; the UTF-8 text is decoded back to a string.
-		byte[] array = new byte[SteamRemoteStorage.GetFileSize("gomsave.dat")];
-		int num = SteamRemoteStorage.FileRead("gomsave.dat", array, array.Length);
-		string text = ByteToString(array, string.Empty);
-		if (string.IsNullOrEmpty(text))
+		byte[] fileBytes = new byte[SteamRemoteStorage.GetFileSize("gomsave.dat")];
+		SteamRemoteStorage.FileRead("gomsave.dat", fileBytes, fileBytes.Length);
+		string saveText = ByteToString(fileBytes, string.Empty);
+		if (string.IsNullOrEmpty(saveText))
 		{
 			return;
 		}
-		string[] array2 = text.Split('$');
-		if (array2.Length <= 0)
+		string[] records = saveText.Split('$');
+		if (records.Length <= 0)
 		{
 			return;
 		}
-		string[] array3 = array2[0].Split('+');
-		bool flag = true;
+		string[] fields = records[0].Split('+');
+		bool useCloud = true;
 		// Picks the cloud record of the slot stored as lastSlot in the cloud header; record 0 is
 		// the header, so slot n is record n. A header that is not a number, or a slot beyond the
 		// records present, throws here and halts the load.
-		array3 = array2[int.Parse(array3[0])].Split('+');
+		fields = records[int.Parse(fields[0])].Split('+');
 		string localDate = PlayerPrefs.GetString("dateString" + PlayerPrefs.GetInt("lastSlot", 0), string.Empty);
 		// The cloud copy wins only when it is strictly newer than the local date of the same slot.
 		// Dates have the "HH:mm  dd/MM/yyyy" form written by SaveGame, so year is at 13..16, month
 		// at 10..11, day at 7..8, hour at 0..1 and minute at 3..4. With local "09:30  05/03/2020"
 		// and cloud "08:10  06/03/2020", the years match, the months match and day 06 beats 05, so
 		// the cloud wins.
-		if (!string.IsNullOrEmpty(localDate) && localDate != array3[1])
+		if (!string.IsNullOrEmpty(localDate) && localDate != fields[1])
 		{
-			flag = false;
-			if (int.Parse(array3[1].Substring(13, 4)) > int.Parse(localDate.Substring(13, 4)))
+			useCloud = false;
+			if (int.Parse(fields[1].Substring(13, 4)) > int.Parse(localDate.Substring(13, 4)))
 			{
-				flag = true;
+				useCloud = true;
 			}
-			else if (int.Parse(array3[1].Substring(13, 4)) == int.Parse(localDate.Substring(13, 4)))
+			else if (int.Parse(fields[1].Substring(13, 4)) == int.Parse(localDate.Substring(13, 4)))
 			{
-				if (int.Parse(array3[1].Substring(10, 2)) > int.Parse(localDate.Substring(10, 2)))
+				if (int.Parse(fields[1].Substring(10, 2)) > int.Parse(localDate.Substring(10, 2)))
 				{
-					flag = true;
+					useCloud = true;
 				}
-				else if (int.Parse(array3[1].Substring(10, 2)) == int.Parse(localDate.Substring(10, 2)))
+				else if (int.Parse(fields[1].Substring(10, 2)) == int.Parse(localDate.Substring(10, 2)))
 				{
-					if (int.Parse(array3[1].Substring(7, 2)) > int.Parse(localDate.Substring(7, 2)))
+					if (int.Parse(fields[1].Substring(7, 2)) > int.Parse(localDate.Substring(7, 2)))
 					{
-						flag = true;
+						useCloud = true;
 					}
-					else if (int.Parse(array3[1].Substring(7, 2)) == int.Parse(localDate.Substring(7, 2)))
+					else if (int.Parse(fields[1].Substring(7, 2)) == int.Parse(localDate.Substring(7, 2)))
 					{
-						if (int.Parse(array3[1].Substring(0, 2)) > int.Parse(localDate.Substring(0, 2)))
+						if (int.Parse(fields[1].Substring(0, 2)) > int.Parse(localDate.Substring(0, 2)))
 						{
-							flag = true;
+							useCloud = true;
 						}
-						else if (int.Parse(array3[1].Substring(0, 2)) == int.Parse(localDate.Substring(0, 2)) && int.Parse(array3[1].Substring(3, 2)) > int.Parse(localDate.Substring(3, 2)))
+						else if (int.Parse(fields[1].Substring(0, 2)) == int.Parse(localDate.Substring(0, 2)) && int.Parse(fields[1].Substring(3, 2)) > int.Parse(localDate.Substring(3, 2)))
 						{
-							flag = true;
+							useCloud = true;
 						}
 					}
 				}
@@ -1887,71 +1887,71 @@ public class PersistentData : MonoBehaviour
 		}
 		// On an accepted cloud copy every slot present in it overwrites the local PlayerPrefs, not
 		// only the last slot; a rejected copy changes nothing.
-		if (!flag)
+		if (!useCloud)
 		{
 			return;
 		}
-		array3 = array2[0].Split('+');
-		if (array3.Length > 0)
+		fields = records[0].Split('+');
+		if (fields.Length > 0)
 		{
-			PlayerPrefs.SetInt("lastSlot", int.Parse(array3[0]));
+			PlayerPrefs.SetInt("lastSlot", int.Parse(fields[0]));
 		}
-		if (array3.Length > 1)
+		if (fields.Length > 1)
 		{
-			PlayerPrefs.SetFloat("version", float.Parse(array3[1]));
+			PlayerPrefs.SetFloat("version", float.Parse(fields[1]));
 		}
-		if (array3.Length > 2)
+		if (fields.Length > 2)
 		{
-			PlayerPrefs.SetString("config", array3[2]);
+			PlayerPrefs.SetString("config", fields[2]);
 		}
 		// Slot records start at index 1, so the loop index doubles as the slot number in the
 		// PlayerPrefs keys, the same as in GetSaveBytes.
-		for (int i = 1; i < array2.Length; i++)
+		for (int i = 1; i < records.Length; i++)
 		{
-			array3 = array2[i].Split('+');
-			if (array3.Length > 0)
+			fields = records[i].Split('+');
+			if (fields.Length > 0)
 			{
-				PlayerPrefs.SetInt("dificultyLevel" + i, int.Parse(array3[0]));
+				PlayerPrefs.SetInt("dificultyLevel" + i, int.Parse(fields[0]));
 			}
-			if (array3.Length > 1)
+			if (fields.Length > 1)
 			{
-				PlayerPrefs.SetString("dateString" + i, array3[1]);
+				PlayerPrefs.SetString("dateString" + i, fields[1]);
 			}
-			if (array3.Length > 2)
+			if (fields.Length > 2)
 			{
-				PlayerPrefs.SetString("gear" + i, array3[2]);
+				PlayerPrefs.SetString("gear" + i, fields[2]);
 			}
-			if (array3.Length > 3)
+			if (fields.Length > 3)
 			{
-				PlayerPrefs.SetString("skills" + i, array3[3]);
+				PlayerPrefs.SetString("skills" + i, fields[3]);
 			}
-			if (array3.Length > 4)
+			if (fields.Length > 4)
 			{
-				PlayerPrefs.SetString("playerAttr" + i, array3[4]);
+				PlayerPrefs.SetString("playerAttr" + i, fields[4]);
 			}
-			if (array3.Length > 5)
+			if (fields.Length > 5)
 			{
-				PlayerPrefs.SetInt("coins" + i, int.Parse(array3[5]));
+				PlayerPrefs.SetInt("coins" + i, int.Parse(fields[5]));
 			}
-			if (array3.Length > 6)
+			if (fields.Length > 6)
 			{
-				PlayerPrefs.SetString("currentPlace" + i, array3[6]);
+				PlayerPrefs.SetString("currentPlace" + i, fields[6]);
 			}
-			if (array3.Length > 7)
+			if (fields.Length > 7)
 			{
-				PlayerPrefs.SetString("level" + i, array3[7]);
+				PlayerPrefs.SetString("level" + i, fields[7]);
 			}
-			if (array3.Length > 8)
+			if (fields.Length > 8)
 			{
-				PlayerPrefs.SetString("sphereTable" + i, array3[8]);
+				PlayerPrefs.SetString("sphereTable" + i, fields[8]);
 			}
-			if (array3.Length > 9)
+			if (fields.Length > 9)
 			{
-				PlayerPrefs.SetString("inventory" + i, array3[9]);
+				PlayerPrefs.SetString("inventory" + i, fields[9]);
 			}
-			if (array3.Length > 10)
+			if (fields.Length > 10)
 			{
-				PlayerPrefs.SetString("switchs" + i, array3[10]);
+				PlayerPrefs.SetString("switchs" + i, fields[10]);
 			}
 		}
 	}
