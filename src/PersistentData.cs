@@ -2225,48 +2225,48 @@ public class PersistentData : MonoBehaviour
 		};
 		DateTime date = DateTime.Now.Date;
 		dateParts[8] = date.Year.ToString("D4");
-		string text = string.Concat(dateParts);
-		PlayerPrefs.SetString("dateString" + numSlot, text);
-		string text2 = string.Empty;
+		string dateString = string.Concat(dateParts);
+		PlayerPrefs.SetString("dateString" + numSlot, dateString);
+		string data = string.Empty;
 		// Ergo gear is written first and Bearer gear second. LoadGame splits the list in half in
 		// the same order, so both arrays must keep equal lengths.
 		for (int i = 0; i < gearErgo.Length; i++)
 		{
 			if (i != 0)
 			{
-				text2 += ",";
+				data += ",";
 			}
-			text2 += gearErgo[i];
+			data += gearErgo[i];
 		}
-		text2 += ",";
+		data += ",";
 		for (int j = 0; j < gearBearer.Length; j++)
 		{
 			if (j != 0)
 			{
-				text2 += ",";
+				data += ",";
 			}
-			text2 += gearBearer[j];
+			data += gearBearer[j];
 		}
-		PlayerPrefs.SetString("gear" + numSlot, text2);
-		text2 = string.Empty;
+		PlayerPrefs.SetString("gear" + numSlot, data);
+		data = string.Empty;
 		for (int k = 0; k < skillsBearer.Length; k++)
 		{
 			if (k != 0)
 			{
-				text2 += ",";
+				data += ",";
 			}
-			text2 += skillsBearer[k];
+			data += skillsBearer[k];
 		}
-		text2 += ":";
+		data += ":";
 		for (int l = 0; l < skillsErgo.Length; l++)
 		{
 			if (l != 0)
 			{
-				text2 += ",";
+				data += ",";
 			}
-			text2 += skillsErgo[l];
+			data += skillsErgo[l];
 		}
-		PlayerPrefs.SetString("skills" + numSlot, text2);
+		PlayerPrefs.SetString("skills" + numSlot, data);
 		// Field positions are fixed: 0 Bearer health, 1 Ki, 2 Zeon, 3 consumable 0, 4 Ergo health,
 		// 5 NG+ flag, 6..7 consumables 1..2. LoadGame reads by index, so new fields may only be
 		// appended.
@@ -2276,23 +2276,23 @@ public class PersistentData : MonoBehaviour
 		PlayerPrefs.SetString("currentPlace" + numSlot, currLevel + ";" + entryPoint + ";" + playedTime);
 		PlayerPrefs.SetString("level" + numSlot, (int)totalExp + ";" + spherePoints + ";" + spherePointsErgo);
 		SaveGameConfig();
-		text2 = string.Empty;
+		data = string.Empty;
 		// Each sphere level is written as a single digit with no separator, and LoadGame reads one
 		// character per sphere. A level of 10 or more would shift every later entry.
 		for (int m = 0; m < SphereTable.Length; m++)
 		{
-			text2 = text2 + string.Empty + SphereTable[m].nivel;
+			data = data + string.Empty + SphereTable[m].nivel;
 		}
-		PlayerPrefs.SetString("sphereTable" + numSlot, text2);
+		PlayerPrefs.SetString("sphereTable" + numSlot, data);
 		Switchs.StoreData((int)numSlot);
-		text2 = string.Empty;
+		data = string.Empty;
 		for (int n = 0; n < inventory.Length; n++)
 		{
 			// Each entry is "itemId#amount". On load, AddToInventory is called amount times to
 			// rebuild both the list and the per-gear counts.
-			text2 += ((n != 0) ? ";" : string.Empty) + inventory[n] + "#" + allGear[inventory[n]].amount;
+			data += ((n != 0) ? ";" : string.Empty) + inventory[n] + "#" + allGear[inventory[n]].amount;
 		}
-		PlayerPrefs.SetString("inventory" + numSlot, text2);
+		PlayerPrefs.SetString("inventory" + numSlot, data);
 		PlayerPrefs.SetFloat("version", currentVersion);
 		PlayerPrefs.Save();
 		SteamSave();
@@ -2303,40 +2303,40 @@ public class PersistentData : MonoBehaviour
 		Slot = numSlot;
 		dificultyLevel = (E_DLevel)PlayerPrefs.GetInt("dificultyLevel" + numSlot);
 		string data = PlayerPrefs.GetString("gear" + numSlot);
-		string[] array = data.Split(',');
+		string[] fields = data.Split(',');
 		if (!string.IsNullOrEmpty(data))
 		{
 			// Gear is stored as "ergo...,bearer..."; the first half goes to Ergo and the second to
 			// Bearer. An odd count drops the slot in the middle from both.
-			gearBearer = new int[array.Length / 2];
-			gearErgo = new int[array.Length / 2];
-			for (int i = 0; i < array.Length; i++)
+			gearBearer = new int[fields.Length / 2];
+			gearErgo = new int[fields.Length / 2];
+			for (int i = 0; i < fields.Length; i++)
 			{
-				if (i >= array.Length / 2)
+				if (i >= fields.Length / 2)
 				{
-					gearBearer[i - array.Length / 2] = int.Parse(array[i]);
+					gearBearer[i - fields.Length / 2] = int.Parse(fields[i]);
 				}
 				else
 				{
-					gearErgo[i] = int.Parse(array[i]);
+					gearErgo[i] = int.Parse(fields[i]);
 				}
 			}
 		}
 		data = PlayerPrefs.GetString("currentPlace" + numSlot);
-		array = data.Split(';');
+		fields = data.Split(';');
 		if (loadLevel)
 		{
-			currLevel = ((array.Length >= 2) ? array[0] : string.Empty);
-			entryPoint = ((array.Length >= 2) ? array[1] : string.Empty);
+			currLevel = ((fields.Length >= 2) ? fields[0] : string.Empty);
+			entryPoint = ((fields.Length >= 2) ? fields[1] : string.Empty);
 		}
-		playedTime = ((array.Length > 2) ? int.Parse(array[2]) : 0);
+		playedTime = ((fields.Length > 2) ? int.Parse(fields[2]) : 0);
 		lastSavedTime = Time.realtimeSinceStartup;
 		coins = PlayerPrefs.GetInt("coins" + numSlot);
 		data = PlayerPrefs.GetString("level" + numSlot, string.Empty);
-		array = data.Split(';');
-		totalExp = ((array.Length > 0 && !string.IsNullOrEmpty(array[0])) ? ((float)int.Parse(array[0])) : 0f);
-		spherePoints = ((array.Length > 1) ? int.Parse(array[1]) : 0);
-		spherePointsErgo = ((array.Length > 2) ? int.Parse(array[2]) : 0);
+		fields = data.Split(';');
+		totalExp = ((fields.Length > 0 && !string.IsNullOrEmpty(fields[0])) ? ((float)int.Parse(fields[0])) : 0f);
+		spherePoints = ((fields.Length > 1) ? int.Parse(fields[1]) : 0);
+		spherePointsErgo = ((fields.Length > 2) ? int.Parse(fields[2]) : 0);
 		// The level is recomputed from experience rather than stored, so it always matches
 		// checkLvl.
 		playerLvl = checkLvl();
@@ -2346,139 +2346,136 @@ public class PersistentData : MonoBehaviour
 		data = PlayerPrefs.GetString("sphereTable" + numSlot);
 		for (int j = 0; j < SphereTable.Length; j++)
 		{
-			int num = 0;
+			int sphereLevel = 0;
 			if (j < data.Length)
 			{
-				string text = data.Substring(j, 1);
-				num = int.Parse(text);
+				sphereLevel = int.Parse(data.Substring(j, 1));
 			}
-			SphereTable[j].SetState(num);
+			SphereTable[j].SetState(sphereLevel);
 			ActiveImprove(SphereTable[j]);
 		}
 		data = PlayerPrefs.GetString("config");
 		if (!string.IsNullOrEmpty(data))
 		{
-			array = data.Split(';');
-			if (array.Length > 0)
+			fields = data.Split(';');
+			if (fields.Length > 0)
 			{
-				SetAntialiasing(array[0]);
+				SetAntialiasing(fields[0]);
 			}
-			if (array.Length > 1)
+			if (fields.Length > 1)
 			{
-				SetVSync(int.Parse(array[1]));
+				SetVSync(int.Parse(fields[1]));
 			}
-			if (array.Length > 2)
+			if (fields.Length > 2)
 			{
-				SetFrameRate(int.Parse(array[2]));
+				SetFrameRate(int.Parse(fields[2]));
 			}
-			if (array.Length > 3)
+			if (fields.Length > 3)
 			{
-				GameConfig.Instance.showEnemyDamages = array[3] == "1";
+				GameConfig.Instance.showEnemyDamages = fields[3] == "1";
 			}
-			if (array.Length > 4)
+			if (fields.Length > 4)
 			{
-				GameConfig.Instance.showPlayerDamages = array[4] == "1";
+				GameConfig.Instance.showPlayerDamages = fields[4] == "1";
 			}
-			if (array.Length > 5)
+			if (fields.Length > 5)
 			{
-				GameConfig.Instance.autoRotateCam = array[5] == "1";
+				GameConfig.Instance.autoRotateCam = fields[5] == "1";
 			}
-			if (array.Length > 6)
+			if (fields.Length > 6)
 			{
-				GameConfig.Instance.showMinimap = array[6] == "1";
+				GameConfig.Instance.showMinimap = fields[6] == "1";
 			}
-			if (array.Length > 7)
+			if (fields.Length > 7)
 			{
-				InvertY = ((!(array[7] == "1")) ? 1f : (-1f));
+				InvertY = ((!(fields[7] == "1")) ? 1f : (-1f));
 			}
-			if (array.Length > 8)
+			if (fields.Length > 8)
 			{
-				GameConfig.Instance.showEnemyLifebars = array[8] == "1";
+				GameConfig.Instance.showEnemyLifebars = fields[8] == "1";
 			}
-			if (array.Length > 9)
+			if (fields.Length > 9)
 			{
-				GameConfig.Instance.smoothCamMov = array[9] == "1";
+				GameConfig.Instance.smoothCamMov = fields[9] == "1";
 			}
-			if (array.Length > 10)
+			if (fields.Length > 10)
 			{
-				language = array[10];
+				language = fields[10];
 			}
-			if (array.Length > 11)
+			if (fields.Length > 11)
 			{
-				gameCompleted = Mathf.Max(gameCompleted, int.Parse(array[11]));
+				gameCompleted = Mathf.Max(gameCompleted, int.Parse(fields[11]));
 			}
 			// Indices 12 and 13 (skins) are skipped here, unlike LoadGameConfig.
-			if (array.Length > 14)
+			if (fields.Length > 14)
 			{
-				logoState = int.Parse(array[14]);
+				logoState = int.Parse(fields[14]);
 			}
-			if (array.Length > 15)
+			if (fields.Length > 15)
 			{
-				Switchs.SetAchievements(array[15]);
+				Switchs.SetAchievements(fields[15]);
 			}
-			if (array.Length > 16)
+			if (fields.Length > 16)
 			{
-				SetMotionBlur(int.Parse(array[16]));
+				SetMotionBlur(int.Parse(fields[16]));
 			}
 		}
 		data = PlayerPrefs.GetString("playerAttr" + numSlot);
-		array = data.Split(';');
+		fields = data.Split(';');
 		// The first three fields are read without a length check, so an empty or short record
 		// throws here. The fields after them are optional, for older saves.
-		bearerHealth = float.Parse(array[0]);
-		currKi = float.Parse(array[1]);
-		currZeon = float.Parse(array[2]);
+		bearerHealth = float.Parse(fields[0]);
+		currKi = float.Parse(fields[1]);
+		currZeon = float.Parse(fields[2]);
 		assignedConsumable = new int[3];
 		for (int k = 0; k < assignedConsumable.Length; k++)
 		{
 			assignedConsumable[k] = -1;
 		}
-		if (array.Length > 3)
+		if (fields.Length > 3)
 		{
-			assignedConsumable[0] = int.Parse(array[3]);
+			assignedConsumable[0] = int.Parse(fields[3]);
 		}
-		if (array.Length > 4)
+		if (fields.Length > 4)
 		{
-			ergoHealth = float.Parse(array[4]);
+			ergoHealth = float.Parse(fields[4]);
 		}
-		if (array.Length > 5)
+		if (fields.Length > 5)
 		{
-			newGamePlus = int.Parse(array[5]);
+			newGamePlus = int.Parse(fields[5]);
 		}
-		if (array.Length > 6)
+		if (fields.Length > 6)
 		{
-			assignedConsumable[1] = int.Parse(array[6]);
+			assignedConsumable[1] = int.Parse(fields[6]);
 		}
-		if (array.Length > 7)
+		if (fields.Length > 7)
 		{
-			assignedConsumable[2] = int.Parse(array[7]);
+			assignedConsumable[2] = int.Parse(fields[7]);
 		}
 		// Counts are zeroed first because AddToInventory increments amounts that live on the
 		// shared Gear objects.
 		inventory = new int[0];
-		Gear[] array2 = allGear;
-		foreach (Gear gear in array2)
+		foreach (Gear gear in allGear)
 		{
 			gear.amount = 0;
 		}
 		data = PlayerPrefs.GetString("inventory" + numSlot);
 		if (!string.IsNullOrEmpty(data))
 		{
-			array = data.Split(';');
-			string[] array3 = array;
-			foreach (string text2 in array3)
+			fields = data.Split(';');
+			foreach (string entry in fields)
 			{
-				string[] array4 = text2.Split('#');
-				for (int m = 0; m < int.Parse(array4[1]); m++)
+				string[] itemAndAmount = entry.Split('#');
+				for (int m = 0; m < int.Parse(itemAndAmount[1]); m++)
 				{
-					AddToInventory(int.Parse(array4[0]));
+					AddToInventory(int.Parse(itemAndAmount[0]));
 				}
 			}
 		}
 		data = PlayerPrefs.GetString("skills" + numSlot);
-		string[] array5 = data.Split(':');
-		skillsBearer = array5[0].Split(',');
-		skillsErgo = array5[1].Split(',');
+		string[] skillBars = data.Split(':');
+		skillsBearer = skillBars[0].Split(',');
+		skillsErgo = skillBars[1].Split(',');
 		// A level-1 character gets the preset skills unlocked; higher levels get them from the
 		// sphere table replay above.
 		if (playerLvl == 1)
