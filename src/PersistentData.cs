@@ -2153,13 +2153,13 @@ public class PersistentData : MonoBehaviour
 	{
 		if (Camera.main != null)
 		{
-			AntialiasingAsPostEffect component = Camera.main.GetComponent<AntialiasingAsPostEffect>();
-			if (component != null)
+			AntialiasingAsPostEffect antialiasing = Camera.main.GetComponent<AntialiasingAsPostEffect>();
+			if (antialiasing != null)
 			{
 				// On console antialiasing is always on with the console mode. Elsewhere "None"
 				// disables it and "Low" selects FXAA2.
-				component.enabled = console > 0 || newValue != "None";
-				component.mode = ((console <= 0) ? ((!(newValue == "Low")) ? AAMode.FXAA1PresetA : AAMode.FXAA2) : AAMode.FXAA3Console);
+				antialiasing.enabled = console > 0 || newValue != "None";
+				antialiasing.mode = ((console <= 0) ? ((!(newValue == "Low")) ? AAMode.FXAA1PresetA : AAMode.FXAA2) : AAMode.FXAA3Console);
 			}
 			antialiasingValue = newValue;
 		}
@@ -2184,15 +2184,15 @@ public class PersistentData : MonoBehaviour
 	{
 		if (Camera.main != null)
 		{
-			AmplifyMotionEffect component = Camera.main.GetComponent<AmplifyMotionEffect>();
-			if (component != null)
+			AmplifyMotionEffect motionBlur = Camera.main.GetComponent<AmplifyMotionEffect>();
+			if (motionBlur != null)
 			{
 				// Motion blur stays off on console. A value of 1 gives the light settings and 2 or
 				// more the heavy ones.
-				component.enabled = console == 0 && newValue > 0;
-				component.QualitySteps = ((newValue <= 1) ? 1 : 3);
-				component.MotionScale = ((newValue <= 1) ? 1 : 5);
-				component.MaxVelocity = ((newValue <= 1) ? 10 : 20);
+				motionBlur.enabled = console == 0 && newValue > 0;
+				motionBlur.QualitySteps = ((newValue <= 1) ? 1 : 3);
+				motionBlur.MotionScale = ((newValue <= 1) ? 1 : 5);
+				motionBlur.MaxVelocity = ((newValue <= 1) ? 10 : 20);
 			}
 			blurValue = newValue;
 		}
@@ -2531,11 +2531,10 @@ public class PersistentData : MonoBehaviour
 					if (li.isAir)
 					{
 						skillsBearer[li.preferedSlot + 8] = li.unlockedSkill;
-						LevelEnemies levelEnemies = LevelEnemies.GetLevelEnemies();
-						if (levelEnemies != null && levelEnemies.GetBearer() != null)
+						LevelEnemies airLevelEnemies = LevelEnemies.GetLevelEnemies();
+						if (airLevelEnemies != null && airLevelEnemies.GetBearer() != null)
 						{
-							PlayerAnimationController component = levelEnemies.GetBearer().GetComponent<PlayerAnimationController>();
-							component.LoadSkills();
+							airLevelEnemies.GetBearer().GetComponent<PlayerAnimationController>().LoadSkills();
 						}
 					}
 					else
@@ -2545,11 +2544,10 @@ public class PersistentData : MonoBehaviour
 						{
 							skillsBearer[li.preferedSlot + 4] = li.unlockedSkill;
 						}
-						LevelEnemies levelEnemies2 = LevelEnemies.GetLevelEnemies();
-						if (levelEnemies2 != null && levelEnemies2.GetBearer() != null)
+						LevelEnemies groundLevelEnemies = LevelEnemies.GetLevelEnemies();
+						if (groundLevelEnemies != null && groundLevelEnemies.GetBearer() != null)
 						{
-							PlayerAnimationController component2 = levelEnemies2.GetBearer().GetComponent<PlayerAnimationController>();
-							component2.LoadSkills();
+							groundLevelEnemies.GetBearer().GetComponent<PlayerAnimationController>().LoadSkills();
 						}
 					}
 				}
@@ -2564,11 +2562,10 @@ public class PersistentData : MonoBehaviour
 						if (li.isAir)
 						{
 							skillsBearer[i + 8] = li.unlockedSkill;
-							LevelEnemies levelEnemies3 = LevelEnemies.GetLevelEnemies();
-							if (levelEnemies3 != null && levelEnemies3.GetBearer() != null)
+							LevelEnemies airLevelEnemies = LevelEnemies.GetLevelEnemies();
+							if (airLevelEnemies != null && airLevelEnemies.GetBearer() != null)
 							{
-								PlayerAnimationController component3 = levelEnemies3.GetBearer().GetComponent<PlayerAnimationController>();
-								component3.LoadSkills();
+								airLevelEnemies.GetBearer().GetComponent<PlayerAnimationController>().LoadSkills();
 							}
 							break;
 						}
@@ -2577,11 +2574,10 @@ public class PersistentData : MonoBehaviour
 						{
 							skillsBearer[i + 4] = li.unlockedSkill;
 						}
-						LevelEnemies levelEnemies4 = LevelEnemies.GetLevelEnemies();
-						if (levelEnemies4 != null && levelEnemies4.GetBearer() != null)
+						LevelEnemies groundLevelEnemies = LevelEnemies.GetLevelEnemies();
+						if (groundLevelEnemies != null && groundLevelEnemies.GetBearer() != null)
 						{
-							PlayerAnimationController component4 = levelEnemies4.GetBearer().GetComponent<PlayerAnimationController>();
-							component4.LoadSkills();
+							groundLevelEnemies.GetBearer().GetComponent<PlayerAnimationController>().LoadSkills();
 						}
 						break;
 					}
@@ -2596,11 +2592,10 @@ public class PersistentData : MonoBehaviour
 					if (li.isAir)
 					{
 						skillsErgo[li.preferedSlot + 8] = li.unlockedSkill;
-						LevelEnemies levelEnemies5 = LevelEnemies.GetLevelEnemies();
-						if (levelEnemies5 != null && levelEnemies5.GetErgo() != null)
+						LevelEnemies airLevelEnemies = LevelEnemies.GetLevelEnemies();
+						if (airLevelEnemies != null && airLevelEnemies.GetErgo() != null)
 						{
-							PlayerAnimationController component5 = levelEnemies5.GetErgo().GetComponent<PlayerAnimationController>();
-							component5.LoadSkills();
+							airLevelEnemies.GetErgo().GetComponent<PlayerAnimationController>().LoadSkills();
 						}
 					}
 					else
@@ -2610,11 +2605,10 @@ public class PersistentData : MonoBehaviour
 						{
 							skillsErgo[li.preferedSlot + 4] = li.unlockedSkill;
 						}
-						LevelEnemies levelEnemies6 = LevelEnemies.GetLevelEnemies();
-						if (levelEnemies6 != null && levelEnemies6.GetErgo() != null)
+						LevelEnemies groundLevelEnemies = LevelEnemies.GetLevelEnemies();
+						if (groundLevelEnemies != null && groundLevelEnemies.GetErgo() != null)
 						{
-							PlayerAnimationController component6 = levelEnemies6.GetErgo().GetComponent<PlayerAnimationController>();
-							component6.LoadSkills();
+							groundLevelEnemies.GetErgo().GetComponent<PlayerAnimationController>().LoadSkills();
 						}
 					}
 				}
@@ -2629,11 +2623,10 @@ public class PersistentData : MonoBehaviour
 						if (li.isAir)
 						{
 							skillsErgo[j + 8] = li.unlockedSkill;
-							LevelEnemies levelEnemies7 = LevelEnemies.GetLevelEnemies();
-							if (levelEnemies7 != null && levelEnemies7.GetErgo() != null)
+							LevelEnemies airLevelEnemies = LevelEnemies.GetLevelEnemies();
+							if (airLevelEnemies != null && airLevelEnemies.GetErgo() != null)
 							{
-								PlayerAnimationController component7 = levelEnemies7.GetErgo().GetComponent<PlayerAnimationController>();
-								component7.LoadSkills();
+								airLevelEnemies.GetErgo().GetComponent<PlayerAnimationController>().LoadSkills();
 							}
 							break;
 						}
@@ -2642,11 +2635,10 @@ public class PersistentData : MonoBehaviour
 						{
 							skillsErgo[j + 4] = li.unlockedSkill;
 						}
-						LevelEnemies levelEnemies8 = LevelEnemies.GetLevelEnemies();
-						if (levelEnemies8 != null && levelEnemies8.GetErgo() != null)
+						LevelEnemies groundLevelEnemies = LevelEnemies.GetLevelEnemies();
+						if (groundLevelEnemies != null && groundLevelEnemies.GetErgo() != null)
 						{
-							PlayerAnimationController component8 = levelEnemies8.GetErgo().GetComponent<PlayerAnimationController>();
-							component8.LoadSkills();
+							groundLevelEnemies.GetErgo().GetComponent<PlayerAnimationController>().LoadSkills();
 						}
 						break;
 					}
@@ -2655,13 +2647,13 @@ public class PersistentData : MonoBehaviour
 		}
 		for (int k = 0; k < li.dependeDe.Length; k++)
 		{
-			LvlImprove lvlImprove = FindSphere(li.dependeDe[k]);
+			LvlImprove linkedSphere = FindSphere(li.dependeDe[k]);
 			// A link counts only once both ends are active, and it is marked on both spheres so
 			// the partner's own pass does not add the bonus again.
-			if (!li.ActiveLink(k) && lvlImprove.IsActive())
+			if (!li.ActiveLink(k) && linkedSphere.IsActive())
 			{
 				li.ActivateLink(k);
-				lvlImprove.ActivateLink(li.skill);
+				linkedSphere.ActivateLink(li.skill);
 				switch (li.linkDependencia[k])
 				{
 				case ImproveLink.VIDA:
@@ -2715,10 +2707,10 @@ public class PersistentData : MonoBehaviour
 		}
 	}
 
-	private uint roundLength(uint l)
+	private uint roundLength(uint length)
 	{
 		// Rounds up to a multiple of 32: 33 gives 64 and 32 gives 32.
-		return (l - 1 | 0x1F) + 1;
+		return (length - 1 | 0x1F) + 1;
 	}
 
 	public IEnumerator getSlotInfo(int numSlot)
@@ -2728,8 +2720,7 @@ public class PersistentData : MonoBehaviour
 
 	public bool GetKey(string name, PressStyle pressStyle)
 	{
-		KeyCommand[] array = keysInfo;
-		foreach (KeyCommand keyCommand in array)
+		foreach (KeyCommand keyCommand in keysInfo)
 		{
 			if (keyCommand.name == name)
 			{
@@ -2741,8 +2732,7 @@ public class PersistentData : MonoBehaviour
 
 	public float PadAxis(string keyName)
 	{
-		KeyCommand[] array = keysInfo;
-		foreach (KeyCommand keyCommand in array)
+		foreach (KeyCommand keyCommand in keysInfo)
 		{
 			if (keyCommand.name == keyName)
 			{
@@ -2754,8 +2744,7 @@ public class PersistentData : MonoBehaviour
 
 	public bool GetKeyWithoutPad(string name, PressStyle pressStyle)
 	{
-		KeyCommand[] array = keysInfo;
-		foreach (KeyCommand keyCommand in array)
+		foreach (KeyCommand keyCommand in keysInfo)
 		{
 			if (keyCommand.name == name)
 			{
@@ -2767,8 +2756,7 @@ public class PersistentData : MonoBehaviour
 
 	public bool GetPadKey(string name, PressStyle pressStyle)
 	{
-		KeyCommand[] array = keysInfo;
-		foreach (KeyCommand keyCommand in array)
+		foreach (KeyCommand keyCommand in keysInfo)
 		{
 			if (keyCommand.name == name)
 			{
@@ -2780,8 +2768,7 @@ public class PersistentData : MonoBehaviour
 
 	public bool GetKeyIgnoringMouseAndPad(string name, PressStyle pressStyle)
 	{
-		KeyCommand[] array = keysInfo;
-		foreach (KeyCommand keyCommand in array)
+		foreach (KeyCommand keyCommand in keysInfo)
 		{
 			if (keyCommand.name == name)
 			{
@@ -2798,8 +2785,7 @@ public class PersistentData : MonoBehaviour
 
 	public KeyCommand GetKeyInfo(string name)
 	{
-		KeyCommand[] array = keysInfo;
-		foreach (KeyCommand keyCommand in array)
+		foreach (KeyCommand keyCommand in keysInfo)
 		{
 			if (keyCommand.name == name)
 			{
@@ -2884,13 +2870,13 @@ public class PersistentData : MonoBehaviour
 		deadMessengers = pData.Switchs.Count(switches);
 	}
 
-	public void SetCursorVisibility(bool b)
+	public void SetCursorVisibility(bool visible)
 	{
-		if (b != Cursor.visible && console == 0)
+		if (visible != Cursor.visible && console == 0)
 		{
-			Cursor.SetCursor((!b) ? invisibleCursor : visibleCursor, Vector2.zero, (!b) ? CursorMode.ForceSoftware : CursorMode.Auto);
-			Cursor.visible = b;
-			Cursor.lockState = ((!b) ? CursorLockMode.Locked : CursorLockMode.None);
+			Cursor.SetCursor((!visible) ? invisibleCursor : visibleCursor, Vector2.zero, (!visible) ? CursorMode.ForceSoftware : CursorMode.Auto);
+			Cursor.visible = visible;
+			Cursor.lockState = ((!visible) ? CursorLockMode.Locked : CursorLockMode.None);
 		}
 	}
 
