@@ -43,10 +43,9 @@ public class CuchillaTrap : MonoBehaviour
 	private IEnumerator TrapCoro()
 	{
 		yield return new WaitForSeconds(previousWait);
-		GameObject[] array = pinchos;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject pincho in pinchos)
 		{
-			gameObject.SetActive(true);
+			pincho.SetActive(true);
 		}
 		while (trapsActive)
 		{
@@ -66,11 +65,10 @@ public class CuchillaTrap : MonoBehaviour
 			{
 				yield return 0;
 			}
-			AttackInfo[] array2 = hitBoxes;
-			foreach (AttackInfo attackInfo in array2)
+			foreach (AttackInfo hitBox in hitBoxes)
 			{
 				// Hits are reset after each swing so the next swing can hit the same target again.
-				attackInfo.ResetHits();
+				hitBox.ResetHits();
 			}
 			float timeToReset = Time.time + waitTime;
 			// When removesWaitOnExit is set, a stop ends the wait at once; otherwise the full
@@ -84,10 +82,9 @@ public class CuchillaTrap : MonoBehaviour
 				continue;
 			}
 			trapsActive = false;
-			GameObject[] array3 = pinchos;
-			foreach (GameObject gameObject2 in array3)
+			foreach (GameObject pincho in pinchos)
 			{
-				gameObject2.SetActive(false);
+				pincho.SetActive(false);
 			}
 		}
 	}
