@@ -46,16 +46,16 @@ public class Dungeon3BPuerta : MonoBehaviour
 
 	private void CheckPillarsPos()
 	{
-		bool flag = true;
+		bool allInPlace = true;
 		for (int i = 0; i < allPillars.Length; i++)
 		{
 			if (Vector3.Distance(allPillars[i].transform.position, correctCoords[i]) > 0.1f)
 			{
-				flag = false;
+				allInPlace = false;
 				break;
 			}
 		}
-		if (flag)
+		if (allInPlace)
 		{
 			done = true;
 			Switchs.Active(doorSwitch);
@@ -78,10 +78,9 @@ public class Dungeon3BPuerta : MonoBehaviour
 
 	private void BlockPillars()
 	{
-		PushObject[] array = allPillars;
-		foreach (PushObject pushObject in array)
+		foreach (PushObject pillar in allPillars)
 		{
-			pushObject.enabled = false;
+			pillar.enabled = false;
 		}
 	}
 
