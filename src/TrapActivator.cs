@@ -9,8 +9,8 @@ public class TrapActivator : MonoBehaviour {
 	void OnChildrenEnter(Collider other) {
 		
 		if(other.tag == "Player"){
-			foreach(GameObject obj in allTraps){
-				obj.SendMessage("StartTraps");
+			foreach(GameObject trap in allTraps){
+				trap.SendMessage("StartTraps");
 			}
 			
 		}
@@ -20,8 +20,8 @@ public class TrapActivator : MonoBehaviour {
 	void OnTriggerExit(Collider other) {
 		
 		if(other.tag == "Player"){
-			foreach(GameObject obj in allTraps){
-				obj.SendMessage("StopTraps");
+			foreach(GameObject trap in allTraps){
+				trap.SendMessage("StopTraps");
 			}
 			
 		}
