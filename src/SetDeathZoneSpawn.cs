@@ -10,13 +10,13 @@ public class SetDeathZoneSpawn : MonoBehaviour
     public FallTrigger[] deathZones;
 	
     /// <summary>
-    /// Points every listed death zone at one respawn point; a num past the array's end throws.
+    /// Points every listed death zone at one respawn point; an index past the array's end throws.
     /// </summary>
-    void SetRespawn(int num)
+    void SetRespawn(int index)
     {
         foreach (FallTrigger fall in deathZones)
         {
-            fall.respawnPoint = respawnPoints[num];
+            fall.respawnPoint = respawnPoints[index];
         }
     }
 
