@@ -56,9 +56,7 @@ public class MagicPlatformActivator : MonoBehaviour
 		if (base.GetComponent<Animation>() != null){
 			base.GetComponent<Animation>().Play ("inicio");
 		}
-		MagicPlatform[] array = this.activablePlatforms;
-		for (int i = 0; i < array.Length; i++) {
-			MagicPlatform magicPlatform = array [i];
+		foreach (MagicPlatform magicPlatform in this.activablePlatforms) {
 			magicPlatform.Activate ();
 		}
 		if (base.GetComponent<Animation>() != null){
@@ -89,9 +87,7 @@ public class MagicPlatformActivator : MonoBehaviour
 			if(base.GetComponent<Animation>() != null && !base.GetComponent<Animation> ().IsPlaying ("loop")){
 				base.GetComponent<Animation>().Play ("loop");
 			}
-			MagicPlatform[] array = this.activablePlatforms;
-			for (int i = 0; i < array.Length; i++) {
-				MagicPlatform magicPlatform = array [i];
+			foreach (MagicPlatform magicPlatform in this.activablePlatforms) {
 				// The TurnOff coroutines run on this object, so they keep going even if the
 				// platform's own object is deactivated.
 				base.StartCoroutine (magicPlatform.TurnOff ());
@@ -112,9 +108,7 @@ public class MagicPlatformActivator : MonoBehaviour
 	/// </summary>
 	private bool arePlatformsActive ()
 	{
-		MagicPlatform[] array = this.activablePlatforms;
-		for (int i = 0; i < array.Length; i++) {
-			MagicPlatform magicPlatform = array [i];
+		foreach (MagicPlatform magicPlatform in this.activablePlatforms) {
 			if (magicPlatform.isActive) {
 				return true;
 			}
