@@ -692,15 +692,15 @@ public class TextManager : MonoBehaviour {
     /// The hidden flag persists, so later InteractButton calls keep the prompt hidden until it is
     /// cleared. Un-hiding only shows the prompt if something currently owns it.
     /// </summary>
-    public void HideInteractText(bool b)
+    public void HideInteractText(bool hide)
     {
-        hidingInteractText = b;
+        hidingInteractText = hide;
 
-        if (b && interactText.transform.parent.parent.gameObject.activeSelf)
+        if (hide && interactText.transform.parent.parent.gameObject.activeSelf)
         {
             interactText.transform.parent.parent.gameObject.SetActive(false);
         }
-        else if (!b && interactingGob != null)
+        else if (!hide && interactingGob != null)
         {
             interactText.transform.parent.parent.gameObject.SetActive(true);
         }
@@ -709,19 +709,19 @@ public class TextManager : MonoBehaviour {
     {
         hidingInteractText = false;
     }
-    public void HideInteractText(bool b, InteractArea cutscene)
+    public void HideInteractText(bool hide, InteractArea cutscene)
     {
-        StartCoroutine(InteractTextAfterCut(b, cutscene));
+        StartCoroutine(InteractTextAfterCut(hide, cutscene));
     }
     /// <summary>
     /// Waits while the InteractArea is still using an item before applying the hide or show.
     /// </summary>
-    private IEnumerator InteractTextAfterCut(bool b, InteractArea cutscene)
+    private IEnumerator InteractTextAfterCut(bool hide, InteractArea cutscene)
     {
         while (cutscene.UsingItem)
             yield return 0;
 
-        HideInteractText(b);
+        HideInteractText(hide);
     }
 
     public void Fade(float newValue)
