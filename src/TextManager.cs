@@ -249,7 +249,7 @@ public class TextManager : MonoBehaviour {
     /// </summary>
     public string GetGearInfo(Gear gearInfo)
     {
-        string test = Translate(gearInfo.description);
+        string info = Translate(gearInfo.description);
         int[] gearChecked = pData.GetGear(checkingBearer);
         int[] checkingGear = new int[2] { gearInfo.id, gearChecked[0] };
         int[] checkingGear1 = new int[2] { gearInfo.id, gearChecked[1] };
@@ -263,7 +263,7 @@ public class TextManager : MonoBehaviour {
 
         // The +9 offset is applied to the displayed base value only and does not enter the
         // comparison steps.
-        test = test.Replace("[Damage]", (gearInfo.physicDamage + 9) +
+        info = info.Replace("[Damage]", (gearInfo.physicDamage + 9) +
             InventoryManager.GetColor(checked0, check) + (step > 0 ? "+" : string.Empty) + (step) + InventoryManager.GetColor(0, 0) + '\t' +
             InventoryManager.GetColor(checked0, check1) + (step1 > 0 ? "+" : string.Empty) + (step1) + InventoryManager.GetColor(0, 0) + '\n');
 
@@ -275,7 +275,7 @@ public class TextManager : MonoBehaviour {
         step = Mathf.Round(check - checked0);
         step1 = Mathf.Round(check1 - checked0);
 
-        test = test.Replace("[Critical]", gearInfo.critical + "%" + '\t' +
+        info = info.Replace("[Critical]", gearInfo.critical + "%" + '\t' +
             InventoryManager.GetColor(checked0, check) + (step > 0 ? "+" : string.Empty) + (step) + "%" + InventoryManager.GetColor(0, 0) + '\t' +
             InventoryManager.GetColor(checked0, check1) + (step1 > 0 ? "+" : string.Empty) + (step1) + "%" + InventoryManager.GetColor(0, 0) + '\n');
 
@@ -288,7 +288,7 @@ public class TextManager : MonoBehaviour {
         step = Mathf.Round((check - checked0) * 100) / 100;
         step1 = Mathf.Round((check1 - checked0) * 100) / 100;
 
-        test = test.Replace("[CriticalDamage]", "x" + gearInfo.criticalDmg + '\t' +
+        info = info.Replace("[CriticalDamage]", "x" + gearInfo.criticalDmg + '\t' +
             InventoryManager.GetColor(checked0, check) + (step > 0 ? "+" : string.Empty) + (step) + InventoryManager.GetColor(0, 0) + '\t' +
             InventoryManager.GetColor(checked0, check1) + (step1 > 0 ? "+" : string.Empty) + (step1) + InventoryManager.GetColor(0, 0) + '\n');
 
@@ -299,7 +299,7 @@ public class TextManager : MonoBehaviour {
         step = Mathf.Round(check - checked0);
         step1 = Mathf.Round(check1 - checked0);
 
-        test = test.Replace("[Magic]", (gearInfo.magicDamage + 9) +
+        info = info.Replace("[Magic]", (gearInfo.magicDamage + 9) +
             InventoryManager.GetColor(checked0, check) + (step > 0 ? "+" : string.Empty) + (step) + InventoryManager.GetColor(0, 0) + '\t' +
             InventoryManager.GetColor(checked0, check1) + (step1 > 0 ? "+" : string.Empty) + (step1) + InventoryManager.GetColor(0, 0) + '\n');
 
@@ -310,7 +310,7 @@ public class TextManager : MonoBehaviour {
         step = Mathf.Round(check - checked0);
         step1 = Mathf.Round(check1 - checked0);
 
-        test = test.Replace("[Armor]", (gearInfo.pArmor + 9) +
+        info = info.Replace("[Armor]", (gearInfo.pArmor + 9) +
             InventoryManager.GetColor(checked0, check) + (step > 0 ? "+" : string.Empty) + (step) + InventoryManager.GetColor(0, 0) + '\t' +
             InventoryManager.GetColor(checked0, check1) + (step1 > 0 ? "+" : string.Empty) + (step1) + InventoryManager.GetColor(0, 0) + '\n');
 
@@ -321,11 +321,11 @@ public class TextManager : MonoBehaviour {
         step = Mathf.Round(check - checked0);
         step1 = Mathf.Round(check1 - checked0);
 
-        test = test.Replace("[MagicArmor]", (gearInfo.mArmor + 9) +
+        info = info.Replace("[MagicArmor]", (gearInfo.mArmor + 9) +
             InventoryManager.GetColor(checked0, check) + (step > 0 ? "+" : string.Empty) + (step) + InventoryManager.GetColor(0, 0) + '\t' +
             InventoryManager.GetColor(checked0, check1) + (step1 > 0 ? "+" : string.Empty) + (step1) + InventoryManager.GetColor(0, 0) + '\n');
 
-        return test;
+        return info;
     }
 
     /// <summary>
