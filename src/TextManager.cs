@@ -743,27 +743,27 @@ public class TextManager : MonoBehaviour {
 	{
 		// Each hit clones the template label under the same parent and scale, and critical hits
 		// are enlarged by 1.4. The character keeps a reference to its latest floating number.
-		UILabel dmgNumbah = Instantiate(dmgNum.gameObject).GetComponent<UILabel>();
-		dmgNumbah.transform.parent = dmgNum.transform.parent;
-		dmgNumbah.transform.localScale = dmgNum.transform.localScale;
+		UILabel damageLabel = Instantiate(dmgNum.gameObject).GetComponent<UILabel>();
+		damageLabel.transform.parent = dmgNum.transform.parent;
+		damageLabel.transform.localScale = dmgNum.transform.localScale;
 
 		if (isCrit)
 		{
-			dmgNumbah.transform.localScale *= 1.4f;
+			damageLabel.transform.localScale *= 1.4f;
 		}
 
-		UIFloatingNumber _floatNumber = dmgNumbah.GetComponent<UIFloatingNumber>();
-		_floatNumber.offset = hitOffset;
-		_floatNumber.target = hitTarget;
-		_floatNumber.affectedChar = charAttr;
-		_floatNumber.isCrit = isCrit;
+		UIFloatingNumber floatingNumber = damageLabel.GetComponent<UIFloatingNumber>();
+		floatingNumber.offset = hitOffset;
+		floatingNumber.target = hitTarget;
+		floatingNumber.affectedChar = charAttr;
+		floatingNumber.isCrit = isCrit;
 
-		dmgNumbah.text = "" + value;
-		dmgNumbah.color = colorCode;
+		damageLabel.text = "" + value;
+		damageLabel.color = colorCode;
 
-		charAttr.currDmgNumber = _floatNumber;
+		charAttr.currDmgNumber = floatingNumber;
 		
-		dmgNumbah.gameObject.SetActive(true);
+		damageLabel.gameObject.SetActive(true);
 	}
 
     public void DeleteTalkModels(bool left, string[] excluded)
