@@ -111,10 +111,10 @@ public class ShopManager : MonoBehaviour
 
 		UILabel buySellTitle = titleButton.transform.Find("Title").GetComponent<UILabel>();
 
-		string buying = TextManager.Translate("Buy");
-		itemBuySellLabel.text = buying;
-		buySellLabel.text = buying;
-		buySellTitle.text = buying;
+		string buyText = TextManager.Translate("Buy");
+		itemBuySellLabel.text = buyText;
+		buySellLabel.text = buyText;
+		buySellTitle.text = buyText;
 
 
 		FillWith(GearType.Weapon, false);
@@ -127,10 +127,10 @@ public class ShopManager : MonoBehaviour
 		this.buying = true;
 
 		UILabel buySellTitle = titleButton.transform.Find("Title").GetComponent<UILabel>();
-		string buying = TextManager.Translate("Buy");
-		itemBuySellLabel.text = buying;
-		buySellLabel.text = buying;
-		buySellTitle.text = buying;
+		string buyText = TextManager.Translate("Buy");
+		itemBuySellLabel.text = buyText;
+		buySellLabel.text = buyText;
+		buySellTitle.text = buyText;
 
 		FillWith(GearType.Artifact, false);
 		ComparativeTables(true);
@@ -141,10 +141,10 @@ public class ShopManager : MonoBehaviour
 		this.buying = true;
 
 		UILabel buySellTitle = titleButton.transform.Find("Title").GetComponent<UILabel>();
-		string buying = TextManager.Translate("Buy");
-		itemBuySellLabel.text = buying;
-		buySellLabel.text = buying;
-		buySellTitle.text = buying;
+		string buyText = TextManager.Translate("Buy");
+		itemBuySellLabel.text = buyText;
+		buySellLabel.text = buyText;
+		buySellTitle.text = buyText;
 
 		FillWith(GearType.Consumable, false);
 		ComparativeTables(false);
@@ -156,10 +156,10 @@ public class ShopManager : MonoBehaviour
 		this.buying = true;
 
 		UILabel buySellTitle = titleButton.transform.Find("Title").GetComponent<UILabel>();
-		string buying = TextManager.Translate("Buy");
-		itemBuySellLabel.text = buying;
-		buySellLabel.text = buying;
-		buySellTitle.text = buying;
+		string buyText = TextManager.Translate("Buy");
+		itemBuySellLabel.text = buyText;
+		buySellLabel.text = buyText;
+		buySellTitle.text = buyText;
 
 		FillWith(GearType.Other, false);
 		ComparativeTables(false);
@@ -171,10 +171,10 @@ public class ShopManager : MonoBehaviour
 		buying = false;
 
 		UILabel buySellTitle = titleButton.transform.Find("Title").GetComponent<UILabel>();
-		string selling = TextManager.Translate("Sell");
-		itemBuySellLabel.text = selling;
-		buySellLabel.text = selling;
-		buySellTitle.text = selling;
+		string sellText = TextManager.Translate("Sell");
+		itemBuySellLabel.text = sellText;
+		buySellLabel.text = sellText;
+		buySellTitle.text = sellText;
 
 		FillWith(GearType.Other, true);
 		ComparativeTables(false);
