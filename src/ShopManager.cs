@@ -588,13 +588,13 @@ public class ShopManager : MonoBehaviour
 		
 	}
 	
-	private void OnHoverItem(UnityEngine.Object obj)
+	private void OnHoverItem(UnityEngine.Object row)
 	{
 		// Hovers are ignored while hoverBlocker plays. Only the hovered row shows its Buy label
 		// and sprite.
-		if (!hoverBlocker.isPlaying && obj != null)
+		if (!hoverBlocker.isPlaying && row != null)
 		{
-			hoveredGob = (GameObject)obj;
+			hoveredGob = (GameObject)row;
 			for (int i = 0; i < itemList.Length; i++)
 			{
 				itemList[i].transform.FindChild("Buy").gameObject.SetActive(hoveredGob == itemList[i].gameObject);
@@ -672,9 +672,9 @@ public class ShopManager : MonoBehaviour
 		return pData.coins >= g.coste && g.CanHaveMore() && g.tier <= currentTier && g.CanBuyMore();
 	}
 
-	private void OnSelectItem(UnityEngine.Object obj)
+	private void OnSelectItem(UnityEngine.Object row)
 	{
-		GameObject gob = (GameObject)obj;
+		GameObject gob = (GameObject)row;
 		
 		for (int i = 0; i < itemList.Length; i++)
 		{
