@@ -877,7 +877,7 @@ public class UIIntergate : MonoBehaviour {
 	void SetSlotNames(){
 		for (int i=1; i<=slotText.Length; i++) {
 			if(!string.IsNullOrEmpty(PlayerPrefs.GetString("dateString" + i, null))){
-				string location = TextManager.Translate("save" + PlayerPrefs.GetString("currentPlace" + i).ToString().Split(';')[0].ToLower());
+				string location = TextManager.Translate("save" + PlayerPrefs.GetString("currentPlace" + i).Split(';')[0].ToLower());
 				int	hardCoreLvl = PlayerPrefs.GetInt("dificultyLevel" + i);
 				// "level" is stored as ';'-separated fields, and only the first field is the
 				// level. The default "0;0;0" yields level 0 for a missing key.
