@@ -819,14 +819,14 @@ public class UIIntergate : MonoBehaviour {
 	/// <summary>
 	/// Pad bindings are always reset to the padWin defaults, whatever the platform.
 	/// </summary>
-	public void RestoreKey (int i) {
+	public void RestoreKey (int index) {
 		if(pData == null) pData = PersistentData.FindPersistenData();
-		KeyCommand keyData = pData.GetKeyInfo(keyNames[i]);
+		KeyCommand keyData = pData.GetKeyInfo(keyNames[index]);
 		if(keyData != null) {
-			keyData.primaryKey = origKeys[i];
-			keyData.padKey = padWin[i];	
+			keyData.primaryKey = origKeys[index];
+			keyData.padKey = padWin[index];	
 		} else {
-			Debug.LogError("KeyNotFound: " + keyNames[i]);
+			Debug.LogError("KeyNotFound: " + keyNames[index]);
 		}
 	}
 
@@ -925,8 +925,8 @@ public class UIIntergate : MonoBehaviour {
 	/// Continue uses the load fade only when the slot actually has a save. Otherwise even a load
 	/// request starts a new game in that slot.
 	/// </summary>
-	private void SetSlot(int i){
-		selectedSlot = i;
+	private void SetSlot(int slot){
+		selectedSlot = slot;
 		if(isLoadedGame && pData.SlotSaved(selectedSlot)) continueFade.SendFinishMessage();
 		else newFade.SendFinishMessage();
 	}
