@@ -204,8 +204,7 @@ public class CutscenePlayer : MonoBehaviour
 	/// </summary>
 	public void TriggerEvent(string eventName)
 	{
-		CutsceneAction[] array = actions;
-		foreach (CutsceneAction cutsceneAction in array)
+		foreach (CutsceneAction cutsceneAction in actions)
 		{
 			if (cutsceneAction.name == eventName)
 			{
