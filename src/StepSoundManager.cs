@@ -23,7 +23,7 @@ public class StepSoundManager : MonoBehaviour{
 	/// </summary>
 	public int hasAsignedTag(string newTag){
 		for(int i=0; i<soundTags.Length; i++){
-			string tag = (string) soundTags[i];
+			string tag = soundTags[i];
 			if (tag == newTag)
 				return i;
 			}
