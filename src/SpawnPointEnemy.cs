@@ -101,7 +101,7 @@ public class SpawnPointEnemy : MonoBehaviour {
 			}
 
 
-            int iTotal = (int)arrSubWaves.Length;
+            int iTotal = arrSubWaves.Length;
 
             //Hacer spawn de las oleadas secuencialmente
             for (int i = 0; i < iTotal; ++i) {
