@@ -195,7 +195,7 @@ public class PersistentSwitchs
 			{	
 				// -1 marks no change, so a real value of -1 is never stored; IncreaseUpTo writes
 				// only when the stored value is lower, DecreaseUpTo only when it is higher.
-				int newSafeValue = (int)(-1); //Invalide value
+				int newSafeValue = -1; //Invalide value
 				switch(triggerType)
 				{
 				    case SwitchTriggerType.IncreaseUpTo: if(achievements[(int)logro] < newValue) newSafeValue = newValue; break;
@@ -203,7 +203,7 @@ public class PersistentSwitchs
 				    case SwitchTriggerType.DecreaseUpTo: if(achievements[(int)logro] > newValue) newSafeValue = newValue; break;
 				}
 				
-				if(newSafeValue != (int)(-1)){
+				if(newSafeValue != -1){
 				    achievements[(int)logro] = newSafeValue;
 				    SetSteamAchievement(logro, triggerType, newValue, maxValue);
 				}
