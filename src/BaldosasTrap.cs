@@ -43,21 +43,21 @@ public class BaldosasTrap : MonoBehaviour {
 		if(value == pressNum && currStep == this)
 			return true;
 
-		int temp = value;
-		temp--;
+		int neighbour = value;
+		neighbour--;
 		// With totalSequence 3 and current tile 1, the previous wraps to 3 and the next is 2, so
 		// either direction is accepted.
-		if(temp <= 0)
-			temp = totalSequence;
+		if(neighbour <= 0)
+			neighbour = totalSequence;
 
-		if(pressNum == temp)
+		if(pressNum == neighbour)
 			return true;
 
-		temp = value + 1;
-		if(temp > totalSequence)
-			temp = 1;
+		neighbour = value + 1;
+		if(neighbour > totalSequence)
+			neighbour = 1;
 
-		if(pressNum == temp)
+		if(pressNum == neighbour)
 			return true;
 
 		return false;
