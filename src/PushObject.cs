@@ -151,9 +151,9 @@ public class PushObject : MonoBehaviour {
 		float nearestDist = Mathf.Infinity;
 		Vector3[] directions = getDirections();
 		for (int cnt=0;cnt<directions.Length;cnt++){
-			float aux = Vector3.Distance(pressedDirection, directions[cnt]);
-			if (aux < nearestDist){
-				nearestDist = aux;
+			float distance = Vector3.Distance(pressedDirection, directions[cnt]);
+			if (distance < nearestDist){
+				nearestDist = distance;
 				nearestDir = directions[cnt];
 			}
 		}
@@ -178,11 +178,11 @@ public class PushObject : MonoBehaviour {
 		float nearestDist = Mathf.Infinity;
 		Vector3[] directions = getDirections();
 		foreach (Vector3 pushDirection in directions) {
-			float aux = Vector3.Distance(playerDirection, pushDirection);
-			if (aux < nearestDist) {
+			float distance = Vector3.Distance(playerDirection, pushDirection);
+			if (distance < nearestDist) {
 				RaycastHit hit;
 				if (! blockedByScenario || ! Physics.Raycast(transform.position, -pushDirection, out hit, playerDistance, raycastLayer)) {
-					nearestDist = aux;
+					nearestDist = distance;
 					pushDir = pushDirection;
 				}
 			}
