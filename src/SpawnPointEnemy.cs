@@ -151,23 +151,23 @@ public class SpawnPointEnemy : MonoBehaviour {
 
     //Comprueba si queda exactamente un spawn incompleto + lo devuelve
     public SpawnPointSubWave GetRemainingWave() {
-        SpawnPointSubWave r = null;
+        SpawnPointSubWave remaining = null;
 
         //Search for the only spawn not completed
         foreach (SpawnPointSubWave subWave in arrSubWaves) {
             // Returns null when no subwave, or more than one, is incomplete.
             if (!subWave.IsWaveCompleted()) {
-                if (r != null) {
+                if (remaining != null) {
                     //Found more than one: Return null!
                     return null;
                 } else {
-                    r = subWave;
+                    remaining = subWave;
                 }
             }
         }
 
-        //If it found it, return it, otherwise r is null
-        return r;
+        //If it found it, return it, otherwise remaining is null
+        return remaining;
     }
 
     /**
