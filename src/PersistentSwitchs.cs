@@ -76,8 +76,8 @@ public class PersistentSwitchs
             int value = 0;
             if (i < data.Length)
             {
-                string val = data.Substring(i, 1);
-                value = int.Parse(val);
+                string digit = data.Substring(i, 1);
+                value = int.Parse(digit);
             }
             Switches[i] = value;
         }
