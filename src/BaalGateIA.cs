@@ -243,11 +243,11 @@ public class BaalGateIA : IA
 
 	protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease)
 	{
-		foreach (ConditionTypes e in Enum.GetValues(typeof(ConditionTypes)))
+		foreach (ConditionTypes condition in Enum.GetValues(typeof(ConditionTypes)))
 		{
-			if (e.ToString() == sCommand)
+			if (condition.ToString() == sCommand)
 			{
-				return CheckCondition((int)e);
+				return CheckCondition((int)condition);
 			}
 		}
 		return false;
