@@ -175,10 +175,10 @@ public class DjinIA : IA {
         // Commands are matched to condition names, so renaming an enum member changes which
         // command strings are recognised.
         ConditionTypes[] conditionTypesArray = (ConditionTypes[])System.Enum.GetValues(typeof(ConditionTypes));
-        foreach (ConditionTypes ctAux in conditionTypesArray)
+        foreach (ConditionTypes condition in conditionTypesArray)
         {
-            if (ctAux.ToString() == sCommand)
-                return CheckCondition((int)ctAux);
+            if (condition.ToString() == sCommand)
+                return CheckCondition((int)condition);
         }
         return false;
     }
