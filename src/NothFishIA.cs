@@ -169,9 +169,9 @@ public class NothFishIA : IA {
 	}
 
 	protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease) {
-		foreach(ConditionTypes j in System.Enum.GetValues(typeof(ConditionTypes))) {
-			if(j.ToString() == sCommand) {
-				return CheckCondition((int)j);
+		foreach(ConditionTypes condition in System.Enum.GetValues(typeof(ConditionTypes))) {
+			if(condition.ToString() == sCommand) {
+				return CheckCondition((int)condition);
 			}
 		}
 		return false;
