@@ -269,10 +269,10 @@ public class RomeoIA : IA
 	protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease)
 	{
 		// Commands match condition names exactly, case-sensitive; an unknown name yields false.
-		foreach(ConditionTypes act in System.Enum.GetValues(typeof(ConditionTypes)))
+		foreach(ConditionTypes condition in System.Enum.GetValues(typeof(ConditionTypes)))
 		{
-			if(act.ToString()==sCommand)
-				return CheckCondition((int)act);
+			if(condition.ToString()==sCommand)
+				return CheckCondition((int)condition);
 		}
 		return false;
 	}
