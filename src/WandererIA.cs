@@ -97,10 +97,10 @@ public class WandererIA : IA
 	}
 	protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease)
 	{
-		foreach(ConditionTypes act in System.Enum.GetValues(typeof(ConditionTypes)))
+		foreach(ConditionTypes condition in System.Enum.GetValues(typeof(ConditionTypes)))
 		{
-			if(act.ToString()==sCommand)
-				return CheckCondition((int)act);
+			if(condition.ToString()==sCommand)
+				return CheckCondition((int)condition);
 		}
 		return false;
 	}
