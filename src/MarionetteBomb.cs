@@ -32,14 +32,14 @@ public class MarionetteBomb : MonoBehaviour {
 			MaterialFader fader = trozo.GetComponent<MaterialFader>();
 			rb.isKinematic = false;
 			rb.mass = massTrozo;
-			trozo.layer = 13;
+			trozo.layer = (int)CollisionLayers.TangibleEnemiesWall;
 			// A random point near each piece pushes pieces in varied directions, spread by
 			// fRandom.
 			rb.AddExplosionForce(fForce, vOffsetExplosion+(rb.transform.position + Random.insideUnitSphere * fRandom), fRadius);
 			fader.Fade(-blendSpeed);
 			MeshCollider col = trozo.GetComponent<MeshCollider>();
 			col.enabled = true;
-			col.gameObject.layer = 24;
+			col.gameObject.layer = (int)CollisionLayers.Ghost;
         }
 
 		lightOffStartedAt = Time.time;
