@@ -172,9 +172,9 @@ public class PersistentSwitchs
 	/// True raises to at least 1 and false lowers to at most 0, so a value above 1 survives true
 	/// and a negative one survives false.
 	/// </summary>
-	public void Active(E_PSwitchs mySwitch,bool b) 
+	public void Active(E_PSwitchs mySwitch,bool active) 
 	{
-		if(b)
+		if(active)
 			IncreaseUpTo(mySwitch, 1);
 		else
 			DecreaseUpTo(mySwitch, 0);
