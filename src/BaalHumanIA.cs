@@ -246,10 +246,10 @@ public class BaalHumanIA : IA {
     protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease)
     {
         // Checks for the first match in 'ConditionTypes'
-        foreach (ConditionTypes nCondition in System.Enum.GetValues(typeof(ConditionTypes)))
+        foreach (ConditionTypes condition in System.Enum.GetValues(typeof(ConditionTypes)))
         {
-            if (nCondition.ToString() == sCommand)
-                return CheckCondition((int)nCondition);
+            if (condition.ToString() == sCommand)
+                return CheckCondition((int)condition);
         }
         return false;
     }
