@@ -145,10 +145,10 @@ public class DroneIA : IA
     protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease)
     {
         ConditionTypes[] conditionTypesArray = (ConditionTypes[])System.Enum.GetValues(typeof(ConditionTypes));
-        foreach (ConditionTypes ctAux in conditionTypesArray)
+        foreach (ConditionTypes condition in conditionTypesArray)
         {
-            if (ctAux.ToString() == sCommand)
-                return CheckCondition((int)ctAux);
+            if (condition.ToString() == sCommand)
+                return CheckCondition((int)condition);
         }
         return false;
     }
