@@ -90,9 +90,9 @@ public class ElienaiIA : IA
     /// </summary>
     protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease)
     {
-        foreach (ConditionTypes conditionType in (ConditionTypes[])System.Enum.GetValues(typeof(ConditionTypes)))
-            if (conditionType.ToString() == sCommand)
-                return CheckCondition((int)conditionType);
+        foreach (ConditionTypes condition in (ConditionTypes[])System.Enum.GetValues(typeof(ConditionTypes)))
+            if (condition.ToString() == sCommand)
+                return CheckCondition((int)condition);
 
         return false;
     }
