@@ -192,10 +192,10 @@ public class HumanothIA : IA
 	{
 		// The command must match a ConditionTypes name exactly, case included. Unknown names give
 		// false.
-		foreach(ConditionTypes checkValue in (ConditionTypes[])Enum.GetValues(typeof(ConditionTypes)))
+		foreach(ConditionTypes condition in (ConditionTypes[])Enum.GetValues(typeof(ConditionTypes)))
 		{
-			if (checkValue.ToString() == sCommand)
-				return CheckCondition((int)checkValue);
+			if (condition.ToString() == sCommand)
+				return CheckCondition((int)condition);
 		}
 
 		return false;
