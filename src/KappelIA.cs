@@ -356,10 +356,10 @@ public class KappelIA : IA
   {
     // Any ConditionTypes member name can be used as a command string and is evaluated as that
     // condition.
-    foreach (ConditionTypes type in Enum.GetValues(typeof(ConditionTypes)))
+    foreach (ConditionTypes condition in Enum.GetValues(typeof(ConditionTypes)))
     {
-      if (type.ToString().Equals( sCommand)){
-        return CheckCondition( (int) type );
+      if (condition.ToString().Equals( sCommand)){
+        return CheckCondition( (int) condition );
       }
     }
     return false;
