@@ -240,9 +240,9 @@ public class MalekithIA : IA
   {
     // A command matches a condition only by its exact enum name, so renaming a ConditionTypes
     // value changes which commands work.
-    foreach (ConditionTypes cndType in System.Enum.GetValues(typeof(ConditionTypes)))
-      if (cndType.ToString() == sCommand)
-        return CheckCondition((int)cndType);
+    foreach (ConditionTypes condition in System.Enum.GetValues(typeof(ConditionTypes)))
+      if (condition.ToString() == sCommand)
+        return CheckCondition((int)condition);
     return false;
   }
 
