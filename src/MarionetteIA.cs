@@ -333,11 +333,11 @@ public class MarionetteIA : IA
     protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease)
     {
        
-        foreach (ConditionTypes _condition in (ConditionTypes[])Enum.GetValues(typeof(ConditionTypes)))
+        foreach (ConditionTypes condition in (ConditionTypes[])Enum.GetValues(typeof(ConditionTypes)))
         {
-            if (_condition.ToString() == sCommand)
+            if (condition.ToString() == sCommand)
             {
-                return CheckCondition((int)_condition);
+                return CheckCondition((int)condition);
             }
         }
 
