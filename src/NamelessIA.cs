@@ -278,9 +278,9 @@ public class NamelessIA : IA {
 	/// Maps a command string to the condition with the same enum name; unknown names give false.
 	/// </summary>
 	protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease) {
-		foreach(ConditionTypes j in System.Enum.GetValues(typeof(ConditionTypes))) {
-			if(j.ToString() == sCommand) {
-				return CheckCondition((int)j);
+		foreach(ConditionTypes condition in System.Enum.GetValues(typeof(ConditionTypes))) {
+			if(condition.ToString() == sCommand) {
+				return CheckCondition((int)condition);
 			}
 		}
 		return false;
