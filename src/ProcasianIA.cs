@@ -139,10 +139,10 @@ public class ProcasianIA : IA
     {
         // Matches the command text against the enum names exactly, e.g. "PocaVida"; unknown names
         // fall through to false.
-        foreach (ConditionTypes e in System.Enum.GetValues(typeof(ConditionTypes)))
+        foreach (ConditionTypes condition in System.Enum.GetValues(typeof(ConditionTypes)))
         {
-            if(e.ToString() == sCommand)
-                return CheckCondition((int)e);
+            if(condition.ToString() == sCommand)
+                return CheckCondition((int)condition);
         }
 
         return false;
