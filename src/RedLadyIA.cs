@@ -360,9 +360,9 @@ public class RedLadyIA : IA
 	protected override bool _IsCommand(string sCommand, bool useOnPressAndRelease)
 	{
 		ConditionTypes[] valores = (ConditionTypes[])System.Enum.GetValues(typeof(ConditionTypes)) ;
-		foreach (ConditionTypes v in valores) {
-			if (v.ToString() == sCommand) {
-				return CheckCondition((int)v);
+		foreach (ConditionTypes condition in valores) {
+			if (condition.ToString() == sCommand) {
+				return CheckCondition((int)condition);
 			}
 		}
 		return false;
