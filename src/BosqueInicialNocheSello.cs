@@ -66,8 +66,8 @@ public class BosqueInicialNocheSello : MonoBehaviour
 			UnityEngine.Object.Destroy(redLadyActivator);
 			for (int j = 0; j < preRedLadyWaves.Length; j++)
 			{
-				EnemiesWave enemiesWave2 = preRedLadyWaves[j];
-				UnityEngine.Object.Destroy(enemiesWave2.gameObject);
+				EnemiesWave preRedLadyWave = preRedLadyWaves[j];
+				UnityEngine.Object.Destroy(preRedLadyWave.gameObject);
 			}
 		}
 		else
@@ -75,8 +75,8 @@ public class BosqueInicialNocheSello : MonoBehaviour
 			redLadyCheckpoint.GetComponent<Collider>().enabled = false;
 			for (int k = 0; k < postRedLadyWaves.Length; k++)
 			{
-				EnemiesWave enemiesWave3 = postRedLadyWaves[k];
-				enemiesWave3.GetComponent<Collider>().enabled = false;
+				EnemiesWave postRedLadyWave = postRedLadyWaves[k];
+				postRedLadyWave.GetComponent<Collider>().enabled = false;
 			}
 		}
 		cam = Camera.main.GetComponent<MouseCamera>();
@@ -119,8 +119,8 @@ public class BosqueInicialNocheSello : MonoBehaviour
 		}
 		for (int j = 0; j < postRedLadyWaves.Length; j++)
 		{
-			EnemiesWave enemiesWave2 = postRedLadyWaves[j];
-			enemiesWave2.GetComponent<Collider>().enabled = true;
+			EnemiesWave postRedLadyWave = postRedLadyWaves[j];
+			postRedLadyWave.GetComponent<Collider>().enabled = true;
 		}
 	}
 
@@ -150,7 +150,7 @@ public class BosqueInicialNocheSello : MonoBehaviour
 	/// </summary>
 	private void CheckSwitchs(bool ignoreVisuals)
 	{
-		int num = 0;
+		int activeTriggers = 0;
 		if (Switchs.GreaterThan(watchSeal, 2))
 		{
 			ActivateWaves();
@@ -174,8 +174,7 @@ public class BosqueInicialNocheSello : MonoBehaviour
 		{
 			selloFade.enabled = false;
 			wallParticle.enableEmission = false;
-			ParticleEmitter[] array = particles;
-			foreach (ParticleEmitter particleEmitter in array)
+			foreach (ParticleEmitter particleEmitter in particles)
 			{
 				particleEmitter.emit = false;
 			}
@@ -185,7 +184,7 @@ public class BosqueInicialNocheSello : MonoBehaviour
 		{
 			if (Switchs.IsActive(sealTriggers[j]))
 			{
-				num++;
+				activeTriggers++;
 				if (oleadasSeal[j] != null)
 				{
 					UnityEngine.Object.Destroy(oleadasSeal[j].transform.parent.gameObject);
@@ -198,16 +197,16 @@ public class BosqueInicialNocheSello : MonoBehaviour
 		}
 		// Visuals only change when the broken count moves, so repeated calls do not replay the
 		// camera.
-		if (num != lastActiveTriggers)
+		if (activeTriggers != lastActiveTriggers)
 		{
 			if (ignoreVisuals)
 			{
 				Color color = selloFade.material.GetColor("_TintColor");
 				// Alpha drops in even steps, e.g. 1 of 3 broken gives 1 - 1/3 = 0.67, and all 3
 				// give 0.
-				color.a = 1f - (float)num / (float)sealTriggers.Length;
+				color.a = 1f - (float)activeTriggers / (float)sealTriggers.Length;
 				selloFade.material.SetColor("_TintColor", color);
-				for (int k = 0; k < num; k++)
+				for (int k = 0; k < activeTriggers; k++)
 				{
 					if (k < particles.Length && particles[k] != null)
 					{
@@ -216,7 +215,7 @@ public class BosqueInicialNocheSello : MonoBehaviour
 				}
 				// With every seal broken the wall stops emitting and its collider is turned off,
 				// opening the way.
-				if (num == particles.Length)
+				if (activeTriggers == particles.Length)
 				{
 					wallParticle.enableEmission = false;
 					wallCollider.enabled = false;
@@ -224,9 +223,9 @@ public class BosqueInicialNocheSello : MonoBehaviour
 			}
 			else
 			{
-				StartCoroutine(CameraWatch(num));
+				StartCoroutine(CameraWatch(activeTriggers));
 			}
-			lastActiveTriggers = num;
+			lastActiveTriggers = activeTriggers;
 		}
 	}
 
@@ -255,8 +254,7 @@ public class BosqueInicialNocheSello : MonoBehaviour
 			{
 				particles[i].emit = false;
 			}
-			int num = i + 1;
-			i = num;
+			i++;
 		}
 		if (totalActive == particles.Length)
 		{
@@ -297,8 +295,7 @@ public class BosqueInicialNocheSello : MonoBehaviour
 			yield return 0;
 		}
 		while (!(Time.time >= startTime + camDuration));
-		ParticleEmitter[] array = particles;
-		foreach (ParticleEmitter particleEmitter in array)
+		foreach (ParticleEmitter particleEmitter in particles)
 		{
 			particleEmitter.emit = true;
 		}
@@ -316,10 +313,9 @@ public class BosqueInicialNocheSello : MonoBehaviour
 
 	private void DestroyInteractAreasPreSeal()
 	{
-		GameObject[] array = interactAreasPreSeal;
-		foreach (GameObject o in array)
+		foreach (GameObject interactArea in interactAreasPreSeal)
 		{
-			UnityEngine.Object.Destroy(o);
+			UnityEngine.Object.Destroy(interactArea);
 		}
 	}
 
