@@ -6,7 +6,7 @@ public class LevelEnemies : MonoBehaviour {
 
     protected System.Collections.Generic.List<EnemyAttributes>  lstCommon = null;
     protected System.Collections.Generic.List<GameObject>       targetableObj = null;
-    private int i = 0;
+    private int enemyListShows = 0;
     
     protected GameObject  player;
     protected PlayerBehaviour pBehaviour {
@@ -886,8 +886,8 @@ public class LevelEnemies : MonoBehaviour {
     public bool playerHardHurt() {	return playerInfo.inHardHurt();	}
 
     private void listEnemies() {
-        int numShow = i;
-        i++;
+        int numShow = enemyListShows;
+        enemyListShows++;
         foreach (EnemyAttributes enemy in lstCommon) {
             Debug.Log("Enemigo en lista: " + enemy.name + "; Show: " + numShow + "; in Wave: " + (enemy.SubWave != null ? enemy.SubWave.GetWave.name : "null"));
         }
@@ -1186,7 +1186,7 @@ public class LevelEnemies : MonoBehaviour {
                                     myDistanceFromTarget = Mathf.Abs(posX) + Mathf.Abs(posY);
                                 }
 
-                                bool equal = false;
+                                bool inserted = false;
                                 // A same-direction candidate is inserted somewhere from the
                                 // current target's index to the end of the list. An
                                 // opposite-direction candidate is inserted only from the start up
@@ -1196,17 +1196,17 @@ public class LevelEnemies : MonoBehaviour {
                                     if (myDistanceFromTarget < bestDistances[i]) {
                                         bestEnemies.Insert(i, currWS.transform);
                                         bestDistances.Insert(i, myDistanceFromTarget);
-                                        equal = true;
+                                        inserted = true;
                                         break;
                                     }
                                     else if (i == (sameDir ? bestEnemies.Count - 1 : bestEnemies.IndexOf(currTarget))) {
                                         bestEnemies.Insert(i+1, currWS.transform);
                                         bestDistances.Insert(i+1, myDistanceFromTarget);
-                                        equal = true;
+                                        inserted = true;
                                         break;
                                     }
                                 }
-                                if (!equal) {
+                                if (!inserted) {
                                     // On a weak-spot enemy this fallback appends the body
                                     // transform, not the weak spot.
                                     bestEnemies.Add(ea.transform);
@@ -1247,22 +1247,22 @@ public class LevelEnemies : MonoBehaviour {
                                 myDistanceFromTarget = Mathf.Abs(posX) + Mathf.Abs(posY);
                             }
 
-                            bool equal = false;
+                            bool inserted = false;
                             for (int i = sameDir ? bestEnemies.IndexOf(currTarget) : 0; i < (sameDir ? bestEnemies.Count : bestEnemies.IndexOf(currTarget) + 1); i++) {
                                 if (myDistanceFromTarget < bestDistances[i]) {
                                     bestEnemies.Insert(i, ea.transform);
                                     bestDistances.Insert(i, myDistanceFromTarget);
-                                    equal = true;
+                                    inserted = true;
                                     break;
                                 }
                                 else if (i == (sameDir ? bestEnemies.Count - 1 : bestEnemies.IndexOf(currTarget))) {
                                     bestEnemies.Insert(i + 1, ea.transform);
                                     bestDistances.Insert(i + 1, myDistanceFromTarget);
-                                    equal = true;
+                                    inserted = true;
                                     break;
                                 }
                             }
-                            if (!equal) {
+                            if (!inserted) {
                                 bestEnemies.Add(ea.transform);
                                 bestDistances.Add(myDistanceFromTarget);
                             }
@@ -2397,14 +2397,14 @@ public class LevelEnemies : MonoBehaviour {
         // A press that began less than 0.75 s ago counts as active. Otherwise the timer is reset
         // to -10 so the next press starts fresh.
         usingItem = activateIt ? Time.time : usingItem;
-        bool citem = Time.time - 0.75f < usingItem;
+        bool pressActive = Time.time - 0.75f < usingItem;
         //just to make a reference to this conumable
         slotUsingItem = slot;
         if (!canFill && downKey) {
             PlaySound(consumableOff);
         }
-        barMgr.FillConsumable(activateIt && canFill, citem, slot);
-        if (!citem) {
+        barMgr.FillConsumable(activateIt && canFill, pressActive, slot);
+        if (!pressActive) {
             usingItem = -10;
         }
 
@@ -2442,13 +2442,13 @@ public class LevelEnemies : MonoBehaviour {
         if (!newCut.cutscene.usesPriority) {
             return;
         }
-        bool ok = false;
+        bool alreadyQueued = false;
         foreach (InteractArea cut in currentCuts) {
             if (cut == newCut) {
-                ok = true; break;
+                alreadyQueued = true; break;
             }
         }
-        if (!ok) {
+        if (!alreadyQueued) {
             // A cutscene whose priority is at or below the current head is queued behind it. A
             // higher priority stops every cutscene and replaces them.
             if (currentCuts.Length > 0 && newCut.GetPriority() <= currentCuts[0].GetPriority() || currentCuts.Length == 0) {
