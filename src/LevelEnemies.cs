@@ -510,8 +510,7 @@ public class LevelEnemies : MonoBehaviour {
     /// types in a row goes over the same enemies three times.
     /// </summary>
     public void DestroyAllEnemies(EnemyListType listType, EnemiesWave wave) {
-        System.Collections.Generic.List<EnemyAttributes> baseList = lstCommon;
-        foreach (EnemyAttributes enemy in baseList) {
+        foreach (EnemyAttributes enemy in lstCommon) {
             if (!enemy.IsDead) {
                 if (wave == null || (enemy.SubWave != null && enemy.SubWave.GetWave == wave)) {
                     enemy.gameObject.SendMessage("InstantDespawn");
@@ -521,8 +520,7 @@ public class LevelEnemies : MonoBehaviour {
     }
 
     public void KillAllEnemies(EnemyListType listType, EnemiesWave wave) {
-        System.Collections.Generic.List<EnemyAttributes> baseList = lstCommon;
-        foreach (EnemyAttributes enemy in baseList) {
+        foreach (EnemyAttributes enemy in lstCommon) {
             if (!enemy.IsDead) {
                 if (wave == null || (enemy.SubWave != null && enemy.SubWave.GetWave == wave)) {
                     // The list is cleared after the messages are sent. Killed enemies must
@@ -531,7 +529,7 @@ public class LevelEnemies : MonoBehaviour {
                 }
             }
         }
-        baseList.Clear();
+        lstCommon.Clear();
     }
 
     public bool AliveEnemies(EnemiesWave wave) {
@@ -550,8 +548,7 @@ public class LevelEnemies : MonoBehaviour {
 
     public int CountEnemies(System.Type enemyType) {
         int suma = 0;
-        System.Collections.Generic.List<EnemyAttributes> listEnemies = lstCommon;
-        foreach (EnemyAttributes enemy in listEnemies) {
+        foreach (EnemyAttributes enemy in lstCommon) {
             if (enemy.GetComponent(enemyType)) {
                 suma++;
             }
