@@ -98,12 +98,12 @@ public abstract class IA : CommandController
 		}
 	}
 
-	public void SetSecondaryIA(int i){
-		if (i < 0){
+	public void SetSecondaryIA(int treeIndex){
+		if (treeIndex < 0){
 			RestoreMainIA();
 			return;
 		}
-		IANode tree = GetSecondaryIA(i);
+		IANode tree = GetSecondaryIA(treeIndex);
 		if (tree != null){
 			rootNode = tree;
 			loadedIA = true;
@@ -148,14 +148,14 @@ public abstract class IA : CommandController
 		}
 	}
 	
-	private IANode GetSecondaryIA(int num){
+	private IANode GetSecondaryIA(int treeIndex){
 		
 		if (secondaryTrees != null){
 			IANode root = null;
-			// root is always null here, so any non-null asset at num is parsed fresh each call;
+			// root is always null here, so any non-null asset at treeIndex is parsed fresh each call;
 			// otherwise the tree comes from persistent data by stored index.
-			if (root == null && secondaryTrees[num] != null){
-				MemoryStream mem = new MemoryStream(secondaryTrees[num].bytes);
+			if (root == null && secondaryTrees[treeIndex] != null){
+				MemoryStream mem = new MemoryStream(secondaryTrees[treeIndex].bytes);
 				StreamReader sr = new StreamReader(mem);
 				IANode node = LoadSecondaryFromStream(sr);
 				sr.Close();
@@ -164,8 +164,8 @@ public abstract class IA : CommandController
 			}
 		}
 		
-		// secondaryIaNums must hold an entry for num here or this throws.
-		return pData.GetIA(secondaryIaNums[num]);
+		// secondaryIaNums must hold an entry for treeIndex here or this throws.
+		return pData.GetIA(secondaryIaNums[treeIndex]);
 	}
 	
 	private int SetIA(IANode bTree){
