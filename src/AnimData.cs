@@ -96,12 +96,12 @@ public class EffectWindow
 		conditions[0].variableName = skillName;
 	}
 	/// <summary>
-	/// Swap-with-last removal: the last condition moves into slot i, so the order of the other
+	/// Swap-with-last removal: the last condition moves into the slot at index, so the order of the other
 	/// conditions is not kept.
 	/// </summary>
-	public void RemoveCondition(int i)
+	public void RemoveCondition(int index)
 	{
-		conditions[i] = conditions[conditions.Length-1];
+		conditions[index] = conditions[conditions.Length-1];
 		Array.Resize(ref conditions,conditions.Length-1);
 	}
 
@@ -115,9 +115,9 @@ public class EffectWindow
 		{ 
 			return (string.Empty+ImproveSkill.None); 
 		}
-		foreach(AnimatorConditionWindow a in conditions)
+		foreach(AnimatorConditionWindow condition in conditions)
 		{
-			if (a.variableType == AnimCndType.ImproveSkill) 	{return a.variableName;	}
+			if (condition.variableType == AnimCndType.ImproveSkill) 	{return condition.variableName;	}
 		}
 		return (string.Empty+ImproveSkill.None);
 	}
@@ -219,9 +219,9 @@ public class HitWindow
 	/// </summary>
 	public bool KeepCube(string keepAnim)
 	{
-		foreach(CubeKeeper k in keepCubeOn)
+		foreach(CubeKeeper keeper in keepCubeOn)
 		{
-			if(k.animName == keepAnim)
+			if(keeper.animName == keepAnim)
 			{	return true;	}
 		}
 		return false;
@@ -232,10 +232,10 @@ public class HitWindow
 	/// </summary>
 	public AttackInfo NextAttackInfo(string keepAnim)
 	{
-		foreach(CubeKeeper k in keepCubeOn)
+		foreach(CubeKeeper keeper in keepCubeOn)
 		{
-			if(k.animName == keepAnim)
-			{	return k.weaponInfo;	}
+			if(keeper.animName == keepAnim)
+			{	return keeper.weaponInfo;	}
 		}
 		return null;
 	}
@@ -468,8 +468,8 @@ public class AnimInfo
 	/// </summary>
 	public void RemoveLastMessageWindow()
 	{
-		int pos = arrMsgWnds.Length;
-		System.Array.Resize(ref arrMsgWnds, pos-1);
+		int count = arrMsgWnds.Length;
+		System.Array.Resize(ref arrMsgWnds, count-1);
 	}
 	public void ClearMessageWnds()
 	{
@@ -480,8 +480,8 @@ public class AnimInfo
 	{	arrSoundWnds = ListAdd(arrSoundWnds,newWnd);	}
 	public void RemoveLastSoundWindow()
 	{
-		int pos = arrSoundWnds.Length;
-		System.Array.Resize(ref arrSoundWnds, pos-1);
+		int count = arrSoundWnds.Length;
+		System.Array.Resize(ref arrSoundWnds, count-1);
 	}
 	public void ClearSoundWnds()
 	{
@@ -503,8 +503,8 @@ public class AnimInfo
 
 	public void RemoveLastCancelWindow()
 	{
-		int pos = arrComboWnds.Length;
-		System.Array.Resize(ref arrComboWnds, pos-1);
+		int count = arrComboWnds.Length;
+		System.Array.Resize(ref arrComboWnds, count-1);
 	}
 	public void ClearComboWnds()	{	System.Array.Resize(ref arrComboWnds,0);	}
 
