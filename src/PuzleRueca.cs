@@ -141,10 +141,8 @@ public class PuzleRueca : MonoBehaviour
 			}
 		}
 
-		GameObject[] array = this.allRuecas;
-		for (int i = 0; i < array.Length; i++) {
-			GameObject gameObject = array [i];
-			gameObject.SetActive (false);
+		foreach (GameObject ruecaObject in this.allRuecas) {
+			ruecaObject.SetActive (false);
 		}
 		for (int j = 0; j < this.puzzleCreator.Length; j++) {
 			// Turns instantly to 0, or to the solution if the puzzle has already been solved; the
