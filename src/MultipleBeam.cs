@@ -90,16 +90,16 @@ public class MultipleBeam : MonoBehaviour {
 	}
 
 	private Quaternion GetRotation (int index, int prefabIndex) {
-		Quaternion quaternion = Quaternion.identity;
+		Quaternion rotation = Quaternion.identity;
 		if (shotsRot.Length == 0)
-			return quaternion;
+			return rotation;
 		switch (posicionInicial) {
 		case ShotType.PorRayo:
-			quaternion.eulerAngles = shotsRot[prefabIndex];
-			return quaternion;
+			rotation.eulerAngles = shotsRot[prefabIndex];
+			return rotation;
 		default:
-			quaternion.eulerAngles = shotsRot[GetIndex(index, posicionInicial, shotsRot.Length)];
-			return quaternion;
+			rotation.eulerAngles = shotsRot[GetIndex(index, posicionInicial, shotsRot.Length)];
+			return rotation;
 		}
 	}
 
