@@ -48,7 +48,7 @@ public class SpawnPointSubWave {
         //Guardamos una referencia al parent que invoca a esta subwave (spawnpointenemy)
         spawnParent = parent;
         //La inicializamos el resto de variables necsarias
-        iTotalEnemies= (int)arrIndexEnemies.Length; //Cantidad de enemigos en esta subwave
+        iTotalEnemies= arrIndexEnemies.Length; //Cantidad de enemigos en esta subwave
         // Slots stay null until each enemy spawns. The spawned flag keeps CheckCompleted from
         // counting these nulls as dead.
         arrEnemyAttributes = new EnemyAttributes[iTotalEnemies];
