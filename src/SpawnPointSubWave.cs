@@ -208,10 +208,10 @@ public class SpawnPointSubWave {
         int enemiesDeath = 0;
 		// Null entries count as dead. Summoned enemies are included because iTotalEnemies grows
 		// with them.
-		foreach( EnemyAttributes s in arrEnemyAttributes)
+		foreach( EnemyAttributes enemy in arrEnemyAttributes)
         {
 			//si no existe o esta muerto...
-			if ( null == s || s.IsDead ){
+			if ( null == enemy || enemy.IsDead ){
 				++enemiesDeath;
 				//si el contador ha llegado al total = se ha acabado la oleada
 				if (enemiesDeath == iTotalEnemies) {
@@ -286,10 +286,10 @@ public class SpawnPointSubWave {
 
         // The old IA length is kept so only new slots get -1, the default IA. New HP and level
         // slots stay 0, which also means default.
-        int auxIndex = (arrIndexIA != null) ? arrIndexIA.Length : 0;
+        int oldIALength = (arrIndexIA != null) ? arrIndexIA.Length : 0;
         Array.Resize<int>(ref arrIndexIA, iIndex + 1);
         
-        for(int i=auxIndex; i<arrIndexIA.Length; i++) {
+        for(int i=oldIALength; i<arrIndexIA.Length; i++) {
             arrIndexIA[i]=-1;
         }
 
