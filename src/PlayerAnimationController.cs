@@ -161,9 +161,9 @@ public class PlayerAnimationController : AnimationController
         base.Update();
         float h = GetAxis("Horizontal");
         float v = GetAxis("Vertical");
-        Vector3 inputDir2 = GetDir(h, v);
-        h = inputDir2.x;
-        v = inputDir2.z;
+        Vector3 stickDir = GetDir(h, v);
+        h = stickDir.x;
+        v = stickDir.z;
 
         // Input is turned into a flat, camera-relative direction. With no input it falls back to
         // the current facing. PressNClosest in FaceTarget relies on this: inputDir equal to
@@ -349,20 +349,20 @@ public class PlayerAnimationController : AnimationController
             }
         }
 
-		float v0 = Mathf.Max(Mathf.Abs(h), Mathf.Abs(v));
+		float moveSpeed = Mathf.Max(Mathf.Abs(h), Mathf.Abs(v));
         target = GetTarget();
         // A closest target is only looked up while there is no movement input or while
         // auto-rotating. The last faced target wins over a fresh search.
-        closestTarget = (v0 == 0f || autoRotates)? lastFacedTarget != null? lastFacedTarget : lvlEnemies.GetClosestEnemy(transform, false, lvlEnemies.maxTargetMeleeDistance, false, false, false, true) : null;
+        closestTarget = (moveSpeed == 0f || autoRotates)? lastFacedTarget != null? lastFacedTarget : lvlEnemies.GetClosestEnemy(transform, false, lvlEnemies.maxTargetMeleeDistance, false, false, false, true) : null;
 
-		Vector3 v3 = TransformCamDirection(h, v);
-		v3.y = 0;
-		v3.Normalize();
+		Vector3 moveDir = TransformCamDirection(h, v);
+		moveDir.y = 0;
+		moveDir.Normalize();
 		// Any real stick direction cancels a rotation requested earlier.
-		if (v3 != Vector3.zero) { alternativeRotation = Quaternion.identity; }
+		if (moveDir != Vector3.zero) { alternativeRotation = Quaternion.identity; }
         if (!movingObject || inPositionToMove)
 		{
-			if(v3 != Vector3.zero || alternativeRotation != Quaternion.identity || autoRotates)
+			if(moveDir != Vector3.zero || alternativeRotation != Quaternion.identity || autoRotates)
 			{
                 if (allowsRotation || forceRotation)
                 {
@@ -370,7 +370,7 @@ public class PlayerAnimationController : AnimationController
                     {
                         // A forced rotation snaps at once, to the requested rotation or else to
                         // the input direction. Plain input turns smoothly.
-                        transform.rotation = forceRotation ? alternativeRotation != Quaternion.identity ? alternativeRotation : Quaternion.LookRotation(v3) : Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(v3), Time.deltaTime * rotationSpeed * animRotationMult);
+                        transform.rotation = forceRotation ? alternativeRotation != Quaternion.identity ? alternativeRotation : Quaternion.LookRotation(moveDir) : Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(moveDir), Time.deltaTime * rotationSpeed * animRotationMult);
                     }
                     else if (target != null && !TargetFly(currentTarget))
                     {
@@ -416,9 +416,9 @@ public class PlayerAnimationController : AnimationController
             {
                 t = 0f;
             }
-            if(v0 != lastSpeed)
+            if(moveSpeed != lastSpeed)
             {
-                if(v0 < lastSpeed)
+                if(moveSpeed < lastSpeed)
                 {
                     decreasingSpeed = true;
                     animator.SetBool("fly", false);
@@ -426,23 +426,23 @@ public class PlayerAnimationController : AnimationController
                 // Speeding up is eased, and so is letting go of the stick completely. A partial
                 // slow-down is applied at once. For example, from 1 to 0.5 it jumps straight to
                 // 0.5, but from 1 to 0 it eases toward 0.
-                if(Mathf.Abs(v0 - lastSpeed) >= 0.001f && (!decreasingSpeed || v0 == 0f))
+                if(Mathf.Abs(moveSpeed - lastSpeed) >= 0.001f && (!decreasingSpeed || moveSpeed == 0f))
                 {
-                    v0 = Mathf.Lerp(lastSpeed, v0, t);
+                    moveSpeed = Mathf.Lerp(lastSpeed, moveSpeed, t);
                 }
             }
             else
             {
                 decreasingSpeed = false;
             }
-            animator.SetFloat("Speed", v0);
+            animator.SetFloat("Speed", moveSpeed);
             if (playerAttr.IsDodging) { speedingAt = 0f; }
             if (!pData.IsDlc)
             {
                 // Outside the DLC, holding dodge while moving at steady or rising speed turns on
                 // "fly". When fly ends it cannot restart for 1.5 s, or for the longer wait
                 // ConsumeKiFly set, and dodging clears that wait.
-                bool isSpeedingUp = Time.time > speedingAt && v0 > 0f && v0 >= lastSpeed && commandController.GetKey("dodge");
+                bool isSpeedingUp = Time.time > speedingAt && moveSpeed > 0f && moveSpeed >= lastSpeed && commandController.GetKey("dodge");
                 if(!isSpeedingUp && animator.GetBool("fly"))
                 {
                     speedingAt = Mathf.Max(speedingAt, Time.time + 1.5f);
@@ -455,7 +455,7 @@ public class PlayerAnimationController : AnimationController
             }
             
         }
-        lastSpeed = v0;
+        lastSpeed = moveSpeed;
 
         if (gameObject.activeSelf)
         {
@@ -601,22 +601,22 @@ public class PlayerAnimationController : AnimationController
 					}
 					break;
 				case Movement.PointedPressed: //Pulsado apuntando a un enemigo. Si no hay objetivo se queda como está
-					GameObject obj = null;
+					GameObject pointedEnemy = null;
 					RaycastHit hit = new RaycastHit();
 					if (Physics.SphereCast(Camera.main.transform.position, sphereRadius, Camera.main.transform.forward, out hit, sphereRange, (int)lvlEnemies.enemiesLayer))
 					{
 						EnemyAttributes hitEAtr = hit.collider.gameObject.GetComponent<EnemyAttributes>();
 						if ((hit.collider.CompareTag("Enemy") || hit.collider.CompareTag("Both")) && (hitEAtr == null || hitEAtr.Lockable()))
 						{
-							obj = hit.collider.gameObject;
+							pointedEnemy = hit.collider.gameObject;
 						}
 					}
 					forceRotation = true;
-					if (obj != null)
+					if (pointedEnemy != null)
 					{
-						alternativeRotation = Quaternion.LookRotation(Direction2(obj));
+						alternativeRotation = Quaternion.LookRotation(Direction2(pointedEnemy));
 					}
-					SetLastFacedTarget(obj != null? obj.transform : null);
+					SetLastFacedTarget(pointedEnemy != null? pointedEnemy.transform : null);
 					break;
 				case Movement.PressNToward: //Pulsado N frames a la dirección del jugador
 					forceRotation = true;
