@@ -43,7 +43,7 @@ public class SaveGameMenu : MonoBehaviour {
       if (pData.SlotSaved(slot)) {
         // The place is the first ';'-separated field, lowercased and prefixed with "save" to form
         // its translation key.
-        string place = PlayerPrefs.GetString("currentPlace"+slot).ToString().Split(';')[0];
+        string place = PlayerPrefs.GetString("currentPlace"+slot).Split(';')[0];
         place = TextManager.Translate("save" + place.ToLower());
         int dificult = PlayerPrefs.GetInt("dificultyLevel" + slot);
         // A difficulty of 3 or more adds a leading "+". The level is the first field of a ';'
