@@ -48,7 +48,7 @@ public class SaveGameMenu : MonoBehaviour {
         int dificult = PlayerPrefs.GetInt("dificultyLevel" + slot);
         // A difficulty of 3 or more adds a leading "+". The level is the first field of a ';'
         // string, defaulting to "0;0;0".
-        slotText[i].text = (dificult >= 3 ? "+" : string.Empty) + TextManager.Translate("Slot") + slot + " - " +
+        slotText[i].text = (dificult >= (int)E_DLevel.NEWGAMEPLUS ? "+" : string.Empty) + TextManager.Translate("Slot") + slot + " - " +
                            TextManager.Translate("Lv") + " " +  pData.checkLvl(int.Parse(PlayerPrefs.GetString("level"+slot, "0;0;0").Split(';')[0])) + "  " + place + "  " + PlayerPrefs.GetString("dateString"+slot);
       } else {
         slotText[i].text = "- " + TextManager.Translate("Empty") + " -";
