@@ -577,7 +577,7 @@ public class IANode
 		return found > -1;
 	}
 
-	public void IndexOffsetChild(IANode btNode, int desp)
+	public void IndexOffsetChild(IANode btNode, int offset)
 	{
 		int length = childs.Length;
 		int found = FindIndexInChilds(btNode); 
@@ -586,7 +586,7 @@ public class IANode
 		{
 			// The new index is clamped to the array bounds. The two entries are swapped rather
 			// than shifted.
-			int iNewIndex = found + desp;
+			int iNewIndex = found + offset;
 
 			if (iNewIndex < 0)
 				iNewIndex = 0;
