@@ -81,8 +81,7 @@ public class FollowCamera : MonoBehaviour {
 			StartCoroutine("LerpCam", true);
 		} else {
 			cam.transform.position = desiredPos + cam.GetCamShake();
-			Quaternion aux = desiredRot;
-			cam.SetCamRot(aux);
+			cam.SetCamRot(desiredRot);
 		}
 	}
 
