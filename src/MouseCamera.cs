@@ -675,7 +675,7 @@ public class MouseCamera : MonoBehaviour
 
 		// sensibilityMult 0..1 scales speed by 0.25..3.1. At 0.5 a speed of 135 becomes about 226
 		// deg/s, clamped to maxSpeed*2.5 = 250.
-		Vector2 auxSpeed = speed * Mathf.Lerp(.25f, 3.1f, sensibilityMult);
+		Vector2 scaledSpeed = speed * Mathf.Lerp(.25f, 3.1f, sensibilityMult);
 		if (secondaryTarget != null && (!otherMovingCamera || updateStopped)) {
 			Vector3 posScreen = camera.WorldToViewportPoint(secondaryTarget.position);
 
@@ -692,14 +692,14 @@ public class MouseCamera : MonoBehaviour
 			float distToTarget = DistanceWithoutY(soldier, secondaryTarget);
 
 			// Within 1 unit horizontally, and for 0.5 s after, the lock stops aiming at the
-			// target. xRange becomes a free yaw offset, and x - xRange + auxX swaps the old offset
+			// target. xRange becomes a free yaw offset, and x - xRange + newXRange swaps the old offset
 			// for the new one.
 			if (distToTarget < 1 || secRecoveryTime >= Time.time) {
-				float auxX = xRange + Mathf.Clamp(mouseX * auxSpeed.x, -maxSpeed.x * sensibility, maxSpeed.x * sensibility) * deltaTime;
-				auxX = ClampAngle(auxX, yLockedMin, yLockedMax);
+				float newXRange = xRange + Mathf.Clamp(mouseX * scaledSpeed.x, -maxSpeed.x * sensibility, maxSpeed.x * sensibility) * deltaTime;
+				newXRange = ClampAngle(newXRange, yLockedMin, yLockedMax);
 			
-				x = x - xRange + auxX;
-				xRange = auxX;
+				x = x - xRange + newXRange;
+				xRange = newXRange;
 
 				if (distToTarget < 1) {
 					secRecoveryTime = Time.time + .5f;
@@ -707,7 +707,7 @@ public class MouseCamera : MonoBehaviour
 
 				lookingNewTargetAt = Time.time;
 			} else {
-				xRange += Mathf.Clamp(mouseX * auxSpeed.x, -maxSpeed.x * sensibility, maxSpeed.x * sensibility) * deltaTime;
+				xRange += Mathf.Clamp(mouseX * scaledSpeed.x, -maxSpeed.x * sensibility, maxSpeed.x * sensibility) * deltaTime;
 				xRange = ClampAngle(xRange, yLockedMin, yLockedMax);
 
 				// Yaw aims at the target with the aim point moved left in camera space. The shift
@@ -728,7 +728,7 @@ public class MouseCamera : MonoBehaviour
 				y = Quaternion.LookRotation(secondaryTarget.position - soldier.position).eulerAngles.x;
 				forcedYBackAngle = y = y <= 180 ? y : y - 360;				
 			} else {
-				y -= Mathf.Clamp(mouseY * auxSpeed.y, -maxSpeed.y * sensibility, maxSpeed.y * sensibility) * deltaTime * pData.InvertY;
+				y -= Mathf.Clamp(mouseY * scaledSpeed.y, -maxSpeed.y * sensibility, maxSpeed.y * sensibility) * deltaTime * pData.InvertY;
 				y = ClampAngle(y, yLockedMin, yLockedMax);
 			}
 		} else if ((!otherMovingCamera || updateStopped) && (cmdCtrl.IsKey("restorecamera") || forceBackPos || backOnceCamPos)) {
@@ -746,8 +746,8 @@ public class MouseCamera : MonoBehaviour
 			if (GameConfig.Instance.autoRotateCam && Time.time > lastInputAt + 2 && lvlEnem.playerInfo.GetFloatState("Speed") != 0)
 				restoringCamRot = true;
 
-			x += Mathf.Clamp(mouseX * auxSpeed.x, -maxSpeed.x * sensibility, maxSpeed.x * sensibility) * deltaTime;
-			y -= Mathf.Clamp(mouseY * auxSpeed.y, -maxSpeed.y * sensibility, maxSpeed.y * sensibility) * deltaTime * pData.InvertY;
+			x += Mathf.Clamp(mouseX * scaledSpeed.x, -maxSpeed.x * sensibility, maxSpeed.x * sensibility) * deltaTime;
+			y -= Mathf.Clamp(mouseY * scaledSpeed.y, -maxSpeed.y * sensibility, maxSpeed.y * sensibility) * deltaTime * pData.InvertY;
 			y = ClampAngle(y, minYBackAngle, yMaxLimit);
 
 			if (restoringCamRot)
