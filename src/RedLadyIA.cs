@@ -234,11 +234,9 @@ public class RedLadyIA : IA
 		case ConditionTypes.Floating:
 			return OnAir();
 		case ConditionTypes.AvailableAirPoints:
-			bool ret = AvailablePoints(allowedUpPoints);
-			return ret;
+			return AvailablePoints(allowedUpPoints);
 		case ConditionTypes.AvailableGroundPoints:
-			bool ret1 = AvailablePoints(allowedGroundPoints);
-			return ret1;
+			return AvailablePoints(allowedGroundPoints);
 		case ConditionTypes.OleadaActiva:
 			return currentWave != null && currentWave.bStarted && !currentWave.IsFinished;
 		case ConditionTypes.PlayerInNextZone:
