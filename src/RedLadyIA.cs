@@ -528,9 +528,9 @@ public class RedLadyIA : IA
 				GameObject dropedHat = (GameObject)Instantiate(hatPhys, hatPos.transform.position, hatPos.transform.rotation);
 				dropedHat.transform.parent = null;
 				hatPos.SetActive(false);
-				MeshCollider gc = dropedHat.GetComponent<MeshCollider>();
+				MeshCollider hatCollider = dropedHat.GetComponent<MeshCollider>();
 				if (gameObject.activeSelf && gameObject.GetComponent<Collider>().enabled) {
-					Physics.IgnoreCollision(gc, gameObject.GetComponent<Collider>() ,true);
+					Physics.IgnoreCollision(hatCollider, gameObject.GetComponent<Collider>() ,true);
 				}
 			} else if (romeoTalkbox != null && (enemyAttributes.Clamped01Health < romeoAppearsUnderHp)) {
 				romeoTalkbox.ActivateCutscene();
