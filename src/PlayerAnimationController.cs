@@ -745,7 +745,7 @@ public class PlayerAnimationController : AnimationController
 	{
 		// The layer depends on state: one while dodging, one while grounded and not in charge 2,
 		// and a third otherwise.
-		int destLayer = playerAttr.IsDodging ? 20 : IsGrounded && isCharging < 2? 12 : 18;
+		int destLayer = playerAttr.IsDodging ? (int)CollisionLayers.PlayerIgnoreMissiles : IsGrounded && isCharging < 2? (int)CollisionLayers.Player : (int)CollisionLayers.PlayerIgnoreEnemies;
 		if(updateLayer && gameObject.layer != destLayer)
 		{
 			gameObject.layer = destLayer;
