@@ -602,7 +602,7 @@ public class PersistentData : MonoBehaviour
 		lastSlot = PlayerPrefs.GetInt("lastSlot", 0);
 		if (lastSlot > 0)
 		{
-			lastWasPlus = PlayerPrefs.GetInt("dificultyLevel" + lastSlot, 0) >= 3;
+			lastWasPlus = PlayerPrefs.GetInt("dificultyLevel" + lastSlot, 0) >= (int)E_DLevel.NEWGAMEPLUS;
 		}
 		for (int i = 1; i <= 5; i++)
 		{
