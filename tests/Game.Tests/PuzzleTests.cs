@@ -704,16 +704,22 @@ public class PuzzleTests : LevelTest
 		});
 	}
 
-	[Fact]
-	public void TheBeamOnTheActivatorRunsItsPlatformsCycleAndASecondStopsThem()
+	/// <summary>The activator the player's beam hits, 6 ahead, switching the given platform.</summary>
+	static GameObject Activator(MagicPlatform plat)
 	{
-		MagicPlatform plat = Platform(false);
 		GameObject go = Scene.Object("Activator");
 		go.tag = "Enemy";
 		go.transform.position = new Vector3(0f, 1f, 6f);
 		go.AddComponent<BoxCollider>();
-		Animation anim = Clips(go, "inicio", "loop", "final");
 		Scene.Add<MagicPlatformActivator>(go, a => a.activablePlatforms = new[] { plat });
+		return go;
+	}
+
+	[Fact]
+	public void TheBeamOnTheActivatorRunsItsPlatformsCycleAndASecondStopsThem()
+	{
+		MagicPlatform plat = Platform(false);
+		Animation anim = Clips(Activator(plat), "inicio", "loop", "final");
 		Level();
 		Engine.Run(2f);
 		Assert.False(plat.platform.activeSelf);
@@ -742,11 +748,7 @@ public class PuzzleTests : LevelTest
 	public void TheBeamOnTheActivatorStopsPlatformsRunningSinceLoad()
 	{
 		MagicPlatform plat = Platform(true);
-		GameObject go = Scene.Object("Activator");
-		go.tag = "Enemy";
-		go.transform.position = new Vector3(0f, 1f, 6f);
-		go.AddComponent<BoxCollider>();
-		Scene.Add<MagicPlatformActivator>(go, a => a.activablePlatforms = new[] { plat });
+		Activator(plat);
 		Level();
 
 		Beam();
