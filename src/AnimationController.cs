@@ -395,7 +395,7 @@ public abstract class AnimationController : MonoBehaviour {
                                 currAnimInfo.Check(mWnd);
                             }
                         }
-						foreach (HitWindow hWnd in currAnimInfo.arrHitWnds)	hWnd.gobjWeapon.SetActive(false);
+						foreach (HitWindow hWnd in currAnimInfo.arrHitWnds)	if(hWnd.gobjWeapon != null) hWnd.gobjWeapon.SetActive(false);
 
                         Transformation(forcedAnim, finalKiCost, finalZeonCost);
                     } else {
@@ -559,6 +559,7 @@ public abstract class AnimationController : MonoBehaviour {
                 }
             }
 			foreach (HitWindow hWnd in currAnimInfo.arrHitWnds) {
+				if(hWnd.gobjWeapon == null) continue;
 				// A weapon that KeepCube allows to carry over into newAnim passes its enemies hit
 				// so far to the next AttackInfo, so the same hit is not applied twice.
 				// keepEnemiesOnActive is true only when the current weapon has an AttackInfo.

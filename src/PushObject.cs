@@ -285,10 +285,10 @@ public class PushObject : MonoBehaviour {
 
                     if (transform.position != destiny)
                     {
-		                yield return 0;
-		                // keepPushing is cleared after each frame, so the loop goes on only if
+		                // keepPushing is cleared before each frame, so the loop goes on only if
 		                // Push is called again while moving.
 		                keepPushing = false;
+		                yield return 0;
                     }
                 }
 
@@ -359,8 +359,8 @@ public class PushObject : MonoBehaviour {
 
 					transform.position = newDest;
 					if (transform.position != destiny) {
-		                yield return 0;
 		                keepUnpushing = false;
+		                yield return 0;
                     }
                 }
 

@@ -205,6 +205,7 @@ public class PlayerTests : GameTest
 	public void AttackInsideTheComboWindowMovesOnPaysTheCostAndHits()
 	{
 		Running();
+		Ctrl.FindListItem("combo1").AddHitWindow(new HitWindow(null, new DamageInfo(0f, AttackType.SOFT, DamageType.PHYSICAL)) { frameRange = new[] { new FrameRange(0f, 0.5f) } });
 		EnemyAttributes foe = Foe(2f);
 		float ki = Attr.KiPower, zeon = Attr.Zeon;
 		Press(KeyCode.Mouse0);
@@ -580,7 +581,9 @@ public class PlayerTests : GameTest
 		Enter("pushloop");
 		float gap = block.transform.position.z - Player.transform.position.z;
 		Input.SetKey(KeyCode.W, true);
-		Engine.Run(6f);
+		Engine.Step();
+		Assert.False(Engine.RunUntil(() => !block.IsMoving && block.transform.position.z < 11f, 4f));
+		Engine.Run(2f);
 
 		Assert.Equal(new Vector3(0f, 0.5f, 11f), block.transform.position);
 		Assert.Equal(gap, block.transform.position.z - Player.transform.position.z, 3);
