@@ -41,14 +41,13 @@ public class PersistentSwitchs
 	}
 
 	/// <summary>
-	/// Values are joined with no separator, e.g. 1, 0, 3 gives "103"; LoadData reads one character
-	/// per switch, so this round-trips only while every value is a single digit 0-9.
+	/// Values are joined by commas, e.g. 1, 12, -1 gives "1,12,-1", so any value round-trips.
 	/// </summary>
 	public void StoreData(int numSlot)
 	{
         string data = string.Empty;
         for (int i = 0; i < Switches.Length; i++)
-            data += string.Empty + Switches[i];
+            data += (i == 0 ? string.Empty : ",") + Switches[i];
         // Key per slot, e.g. slot 2 is stored under "switchs2".
         PlayerPrefs.SetString(string.Format("switchs{0}", numSlot), data);
 	}
@@ -60,23 +59,24 @@ public class PersistentSwitchs
     {
         string retVal = string.Empty;
         for (int i = 0; i < Switches.Length; i++)
-            retVal += string.Empty + Switches[i];
+            retVal += (i == 0 ? string.Empty : ",") + Switches[i];
         return retVal;
     }
 
     /// <summary>
-    /// Switches past the end of the string load as 0, so a shorter save leaves newer switches off;
-    /// a non-digit character makes int.Parse throw.
+    /// Switches past the end of the string load as 0, so a shorter save leaves newer switches off.
+    /// A save with no comma is read as the older form, one digit per switch.
     /// </summary>
     public void LoadData(string dataLoaded)
 	{
         string data = dataLoaded;
+        string[] values = data.Contains(",") ? data.Split(',') : null;
         for (int i = 0; i < Switches.Length; i++)
         {
             int value = 0;
-            if (i < data.Length)
+            if (i < (values != null ? values.Length : data.Length))
             {
-                string digit = data.Substring(i, 1);
+                string digit = values != null ? values[i] : data.Substring(i, 1);
                 value = int.Parse(digit);
             }
             Switches[i] = value;

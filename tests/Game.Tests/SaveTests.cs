@@ -28,7 +28,8 @@ public class SaveTests : GameTest
 		pData.entryPoint = "CP2";
 		pData.Exp(2300f);
 		pData.FindSphere(ImproveSkill.BAssault).SetState(2);
-		pData.Switchs.SetValue(E_PSwitchs.FIRSTITEM, 3);
+		pData.Switchs.SetValue(E_PSwitchs.FIRSTITEM, 12);
+		pData.Switchs.SetValue(E_PSwitchs.PS_DUNGEON2A1, -1);
 		pData.setDificultyLevel(E_DLevel.EASY);
 
 		pData.SaveGame(3);
@@ -49,9 +50,9 @@ public class SaveTests : GameTest
 		string spheres = PlayerPrefs.GetString("sphereTable3");
 		Assert.Equal(pData.SphereTable.Length, spheres.Length);
 		Assert.Equal('2', spheres[System.Array.FindIndex(pData.SphereTable, s => s.skill == ImproveSkill.BAssault)]);
-		string switchs = PlayerPrefs.GetString("switchs3");
+		string[] switchs = PlayerPrefs.GetString("switchs3").Split(',');
 		Assert.Equal(468, switchs.Length);
-		Assert.Equal('3', switchs[(int)E_PSwitchs.FIRSTITEM]);
+		Assert.Equal(new[] { "12", "-1" }, new[] { switchs[(int)E_PSwitchs.FIRSTITEM], switchs[0] });
 		Assert.Equal("3#2;9#1", PlayerPrefs.GetString("inventory3"));
 	}
 
@@ -67,7 +68,7 @@ public class SaveTests : GameTest
 		PlayerPrefs.SetString("currentPlace2", "mansion;CP_HALL;3600");
 		PlayerPrefs.SetString("level2", "2300;1;2");
 		PlayerPrefs.SetString("sphereTable2", "002".PadRight(spheres, '0'));
-		PlayerPrefs.SetString("switchs2", "3".PadLeft((int)E_PSwitchs.FIRSTITEM + 1, '0').PadRight(468, '0'));
+		PlayerPrefs.SetString("switchs2", string.Join(",", Enumerable.Range(0, 468).Select(i => i == (int)E_PSwitchs.FIRSTITEM ? 13 : 0)));
 		PlayerPrefs.SetString("inventory2", "4#3;6#1");
 	}
 
@@ -91,7 +92,7 @@ public class SaveTests : GameTest
 		Assert.Equal(new[] { "mansion", "CP_HALL" }, new[] { pData.currLevel, pData.entryPoint });
 		Assert.Equal(new[] { 2300f, 3f, 1f, 2f }, new[] { pData.totalExp, pData.GetPlayerLevel(), pData.spherePoints, pData.spherePointsErgo });
 		Assert.Equal(2, pData.SphereTable[2].nivel);
-		Assert.Equal(3, pData.Switchs.GetValue(E_PSwitchs.FIRSTITEM));
+		Assert.Equal(13, pData.Switchs.GetValue(E_PSwitchs.FIRSTITEM));
 		Assert.Equal(new[] { 4, 6 }, pData.CheckInventory());
 		Assert.Equal(3, pData.allGear[4].amount);
 
