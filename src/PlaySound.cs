@@ -141,7 +141,7 @@ public class PlaySound : MonoBehaviour {
 			// only wait for the sound duration
 			yield return new WaitForSeconds(playAudio.length);
 		}
-		DestroyThis();
+		if (destroyAfterSound) DestroyThis();
 	}
 
 	// dynamic volume management

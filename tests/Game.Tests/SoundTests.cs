@@ -112,10 +112,12 @@ public class SoundTests : GameTest
 		Assert.Equal(level != "Loading", source.isPlaying);
 	}
 
-	[Fact]
-	public void AVolumeCurveLerpsBetweenItsKeysFromTheFirstOnAndTheSoundGoesWhenTheClipEnds()
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AVolumeCurveLerpsBetweenItsKeysFromTheFirstOnAndTheSoundGoesWhenTheClipEndsOnlyIfAsked(bool destroy)
 	{
-		AudioSource source = Sound(s => s.volumeAtTime = new[] { new Vector2(1f, 0.5f), new Vector2(3f, 0f) });
+		AudioSource source = Sound(s => { s.volumeAtTime = new[] { new Vector2(1f, 0.5f), new Vector2(3f, 0f) }; s.destroyAfterSound = destroy; });
 		float sfx = GameConfig.Instance.SfxVolume;
 
 		Engine.Run(0.5f);
@@ -125,7 +127,7 @@ public class SoundTests : GameTest
 		Engine.Run(1.5f);
 		Assert.Equal(0f, source.volume);
 		Engine.Run(0.6f);
-		Assert.True(source == null);
+		Assert.Equal(destroy, source == null);
 	}
 
 	[Fact]
