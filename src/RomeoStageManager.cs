@@ -88,12 +88,11 @@ public class RomeoStageManager : MonoBehaviour
 		//Parar música y parar cámara
 		music.SetMusic(null, 0);
 		
-		//Reposicionar
-		lady.MoveToGround(3);
-		// Runs before the null check below, so a destroyed lady throws here.
-		lady.upCamera.InstantExit();
 		if (lady != null)
 		{
+			//Reposicionar
+			lady.MoveToGround(3);
+			lady.upCamera.InstantExit();
 			lady.enemyAttributes.canBeLocked = false;
 			lvlEnemies.Untarget(lady.transform);
 			if (!lady.IsDead())

@@ -1048,6 +1048,7 @@ public class PuzzleTests : LevelTest
 		Assert.Equal(main, Playing());
 		Assert.True(light.intensity < 0.5f);
 		Assert.Equal(6f, Camera.main.GetComponent<MouseCamera>().GetBaseDistance());
+		stage.SendMessage("RepositionRedLady");
 	}
 
 	[Theory]
