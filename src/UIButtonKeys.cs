@@ -42,6 +42,12 @@ public class UIButtonKeys : UIKeyNavigation
 		base.OnEnable();
 	}
 	
+	void OnDisable()
+	{
+		// Closing the menu stops EnableInputIn, so the block it would have ended ends here.
+		if (disableInputFor>0) UICamera.blockControl = false;
+	}
+	
 	public void SelectNow(){
 		// Marks this button as both last selected and hovered, and stops automatic selection of
 		// the next button.

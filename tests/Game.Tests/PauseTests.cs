@@ -318,6 +318,20 @@ public class PauseTests : GameTest
 	}
 
 	[Fact]
+	public void AButtonClosedBeforeItsInputDelayEndsGivesTheControlBack()
+	{
+		GameObject menu = Scene.Object("Menu");
+		Scene.Add<UIButtonKeys>(menu, b => b.disableInputFor = 1f);
+		Scene.Activate();
+		Engine.Step();
+		Assert.True(UICamera.blockControl);
+
+		menu.SetActive(false);
+		Engine.Run(1.5f);
+		Assert.False(UICamera.blockControl);
+	}
+
+	[Fact]
 	public void UIToggledComponentsFollowTheToggleWhileEnabled()
 	{
 		GameObject go = Scene.Object("Toggle");
