@@ -2,8 +2,8 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Drives the forest seal from the persistent watchSeal counter: above 2 the seal fight is on,
-/// above 1 the boss has fled, otherwise the seal is hidden.
+/// Drives the forest seal from the persistent watchSeal counter: from 2 the seal fight is on,
+/// at 1 the boss has fled, at 0 the seal is hidden.
 /// </summary>
 public class BosqueInicialNocheSello : MonoBehaviour
 {

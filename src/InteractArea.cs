@@ -1187,12 +1187,12 @@ public class InteractArea : MonoBehaviour
 		case ActionType.ArtisticFadeIn:
 			// Use minDuration if provided, otherwise use default fade duration
 			float fadeInDuration = performAction.minDuration > 0 ? performAction.minDuration : 0.5f;
-			yield return StartCoroutine( lvlEnemies.ArtisticFade(fadeInDuration, 0, false) );
+			yield return StartCoroutine( lvlEnemies.ArtisticFade(-fadeInDuration, 0, false) );
 			break;
 		case ActionType.ArtisticFadeOut:
 			// Use minDuration if provided, otherwise use default fade duration
 			float fadeOutDuration = performAction.minDuration > 0 ? performAction.minDuration : 0.5f;
-			yield return StartCoroutine( lvlEnemies.ArtisticFade(-fadeOutDuration, 0, false) );
+			yield return StartCoroutine( lvlEnemies.ArtisticFade(fadeOutDuration, 0, false) );
 			break;
 		case ActionType.BlockSkip:
 			skipping = false;

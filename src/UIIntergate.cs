@@ -790,7 +790,7 @@ public class UIIntergate : MonoBehaviour {
 
 	public void ShowMinimap(){
 		GameConfig.Instance.showMinimap = showMinimap.value;
-		LevelEnemies.GetLevelEnemies().BlockMinimap(!showMinimap.value);
+		if(LevelEnemies.GetLevelEnemies() != null) LevelEnemies.GetLevelEnemies().BlockMinimap(!showMinimap.value);
 		if(CanSaveConfig) pData.SaveGameConfig();
 	}
 
