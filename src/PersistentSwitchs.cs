@@ -45,15 +45,13 @@ public class PersistentSwitchs
 	/// </summary>
 	public void StoreData(int numSlot)
 	{
-        string data = string.Empty;
-        for (int i = 0; i < Switches.Length; i++)
-            data += (i == 0 ? string.Empty : ",") + Switches[i];
+        string data = GetSaveData();
         // Key per slot, e.g. slot 2 is stored under "switchs2".
         PlayerPrefs.SetString(string.Format("switchs{0}", numSlot), data);
 	}
 
     /// <summary>
-    /// Same string as StoreData builds, without writing PlayerPrefs.
+    /// The string StoreData writes, without writing PlayerPrefs.
     /// </summary>
     public string GetSaveData()
     {
